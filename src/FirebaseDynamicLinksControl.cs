@@ -1,0 +1,27 @@
+using System;
+using Firebase.DynamicLinks;
+using UnityEngine;
+
+public class FirebaseDynamicLinksControl : MonoBehaviour
+{
+	private GameManager gameManager;
+
+	private void Awake()
+	{
+		gameManager = ServiceProvider.GameManager;
+	}
+
+	private void Start()
+	{
+		// Any received dynamic link, whatever its content, sets the install reward flag.
+		DynamicLinks.DynamicLinkReceived += OnDynamicLink;
+	}
+
+	private void OnDynamicLink(object sender, EventArgs args)
+	{
+		ReceivedDynamicLinkEventArgs receivedDynamicLinkEventArgs = args as ReceivedDynamicLinkEventArgs;
+		Debug.LogFormat("Received dynamic link", new object[0]);
+		// The link arguments are not inspected; only the arrival of a link matters.
+		gameManager.NeedInstallReward = true;
+	}
+}

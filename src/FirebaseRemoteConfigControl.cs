@@ -1,0 +1,69 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Firebase.RemoteConfig;
+using UnityEngine;
+
+public class FirebaseRemoteConfigControl : MonoBehaviour
+{
+	/// <summary>
+	/// Defaults are registered before the fetch so that reads return these values until fetched
+	/// values are activated.
+	/// </summary>
+	private void Awake()
+	{
+		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		dictionary.Add("NeedShowOfferwall", false);
+		dictionary.Add("StoreVersion", 0);
+		dictionary.Add("OnFocusAdsTime", 5);
+		dictionary.Add("RewardedVideoPortion", 0);
+		dictionary.Add("RewardedVideoPauseMinutes", 0);
+		dictionary.Add("OnFocusSubscriptionPopUpTime", 0);
+		dictionary.Add("SubscriptionForGoodUsers", false);
+		dictionary.Add("SubscriptionColdStart", true);
+		dictionary.Add("Subscription15Losing", false);
+		dictionary.Add("SubscriptionStart", true);
+		dictionary.Add("SubscriptionOnFocus", false);
+		dictionary.Add("InstallRewardKnifeNumber", 95);
+		// Empty strings mean no pack states or offer data until the server supplies them.
+		dictionary.Add("WeaponPacksStates", string.Empty);
+		dictionary.Add("LimitedTimeOfferData", string.Empty);
+		// JSON string holding interstitial timing for game over, separate values for Android and
+		// iOS first and subsequent calls.
+		dictionary.Add("InterstitialGameOverData", "{\"androidFirstCall\":30,\"androidNextCall\":60,\"iosFirstCall\":35,\"iosNextCall\":70}");
+		FirebaseRemoteConfig.SetDefaults(dictionary);
+		FetchRemoteConfig();
+	}
+
+	private void FetchRemoteConfig()
+	{
+		StartCoroutine(Fetch());
+	}
+
+	private IEnumerator Fetch()
+	{
+		// A zero cache expiration requests fresh values on every launch instead of reusing cached
+		// ones.
+		Task task = FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero);
+		// Polls each frame until the task finishes so the result is handled on the Unity main
+		// thread.
+		yield return new WaitUntil(() => task.IsCompleted);
+		bool activated;
+		if (task.IsCanceled)
+		{
+			Debug.LogError("Fetch config was canceled.");
+		}
+		else if (task.IsFaulted)
+		{
+			Debug.LogError("Fetch encountered an error: " + task.Exception);
+		}
+		else
+		{
+			// Fetched values take effect only after activation, so listeners are notified
+			// afterwards; on cancel or error they are never notified and the defaults stay in use.
+			activated = FirebaseRemoteConfig.ActivateFetched();
+			print("Fetch config was activated. " + activated);
+			EventManager.RemoteConfigFetched();
+		}
+	}
+}

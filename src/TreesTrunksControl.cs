@@ -1,0 +1,130 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shakes the trunks near a knife thrust on the side of the tree last hit, and wobbles that tree's
+/// rotation along the same curve.
+/// </summary>
+public class TreesTrunksControl : MonoBehaviour
+{
+    public enum TrunksSide { Left, Right }
+
+    [SerializeField] private Collider[] leftColliders;
+    [SerializeField] private Transform[] leftTrunks;
+    [SerializeField] private Transform[] rightTrunks;
+    [SerializeField] private AnimationCurve curve;
+
+    private Transform curTree;
+    private Coroutine vibrateCoroutine;
+    private TrunksSide side;
+    private float curveLenght;
+    private const float offset = 50f;
+
+    private List<Transform> curTrunks = new List<Transform>();
+
+    private void Awake()
+    {
+        // The shake lasts as long as the time of the curve's last key; Awake needs the curve to
+        // have at least one key.
+        curveLenght = curve.keys[curve.length - 1].time;
+    }
+
+    private void OnEnable()
+    {
+        EventManager.onNewThrust += NewThrust;
+        EventManager.onKnifeThrusted += Thrust;
+    }
+
+    private void OnDisable()
+    {
+        EventManager.onNewThrust -= NewThrust;
+        EventManager.onKnifeThrusted -= Thrust;
+    }
+
+    private void Thrust(Vector3 pos, bool newThrust)
+    {
+        curTrunks.Clear();
+
+        // Uses the side set by the last NewThrust, so that event has to arrive before the thrust
+        // it belongs to.
+        var trunks = side == TrunksSide.Left ? leftTrunks : rightTrunks;
+
+        foreach (var trunk in trunks)
+        {
+            // Only trunks within 50 units above or below the thrust height shake, for example a
+            // trunk at y 120 for a thrust between y 70 and 170.
+            if ((trunk.position.y - offset < pos.y) && (trunk.position.y + offset > pos.y))
+            {
+                curTrunks.Add(trunk);
+            }
+        }
+
+        // A new thrust cancels a running shake, so trunks it moved stay offset and become the rest
+        // positions of the next shake.
+        if (vibrateCoroutine != null) StopCoroutine(vibrateCoroutine);
+        if (curTrunks.Count > 0) vibrateCoroutine = StartCoroutine(Vibrate());
+    }
+
+    private void NewThrust(ref Collider col, bool flag)
+    {
+        // Any collider not listed in leftColliders counts as the right side.
+        side = TrunksSide.Right;
+
+        foreach (var leftCol in leftColliders)
+        {
+            if (leftCol == col)
+            {
+                side = TrunksSide.Left;
+                break;
+            }
+        }
+
+        curTree = col.transform;
+    }
+
+    private IEnumerator Vibrate()
+    {
+        var curTrunksPos = new Vector3[curTrunks.Count];
+        var curTreeEuler = curTree.eulerAngles;
+
+        for (int i = 0; i < curTrunks.Count; ++i)
+            curTrunksPos[i] = curTrunks[i].position;
+
+        var startTime = Time.time;
+
+        var xs = new Vector3[curTrunks.Count];
+
+        for (int i = 0; i < curTrunks.Count; ++i)
+        {
+            // Each axis gets a random sign of -1 or 1, so trunks move in different diagonal
+            // directions by the same curve value.
+            xs[i].x = Random.Range(0, 2) != 0 ? -1 : 1;
+            xs[i].y = Random.Range(0, 2) != 0 ? -1 : 1;
+            xs[i].z = Random.Range(0, 2) != 0 ? -1 : 1;
+        }
+
+        while (Time.time - startTime <= curveLenght)
+        {
+            var y = curve.Evaluate(Time.time - startTime);
+
+            for (int i = 0; i < curTrunks.Count; ++i)
+            {
+                curTrunks[i].position = new Vector3(
+                    curTrunksPos[i].x + y * xs[i].x,
+                    curTrunksPos[i].y + y * xs[i].y,
+                    curTrunksPos[i].z + y * xs[i].z);
+            }
+
+            curTree.eulerAngles = new Vector3(curTreeEuler.x + y, curTreeEuler.y + y, curTreeEuler.z + y);
+
+            yield return null;
+        }
+
+        // The tree's rotation is set to all zeros here, not back to the angles read at the start,
+        // while trunks stay at the last curve offset.
+        curTree.eulerAngles = new Vector3(0f, 0f, 0f);
+
+        vibrateCoroutine = null;
+    }
+}

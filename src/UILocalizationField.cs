@@ -1,0 +1,45 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UILocalizationField : MonoBehaviour
+{
+    Text mText;
+    public string stringID;
+    string value;
+
+    public void Localize(Font font)
+    {
+        GetValue(stringID);
+        mText.text = value;
+        // Unlike the TextMesh and TMP fields, this one also applies the font passed by the
+        // language event.
+        mText.font = font;
+    }
+    public string GetValue(string stringID)
+    {
+        // An empty id keeps the last value and stringID, so Localize rewrites the old text.
+        if (string.IsNullOrEmpty(stringID))
+        {
+            return string.Empty;
+        }
+        else
+        {
+            this.stringID = stringID;
+            value = Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetTextByKey(stringID);
+
+            return value;
+        }
+    }
+
+    private void Start()
+    {
+        mText = GetComponent<Text>();
+
+        LocalizationManager.onChangeLanguage += Localize;
+
+        // GetFont gets stringID here, not a language code, so it returns standartFont unless the
+        // id matches a listed language name.
+        Localize(Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetFont(stringID));
+    }
+
+}

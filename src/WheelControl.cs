@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class WheelControl : BasePlatformAdd
+{
+    [SerializeField] private ScissorsControl scissorsControl;
+
+    /// <summary>
+    /// Resetting means hiding the wheel and restoring the scissors it is paired with.
+    /// </summary>
+    public override void ResetAdd()
+    {
+        transform.gameObject.SetActive(false);
+        scissorsControl.ResetBreak();
+    }
+}
