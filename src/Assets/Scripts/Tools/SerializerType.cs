@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Tools
+{
+    public enum SerializerType
+    {
+        Binary,
+        Json
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Saves keep the state as its number, so the order stays.
+/// </summary>
+public enum ItemState
+{
+    Closed,
+    Open,
+    Selected
+}

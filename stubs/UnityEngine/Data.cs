@@ -1,0 +1,253 @@
+// Stand-in for Unity's Debug, PlayerPrefs (kept in a file under Application.persistentDataPath),
+// Resources (loads from the game's src/Resources, copied beside the build), JsonUtility (over
+// Newtonsoft.Json: public and [SerializeField] fields, no properties) and TextAsset.
+// Not Unity's code: written from the game's calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return true; } }
+
+        static void Write(LogType type, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            Console.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
+            Application.RaiseLog(text, type);
+        }
+
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
+        public static void Break() { }
+    }
+
+    public static class PlayerPrefs
+    {
+        class Store
+        {
+            public Dictionary<string, int> ints = new Dictionary<string, int>();
+            public Dictionary<string, float> floats = new Dictionary<string, float>();
+            public Dictionary<string, string> strings = new Dictionary<string, string>();
+        }
+
+        static Store store;
+        static string loadedFrom;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        static Store Current
+        {
+            get
+            {
+                if (store == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    store = File.Exists(loadedFrom) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(loadedFrom)) : new Store();
+                }
+                return store;
+            }
+        }
+
+        /// <summary>Drops what is held in memory: the next call reads the file again.</summary>
+        internal static void Unload() { store = null; }
+
+        static void Remove(string key)
+        {
+            Current.ints.Remove(key);
+            Current.floats.Remove(key);
+            Current.strings.Remove(key);
+        }
+
+        public static void SetInt(string key, int value) { Remove(key); Current.ints[key] = value; Save(); }
+        public static void SetFloat(string key, float value) { Remove(key); Current.floats[key] = value; Save(); }
+        public static void SetString(string key, string value) { Remove(key); Current.strings[key] = value; Save(); }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { int v; return Current.ints.TryGetValue(key, out v) ? v : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { float v; return Current.floats.TryGetValue(key, out v) ? v : defaultValue; }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { string v; return Current.strings.TryGetValue(key, out v) ? v : defaultValue; }
+        public static bool HasKey(string key) { return Current.ints.ContainsKey(key) || Current.floats.ContainsKey(key) || Current.strings.ContainsKey(key); }
+        public static void DeleteKey(string key) { Remove(key); Save(); }
+        public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Current, Formatting.Indented));
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly string content;
+        readonly byte[] data;
+
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { content = text; data = System.Text.Encoding.UTF8.GetBytes(text); }
+        internal TextAsset(byte[] bytes) { data = bytes; content = System.Text.Encoding.UTF8.GetString(bytes); }
+
+        public string text { get { return content; } }
+        public byte[] bytes { get { return data; } }
+        public override string ToString() { return content; }
+    }
+
+    public static class Resources
+    {
+        /// <summary>The folder that holds the game's resources: src/Resources, copied beside the build.</summary>
+        public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        static string FindFile(string path)
+        {
+            string folder = Path.GetDirectoryName(Path.Combine(Root, path));
+            if (!Directory.Exists(folder)) return null;
+            string name = Path.GetFileName(path);
+            return Directory.GetFiles(folder).Where(f => Path.GetFileNameWithoutExtension(f) == name || Path.GetFileName(f) == name).OrderBy(f => f).FirstOrDefault();
+        }
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        /// <summary>
+        /// A text file loads as a TextAsset, a JSON file as the ScriptableObject it holds (its "$type" field names
+        /// the type when the caller asks for a base type); art, sound and prefabs the game has no file for
+        /// load as blank placeholders of the asked type.
+        /// </summary>
+        public static Object Load(string path, Type type)
+        {
+            string key = path + "|" + type.FullName;
+            Object cached;
+            if (loaded.TryGetValue(key, out cached) && cached) return cached;
+            string file = FindFile(path);
+            Object result = null;
+            if (file != null)
+            {
+                if (type.IsAssignableFrom(typeof(TextAsset)) && !(type == typeof(Object) && file.EndsWith(".asset.json")))
+                    result = new TextAsset(File.ReadAllBytes(file));
+                else if (typeof(ScriptableObject).IsAssignableFrom(type) || type == typeof(Object))
+                    result = LoadAsset(File.ReadAllText(file), type);
+            }
+            else if (Placeholders.ContainsKey(type))
+            {
+                result = Placeholders[type](path);
+            }
+            if (result != null)
+            {
+                result.name = Path.GetFileName(path);
+                loaded[key] = result;
+            }
+            return result;
+        }
+
+        /// <summary>Blank placeholders for assets with no file, by type (art, sound, prefabs).</summary>
+        public static readonly Dictionary<Type, Func<string, Object>> Placeholders = new Dictionary<Type, Func<string, Object>>();
+
+        static Object LoadAsset(string json, Type type)
+        {
+            Newtonsoft.Json.Linq.JObject data = Newtonsoft.Json.Linq.JObject.Parse(json);
+            string typeName = (string)data["$type"];
+            if (typeName != null)
+                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null) ?? type;
+            ScriptableObject asset = ScriptableObject.CreateInstance(type);
+            JsonUtility.FromJsonOverwrite(json, asset);
+            return asset;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string folder = Path.Combine(Root, path);
+            if (!Directory.Exists(folder)) return new T[0];
+            return Directory.GetFiles(folder).OrderBy(f => f).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
+        }
+
+        public static void UnloadUnusedAssets() { }
+        public static void UnloadAsset(Object asset) { }
+    }
+
+    public static class JsonUtility
+    {
+        class FieldsOnly : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                List<MemberInfo> fields = new List<MemberInfo>();
+                for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(ScriptableObject) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+                    fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                return fields;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.Readable = true;
+                property.Writable = true;
+                return property;
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                return contract;
+            }
+        }
+
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsOnly(),
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            MissingMemberHandling = MissingMemberHandling.Ignore,
+            FloatFormatHandling = FloatFormatHandling.DefaultValue,
+        };
+
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+        }
+
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+            return JsonConvert.DeserializeObject(json, type, settings);
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
+        }
+    }
+}
