@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public enum AchivmentState
 {
     Closed,
-    Opened,
+    Open,
     Rewarded
 }
 

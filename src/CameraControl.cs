@@ -142,7 +142,7 @@ public class CameraControl : MonoBehaviour
         if (moovingTransform.position.y == pos.y + offsetY ||
                 moovingTransform.position.x == pos.x + offsetX) return;
 
-        if (gameManager.gameState != GameState.Game) return;
+        if (gameManager.gameState != GameState.GamePlay) return;
 
         if (cameraKnifeLook != null)
             StopCoroutine(cameraKnifeLook);

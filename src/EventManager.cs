@@ -181,7 +181,7 @@ public class EventManager
 	}
 	//********************************************************************************************
 	public static event OnWeaponEvent onChangeWeapon;   
-	public static void ChangeWeapon(int index, CoinsRatio ratio, Weight weight)
+	public static void ChangeWeapon(int index, CoinsRatio ratio = CoinsRatio.None, Weight weight = Weight.None)
 	{
 		 if (onChangeWeapon != null) {
 			// If a handler throws, the remaining handlers do not run and the exception reaches the

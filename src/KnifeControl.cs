@@ -313,9 +313,9 @@ public class KnifeControl : MonoBehaviour
     {
         thisRig.isKinematic = false;
         thisRig.AddForce(force * thisRig.mass, ForceMode.Impulse);
-        // Left spin maps to the zero direction and right spin to left. OnCollisionEnter chooses
+        // A positive direction maps to Left and any other to Right. OnCollisionEnter chooses
         // its angle window based on this value.
-        turnDirection = direction > 0 ? 0 : Direction.left;
+        turnDirection = direction > 0 ? 0 : Direction.Right;
         thisRig.AddTorque(0f, 0f, direction * distance * torqueRatio * thisRig.mass);
         if (distance > minTrailSwipe)
         {

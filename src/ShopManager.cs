@@ -370,8 +370,8 @@ public class ShopManager : MonoBehaviour
                             // IncreaseText.
                             IncreaseText(ref item.priceText);
                             break;
-                        case PriceType.InGame:
-                            if (!item.locked && item.itemType == ItemType.Simple)
+                        case PriceType.Coins:
+                            if (!item.locked && item.itemType == ItemType.Selling)
                             {
                                 item.priceText.enabled = true;
                             }

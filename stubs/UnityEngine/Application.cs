@@ -1,10 +1,21 @@
 // Stand-in for UnityEngine.Application: the save folder (which the host and the tests set), the log
-// event, and the player's answers that a run needs. Written from the game's calls.
+// event, the device's answers (language, network) which the host may set, and the last URL opened.
+// Quit sends OnApplicationQuit to the scripts and raises quitRequested for the host.
+// Written from the game's calls.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
+    public enum SystemLanguage
+    {
+        Belarusian, ChineseSimplified, ChineseTraditional, Czech, Dutch, English, French, German, Greek,
+        Hungarian, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Polish, Portuguese, Russian,
+        Slovak, Spanish, Turkish, Ukrainian, Vietnamese
+    }
+
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -18,11 +29,37 @@ namespace UnityEngine
             set { dataFolder = value; PlayerPrefs.Unload(); }
         }
 
+        /// <summary>The folder that holds Resources/, so dataPath + "/Resources/..." names a resource file.</summary>
+        public static string dataPath { get { return Path.GetDirectoryName(Resources.Root.TrimEnd('/', '\\')); } }
+
+        public static string identifier { get; set; } = "com.example.game";
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>The last URL the game asked to open (nothing is opened).</summary>
+        public static string lastOpenedURL { get; set; }
+
+        /// <summary>Raised by Quit; the host reads it and stops.</summary>
+        public static bool quitRequested { get; set; }
+
         public static event LogCallback logMessageReceived;
 
         internal static void RaiseLog(string text, LogType type)
         {
             if (logMessageReceived != null) logMessageReceived(text, "", type);
+        }
+
+        public static void OpenURL(string url)
+        {
+            lastOpenedURL = url;
+            Debug.Log("Application.OpenURL: " + url);
+        }
+
+        public static void Quit()
+        {
+            if (quitRequested) return;
+            quitRequested = true;
+            foreach (GameObject go in Engine.Live) Engine.Deliver(go, "OnApplicationQuit", null);
         }
     }
 }

@@ -190,6 +190,12 @@ namespace UnityEngine
         public static void UnloadAsset(Object asset) { }
     }
 
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+        void OnAfterDeserialize();
+    }
+
     public static class JsonUtility
     {
         class FieldsOnly : DefaultContractResolver
@@ -216,6 +222,11 @@ namespace UnityEngine
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
                 if (contract.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
                     contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    contract.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
                 return contract;
             }
         }

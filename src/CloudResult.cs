@@ -1,0 +1,7 @@
+public enum CloudResult
+{
+    Unavailable,
+    Error,
+    Saved,
+    Downloaded
+}

@@ -1,0 +1,7 @@
+public enum CoinsRatio
+{
+    None,
+    x1,
+    x2,
+    x3
+}

@@ -1,0 +1,6 @@
+public enum CoinsType
+{
+    Endless,
+    Trees,
+    Race
+}

@@ -1,0 +1,6 @@
+public enum DragColor
+{
+    White,
+    Green,
+    Red
+}

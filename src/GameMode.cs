@@ -1,0 +1,12 @@
+public enum GameMode
+{
+    None,
+    Meditation,
+    Endless,
+    Trees,
+    Target,
+    EndlessMultiPlayer,
+    Race,
+    Fight,
+    Boom
+}

@@ -1,0 +1,15 @@
+public enum GuiState
+{
+    Menu,
+    Concent,
+    GamePlay,
+    GameOver,
+    Results,
+    Weapons,
+    GoldenShop,
+    DailyPrize,
+    Achivments,
+    Settings,
+    Language,
+    About
+}

@@ -1,0 +1,6 @@
+public enum ItemType
+{
+    Selling,
+    DailyGift,
+    Achievement
+}

@@ -1,0 +1,5 @@
+public enum PoinsType
+{
+    Thrust,
+    Turn
+}

@@ -1,0 +1,13 @@
+public enum PremiumMembershipPlacement
+{
+    None,
+    PremiumMembershipStart,
+    PremiumMembershipColdStart,
+    PremiumMembershipOnFocus,
+    PremiumMembershipShop,
+    PremiumMembershipNoAds,
+    PremiumMembershipInterstitial,
+    PremiumMembership15Losing,
+    PremiumMembership30Losing,
+    PremiumMembership45Losing
+}

@@ -1,0 +1,6 @@
+public enum PriceType
+{
+    Coins,
+    USD,
+    Ads
+}

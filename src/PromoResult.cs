@@ -1,0 +1,6 @@
+public enum PromoResult
+{
+    Nothing,
+    Succes,
+    AlreadyUse
+}

@@ -1,0 +1,9 @@
+public enum VibrationType
+{
+    Light,
+    Medium,
+    Heavy,
+    Success,
+    Double,
+    Triple
+}

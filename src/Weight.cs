@@ -1,0 +1,7 @@
+public enum Weight
+{
+    None,
+    L,
+    M,
+    H
+}

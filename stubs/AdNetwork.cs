@@ -1,0 +1,61 @@
+// Stand-in for the ad network SDK that the game's AdsManager shows ads through: plain. It loads at
+// once, shows at once and reports each ad as watched to its end; it records what it was asked to show.
+using System;
+using System.Collections.Generic;
+
+public static class AdNetwork
+{
+    public static bool Initialized { get; private set; }
+    public static bool BannerShown { get; private set; }
+    public static bool InterstitialLoaded { get; private set; }
+
+    /// <summary>What was shown, in order: "interstitial:placement", "rewarded:placement", "offerwall".</summary>
+    public static readonly List<string> Shown = new List<string>();
+
+    /// <summary>Coins the offerwall credits on its next showing; set only by a test's own call.</summary>
+    public static int OfferwallCoins { get; set; }
+
+    public static bool RewardedVideoLoaded { get { return Initialized; } }
+    public static bool OfferwallAvailable { get { return Initialized; } }
+
+    public static void Initialize(Action onInitialized)
+    {
+        Initialized = true;
+        onInitialized();
+    }
+
+    public static void LoadInterstitial() { InterstitialLoaded = Initialized; }
+
+    public static void ShowInterstitial(string placement, Action onClosed)
+    {
+        Shown.Add("interstitial:" + placement);
+        InterstitialLoaded = false;
+        onClosed();
+    }
+
+    public static void ShowRewardedVideo(string placement, Action<bool> onClosed)
+    {
+        Shown.Add("rewarded:" + placement);
+        onClosed(true);
+    }
+
+    public static void ShowOfferwall(Action<int> onCredited)
+    {
+        Shown.Add("offerwall");
+        int coins = OfferwallCoins;
+        OfferwallCoins = 0;
+        onCredited(coins);
+    }
+
+    public static void ShowBanner() { BannerShown = true; }
+
+    public static void HideBanner() { BannerShown = false; }
+
+    /// <summary>Forgets every state, for a new run.</summary>
+    public static void Reset()
+    {
+        Initialized = BannerShown = InterstitialLoaded = false;
+        OfferwallCoins = 0;
+        Shown.Clear();
+    }
+}

@@ -1,0 +1,74 @@
+// Stand-in for Unity's animation types. Animator and AnimatorStateInfo are plain: the animator
+// records the triggers it is given and the state last played, and animates nothing.
+// AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
+// Hermite) and holds the end values outside the keys' range; its keys sit in the public field
+// m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        string stateName = "";
+
+        /// <summary>Every trigger set, in order (the record tests read).</summary>
+        public readonly List<string> triggers = new List<string>();
+
+        /// <summary>Plain: an animator is ready once it is active and enabled.</summary>
+        public bool isInitialized { get { return isActiveAndEnabled; } }
+
+        public void SetTrigger(string name) { triggers.Add(name); }
+
+        /// <summary>Records the state that GetCurrentAnimatorStateInfo then reports.</summary>
+        public void Play(string stateName, int layer = -1) { this.stateName = stateName; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        readonly string name;
+
+        internal AnimatorStateInfo(string name) { this.name = name; }
+
+        public bool IsName(string name) { return this.name == name; }
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] m_Keys = new Keyframe[0];
+
+        public Keyframe[] keys { get { return m_Keys == null ? new Keyframe[0] : (Keyframe[])m_Keys.Clone(); } }
+        public int length { get { return m_Keys == null ? 0 : m_Keys.Length; } }
+
+        /// <summary>The curve's value at time t; keys are taken in time order as stored.</summary>
+        public float Evaluate(float time)
+        {
+            int n = length;
+            if (n == 0) return 0f;
+            if (n == 1 || time <= m_Keys[0].time) return m_Keys[0].value;
+            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+            int i = 1;
+            while (m_Keys[i].time < time) i++;
+            Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+            float span = b.time - a.time;
+            if (span <= 0f) return b.value;
+            // An infinite tangent makes a step: the left key's value holds until the next key.
+            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
+            float s = (time - a.time) / span, s2 = s * s, s3 = s2 * s;
+            return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * span * a.outTangent
+                 + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * span * b.inTangent;
+        }
+    }
+}
