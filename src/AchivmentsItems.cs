@@ -36,7 +36,7 @@ public class AchivmentsItems : ScriptableObject
 
     public int GetRewardedCount()
     {
-        // Counts only Rewarded, not Opened.
+        // Counts only Rewarded, not Open.
         return list.Where(x => x.state == AchivmentState.Rewarded).ToArray().Length;
     }
 

@@ -135,9 +135,9 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         /// <summary>
-        /// A text file loads as a TextAsset, a JSON file as the ScriptableObject it holds (its "$type" field names
-        /// the type when the caller asks for a base type); art, sound and prefabs the game has no file for
-        /// load as blank placeholders of the asked type.
+        /// A JSON file loads as the ScriptableObject it holds (its "$type" field names the type when the caller
+        /// asks for no type), any other file as a TextAsset; art and sound the game has no file for load as
+        /// blank placeholders of the asked type.
         /// </summary>
         public static Object Load(string path, Type type)
         {
@@ -148,14 +148,14 @@ namespace UnityEngine
             Object result = null;
             if (file != null)
             {
-                if (type.IsAssignableFrom(typeof(TextAsset)) && !(type == typeof(Object) && file.EndsWith(".asset.json")))
-                    result = new TextAsset(File.ReadAllBytes(file));
-                else if (typeof(ScriptableObject).IsAssignableFrom(type) || type == typeof(Object))
-                    result = LoadAsset(File.ReadAllText(file), type);
+                string text = File.ReadAllText(file);
+                bool asset = file.EndsWith(".json") && (typeof(ScriptableObject).IsAssignableFrom(type) || (type == typeof(Object) && text.Contains("\"$type\"")));
+                result = asset ? LoadAsset(text, type) : new TextAsset(File.ReadAllBytes(file));
             }
-            else if (Placeholders.ContainsKey(type))
+            else if (!type.IsAbstract && type != typeof(Object) && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type)
+                && !typeof(ScriptableObject).IsAssignableFrom(type) && !typeof(TextAsset).IsAssignableFrom(type))
             {
-                result = Placeholders[type](path);
+                result = (Object)Activator.CreateInstance(type, true);
             }
             if (result != null)
             {
@@ -164,9 +164,6 @@ namespace UnityEngine
             }
             return result;
         }
-
-        /// <summary>Blank placeholders for assets with no file, by type (art, sound, prefabs).</summary>
-        public static readonly Dictionary<Type, Func<string, Object>> Placeholders = new Dictionary<Type, Func<string, Object>>();
 
         static Object LoadAsset(string json, Type type)
         {
