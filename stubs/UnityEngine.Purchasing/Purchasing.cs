@@ -2,7 +2,10 @@
 // unpaid: Initialize succeeds (each product priced 0.99 USD), every InitiatePurchase fails as
 // UserCancelled, unless a test's own call to StandInStore.MarkPaid paid for that product first; then
 // ProcessPurchase gets a receipt this store issued. The validator accepts only such receipts; the
-// tangles hold no key. Restore restores nothing. Callbacks come on the next frame.
+// tangles hold no key. A paid non-consumable or subscription stays owned by the device's store
+// account (kept in memory per Application.persistentDataPath): at the next Initialize it carries its
+// receipt, and RestoreTransactions delivers it again through ProcessPurchase. Callbacks come on the
+// next frame.
 // Written from the game's calls.
 using System;
 using System.Collections.Generic;
@@ -110,7 +113,7 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            StandInStore store = new StandInStore(listener, builder.products.Select(d => new Product(d)).ToArray());
+            StandInStore store = new StandInStore(listener, builder.products.Select(d => StandInStore.Owned(new Product(d))).ToArray());
             StandInStore.Later(() => listener.OnInitialized(store, store));
         }
     }
@@ -172,6 +175,7 @@ namespace UnityEngine.Purchasing
     {
         static readonly HashSet<string> paid = new HashSet<string>();
         static readonly Dictionary<string, DateTime> issued = new Dictionary<string, DateTime>();
+        static readonly Dictionary<string, Dictionary<string, string>> accounts = new Dictionary<string, Dictionary<string, string>>();
 
         readonly IStoreListener listener;
 
@@ -204,14 +208,41 @@ namespace UnityEngine.Purchasing
             issued[transaction] = DateTime.UtcNow;
             product.transactionID = transaction;
             product.receipt = new JObject { ["Store"] = "StandInStore", ["TransactionID"] = transaction, ["Payload"] = productId }.ToString(Formatting.None);
+            if (product.definition.type != ProductType.Consumable) Account()[productId] = product.receipt;
             Later(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
+        }
+
+        /// <summary>The receipts of the products this device's store account owns, by product id.</summary>
+        static Dictionary<string, string> Account()
+        {
+            Dictionary<string, string> account;
+            if (!accounts.TryGetValue(Application.persistentDataPath, out account))
+                accounts[Application.persistentDataPath] = account = new Dictionary<string, string>();
+            return account;
+        }
+
+        /// <summary>A product as Initialize or a restore gives it: an owned one carries its receipt.</summary>
+        internal static Product Owned(Product product)
+        {
+            string receipt;
+            if (Account().TryGetValue(product.definition.id, out receipt))
+            {
+                product.receipt = receipt;
+                product.transactionID = TransactionOf(receipt);
+            }
+            return product;
         }
 
         public T GetExtension<T>() { return this is T ? (T)(object)this : default(T); }
 
         public Dictionary<string, string> GetIntroductoryPriceDictionary() { return new Dictionary<string, string>(); }
 
-        public void RestoreTransactions(Action<bool> callback) { Later(() => callback(true)); }
+        public void RestoreTransactions(Action<bool> callback)
+        {
+            foreach (Product product in products.all.Where(p => Account().ContainsKey(p.definition.id)))
+                Later(() => listener.ProcessPurchase(new PurchaseEventArgs(Owned(product))));
+            Later(() => callback(true));
+        }
 
         static string TransactionOf(string receipt)
         {
