@@ -407,7 +407,7 @@ public class AchivmentsManager : MonoBehaviour
         this.x2rewardButton.interactable = false;
         this.gameManager.ShowRewardedVideo(delegate
         {
-            this.GetAdsReward("100");
+            this.GetAdsReward(this.curAchivment.reward.ToString());
         }, "Achievement");
     }
 

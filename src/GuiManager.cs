@@ -390,10 +390,10 @@ public class GuiManager : MonoBehaviour
         if(rect == achivments)
         {
 
-            GameObject.Find("Toggle (6)").SetActive(false);
-            GameObject.Find("Toggle (7)").SetActive(false);
-            GameObject.Find("Toggle (8)").SetActive(false);
-            GameObject.Find("Toggle (55)").SetActive(false);
+            GameObject.Find("Toggle (6)")?.SetActive(false);
+            GameObject.Find("Toggle (7)")?.SetActive(false);
+            GameObject.Find("Toggle (8)")?.SetActive(false);
+            GameObject.Find("Toggle (55)")?.SetActive(false);
 
             int childCount = rect.GetChild(5).GetChild(0).GetChild(0).GetChild(0).GetChild(0).childCount;
             for (int i = 0; i < childCount; i++)
