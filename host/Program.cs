@@ -20,6 +20,8 @@ static class Program
             string name = logged;
             AndroidJavaObject.Handlers[name] = a => { Console.WriteLine("[activity] " + name); return null; };
         }
+        // The editor's step: the sound list's hashes from its keys (string hashes differ between runs).
+        ((SoundList)Resources.Load("SoundData/SoundListData")).Save();
         SceneBuilder.Build(typeof(GameManager).Assembly);
         Engine.Frame();
         Console.WriteLine(Help);

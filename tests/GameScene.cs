@@ -20,6 +20,9 @@ static class GameScene
         foreach (FieldInfo f in typeof(EventManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
         AdNetwork.Reset();
+        typeof(LocalizationManager).GetField("onChangeLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // The editor's step: the sound list's hashes from its keys (string hashes differ between runs).
+        ((SoundList)Resources.Load("SoundData/SoundListData")).Save();
         Application.persistentDataPath = saveFolder;
         SceneBuilder.Build(typeof(GameManager).Assembly);
         Engine.Frame();

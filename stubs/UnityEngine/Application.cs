@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         Belarusian, ChineseSimplified, ChineseTraditional, Czech, Dutch, English, French, German, Greek,
         Hungarian, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Polish, Portuguese, Russian,
-        Slovak, Spanish, Turkish, Ukrainian, Vietnamese
+        Slovak, Spanish, Turkish, Ukrainian, Vietnamese, Unknown
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }

@@ -183,6 +183,9 @@ namespace UnityEngine
             return Directory.GetFiles(folder).OrderBy(f => f).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
         }
 
+        /// <summary>Forgets the loaded assets: a new start (Engine.Reset) loads them anew, as a new run of the game does.</summary>
+        internal static void Reset() { loaded.Clear(); }
+
         public static void UnloadUnusedAssets() { }
         public static void UnloadAsset(Object asset) { }
     }
