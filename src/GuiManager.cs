@@ -659,7 +659,7 @@ public class GuiManager : MonoBehaviour
 
     public void ButtonConcent()
     {
-        agreePrivacyText.text = string.Format("{0}", gameManager.playerDataU6.date);
+        agreePrivacyText.text = string.Format("{0}", (DateTime)gameManager.playerDataU6.date);
         ChangeState(GuiState.Concent);
         SoundTap();
     }
