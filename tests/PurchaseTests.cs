@@ -19,19 +19,6 @@ public class PurchaseTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>First run to the menu: consent, disclaimer, tutorial done, premium window closed, home.</summary>
-    static GameManager StartInMenu(string folder)
-    {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        Engine.Frames(3);
-        return GameScene.Get<GameManager>();
-    }
-
     static void Press(string method, params string[] args)
     {
         PlayerActions.Press("IAPManager", method, args);
@@ -59,7 +46,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void UnpaidPurchasesGrantNothingAndPaidOnesGrantOnceAndAreKept()
     {
-        GameManager gameManager = StartInMenu(folder);
+        GameManager gameManager = FirstRun.ToMenu(folder);
         int coins = gameManager.playerData.coins;
 
         Press("PurchaseNoAds");
@@ -89,7 +76,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void OnlyAReceiptTheStoreIssuedForTheProductGrantsIt()
     {
-        GameManager gameManager = StartInMenu(folder);
+        GameManager gameManager = FirstRun.ToMenu(folder);
         int coins = gameManager.playerData.coins;
         IAPManager iap = GameScene.Get<IAPManager>();
 
@@ -115,7 +102,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void RestoreBringsBackAPaidNonConsumable()
     {
-        GameManager gameManager = StartInMenu(folder);
+        GameManager gameManager = FirstRun.ToMenu(folder);
         StandInStore.MarkPaid(NoAds);
         Press("PurchaseNoAds");
         StandInStore.MarkPaid(Coins1);
