@@ -181,6 +181,12 @@ public class SpecialOfferManager : MonoBehaviour
       case 14:
         result = gameManager.playerDataU5.weaponsPack14;
         break;
+      case 15:
+        result = gameManager.playerDataU5.weaponsPack15;
+        break;
+      case 16:
+        result = gameManager.playerDataU10.weaponsPack16;
+        break;
     }
     // Owning pack 13 counts as owning any pack, so it hides every offer.
     return result || gameManager.playerDataU1.weaponsPack13;

@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using Firebase.Analytics;
+using Firebase.RemoteConfig;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class PremiumTests : IDisposable
+{
+    const string PremiumWeek = "com.velsazo.flippyknife.premiumweek";
+
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        FirebaseRemoteConfig.OverrideFile = null;
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    static void Press(string type, string method, params string[] args)
+    {
+        PlayerActions.Press(type, method, args);
+        Engine.Frames(3);
+    }
+
+    static ItemState KnifeState(int index)
+    {
+        return ((ShopItems)PlayerActions.Show("ShopManager.shopData"))[index].state;
+    }
+
+    /// <summary>The app goes to the background: the game saves.</summary>
+    static void LoseFocus()
+    {
+        Engine.Call(GameScene.Get<GameManager>(), "OnApplicationFocus", false);
+    }
+
+    static void BuyWeekFromTheShop()
+    {
+        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        Press("SubscriptionControl", "ButtonSetPopUpFullSubscription");
+        StandInStore.MarkPaid(PremiumWeek);
+        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+    }
+
+    [Fact]
+    public void APaidWeekTurnsPremiumOnOpensItsKnivesAndStopsAdsAnUnpaidOneChangesNothing()
+    {
+        GameManager gameManager = FirstRun.ToMenu(folder);
+        Engine.Frames(150);
+        Assert.True(AdNetwork.BannerShown);
+        FirebaseAnalytics.Logged.Clear();
+        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        Press("SubscriptionControl", "ButtonSetPopUpFullSubscription");
+        Assert.True(GameScene.Shown("SubscriptionControl.subscriptionPopUpFull"));
+        Assert.Equal("0.99 USD", PlayerActions.Show("SubscriptionControl.weekPriceTextPopUpFull.text"));
+
+        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+        Assert.False(gameManager.PremiumActivated);
+        Assert.Equal(ItemState.Closed, KnifeState(6));
+        Press("SubscriptionControl", "ButtonSubscriptionPopUpFullClose");
+        Assert.True(AdNetwork.BannerShown);
+
+        StandInStore.MarkPaid(PremiumWeek);
+        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+        Assert.True(gameManager.PremiumActivated);
+        Assert.True(gameManager.IsNoAdsPurchased());
+        Assert.False(AdNetwork.BannerShown);
+        foreach (int knife in new[] { 6, 17, 22, 36, 93 }) Assert.Equal(ItemState.Open, KnifeState(knife));
+        Assert.Equal(new[] { "PremiumMembershipShopShow", "PremiumMembershipShopClick", "PremiumMembershipShopClick", "PremiumMembershipShopPurchase" },
+            FirebaseAnalytics.Logged.Select(e => e.Name).Where(n => n.StartsWith("PremiumMembership")));
+    }
+
+    [Fact]
+    public void PremiumDailyCoinsPayOnceADay()
+    {
+        GameManager gameManager = FirstRun.ToMenu(folder);
+        int coins = gameManager.playerData.coins;
+        BuyWeekFromTheShop();
+        Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
+        Press("SubscriptionControl", "ButtonPremiumDailyRewardOk");
+        Assert.Equal(coins + 1000, gameManager.playerData.coins);
+        LoseFocus();
+
+        GameScene.Start(folder);
+        Engine.Frames(3);
+        gameManager = GameScene.Get<GameManager>();
+        Assert.True(gameManager.PremiumActivated);
+        Assert.False(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
+        Assert.Equal(coins + 1000, gameManager.playerData.coins);
+        gameManager.playerDataU8.awardingSubscriptionTime = (JsonDateTime)DateTime.Now.AddHours(-25);
+        LoseFocus();
+
+        GameScene.Start(folder);
+        Engine.Frames(3);
+        Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
+        Press("SubscriptionControl", "ButtonPremiumDailyRewardOk");
+        Assert.Equal(coins + 2000, GameScene.Get<GameManager>().playerData.coins);
+    }
+
+    void Offer(int packIndex, int daysCount, DateTime startTime)
+    {
+        Directory.CreateDirectory(folder);
+        FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
+        string data = "{\"packIndex\":" + packIndex + ",\"daysCount\":" + daysCount + ",\"startTime\":\"" + startTime.ToString("s") + "\"}";
+        File.WriteAllText(FirebaseRemoteConfig.OverrideFile, "{\"LimitedTimeOfferData\": " + Newtonsoft.Json.JsonConvert.ToString(data) + "}");
+    }
+
+    [Fact]
+    public void AnOfferInsideItsDaysShowsItsPackUntilThePackIsOwned()
+    {
+        Offer(15, 3, DateTime.Now.AddHours(-30));
+        GameManager gameManager = FirstRun.ToMenu(folder);
+        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        Assert.True(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
+        Assert.Equal("0.99 USD", PlayerActions.Show("SpecialOfferManager.priceText.text"));
+        Assert.NotEqual("", PlayerActions.Show("SpecialOfferManager.timerText.text"));
+
+        StandInStore.MarkPaid("com.velsazo.flippyknife.weaponspack15");
+        Press("SpecialOfferManager", "ButtonGetWeaponsPack");
+        Assert.True(gameManager.playerDataU5.weaponsPack15);
+        Assert.False(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
+    }
+
+    [Fact]
+    public void AnOfferPastItsDaysIsNotShown()
+    {
+        Offer(1, 3, DateTime.Now.AddDays(-4));
+        FirstRun.ToMenu(folder);
+        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        Assert.False(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
+    }
+}
