@@ -34,5 +34,7 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] current) { touches = current ?? new Touch[0]; }
 
         public static void SetKeyDown(KeyCode key) { keysDown[key] = Time.frameCount; }
+
+        internal static void Reset() { touches = new Touch[0]; keysDown.Clear(); }
     }
 }
