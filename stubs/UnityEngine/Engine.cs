@@ -41,7 +41,7 @@ namespace UnityEngine
                 if (go.activeInHierarchy) WakeObject(go);
         }
 
-        /// <summary>Destroys every object and clears coroutines, invokes and the clock.</summary>
+        /// <summary>Destroys every object and clears coroutines, invokes, the clock, loaded assets and input.</summary>
         public static void Reset()
         {
             foreach (GameObject go in all.ToArray()) if (go.transform.parent == null) DestroyNow(go);
@@ -52,6 +52,7 @@ namespace UnityEngine
             Loading = false;
             Time.Reset();
             Resources.Reset();
+            Input.Reset();
         }
 
         /// <summary>Runs one frame of the player loop.</summary>
