@@ -1,5 +1,7 @@
 // Stand-in for Unity's animation types. Animator and AnimatorStateInfo are plain: the animator
-// records the triggers it is given and the state last played, and animates nothing.
+// records the triggers it is given and the state last played, and animates nothing; the animation
+// events of the clip a trigger plays (the clips are not written: the scene gives them in `events`)
+// call their function by name on the object's scripts after their time, as Unity's do.
 // AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
 // Hermite) and holds the end values outside the keys' range; its keys sit in the public field
 // m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
@@ -18,12 +20,31 @@ namespace UnityEngine
         /// <summary>Plain: an animator is ready once it is active and enabled.</summary>
         public bool isInitialized { get { return isActiveAndEnabled; } }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        /// <summary>The animation events of the clips the triggers play; not a Unity member (the scene sets it).</summary>
+        public TriggerEvent[] events = new TriggerEvent[0];
+
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            foreach (TriggerEvent e in events)
+                if (e.trigger == name && isActiveAndEnabled)
+                    foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
+                        if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f);
+        }
 
         /// <summary>Records the state that GetCurrentAnimatorStateInfo then reports.</summary>
         public void Play(string stateName, int layer = -1) { this.stateName = stateName; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
+    }
+
+    /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger.</summary>
+    [Serializable]
+    public class TriggerEvent
+    {
+        public string trigger;
+        public float time;
+        public string function;
     }
 
     public struct AnimatorStateInfo

@@ -34,5 +34,8 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] current) { touches = current ?? new Touch[0]; }
 
         public static void SetKeyDown(KeyCode key) { keysDown[key] = Time.frameCount; }
+
+        /// <summary>No touch and no key: Engine.Reset rewinds the frame count, so keys set before must not come back.</summary>
+        internal static void Reset() { touches = new Touch[0]; keysDown.Clear(); }
     }
 }

@@ -53,7 +53,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        /// <summary>A field, so that the scene can set it.</summary>
+        public bool isTrigger;
     }
 
     public class BoxCollider : Collider { }

@@ -60,10 +60,14 @@ namespace UnityEngine
             string[] handlers = phase == "down" ? new[] { "OnPointerDown" }
                 : phase == "drag" ? new[] { "OnBeginDrag", "OnDrag" }
                 : new[] { "OnPointerUp", "OnEndDrag", "OnPointerClick" };
+            // The finger is a touch at that position while the handlers run; after "up" it is lifted.
+            Input.SetTouches(new Touch(position));
             foreach (string handler in handlers) Engine.Deliver(go, handler, data);
+            if (phase == "up") Input.SetTouches();
         }
 
-        /// <summary>Delivers a collision between two objects to both, as the physics engine would (a trigger gets OnTriggerEnter).</summary>
+        /// <summary>Delivers a collision between two objects to both, as the physics engine would (a trigger is passed
+        /// through: OnTriggerEnter, then OnTriggerExit). A collider's messages also reach the Rigidbody it belongs to on a parent.</summary>
         public static void Collide(string first, string second)
         {
             GameObject a = FindObject(first), b = FindObject(second);
@@ -75,8 +79,14 @@ namespace UnityEngine
         static void Touch(GameObject self, GameObject other)
         {
             Collider mine = self.GetComponent<Collider>(), theirs = other.GetComponent<Collider>() ?? other.AddComponent<Collider>();
-            if ((mine != null && mine.isTrigger) || theirs.isTrigger) Engine.Deliver(self, "OnTriggerEnter", theirs);
-            else Engine.Deliver(self, "OnCollisionEnter", new Collision(theirs, new ContactPoint(other.transform.position, mine)));
+            Rigidbody body = self.GetComponentInParent<Rigidbody>();
+            GameObject[] receivers = body == null || body.gameObject == self ? new[] { self } : new[] { self, body.gameObject };
+            if ((mine != null && mine.isTrigger) || theirs.isTrigger)
+            {
+                foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnTriggerEnter", theirs);
+                foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnTriggerExit", theirs);
+            }
+            else foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnCollisionEnter", new Collision(theirs, new ContactPoint(other.transform.position, mine)));
         }
 
         /// <summary>A value by path: Type.member.member…</summary>
