@@ -2032,6 +2032,7 @@ public class GameManager : MonoBehaviour {
 			return;
 		}
 		StopIdleTutor();
+		idleTutorCoroutine = StartCoroutine(IdleTutor());
 	}
 
 	private void StopIdleTutor() {

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Forwards a UI or animation event to GameManager.SetPoints.
+/// Forwards a UI or animation event to GameManager.SetPoints; on a score popup, the end of its intro
+/// animation is also raised as EventManager.FinishAnimation, so PointsControl flies it to its counter.
 /// </summary>
 public class PointsReciever : MonoBehaviour
 {
@@ -15,5 +16,6 @@ public class PointsReciever : MonoBehaviour
     public void GetPoints()
     {
         gm.SetPoints();
+        EventManager.FinishAnimation(transform);
     }
 }

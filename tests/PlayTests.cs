@@ -1,0 +1,165 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The core loop in the start mode (Meditation): throw, stick, score, game over and restart.</summary>
+public class PlayTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
+    static GameManager Play(string folder, bool tutorComplete)
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Engine.Frame();
+        return GameScene.Get<GameManager>();
+    }
+
+    /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>
+    static void Swipe()
+    {
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Engine.Frame();
+    }
+
+    static void Collide(string a, string b)
+    {
+        PlayerActions.Collide(a, b);
+        Engine.Frame();
+    }
+
+    /// <summary>Lets time pass in quarter-second frames.</summary>
+    static void Wait(float seconds)
+    {
+        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
+    }
+
+    static List<string> Hints()
+    {
+        return (List<string>)PlayerActions.Show("GuiManager.tutorAnim.triggers");
+    }
+
+    [Fact]
+    public void ASwipeAndAStickAtTheRightAngleScoreAndTheBestIsSaved()
+    {
+        GameManager gm = Play(folder, true);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+
+        Swipe();
+        string knife = gm.GetCurrentWeapons().name;
+        Assert.False(gm.GetCurrentKnifeRig().isKinematic);
+        Collide(knife + "/HeightTrigger", "Stump");
+        Collide(knife + "/TurnTrigger", "TurnZone");
+        Collide(knife + "/Blade", "Stump");
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(2, gm.GetActualNumberStat());
+
+        Wait(2f);
+        Assert.Equal(2, gm.CurrentNumberStat);
+        Wait(1.5f);
+        Assert.Equal(2, gm.playerData.meditationMaxThrust);
+        Assert.Equal(102, gm.playerData.coins);
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        GameScene.Start(folder);
+        gm = GameScene.Get<GameManager>();
+        Assert.Equal(2, gm.playerData.meditationMaxThrust);
+        Assert.Equal(102, gm.playerData.coins);
+    }
+
+    [Fact]
+    public void OnAFreshSaveOnlyASwipeAlongTheGuideThrowsTheFirstKnife()
+    {
+        GameManager gm = Play(folder, false);
+        Assert.True(gm.playerData.firstSwipeKnife);
+        Assert.Contains("full1", Hints());
+
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(100, 1400));
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(100, 1400));
+        Engine.Frame();
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+        Assert.True(gm.playerData.firstSwipeKnife);
+
+        Swipe();
+        Assert.False(gm.GetCurrentKnifeRig().isKinematic);
+        Assert.Equal(new Vector3(0, 90, 0), gm.GetCurrentKnifeRig().velocity);
+        Assert.False(gm.playerData.firstSwipeKnife);
+    }
+
+    [Fact]
+    public void AWrongAngleTheGameOverTriggerTheHandleOrNoLandingEndTheRunAndItRestarts()
+    {
+        GameManager gm = Play(folder, true);
+        string knife = gm.GetCurrentWeapons().name;
+        Quaternion spawn = gm.GetCurrentWeapons().rotation;
+
+        // Before the knife leaves the platform it is not armed: a collision changes nothing.
+        Swipe();
+        Collide(knife + "/Blade", "GameOverTrigger");
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Collide(knife + "/HeightTrigger", "Stump");
+        Collide(knife + "/Blade", "Stump");
+        Assert.Equal(1, gm.GetActualNumberStat());
+
+        string[][] endings =
+        {
+            new[] { "/Blade", "Stump", "180" },
+            new[] { "/Blade", "GameOverTrigger", "0" },
+            new[] { "/Handle", "Stump", "0" },
+        };
+        foreach (string[] ending in endings)
+        {
+            Swipe();
+            Collide(knife + "/HeightTrigger", "Stump");
+            gm.GetCurrentWeapons().rotation = spawn * Quaternion.Euler(0, 0, float.Parse(ending[2]));
+            Collide(knife + ending[0], ending[1]);
+            Assert.Equal(GameState.GameOver, gm.gameState);
+            Wait(0.75f);
+            Assert.Equal(GameState.GamePlay, gm.gameState);
+            Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+            Assert.Equal(0, gm.GetActualNumberStat());
+        }
+        // The fall banked the series of one stick.
+        Assert.Equal(1, gm.playerData.meditationMaxThrust);
+        Assert.Equal(101, gm.playerData.coins);
+
+        Swipe();
+        Wait(3.75f);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Wait(0.5f);
+        Assert.Equal(GameState.GameOver, gm.gameState);
+        Wait(0.75f);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
+
+    [Fact]
+    public void WithoutASwipeTheModeHintShowsAfterTheIdlePauseAndASwipeTakesItDown()
+    {
+        GameManager gm = Play(folder, true);
+        Wait(4.75f);
+        Assert.DoesNotContain("mediation", Hints());
+        Wait(0.5f);
+        Assert.Equal("mediation", Hints()[Hints().Count - 1]);
+        Assert.True(gm.playerData.mediationTutor);
+
+        Swipe();
+        Assert.Equal("default", Hints()[Hints().Count - 1]);
+        Assert.False(gm.playerData.mediationTutor);
+    }
+}
