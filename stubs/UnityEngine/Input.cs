@@ -35,6 +35,7 @@ namespace UnityEngine
 
         public static void SetKeyDown(KeyCode key) { keysDown[key] = Time.frameCount; }
 
+        /// <summary>No touch and no key: Engine.Reset rewinds the frame count, so keys set before must not come back.</summary>
         internal static void Reset() { touches = new Touch[0]; keysDown.Clear(); }
     }
 }
