@@ -183,6 +183,9 @@ namespace UnityEngine
             return Directory.GetFiles(folder).OrderBy(f => f).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
         }
 
+        /// <summary>A fresh engine (Engine.Reset) has loaded no assets: runtime fields set on them do not outlive a start.</summary>
+        internal static void Clear() { loaded.Clear(); }
+
         public static void UnloadUnusedAssets() { }
         public static void UnloadAsset(Object asset) { }
     }

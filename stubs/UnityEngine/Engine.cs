@@ -51,6 +51,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             Loading = false;
             Time.Reset();
+            Resources.Clear();
         }
 
         /// <summary>Runs one frame of the player loop.</summary>
