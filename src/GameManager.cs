@@ -2017,12 +2017,12 @@ public class GameManager : MonoBehaviour {
 			return;
 		}
 		countToGoNextModeTutor++;
-		// The hint is cleared on the 3rd, 6th and 9th game over; after the 10th the counter starts
-		// over.
+		// The hint is cleared on the 3rd, 6th and 9th game over; after the 10th it ends and the
+		// counter starts over.
 		if (countToGoNextModeTutor == 3 || countToGoNextModeTutor == 6 || countToGoNextModeTutor == 9) {
 			guiManager.SetTutor(string.Empty, false);
 		} else if (countToGoNextModeTutor > 9) {
-			playerData.gotoNextModsTutor = true;
+			playerData.gotoNextModsTutor = false;
 			countToGoNextModeTutor = 0;
 		}
 	}

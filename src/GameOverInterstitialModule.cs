@@ -11,7 +11,7 @@ public class GameOverInterstitialModule : MonoBehaviour
     private bool alreadyFirstCall = false;
     /// <summary>
     /// Caching starts within the last five game-overs before the threshold. With needCallCount 7,
-    /// counts 3 to 6 cache and count 7 resets.
+    /// counts 3 to 6 cache and count 7 shows the interstitial and resets.
     /// </summary>
     private const int CACHE_COUNT_DIF = 5;
 
@@ -58,11 +58,13 @@ public class GameOverInterstitialModule : MonoBehaviour
         needCallCount = alreadyFirstCall? interstitialGameOverData.GetNextCall() : interstitialGameOverData.GetFirstCall();
         gameOverCount++;
 
-        // Reaching the threshold only resets the counter and switches to the next-call interval.
+        // Reaching the threshold shows the cached interstitial, resets the counter and switches to
+        // the next-call interval.
         if (needCallCount == gameOverCount)
         {
             alreadyFirstCall = true;
             gameOverCount = 0;
+            gameManager.ShowInterstitial("GameOverVideo");
         }        
         else if (gameOverCount > needCallCount - CACHE_COUNT_DIF)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the ad network SDK that the game's AdsManager shows ads through: plain. It loads at
-// once, shows at once and reports each ad as watched to its end; it records what it was asked to show.
+// once, shows at once and reports each ad as watched to its end (a rewarded video closed early only
+// when a test sets VideoSkipped); it records what it was asked to show.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,9 @@ public static class AdNetwork
 
     /// <summary>Coins the offerwall credits on its next showing; set only by a test's own call.</summary>
     public static int OfferwallCoins { get; set; }
+
+    /// <summary>Rewarded videos close before their end; set only by a test's own call.</summary>
+    public static bool VideoSkipped { get; set; }
 
     public static bool RewardedVideoLoaded { get { return Initialized; } }
     public static bool OfferwallAvailable { get { return Initialized; } }
@@ -36,7 +40,7 @@ public static class AdNetwork
     public static void ShowRewardedVideo(string placement, Action<bool> onClosed)
     {
         Shown.Add("rewarded:" + placement);
-        onClosed(true);
+        onClosed(!VideoSkipped);
     }
 
     public static void ShowOfferwall(Action<int> onCredited)
@@ -54,7 +58,7 @@ public static class AdNetwork
     /// <summary>Forgets every state, for a new run.</summary>
     public static void Reset()
     {
-        Initialized = BannerShown = InterstitialLoaded = false;
+        Initialized = BannerShown = InterstitialLoaded = VideoSkipped = false;
         OfferwallCoins = 0;
         Shown.Clear();
     }
