@@ -5,6 +5,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Firebase.RemoteConfig;
 using UnityEngine;
 
 static class Program
@@ -14,6 +15,7 @@ static class Program
     static int Main(string[] args)
     {
         Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
+        if (args.Length > 1) FirebaseRemoteConfig.OverrideFile = Path.GetFullPath(args[1]);
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         foreach (string logged in new[] { "showInters", "hideBanner", "showBanner", "exit" })
         {

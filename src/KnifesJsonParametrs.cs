@@ -10,6 +10,7 @@ using UnityEngine.Networking;
 public class KnifesJsonParametrs : MonoBehaviour
 {
     [SerializeField] private bool enabled;
+    [SerializeField] private string url = "http://203.0.113.13:1234/Knifes/KnifesParametrs.txt";
 
     private static KnifesJson knifesParams;
 
@@ -46,7 +47,7 @@ public class KnifesJsonParametrs : MonoBehaviour
 
     IEnumerator Load()
     {
-        WWW www = new WWW("http://203.0.113.13:1234/Knifes/KnifesParametrs.txt");
+        WWW www = new WWW(url);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {

@@ -12,6 +12,8 @@ public class AdsTests : System.IDisposable
     public void Dispose()
     {
         FirebaseRemoteConfig.OverrideFile = null;
+        FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero);
+        FirebaseRemoteConfig.ActivateFetched();
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
