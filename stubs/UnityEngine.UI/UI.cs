@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI (uGUI widgets): plain components that hold what they are given. Real
-// only where the game's logic runs on it: a Toggle's isOn raises onValueChanged, and a Toggle that
-// turns on in a ToggleGroup turns the group's other toggles off first. Written from the game's calls.
+// only where the game's logic runs on it: a Toggle's isOn raises onValueChanged, a Toggle that
+// turns on in a ToggleGroup turns the group's other toggles off first, and a click on an active,
+// interactable Toggle flips it. Written from the game's calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,6 +86,12 @@ namespace UnityEngine.UI
                     foreach (Toggle other in group.ActiveToggles().Where(t => t != this).ToArray()) other.isOn = false;
                 onValueChanged.Invoke(value);
             }
+        }
+
+        /// <summary>A tap on the toggle, as the event system delivers it.</summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
         }
     }
 

@@ -183,6 +183,9 @@ namespace UnityEngine
             return Directory.GetFiles(folder).OrderBy(f => f).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
         }
 
+        /// <summary>Forgets every loaded asset, as a new run of the game does.</summary>
+        internal static void Unload() { loaded.Clear(); }
+
         public static void UnloadUnusedAssets() { }
         public static void UnloadAsset(Object asset) { }
     }

@@ -41,7 +41,7 @@ namespace UnityEngine
                 if (go.activeInHierarchy) WakeObject(go);
         }
 
-        /// <summary>Destroys every object and clears coroutines, invokes and the clock.</summary>
+        /// <summary>Destroys every object, forgets loaded assets and clears coroutines, invokes and the clock.</summary>
         public static void Reset()
         {
             foreach (GameObject go in all.ToArray()) if (go.transform.parent == null) DestroyNow(go);
@@ -50,6 +50,7 @@ namespace UnityEngine
             invocations.Clear();
             destroyQueue.Clear();
             Loading = false;
+            Resources.Unload();
             Time.Reset();
         }
 

@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>Starts the game past consent and tutorial, in the menu, with the given coins.</summary>
+    GameManager StartInMenu(int coins)
+    {
+        GameScene.Start(folder);
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gameManager = GameScene.Get<GameManager>();
+        if (!gameManager.playerDataU6.policyAgree)
+        {
+            PlayerActions.Press("GameManager", "GDPRPlayNow");
+            PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+            PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        }
+        gameManager.Coins = coins;
+        return gameManager;
+    }
+
+    static void OpenShop()
+    {
+        PlayerActions.Press("GuiManager", "ButtonWeapons");
+        Engine.Frame();
+    }
+
+    static ShopItems Shop()
+    {
+        return (ShopItems)Resources.Load("Shop/ShopItems");
+    }
+
+    /// <summary>The player taps a knife's row in the shop.</summary>
+    static void Tap(ShopItem item)
+    {
+        PlayerActions.Pointer(item.toggle.transform.parent.name + "/" + item.toggle.name, "up", Vector2.zero);
+        Engine.Frame();
+    }
+
+    static bool Shown(string button)
+    {
+        return GameScene.Shown("ShopManager." + button + ".gameObject");
+    }
+
+    [Fact]
+    public void BuyingACoinKnifeOpensSelectsAndKeepsItAndAnOwnedOneIsSelected()
+    {
+        GameManager gameManager = StartInMenu(300);
+        OpenShop();
+        Assert.True(GameScene.Shown("GuiManager.weapons.gameObject"));
+        Tap(Shop()[1]);
+        Assert.True(Shown("buyButton"));
+        Assert.Equal("Knife0", gameManager.GetCurrentWeapons().name);
+
+        PlayerActions.Press("ShopManager", "BuyButton");
+        Assert.Equal(50, gameManager.playerData.coins);
+        Assert.Equal(ItemState.Selected, Shop()[1].state);
+        Assert.Equal(ItemState.Open, Shop()[0].state);
+        Assert.Equal("Knife1", gameManager.GetCurrentWeapons().name);
+
+        GameScene.Start(folder);
+        gameManager = GameScene.Get<GameManager>();
+        Assert.Equal(50, gameManager.playerData.coins);
+        Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[1]);
+        Assert.Equal("Knife1", gameManager.GetCurrentWeapons().name);
+
+        OpenShop();
+        Tap(Shop()[0]);
+        Assert.Equal(ItemState.Selected, Shop()[0].state);
+        Assert.Equal(ItemState.Open, Shop()[1].state);
+        Assert.Equal("Knife0", gameManager.GetCurrentWeapons().name);
+    }
+
+    [Fact]
+    public void TooFewCoinsOffersCoinsAndTheSaleKnifeCostsItsSalePrice()
+    {
+        GameManager gameManager = StartInMenu(200);
+        OpenShop();
+        ShopItem sale = Shop().GetNowSale();
+        ShopItem full = Shop().GetClosedInGame().First(i => i != sale);
+
+        Tap(full);
+        Assert.False(Shown("buyButton"));
+        Assert.True(Shown("getCoinsButton"));
+        Assert.Equal(ItemState.Closed, full.state);
+
+        Tap(sale);
+        Assert.True(Shown("buyButton"));
+        Assert.Equal("175", sale.priceText.text);
+        PlayerActions.Press("ShopManager", "BuyButton");
+        Assert.Equal(25, gameManager.playerData.coins);
+        Assert.Equal(ItemState.Selected, sale.state);
+        Assert.Equal(ItemState.Closed, full.state);
+    }
+
+    [Fact]
+    public void AnAdsKnifeOpensAfterItsCountOfVideosKeptOverAReload()
+    {
+        GameManager gameManager = StartInMenu(0);
+        OpenShop();
+        ShopItem knife = Shop()[5];
+        Assert.Equal(PriceType.Ads, knife.priceType);
+        Assert.Equal(3f, knife.price);
+        Tap(knife);
+        Assert.True(Shown("watchAdsButton"));
+        PlayerActions.Press("ShopManager", "WatchAdsButton");
+        PlayerActions.Press("ShopManager", "WatchAdsButton");
+        Assert.Equal(ItemState.Closed, knife.state);
+        Assert.Equal("1", knife.priceText.text);
+
+        gameManager = StartInMenu(0);
+        Assert.Equal(1f, gameManager.playerData.weaponsAdsPrice[0]);
+        OpenShop();
+        knife = Shop()[5];
+        Tap(knife);
+        PlayerActions.Press("ShopManager", "WatchAdsButton");
+        Assert.Equal(ItemState.Selected, knife.state);
+        Assert.Equal(0, gameManager.playerData.coins);
+        Assert.Equal("Knife5", gameManager.GetCurrentWeapons().name);
+    }
+
+    [Fact]
+    public void OwningTheFirstTwelveThenAllKnivesGrantsAchievements14And19()
+    {
+        GameManager gameManager = StartInMenu(0);
+        List<ItemState> states = gameManager.playerData.weaponStates;
+        for (int i = 1; i < 12; i++) states[i] = ItemState.Open;
+        gameManager.SavePlayerData();
+        gameManager = StartInMenu(0);
+        Engine.Frame(5.1f);
+        Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[14]);
+        Assert.Equal(AchivmentState.Closed, gameManager.playerData.achivmentStates[19]);
+
+        states = gameManager.playerData.weaponStates;
+        for (int i = 12; i < states.Count; i++) states[i] = ItemState.Open;
+        gameManager.SavePlayerData();
+        gameManager = StartInMenu(0);
+        Engine.Frame(5.1f);
+        Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[19]);
+    }
+}
