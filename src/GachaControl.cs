@@ -446,7 +446,7 @@ public class GachaControl : MonoBehaviour {
 		if(getGachaSpan >= gachaSpan || gachaCount <= 1){
 			StartCoroutine(GachaFinishClose());
 		}else{
-			StartCoroutine(GachaFinishClose());
+			StartCoroutine(WaitToActiveRemind());
 		}
 	}
 

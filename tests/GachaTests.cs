@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GachaTests : IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>Starts the game past consent and tutorial, in the menu, with no coins; the device has a video or not.</summary>
+    GameManager StartInMenu(bool videoLoaded)
+    {
+        GameScene.Start(folder);
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => videoLoaded && AdNetwork.RewardedVideoLoaded;
+        NotificationManager.CancelAll();
+        GameManager gameManager = GameScene.Get<GameManager>();
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        gameManager.Coins = 0;
+        return gameManager;
+    }
+
+    static void Wait(float seconds)
+    {
+        Engine.Frames((int)Math.Ceiling(seconds / 0.25f), 0.25f);
+    }
+
+    static void Press(string method)
+    {
+        PlayerActions.Press("GachaControl", method);
+        Engine.Frame();
+    }
+
+    /// <summary>Opens the ready chest and taps through it; answers the coin piles shown.</summary>
+    static int OpenChest()
+    {
+        Press("ButtonGacha");
+        Assert.True(GameScene.Shown("GachaControl.gachaPack"));
+        Wait(1);
+        return TapThrough();
+    }
+
+    static int TapThrough()
+    {
+        for (int i = 0; i < 8; i++) Press("ButtonTapGacha");
+        return ((GameObject[])PlayerActions.Show("GachaControl.coins")).Count(c => c.activeSelf);
+    }
+
+    static string Minutes()
+    {
+        return (string)PlayerActions.Show("GachaControl.gachaSpanTextM.text");
+    }
+
+    [Fact]
+    public void TheFirstReadyChestPaysCoinsAndAVideoGivesASecondOneKeptAfterAReload()
+    {
+        GameManager gameManager = StartInMenu(true);
+        int piles = OpenChest();
+        Assert.InRange(piles, 2, 5);
+        Wait(5);
+        Assert.Equal(piles * 25, gameManager.playerData.coins);
+        Wait(2.5f);
+        Assert.True(GameScene.Shown("GachaControl.rewardNewChest"));
+
+        Press("ButtonRewardGachaOk");
+        TapThrough();
+        Wait(5);
+        int second = gameManager.playerData.coins - piles * 25;
+        Assert.True(second >= 50 && second <= 125 && second % 25 == 0, "second chest paid " + second);
+        Wait(4);
+        Assert.False(GameScene.Shown("GachaControl.gachaPack"));
+        Assert.Equal("29", Minutes());
+        int coins = gameManager.playerData.coins;
+
+        GameScene.Start(folder);
+        Assert.Equal(coins, GameScene.Get<GameManager>().playerData.coins);
+        Assert.Equal(1, GameScene.Get<GameManager>().playerData.gachaOpenCount);
+    }
+
+    [Fact]
+    public void TheFifthChestGivesAKnifeAndTheReminderIsScheduledThenCleared()
+    {
+        GameManager gameManager = StartInMenu(false);
+        gameManager.playerData.gachaOpenCount = 4;
+        OpenChest();
+        int won = Enumerable.Range(0, 125).Single(i => PlayerActions.FindObject("gachaWeapons/Weapon" + i).activeSelf);
+        Assert.Equal(0, gameManager.playerData.coins);
+        Assert.Equal("Knife" + won, gameManager.GetCurrentWeapons().name);
+        Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[won]);
+
+        Wait(2);
+        Assert.True(GameScene.Shown("GachaControl.popUpRemind.gameObject"));
+        Press("ButtonYes");
+        Assert.Equal(TimeSpan.FromMinutes(30), ((NotificationParams)NotificationManager.Scheduled.Single()).Delay);
+        Wait(2);
+        Assert.True(GameScene.Shown("GuiManager.weapons.gameObject"));
+
+        PlayerActions.Press("GuiManager", "ButtonCloseWeapons", "True");
+        gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow.AddMinutes(-31);
+        Wait(2.5f);
+        OpenChest();
+        Wait(10);
+        Assert.Single(NotificationManager.Scheduled);
+        Press("ButtonNo");
+        Assert.Empty(NotificationManager.Scheduled);
+    }
+
+    [Fact]
+    public void BeforeThirtyMinutesNothingOpensASkipVideoMakesItReadyAndAClockSetBackRestartsTheWait()
+    {
+        GameManager gameManager = StartInMenu(true);
+        gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow.AddMinutes(-10);
+        Press("ButtonGacha");
+        Assert.False(GameScene.Shown("GachaControl.gachaPack"));
+        Assert.Equal("29", Minutes());
+
+        Press("ButtonGacha");
+        Assert.False(GameScene.Shown("GachaControl.gachaPack"));
+        Assert.True(GameScene.Shown("GachaControl.popUpSkip.gameObject"));
+        Assert.Equal(0, gameManager.playerData.coins);
+
+        Press("ButtonSkipYes");
+        Wait(2.5f);
+        Assert.Equal("00", Minutes());
+        Press("ButtonGacha");
+        Assert.True(GameScene.Shown("GachaControl.gachaPack"));
+    }
+}
