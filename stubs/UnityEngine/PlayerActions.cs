@@ -36,12 +36,19 @@ namespace UnityEngine
             Component target = Find(typeName);
             if (target == null) throw new ArgumentException("no " + typeName + " in the scene");
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length && Parses(args, x.GetParameters()));
             if (m == null) throw new ArgumentException(typeName + " has no " + method + " taking " + args.Length + " arguments");
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
             object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
             try { return m.Invoke(target, values); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+
+        /// <summary>Whether the arguments read as this overload's parameters (a listener names the overload it calls).</summary>
+        static bool Parses(string[] args, ParameterInfo[] parameters)
+        {
+            try { for (int i = 0; i < args.Length; i++) Parse(args[i], parameters[i].ParameterType); return true; }
+            catch (Exception) { return false; }
         }
 
         static object Parse(string text, Type type)
