@@ -254,13 +254,13 @@ public class FirebaseStorageControl : MonoBehaviour {
                     if (cloudSave.isFlippyFriendsPlayed) {
                         CrossPromoControl.Instance.SetKnife();
                     }
-
-                    Synced = true;
                 }
                 catch (Exception ex) {
                     Debug.LogError( "Failed to deserialize FlippyFriendsSyncData. Reason: " + ex.Message );
                 }
             }
+
+            Synced = true;
         }
     }
 

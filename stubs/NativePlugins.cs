@@ -1,7 +1,7 @@
 // Stand-in for the small native bridges the game calls: taptic feedback (TapticPlugin.IOSTaptic),
 // the device locale (PreciseLocale), local notifications (NotificationManager), and the iOS ARKit and
 // installed-app checks. Plain: nothing happens on a device, calls return defaults (no taptic engine,
-// no locale, no ARKit, no app installed); scheduled notifications are recorded.
+// no locale, no ARKit unless a test sets it, no app installed); scheduled notifications are recorded.
 using System.Collections.Generic;
 
 namespace TapticPlugin
@@ -35,7 +35,10 @@ public static class NotificationManager
 
 public static class IOSARKitChecker
 {
-    public static bool IsARKitSupported() { return false; }
+    /// <summary>Set by a test: the device supports ARKit (false by default).</summary>
+    public static bool Supported;
+
+    public static bool IsARKitSupported() { return Supported; }
 }
 
 public static class IOSAppChecker

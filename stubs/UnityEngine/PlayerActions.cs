@@ -1,6 +1,7 @@
 // Stand-in for what the engine does for a player: a UI button calling its handler by name (as a
 // persistent listener does), pointer down/drag/up reaching an object's handlers, a collision between two
-// objects, and reading a value. Not a Unity type: the host's commands and the tests use it.
+// objects, the app losing or regaining focus, and reading a value. Not a Unity type: the host's commands
+// and the tests use it.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -77,6 +78,12 @@ namespace UnityEngine
             Collider mine = self.GetComponent<Collider>(), theirs = other.GetComponent<Collider>() ?? other.AddComponent<Collider>();
             if ((mine != null && mine.isTrigger) || theirs.isTrigger) Engine.Deliver(self, "OnTriggerEnter", theirs);
             else Engine.Deliver(self, "OnCollisionEnter", new Collision(theirs, new ContactPoint(other.transform.position, mine)));
+        }
+
+        /// <summary>The app loses or regains focus: OnApplicationFocus reaches every active object's scripts.</summary>
+        public static void Focus(bool hasFocus)
+        {
+            foreach (GameObject go in Engine.Live.Where(g => g.activeInHierarchy).ToArray()) Engine.Deliver(go, "OnApplicationFocus", hasFocus);
         }
 
         /// <summary>A value by path: Type.member.member…</summary>

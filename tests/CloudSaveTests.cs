@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Runtime.Serialization.Formatters.Binary;
+using Firebase.Storage;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CloudSaveTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        IOSARKitChecker.Supported = false;
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    GameManager gameManager { get { return GameScene.Get<GameManager>(); } }
+
+    /// <summary>A first start: consent, disclaimer, the tutorial done, then the platform sign-in hands over its id.</summary>
+    void FirstStartSignedIn()
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
+        Engine.Frames(5);
+    }
+
+    /// <summary>The app reinstalled: the local save is gone, the cloud account and its files stay.</summary>
+    void Reinstall()
+    {
+        File.Delete(Path.Combine(folder, "PlayerPrefs.json"));
+        GameScene.Start(folder);
+        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
+    }
+
+    [Fact]
+    public void UploadedSaveIsRestoredOnAFreshInstall()
+    {
+        FirstStartSignedIn();
+        gameManager.SetMoney(400);
+        gameManager.playerData.weaponStates[3] = ItemState.Open;
+        gameManager.playerDataU4.maxFightLevel = 4;
+        gameManager.playerDataU7.maxBoomLevel = 2;
+        PlayerActions.Press("GuiManager", "ButtonCloudSavePopUp");
+        PlayerActions.Press("GuiManager", "ButtonCloudSaveUpload");
+        Engine.Frames(5);
+        Assert.Equal("cs_complete", PlayerActions.Show("GuiManager.cloudResultText.text"));
+
+        Reinstall();
+        Assert.Equal(100, gameManager.playerData.coins);
+        Engine.Frames(200);
+        Assert.True(GameScene.Shown("GuiManager.popUpRestoreCloudSave.gameObject"));
+        Assert.True(GameScene.Shown("SplashScreenController.splashScreenGo"));
+
+        PlayerActions.Press("GuiManager", "ButtonRestoreCloudSaveOk");
+        Engine.Frames(70);
+        Assert.False(GameScene.Shown("SplashScreenController.splashScreenGo"));
+        // The restore writes the cloud's 500 coins back, then SetMoney(1) adds one.
+        Assert.Equal(501, gameManager.playerData.coins);
+        // The back key in the menu saves and exits.
+        Input.SetKeyDown(KeyCode.Escape);
+        Engine.Frame();
+
+        GameScene.Start(folder);
+        Assert.Equal(501, gameManager.playerData.coins);
+        Assert.Equal(ItemState.Open, gameManager.playerData.weaponStates[3]);
+        Assert.Equal(4, gameManager.playerDataU4.maxFightLevel);
+        Assert.Equal(2, gameManager.playerDataU7.maxBoomLevel);
+        Assert.True(gameManager.playerDataU3.allowUpload);
+    }
+
+    [Fact]
+    public void MissingCloudFileReportsUnavailableAndUploads()
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
+        Engine.Frames(5);
+        Assert.Empty(CloudFiles("player1"));
+
+        Reinstall();
+        List<object> shown = new List<object>();
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Frame();
+            object text = PlayerActions.Show("GuiManager.cloudResultText.text");
+            if (shown.Count == 0 || !Equals(shown[shown.Count - 1], text)) shown.Add(text);
+        }
+        Assert.Equal(new object[] { "", "cs_unavailable", "cs_complete" }, shown);
+        Assert.Single(CloudFiles("player1"));
+        Assert.False(GameScene.Get<FirebaseStorageControl>().Downloaded);
+    }
+
+    [Fact]
+    public void SisterAppPlayedGivesItsKnifeOnce()
+    {
+        IOSARKitChecker.Supported = true;
+        FirstStartSignedIn();
+        PutSisterAppFile();
+        PlayerActions.Focus(false);
+
+        GameScene.Start(folder);
+        Engine.Frames(5);
+        Assert.True(GameScene.Get<FirebaseStorageControl>().Synced);
+        Assert.True(gameManager.IsFlippyFriendsPlayed);
+        Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[99]);
+        PlayerActions.Focus(false);
+
+        GameScene.Start(folder);
+        Engine.Frames(5);
+        Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[99]);
+        Assert.Single(gameManager.playerData.weaponStates.FindAll(s => s == ItemState.Selected));
+    }
+
+    [Fact]
+    public void SisterAppSyncWithoutItsFileEndsTheSplashAndDuringTheSwipeTutorialWaits()
+    {
+        IOSARKitChecker.Supported = true;
+        FirstStartSignedIn();
+        PlayerActions.Focus(false);
+
+        // No sister-app file: nothing to give, and the splash does not wait its full time for it.
+        GameScene.Start(folder);
+        Engine.Frames(5);
+        Assert.True(GameScene.Get<FirebaseStorageControl>().Synced);
+        Assert.False(gameManager.IsFlippyFriendsPlayed);
+        Engine.Frames(240);
+        Assert.False(GameScene.Shown("SplashScreenController.splashScreenGo"));
+
+        // A fresh install still in the swipe tutorial: the knife waits for the tutorial.
+        PutSisterAppFile();
+        Reinstall();
+        Engine.Frames(5);
+        Assert.True(gameManager.playerData.swipeTutor);
+        Assert.False(gameManager.IsFlippyFriendsPlayed);
+        Assert.Equal(ItemState.Closed, gameManager.playerData.weaponStates[99]);
+    }
+
+    string[] CloudFiles(string name)
+    {
+        string root = Path.Combine(folder, "firebase-storage");
+        return Directory.Exists(root) ? Directory.GetFiles(root, name, SearchOption.AllDirectories) : new string[0];
+    }
+
+    /// <summary>The sister app's flags ("played") in the player's cloud folder, as that app writes them (GZip + BinaryFormatter).</summary>
+    void PutSisterAppFile()
+    {
+        string userId = (string)JObject.Parse(File.ReadAllText(Path.Combine(folder, "firebase-auth.json"))).First.First["userId"];
+        MemoryStream bytes = new MemoryStream();
+        using (GZipStream zip = new GZipStream(bytes, CompressionMode.Compress))
+            new BinaryFormatter().Serialize(zip, new FlippyFriendsSyncData { isFlippyFriendsPlayed = true });
+        FirebaseStorage.DefaultInstance.GetReferenceFromUrl("gs://bucket/users/" + userId + "/flippyFriendsSyncData").PutBytesAsync(bytes.ToArray()).Wait();
+    }
+}
