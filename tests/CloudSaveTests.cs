@@ -19,7 +19,7 @@ public class CloudSaveTests : System.IDisposable
 
     GameManager gameManager { get { return GameScene.Get<GameManager>(); } }
 
-    /// <summary>A first start: consent, disclaimer, the tutorial done, then the platform sign-in hands over its id.</summary>
+    /// <summary>A first start (the platform sign-in hands its user to the cloud): consent, disclaimer, the tutorial done.</summary>
     void FirstStartSignedIn()
     {
         GameScene.Start(folder);
@@ -27,7 +27,6 @@ public class CloudSaveTests : System.IDisposable
         PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
         PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
         Engine.Frames(5);
     }
 
@@ -36,7 +35,6 @@ public class CloudSaveTests : System.IDisposable
     {
         File.Delete(Path.Combine(folder, "PlayerPrefs.json"));
         GameScene.Start(folder);
-        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
     }
 
     [Fact]
@@ -79,9 +77,8 @@ public class CloudSaveTests : System.IDisposable
     public void MissingCloudFileReportsUnavailableAndUploads()
     {
         GameScene.Start(folder);
-        PlayerActions.Press("FirebaseStorageControl", "Init", "player1");
         Engine.Frames(5);
-        Assert.Empty(CloudFiles("player1"));
+        Assert.Empty(CloudFiles("local-user"));
 
         Reinstall();
         List<object> shown = new List<object>();
@@ -91,8 +88,8 @@ public class CloudSaveTests : System.IDisposable
             object text = PlayerActions.Show("GuiManager.cloudResultText.text");
             if (shown.Count == 0 || !Equals(shown[shown.Count - 1], text)) shown.Add(text);
         }
-        Assert.Equal(new object[] { "", "cs_unavailable", "cs_complete" }, shown);
-        Assert.Single(CloudFiles("player1"));
+        Assert.Equal(new object[] { "cs_unavailable", "cs_complete" }, shown);
+        Assert.Single(CloudFiles("local-user"));
         Assert.False(GameScene.Get<FirebaseStorageControl>().Downloaded);
     }
 

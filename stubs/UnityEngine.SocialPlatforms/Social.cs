@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: sign-in succeeds as a local user;
 // reported scores are kept in memory and answered true; no achievements are defined; the platform's
-// windows show nothing. Callbacks come at once; a callback's exception is logged.
-// Written from the game's calls.
+// windows show nothing (the leaderboard window is counted). Callbacks come at once; a callback's
+// exception is logged. Written from the game's calls.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -42,6 +42,24 @@ namespace UnityEngine
 
         public static ILocalUser localUser { get { return user; } }
 
+        /// <summary>How many times the game opened the platform's leaderboard window.</summary>
+        public static int LeaderboardUIShown { get; private set; }
+
+        /// <summary>The scores reported to a leaderboard, in order (empty for an unknown one).</summary>
+        public static IList<long> ReportedScores(string board)
+        {
+            List<long> list;
+            return scores.TryGetValue(board, out list) ? list.AsReadOnly() : (IList<long>)new long[0];
+        }
+
+        /// <summary>For tests: signs the local user out and forgets scores and windows (they are static and outlive a scene).</summary>
+        public static void Reset()
+        {
+            user.SignOut();
+            scores.Clear();
+            LeaderboardUIShown = 0;
+        }
+
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             if (!scores.ContainsKey(board)) scores[board] = new List<long>();
@@ -57,7 +75,7 @@ namespace UnityEngine
 
         public static ILeaderboard CreateLeaderboard() { return new Leaderboard(); }
 
-        public static void ShowLeaderboardUI() { }
+        public static void ShowLeaderboardUI() { LeaderboardUIShown++; }
 
         public static void ShowAchievementsUI() { }
 
@@ -79,6 +97,8 @@ namespace UnityEngine
                 authenticated = true;
                 Answer(callback, true);
             }
+
+            public void SignOut() { authenticated = false; }
         }
 
         class Leaderboard : ILeaderboard
