@@ -48,7 +48,7 @@ public class CloudSaveTests : System.IDisposable
         PlayerActions.Press("GuiManager", "ButtonCloudSavePopUp");
         PlayerActions.Press("GuiManager", "ButtonCloudSaveUpload");
         Engine.Frames(5);
-        Assert.Equal("cs_complete", PlayerActions.Show("GuiManager.cloudResultText.text"));
+        Assert.Equal(LocalizationManager.Instance.GetTextByKey("cs_complete"), PlayerActions.Show("GuiManager.cloudResultText.text"));
 
         Reinstall();
         Assert.Equal(100, gameManager.playerData.coins);
@@ -88,7 +88,7 @@ public class CloudSaveTests : System.IDisposable
             object text = PlayerActions.Show("GuiManager.cloudResultText.text");
             if (shown.Count == 0 || !Equals(shown[shown.Count - 1], text)) shown.Add(text);
         }
-        Assert.Equal(new object[] { "cs_unavailable", "cs_complete" }, shown);
+        Assert.Equal(new object[] { LocalizationManager.Instance.GetTextByKey("cs_unavailable"), LocalizationManager.Instance.GetTextByKey("cs_complete") }, shown);
         Assert.Single(CloudFiles("local-user"));
         Assert.False(GameScene.Get<FirebaseStorageControl>().Downloaded);
     }

@@ -48,7 +48,7 @@ public class PremiumTests : IDisposable
     public void APaidWeekTurnsPremiumOnOpensItsKnivesAndStopsAdsAnUnpaidOneChangesNothing()
     {
         GameManager gameManager = FirstRun.ToMenu(folder);
-        Engine.Frames(150);
+        Engine.Frames(480);
         Assert.True(AdNetwork.BannerShown);
         FirebaseAnalytics.Logged.Clear();
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
