@@ -35,13 +35,21 @@ namespace UnityEngine
         {
             Component target = Find(typeName);
             if (target == null) throw new ArgumentException("no " + typeName + " in the scene");
-            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+            MethodInfo[] found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => x.Name == method && x.GetParameters().Length == args.Length).ToArray();
+            // A button's listener names one overload: the first whose parameters the arguments read as.
+            MethodInfo m = found.FirstOrDefault(x => x.GetParameters().Select((p, i) => Parses(args[i], p.ParameterType)).All(ok => ok)) ?? found.FirstOrDefault();
             if (m == null) throw new ArgumentException(typeName + " has no " + method + " taking " + args.Length + " arguments");
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
             object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
             try { return m.Invoke(target, values); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+
+        static bool Parses(string text, Type type)
+        {
+            try { Parse(text, type); return true; }
+            catch (Exception) { return false; }
         }
 
         static object Parse(string text, Type type)
