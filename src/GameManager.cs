@@ -2788,7 +2788,7 @@ public class GameManager : MonoBehaviour {
 	public void Sync(bool isSucces) {
 		if (nowInMultiplayer) {
 			NetworkMessages.PlayerEndTurn msg = new NetworkMessages.PlayerEndTurn() { playerId = localWeaponId, success = isSucces, position = curWeapon.position, rotation = curWeapon.eulerAngles };
-			lobbyController.SendMessage(NetworkMessages.Type.PlayerTurnInfo, msg);
+			lobbyController.SendMessage(NetworkMessages.Type.PlayerEndTurn, msg);
 		}
 	}
 

@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Scripts.Network;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
+using Xunit;
+
+/// <summary>
+/// Multiplayer (#12): the game's LobbyController is one device and hosts the match; a plain
+/// NetworkClient in the same process plays the other device.
+/// </summary>
+public class MultiplayerTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        // The server, its handlers and the listed match are static: the next test starts without them.
+        if (NetworkServer.active) NetworkServer.Shutdown();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>The other device: finds the listed match, joins it and says which knife it plays; keeps what it receives.</summary>
+    sealed class OtherDevice
+    {
+        readonly NetworkClient client = new NetworkClient();
+        public readonly List<MessageBase> got = new List<MessageBase>();
+
+        public OtherDevice(int knifeId)
+        {
+            foreach (NetworkMessages.Type t in new[] { NetworkMessages.Type.StartGame, NetworkMessages.Type.PlayerTurnInfo, NetworkMessages.Type.PlayerEndTurn })
+                client.RegisterHandler(NetworkMessages.ConvertToGlobalMessageType(t), m => got.Add(NetworkMessages.ReadMessage(m)));
+            client.RegisterHandler(MsgType.Connect, m => Send(NetworkMessages.Type.PlayerConnected,
+                new NetworkMessages.PlayerConnected { playerId = client.connection.connectionId, knifeId = knifeId }));
+            NetworkMatch match = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
+            match.ListMatches(0, 20, "", true, 0, 0, (ok, info, list) =>
+                match.JoinMatch(list[0].networkId, "", "", "", 0, 0, (joined, joinInfo, matchInfo) => client.Connect(matchInfo)));
+        }
+
+        public void Send(NetworkMessages.Type type, MessageBase message)
+        {
+            client.Send(NetworkMessages.ConvertToGlobalMessageType(type), message);
+        }
+    }
+
+    /// <summary>From a fresh save to play, then the mode menu's multiplayer button; the other device joins.</summary>
+    static GameManager Duel(string folder, out OtherDevice other, List<MessageBase> gameGot)
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Engine.Frame();
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "4");
+        Engine.Frames(3);
+        // What the game's client receives for StartGame, beside the scene's listener.
+        LobbyController lobby = GameScene.Get<LobbyController>();
+        object startGame = ((NetworkMessages.Message[])Field(lobby, "m_messages"))[0];
+        ((NetworkMessages.OnNetworkMessage)Field(startGame, "onMessageEvent")).AddListener(gameGot.Add);
+        other = new OtherDevice(3);
+        Engine.Frames(6);
+        return GameScene.Get<GameManager>();
+    }
+
+    static object Field(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    [Fact]
+    public void ASecondDeviceJoinsTheGamesMatchAndItsThrowAndEndOfTurnAreReplayedOnTheOpponentsKnife()
+    {
+        List<MessageBase> gameGot = new List<MessageBase>();
+        OtherDevice other;
+        GameManager gm = Duel(folder, out other, gameGot);
+        Assert.Equal(GameMode.EndlessMultiPlayer, GameScene.Get<Generator>().mode);
+        Assert.Equal(0, GameScene.Get<LobbyController>().PlayerId);
+
+        NetworkMessages.StartGame sent = Assert.IsType<NetworkMessages.StartGame>(Assert.Single(other.got));
+        NetworkMessages.StartGame received = Assert.IsType<NetworkMessages.StartGame>(Assert.Single(gameGot));
+        Assert.Equal(sent.randomSeed, received.randomSeed);
+        Assert.Equal(new[] { 0, 3 }, received.selectedKnifes);
+        Transform opponent = PlayerActions.FindObject("Knife3(Clone)").transform;
+        Assert.True(opponent.gameObject.activeSelf);
+        Assert.Equal(12, opponent.gameObject.layer);
+
+        other.Send(NetworkMessages.Type.PlayerTurnInfo, new NetworkMessages.PlayerTurnInfo { playerId = 1, force = new Vector2(10, 120), torque = 30, direction = -1 });
+        Engine.Frames(2);
+        Rigidbody rig = opponent.GetComponent<Rigidbody>();
+        Assert.False(rig.isKinematic);
+        Assert.Equal(new Vector3(10, 120, 0), rig.velocity);
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+
+        other.Send(NetworkMessages.Type.PlayerEndTurn, new NetworkMessages.PlayerEndTurn { playerId = 1, success = true, position = new Vector2(24, 3), rotation = new Vector3(0, 0, 30) });
+        Engine.Frames(2);
+        Assert.Equal(new Vector3(24, 3, 0), opponent.position);
+        Assert.Equal(30f, opponent.eulerAngles.z, 3);
+        Assert.NotEqual(new Vector3(24, 3, 0), gm.GetCurrentWeapons().position);
+    }
+
+    [Fact]
+    public void TheGamesOwnThrowGoesOutAndComesBackAndItsLandingIsSentAsAnEndOfTurn()
+    {
+        OtherDevice other;
+        GameManager gm = Duel(folder, out other, new List<MessageBase>());
+        other.got.Clear();
+
+        // The swipe only sends the throw; the knife leaves when the server relays it back.
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+        Engine.Frames(2);
+        Assert.False(gm.GetCurrentKnifeRig().isKinematic);
+        NetworkMessages.PlayerTurnInfo turn = Assert.IsType<NetworkMessages.PlayerTurnInfo>(Assert.Single(other.got));
+        Assert.Equal(0, turn.playerId);
+        Assert.Equal((Vector2)gm.GetCurrentKnifeRig().velocity, turn.force);
+
+        // It lands on a platform further on; the landing goes out as the end of the turn, and
+        // its echo leaves the knife where it stuck.
+        string knife = gm.GetCurrentWeapons().name;
+        gm.GetCurrentWeapons().position = new Vector3(15, 7, 0);
+        PlayerActions.Collide(knife + "/HeightTrigger", "MultiplayerPlatform0");
+        Engine.Frame();
+        PlayerActions.Collide(knife + "/Blade", "MultiplayerPlatform0");
+        Engine.Frames(3);
+        NetworkMessages.PlayerEndTurn end = Assert.IsType<NetworkMessages.PlayerEndTurn>(other.got.Last());
+        Assert.Equal(0, end.playerId);
+        Assert.True(end.success);
+        Assert.Equal(new Vector2(15, 7), end.position);
+        Assert.Equal(2, other.got.Count);
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+        Assert.Equal(new Vector3(15, 7, 0), gm.GetCurrentWeapons().position);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
+}
