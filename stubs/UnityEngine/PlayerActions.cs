@@ -36,8 +36,10 @@ namespace UnityEngine
         {
             Component target = Find(typeName);
             if (target == null) throw new ArgumentException("no " + typeName + " in the scene");
-            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length && Parses(args, x.GetParameters()));
+            MethodInfo[] found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => x.Name == method && x.GetParameters().Length == args.Length).ToArray();
+            // A button's listener names one overload: the first whose parameters the arguments read as.
+            MethodInfo m = found.FirstOrDefault(x => x.GetParameters().Select((p, i) => Parses(args[i], p.ParameterType)).All(ok => ok)) ?? found.FirstOrDefault();
             if (m == null) throw new ArgumentException(typeName + " has no " + method + " taking " + args.Length + " arguments");
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
             object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
@@ -45,10 +47,9 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
-        /// <summary>Whether the arguments read as this overload's parameters (a listener names the overload it calls).</summary>
-        static bool Parses(string[] args, ParameterInfo[] parameters)
+        static bool Parses(string text, Type type)
         {
-            try { for (int i = 0; i < args.Length; i++) Parse(args[i], parameters[i].ParameterType); return true; }
+            try { Parse(text, type); return true; }
             catch (Exception) { return false; }
         }
 
