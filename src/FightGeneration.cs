@@ -281,7 +281,7 @@ public class FightGeneration : MonoBehaviour
 
     public void ButtonTakeKnifeReward()
     {
-        shopManager.TakeFightRewardIndex();
+        shopManager.SetNew(shopManager.TakeFightRewardIndex());
         CloseWindow(winBattleWindow);
         DisableCurrentLevel();
         Curlevel = 0;
