@@ -1,0 +1,227 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>Race mode: the track, the knife that climbs with each stick, lives, saving the knife and the scissors.</summary>
+public class RaceTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>From a fresh save to Race: consent, disclaimer, tutorial done, then "next mode" four times from Meditation.</summary>
+    static GameManager PlayRace(string folder, int knife = -1)
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Engine.Frame();
+        GameManager gm = GameScene.Get<GameManager>();
+        if (knife >= 0) gm.playerDataU2.raceWeaponsIndex = knife;
+        for (int i = 0; i < 4; i++)
+        {
+            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+            Engine.Frame();
+        }
+        Assert.Equal(GameMode.Race, gm.GetGeneratorMode());
+        return gm;
+    }
+
+    /// <summary>The platforms laid out on the track, left to right.</summary>
+    static List<Transform> Track()
+    {
+        Transform race = PlayerActions.FindObject("RaceGeneration/Race").transform;
+        Transform notRandom = PlayerActions.FindObject("RaceGeneration/RaceNotRandom").transform;
+        return race.Cast<Transform>().Concat(notRandom.Cast<Transform>())
+            .Where(t => t.gameObject.activeSelf && t.GetComponent<PlatformControl>() != null)
+            .OrderBy(t => t.position.x).ToList();
+    }
+
+    /// <summary>The n-th platform ahead of the knife.</summary>
+    static Transform Ahead(GameManager gm, int n)
+    {
+        return Track().Where(t => t.position.x > gm.GetCurrentWeapons().position.x).ElementAt(n - 1);
+    }
+
+    static void Swipe()
+    {
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Engine.Frame();
+    }
+
+    /// <summary>A throw that lands blade first on a platform; the knife is carried there as the physics would.</summary>
+    static void Stick(GameManager gm, Transform platform)
+    {
+        Swipe();
+        Transform knife = gm.GetCurrentWeapons();
+        PlayerActions.Collide(knife.name + "/HeightTrigger", platform.name);
+        knife.position = platform.position;
+        PlayerActions.Collide(knife.name + "/Blade", platform.name + "/Top");
+        Engine.Frames(3, 0.25f);
+    }
+
+    /// <summary>A throw that falls past the platforms; the run restarts after half a second.</summary>
+    static void Fall(GameManager gm)
+    {
+        Swipe();
+        Transform knife = gm.GetCurrentWeapons();
+        PlayerActions.Collide(knife.name + "/HeightTrigger", Ahead(gm, 1).name);
+        PlayerActions.Collide(knife.name + "/Blade", "GameOverTrigger");
+        Engine.Frame();
+        Assert.Equal(GameState.GameOver, gm.gameState);
+        Engine.Frames(3, 0.25f);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
+
+    static int LifeBars()
+    {
+        return PlayerActions.FindObject("RaceLives/Bars").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SticksAlongTheTrackAdvanceTheRaceAndChangeTheKnifeAndTheRaceIsKept()
+    {
+        GameManager gm = PlayRace(folder);
+        Assert.Equal("RaceTarget", Track()[0].name);
+        Assert.Equal("Knife0", gm.GetCurrentWeapons().name);
+        Assert.Equal(Track()[0].position, gm.GetCurrentWeapons().position);
+
+        Transform next = Ahead(gm, 1);
+        Stick(gm, next);
+        Assert.Equal(1, gm.RaceWeaponIndex);
+        Assert.Equal("Knife1", gm.GetCurrentWeapons().name);
+        Assert.Equal(next.position, gm.GetCurrentWeapons().position);
+
+        // Over the next platform: both count.
+        next = Ahead(gm, 2);
+        Stick(gm, next);
+        Assert.Equal(3, gm.RaceWeaponIndex);
+        Assert.Equal("Knife3", gm.GetCurrentWeapons().name);
+        Assert.Equal(3, gm.playerDataU2.raceTotalObjects);
+        Vector3 reached = next.position;
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        gm = PlayRace(folder);
+        Assert.Equal("Knife3", gm.GetCurrentWeapons().name);
+        Assert.Equal(reached, gm.GetCurrentWeapons().position);
+    }
+
+    [Fact]
+    public void TheTvGivesThreeLivesBehindAVideoThreeFallsSpendThemAndTheNextDropsAKnife()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gm = PlayRace(folder);
+        Assert.Equal(0, gm.RaceLives);
+        Stick(gm, Ahead(gm, 1));
+        Stick(gm, Ahead(gm, 1));
+        Transform tv = Track().First(t => t.name == "RaceTv");
+        Stick(gm, tv);
+        Assert.Contains("rewarded:TVrace", AdNetwork.Shown);
+        Assert.Equal(3, gm.RaceLives);
+        Assert.Equal(3, LifeBars());
+        int knife = gm.RaceWeaponIndex;
+
+        for (int falls = 1; falls <= 3; falls++)
+        {
+            Fall(gm);
+            Assert.Equal(3 - falls, gm.RaceLives);
+            Assert.Equal(3 - falls, LifeBars());
+            Assert.Equal(knife, gm.RaceWeaponIndex);
+        }
+        Assert.Equal(0, gm.playerDataU2.raceTotalWeapons);
+
+        Fall(gm);
+        Assert.Equal(knife - 1, gm.RaceWeaponIndex);
+        Assert.Equal("Knife" + (knife - 1), gm.GetCurrentWeapons().name);
+        Assert.Equal(knife + 1, gm.playerDataU2.raceTotalWeapons);
+    }
+
+    [Fact]
+    public void OnTheLastKnifeAStickPaysAHundredCoinsAndTheKnifeStays()
+    {
+        GameManager gm = PlayRace(folder, 98);
+        Stick(gm, Ahead(gm, 1));
+        Assert.Equal("Knife99", gm.GetCurrentWeapons().name);
+        Assert.Equal(100, gm.playerData.coins);
+
+        Stick(gm, Ahead(gm, 1));
+        Assert.Equal("Knife99", gm.GetCurrentWeapons().name);
+        Assert.Equal(200, gm.playerData.coins);
+    }
+
+    [Fact]
+    public void SavingTheKnifeWithEnoughCoinsKeepsItAndSpendsThemWithoutEnoughItOpensTheGoldenShop()
+    {
+        GameManager gm = PlayRace(folder);
+        Stick(gm, Ahead(gm, 1));
+        Assert.Equal(100, gm.GetRaceWeaponSaveCost());
+        Assert.Equal(100, gm.playerData.coins);
+
+        PlayerActions.Press("RaceSaveKnifeControl", "SetSaveWindow");
+        Assert.True(GameScene.Shown("RaceSaveKnifeControl.saveWindow"));
+        Assert.True(GameScene.Shown("RaceSaveKnifeControl.saveButton"));
+        Assert.Equal("100", PlayerActions.Show("RaceSaveKnifeControl.costText.text"));
+        PlayerActions.Press("RaceSaveKnifeControl", "ButtonConfirmSave");
+        Assert.Equal(0, gm.playerData.coins);
+        Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
+        // With no lives a fall would take the knife down, but not below the saved one.
+        Fall(gm);
+        Assert.Equal(1, gm.RaceWeaponIndex);
+
+        // Back in the race later, the saved knife is kept; the next costs more than is left.
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        gm = PlayRace(folder);
+        Assert.Equal(1, gm.RaceWeaponIndex);
+        Stick(gm, Ahead(gm, 1));
+        Assert.Equal(400, gm.GetRaceWeaponSaveCost());
+        PlayerActions.Press("RaceSaveKnifeControl", "SetSaveWindow");
+        Assert.False(GameScene.Shown("RaceSaveKnifeControl.saveButton"));
+        Assert.True(GameScene.Shown("RaceSaveKnifeControl.getButton"));
+        PlayerActions.Press("RaceSaveKnifeControl", "SetGetWindow");
+        Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
+        Assert.Equal(0, gm.playerData.coins);
+        Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
+    }
+
+    [Fact]
+    public void WithoutAChargeTheScissorsOfferThePurchaseOnlyAPaidOneCutsAndAChargeCutsAndIsSpent()
+    {
+        GameManager gm = PlayRace(folder);
+        PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
+        Engine.Frames(3, 0.25f);
+        Assert.True(GameScene.Shown("ScissorsControl.buyWindow"));
+        Assert.NotNull(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+
+        PlayerActions.Press("ScissorsControl", "ButtonConfirmBuy");
+        Engine.Frames(3, 0.25f);
+        Assert.NotNull(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.Equal(0, gm.playerDataU5.raceScissors);
+
+        StandInStore.MarkPaid("com.velsazo.flippyknife.scissors");
+        PlayerActions.Press("ScissorsControl", "ButtonConfirmBuy");
+        Engine.Frames(3, 0.25f);
+        Assert.Null(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.Equal(100, gm.playerDataU5.raceScissors);
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        gm = PlayRace(folder);
+        Assert.Equal(100, gm.playerDataU5.raceScissors);
+        PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
+        Engine.Frames(3, 0.25f);
+        Assert.Null(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.Equal(99, gm.playerDataU5.raceScissors);
+    }
+}
