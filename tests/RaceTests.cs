@@ -17,7 +17,8 @@ public class RaceTests : System.IDisposable
     }
 
     /// <summary>From a fresh save to Race: consent, disclaimer, tutorial done, then "next mode" four times from Meditation.</summary>
-    static GameManager PlayRace(string folder, int knife = -1)
+    /// <summary>Plays Race from a fresh start; a negative knife counts back from the last one.</summary>
+    static GameManager PlayRace(string folder, int knife = 0)
     {
         GameScene.Start(folder);
         PlayerActions.Press("GameManager", "GDPRPlayNow");
@@ -26,7 +27,7 @@ public class RaceTests : System.IDisposable
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
-        if (knife >= 0) gm.playerDataU2.raceWeaponsIndex = knife;
+        if (knife != 0) gm.playerDataU2.raceWeaponsIndex = (knife + gm.GetAllWeaponsCount()) % gm.GetAllWeaponsCount();
         for (int i = 0; i < 4; i++)
         {
             PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
@@ -152,13 +153,14 @@ public class RaceTests : System.IDisposable
     [Fact]
     public void OnTheLastKnifeAStickPaysAHundredCoinsAndTheKnifeStays()
     {
-        GameManager gm = PlayRace(folder, 98);
+        GameManager gm = PlayRace(folder, -2);
+        string last = "Knife" + (gm.GetAllWeaponsCount() - 1);
         Stick(gm, Ahead(gm, 1));
-        Assert.Equal("Knife99", gm.GetCurrentWeapons().name);
+        Assert.Equal(last, gm.GetCurrentWeapons().name);
         Assert.Equal(100, gm.playerData.coins);
 
         Stick(gm, Ahead(gm, 1));
-        Assert.Equal("Knife99", gm.GetCurrentWeapons().name);
+        Assert.Equal(last, gm.GetCurrentWeapons().name);
         Assert.Equal(200, gm.playerData.coins);
     }
 
