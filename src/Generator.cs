@@ -1327,7 +1327,7 @@ public class Generator : MonoBehaviour
 
         treesFlag.position = new Vector3(treesFlag.position.x, (flagPos * 30f), treesFlag.position.z);
 
-        var textMesh = treesFlag.GetComponentInChildren<TextMesh>();
+        var textMesh = treesFlag.GetComponentInChildren<TextMesh>(true);
         textMesh.text = String.Format("{0}", (int)flagPos);
         treesFlag.gameObject.SetActive(true);
     }

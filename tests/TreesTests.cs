@@ -1,0 +1,201 @@
+using System.IO;
+using System.Linq;
+using Scripts.Utilities;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Trees (climb): height as the score, the best height and its flag, the revive and the drone.</summary>
+public class TreesTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>From a fresh save to play in Trees (Meditation, then next mode twice), a video loaded.</summary>
+    static GameManager PlayTrees(string folder)
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        Engine.Frame();
+        GameManager gm = GameScene.Get<GameManager>();
+        Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
+        return gm;
+    }
+
+    static void Swipe()
+    {
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Engine.Frame();
+    }
+
+    static void Collide(string a, string b)
+    {
+        PlayerActions.Collide(a, b);
+        Engine.Frame();
+    }
+
+    static void Wait(float seconds)
+    {
+        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
+    }
+
+    /// <summary>The tree of the group the generator placed around a height (the start group at 0).</summary>
+    static string TreeAt(float y)
+    {
+        string group = new[] { "TreesStart", "Tree0", "Tree1", "Tree2", "Tree3", "Tree4" }
+            .First(n => PlayerActions.FindObject(n).activeInHierarchy && Mathf.Abs(PlayerActions.FindObject(n).transform.position.y - y) <= 150);
+        return group + "/Left";
+    }
+
+    /// <summary>A throw that the flight carries up to y, where the blade sticks in the tree there.</summary>
+    static void Climb(GameManager gm, float y)
+    {
+        Transform knife = gm.GetCurrentWeapons();
+        string from = TreeAt(knife.position.y);
+        Swipe();
+        knife.position = new Vector3(knife.position.x, y, knife.position.z);
+        Collide(knife.name + "/HeightTrigger", from);
+        Collide(knife.name + "/Blade", TreeAt(y));
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+    }
+
+    /// <summary>A throw that misses and falls onto the game-over trigger below.</summary>
+    static void Fall(GameManager gm)
+    {
+        Transform knife = gm.GetCurrentWeapons();
+        string from = TreeAt(knife.position.y);
+        Swipe();
+        Collide(knife.name + "/HeightTrigger", from);
+        Collide(knife.name + "/Blade", "GameOverTrigger");
+        Assert.Equal(GameState.GameOver, gm.gameState);
+    }
+
+    [Fact]
+    public void SticksClimbAndALowFallRestartsWithTheBestHeightSavedAndFlagged()
+    {
+        GameManager gm = PlayTrees(folder);
+        Climb(gm, 95);
+        Assert.Equal(3, gm.GetActualNumberStat());
+        Climb(gm, 185);
+        Assert.Equal(6, gm.GetActualNumberStat());
+        Wait(2f);
+        Assert.Equal(6, gm.CurrentNumberStat);
+
+        // Below the revive height (10) a fall offers nothing: the run restarts from the bottom.
+        Fall(gm);
+        Wait(0.75f);
+        Assert.False(GameScene.Shown("GuiManager.popUpReviveToReward.gameObject"));
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(0, gm.CurrentNumberStat);
+        Assert.Equal(0f, gm.GetKnifePositionY());
+        Assert.Equal(6, gm.playerData.treesMaxHeight);
+        Transform flag = GameScene.Get<Generator>().transform.Find("TreesFlag");
+        Assert.True(flag.gameObject.activeSelf);
+        Assert.Equal(185f, flag.position.y, 3);
+        Assert.Equal("6", flag.GetComponentInChildren<TextMesh>().text);
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        GameScene.Start(folder);
+        Assert.Equal(6, GameScene.Get<GameManager>().playerData.treesMaxHeight);
+        Assert.Equal(185f / 30f, GameScene.Get<GameManager>().TreesFlagHeight, 3);
+    }
+
+    [Fact]
+    public void AHighFallOffersARevive_YesGoesOnFromTheSameHeightThreeTimes_NoRestartsFromTheBottom()
+    {
+        GameManager gm = PlayTrees(folder);
+        Climb(gm, 95);
+        Climb(gm, 305);
+        Wait(2f);
+        Assert.Equal(10, gm.CurrentNumberStat);
+
+        // At the revive height (10) a fall waits on the offer instead of restarting; no restarts from the bottom.
+        Fall(gm);
+        Wait(0.75f);
+        Assert.True(GameScene.Shown("GuiManager.popUpReviveToReward.gameObject"));
+        Assert.Equal(GameState.GameOver, gm.gameState);
+        PlayerActions.Press("GameManager", "ButtonReviveNo");
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(0, gm.CurrentNumberStat);
+        Assert.Equal(0f, gm.GetKnifePositionY());
+        Assert.Equal(10, gm.playerData.treesMaxHeight);
+
+        // Yes plays the video and the knife goes on from where it stuck, the height kept; three times.
+        Climb(gm, 95);
+        Climb(gm, 305);
+        Wait(2f);
+        for (int i = 0; i < 3; i++)
+        {
+            Fall(gm);
+            Wait(0.75f);
+            Assert.Equal(GameState.GameOver, gm.gameState);
+            PlayerActions.Press("GameManager", "ButtonReviveYes");
+            Engine.Frames(3);
+            Assert.Equal(GameState.GamePlay, gm.gameState);
+            Assert.Equal(305f, gm.GetKnifePositionY());
+            Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+            Assert.Equal(10, gm.CurrentNumberStat);
+        }
+        Climb(gm, 395);
+        Assert.Equal(13, gm.GetActualNumberStat());
+        Wait(2f);
+
+        // After three revives a fall restarts.
+        Fall(gm);
+        Wait(0.75f);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(0f, gm.GetKnifePositionY());
+        Assert.Equal(13, gm.playerData.treesMaxHeight);
+    }
+
+    [Fact]
+    public void TheDroneClimbsWithTheKnifeAndAKickCountsAndDropsTheChestPrize()
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        GameManager gm = GameScene.Get<GameManager>();
+        gm.RestoreSetTutorComplete();
+        gm.dailyQuestsSaveData.currentDayQuests = new[] { 10, 11, 0 }.Select(id => new CurrentDayQuestSavedData(id, 0, false, false)).ToList();
+        gm.SavePlayerData();
+        gm = PlayTrees(folder);
+        Assert.True(GameScene.Shown("GuiManager.droneMessage.gameObject"));
+        Transform drone = PlayerActions.FindObject("Drone/Body").transform;
+
+        Climb(gm, 95);
+        Assert.False(GameScene.Shown("GuiManager.droneMessage.gameObject"));
+        Wait(1.25f);
+        Assert.InRange(drone.position.y, 95f, 135f);
+        int coins = gm.playerData.coins;
+
+        // Above the first height band the drone is solid: the blade kicks it on the way up.
+        Transform knife = gm.GetCurrentWeapons();
+        Swipe();
+        knife.position = new Vector3(knife.position.x, 135, knife.position.z);
+        Collide(knife.name + "/HeightTrigger", "TreesStart/Left");
+        Collide(knife.name + "/Blade", "Drone/Body");
+        Assert.False(gm.GetCurrentKnifeRig().isKinematic);
+        Assert.False(drone.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(1, gm.playerDataU2.droneKickedCount);
+        Assert.Equal(new[] { 1, 1 }, Singleton<DailyQuestsControl>.Instance.CurrentDayQuests.Take(2).Select(q => q.progress));
+        knife.position = new Vector3(knife.position.x, 185, knife.position.z);
+        Collide(knife.name + "/Blade", TreeAt(185));
+        Assert.Equal(AchivmentState.Open, gm.playerData.achivmentStates[41]);
+
+        Wait(2.5f);
+        Assert.Equal(coins + 50, gm.playerData.coins);
+    }
+}
