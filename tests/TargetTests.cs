@@ -92,7 +92,7 @@ public class TargetTests : System.IDisposable
     public void EightHitsFreeTheChestItsBurstPaysAndAMissEndsTheRunAndRebuildsIt()
     {
         GameManager gm = PlayTarget(folder);
-        GameObject chest = PlayerActions.FindObject("Chest");
+        GameObject chest = PlayerActions.FindObject("TargetField/Chest");
         List<string> bars = (List<string>)PlayerActions.Show("TargetChestCounterControl.anim.triggers");
         int coins = gm.playerData.coins;
 
@@ -111,13 +111,13 @@ public class TargetTests : System.IDisposable
         Assert.Equal("8", bars[bars.Count - 1]);
 
         // It falls onto the game-over floor: the burst pays chestCost (50) once the coins have flown.
-        PlayerActions.Collide("Chest", "GameOverTrigger");
+        PlayerActions.Collide("TargetField/Chest", "GameOverTrigger");
         Assert.False(chest.GetComponent<Renderer>().enabled);
         Assert.True(Active("Chest/ChestParts"));
         Assert.Equal(coins, gm.playerData.coins);
         Wait(2.5f);
         Assert.Equal(coins + 50, gm.playerData.coins);
-        PlayerActions.Collide("Chest", "GameOverTrigger");
+        PlayerActions.Collide("TargetField/Chest", "GameOverTrigger");
         Wait(2.5f);
         Assert.Equal(coins + 50, gm.playerData.coins);
         // The counter starts again after the eighth hit.
