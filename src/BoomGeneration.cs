@@ -191,6 +191,7 @@ public class BoomGeneration : MonoBehaviour
             return;
         }
         alreadyExploded = true;
+        havedResult = true;
         waitForExplosionCoroutine = StartCoroutine(WaitForExplosion());
     }
 
@@ -571,7 +572,7 @@ public class BoomGeneration : MonoBehaviour
 
     public void LoseRound()
     {
-        OpenWindow(gameOverWindowIAP);
+        OpenWindow(gameManager.playerDataU7.attemptsPower ? gameOverWindow : gameOverWindowIAP);
     }
 
     private void CheckOpenedWindows()

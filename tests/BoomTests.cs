@@ -1,0 +1,265 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Boom mode: the dynamite wins a round, game overs spend attempts, rockets and the purchases.</summary>
+public class BoomTests : System.IDisposable
+{
+    const string Attempts = "com.velsazo.flippyknife.boomattempts1";
+    const string Rockets = "com.velsazo.flippyknife.boomrockets";
+
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    /// <summary>From a fresh save to play, then the mode arrow back from Meditation: Boom.</summary>
+    static GameManager Boom(string folder, int level = 0)
+    {
+        GameScene.Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Engine.Frame();
+        GameManager gm = GameScene.Get<GameManager>();
+        gm.playerDataU7.boomLevel = level;
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "False");
+        Engine.Frame();
+        Assert.Equal(GameMode.Boom, gm.GetGeneratorMode());
+        return gm;
+    }
+
+    /// <summary>A swipe up, the knife leaves the spawn platform, then its blade meets the target.</summary>
+    static void Throw(GameManager gm, string target)
+    {
+        string knife = gm.GetCurrentWeapons().name;
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Collide(knife + "/HeightTrigger", "BoomSpawn");
+        PlayerActions.Collide(knife + "/Blade", target);
+        Engine.Frame();
+    }
+
+    /// <summary>Lets time pass in quarter-second frames.</summary>
+    static void Wait(float seconds)
+    {
+        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
+    }
+
+    static bool Shown(string window)
+    {
+        return GameScene.Shown("BoomGeneration." + window);
+    }
+
+    static bool Exited(string window)
+    {
+        return ((GameObject)PlayerActions.Show("BoomGeneration." + window)).GetComponent<Animator>().triggers.Contains("exit");
+    }
+
+    static int Bars()
+    {
+        return ((Image[])PlayerActions.Show("BoomAttemptCounter.bars")).Count(b => b.enabled);
+    }
+
+    static void LoseAttempts(GameManager gm, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Throw(gm, "BoomGameOverTrigger");
+            Wait(1f);
+        }
+    }
+
+    [Fact]
+    public void ExplodingTheDynamiteWinsTheRoundPaysAndTheSavedLevelAdvances()
+    {
+        GameManager gm = Boom(folder);
+        Assert.Equal(0, gm.playerDataU7.boomLevel);
+        Assert.Equal(3, gm.BoomAttempt);
+        Assert.Equal(3, Bars());
+        int coins = gm.playerData.coins;
+
+        // A stick breaks the shelf by the knife's weight and scores; the knife comes back.
+        Throw(gm, "Level0/Shelf/Full");
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
+        Wait(1.5f);
+        Assert.Equal(10, gm.GetActualNumberStat());
+        Assert.True(gm.GetCurrentKnifeRig().isKinematic);
+
+        Throw(gm, "Level0/BoomDynamite/Explosion");
+        Wait(0.75f);
+        Assert.False(Shown("winRoundWindow"));
+        Wait(0.5f);
+        Assert.True(Shown("winRoundWindow"));
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Crached").activeSelf);
+        Wait(0.5f);
+        int reward = gm.GetActualNumberStat();
+        Assert.Equal(20, reward);
+        Assert.Equal(3, gm.BoomAttempt);
+
+        PlayerActions.Press("BoomGeneration", "ButtonNextRound", "False");
+        Engine.Frame();
+        Assert.Equal(coins + reward, gm.playerData.coins);
+        Assert.Equal(1, gm.playerDataU7.boomLevel);
+        Assert.True(Exited("winRoundWindow"));
+        Assert.False(PlayerActions.FindObject("Level0").activeSelf);
+        Assert.True(PlayerActions.FindObject("Level1").activeSelf);
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        GameScene.Start(folder);
+        gm = GameScene.Get<GameManager>();
+        Assert.Equal(1, gm.playerDataU7.boomLevel);
+        Assert.Equal(coins + reward, gm.playerData.coins);
+    }
+
+    [Fact]
+    public void ThreeGameOversLoseTheLevelAndARefusedPurchaseChangesNothing()
+    {
+        GameManager gm = Boom(folder);
+        LoseAttempts(gm, 2);
+        Assert.Equal(1, gm.BoomAttempt);
+        Assert.Equal(1, Bars());
+        Assert.False(Shown("gameOverWindowIAP"));
+
+        LoseAttempts(gm, 1);
+        Assert.Equal(0, gm.BoomAttempt);
+        Assert.True(Shown("gameOverWindowIAP"));
+        Assert.False(gm.GetCurrentWeapons().gameObject.activeSelf);
+
+        PlayerActions.Press("BoomGeneration", "ButtonGetFullAmmo");
+        Wait(0.5f);
+        Assert.False(gm.playerDataU7.attemptsPower);
+        Assert.Equal(0, gm.BoomAttempt);
+        Assert.False(Exited("gameOverWindowIAP"));
+
+        PlayerActions.Press("BoomGeneration", "ButtonGameOverRestart");
+        Engine.Frame();
+        Assert.True(Exited("gameOverWindowIAP"));
+        Assert.Equal(3, gm.BoomAttempt);
+        Assert.Equal(0, gm.playerDataU7.boomLevel);
+        Assert.True(gm.GetCurrentWeapons().gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WithTheAttemptsPurchaseSixGameOversLoseAndRestartClosesTheWindowShown()
+    {
+        GameManager gm = Boom(folder);
+        LoseAttempts(gm, 3);
+        Assert.True(Shown("gameOverWindowIAP"));
+
+        StandInStore.MarkPaid(Attempts);
+        PlayerActions.Press("BoomGeneration", "ButtonGetFullAmmo");
+        Wait(0.5f);
+        Assert.True(gm.playerDataU7.attemptsPower);
+        Assert.True(Exited("gameOverWindowIAP"));
+        Assert.Equal(6, gm.BoomAttempt);
+        Assert.Equal(6, Bars());
+
+        LoseAttempts(gm, 6);
+        Assert.Equal(0, gm.BoomAttempt);
+        Assert.True(Shown("gameOverWindow"));
+        PlayerActions.Press("BoomGeneration", "ButtonGameOverRestart");
+        Engine.Frame();
+        Assert.True(Exited("gameOverWindow"));
+        Assert.Equal(6, gm.BoomAttempt);
+    }
+
+    [Fact]
+    public void AGameOverAfterTheDynamiteIsLitSpendsNoAttempt()
+    {
+        GameManager gm = Boom(folder);
+        LoseAttempts(gm, 2);
+
+        Throw(gm, "Level0/BoomDynamite/Explosion");
+        PlayerActions.Collide(gm.GetCurrentWeapons().name + "/Blade", "BoomGameOverTrigger");
+        Wait(2f);
+        Assert.Equal(1, gm.BoomAttempt);
+        Assert.True(Shown("winRoundWindow"));
+        Assert.False(Shown("gameOverWindowIAP"));
+    }
+
+    [Fact]
+    public void ARocketBreaksTheShelvesAndSpendsARocket()
+    {
+        GameManager gm = Boom(folder);
+        PlayerActions.Press("BoomGeneration", "SetBuyRocketsWindow");
+        PlayerActions.Press("BoomGeneration", "BuyRockets");
+        Wait(0.5f);
+        Assert.Equal(0, gm.playerDataU7.boomRocketsCount);
+        Assert.False(Exited("buyRocketWindowGo"));
+
+        StandInStore.MarkPaid(Rockets);
+        PlayerActions.Press("BoomGeneration", "BuyRockets");
+        Wait(0.5f);
+        Assert.Equal(4, gm.playerDataU7.boomRocketsCount);
+        Assert.True(Exited("buyRocketWindowGo"));
+
+        PlayerActions.Pointer("Rockets", "down", new Vector2(900, 300));
+        PlayerActions.Pointer("Rockets", "up", new Vector2(900, 300));
+        Wait(1.5f);
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Full").activeSelf);
+        PlayerActions.Collide("Rockets/Rocket3", "Level0/Shelf/Full");
+        Engine.Frame();
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
+        Assert.False(PlayerActions.FindObject("Rockets/Rocket3").activeSelf);
+        Assert.Equal(3, gm.playerDataU7.boomRocketsCount);
+    }
+
+    [Fact]
+    public void AVideoDoublesThePayAndTheLastLevelGivesAKnifeAndStartsOver()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gm = Boom(folder, 1);
+        int coins = gm.playerData.coins;
+        Throw(gm, "Level1/Shelf/Full");
+        Wait(1.5f);
+        Throw(gm, "Level1/BoomDynamite/Explosion");
+        Wait(2f);
+        Assert.Equal("20", ((Text)PlayerActions.Show("BoomGeneration.rewardCount")).text);
+        Assert.Equal("40", ((Text)PlayerActions.Show("BoomGeneration.adsRewardCount")).text);
+        PlayerActions.Press("BoomGeneration", "ButtonNextRound", "True");
+        Engine.Frames(3);
+        Assert.Equal(coins + 40, gm.playerData.coins);
+        Assert.Equal(2, gm.playerDataU7.boomLevel);
+
+        Throw(gm, "Level2/BoomDynamite/Explosion");
+        Wait(2f);
+        Assert.True(Shown("winBattleWindow"));
+        PlayerActions.Press("BoomGeneration", "ButtonTakeReward");
+        Engine.Frame();
+        Assert.Equal(0, gm.playerDataU7.boomLevel);
+        Assert.True(Exited("winBattleWindow"));
+        PrizeParams prize = (PrizeParams)PlayerActions.Show("RewardWindow.rewardPrizeParams");
+        Assert.Equal(PrizeType.Knife, prize.prizeType);
+        Assert.True(GameScene.Shown("RewardWindow.weaponGo"));
+        Assert.Equal(coins + 40, gm.playerData.coins);
+    }
+
+    [Fact]
+    public void TheMachineGunReloadsAndAfterAVideoShootsTheShelves()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        Boom(folder);
+        PlayerActions.Pointer("MachineGun", "up", new Vector2(540, 900));
+        Assert.Empty(AdNetwork.Shown);
+        Wait(5f);
+        Assert.Contains("Ready", ((Animator)PlayerActions.Show("MachineGunControl.animator")).triggers);
+        PlayerActions.Pointer("MachineGun", "up", new Vector2(540, 900));
+        Assert.Equal(new[] { "rewarded:BoomMachineGun" }, AdNetwork.Shown);
+        Wait(2.25f);
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Full").activeSelf);
+        Wait(0.5f);
+        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
+    }
+}
