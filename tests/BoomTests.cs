@@ -91,18 +91,18 @@ public class BoomTests : System.IDisposable
         int coins = gm.playerData.coins;
 
         // A stick breaks the shelf by the knife's weight and scores; the knife comes back.
-        Throw(gm, "Level0/Shelf/Full");
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
+        Throw(gm, "BoomLevels/Level0/Shelf/Full");
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Broked").activeSelf);
         Wait(1.5f);
         Assert.Equal(10, gm.GetActualNumberStat());
         Assert.True(gm.GetCurrentKnifeRig().isKinematic);
 
-        Throw(gm, "Level0/BoomDynamite/Explosion");
+        Throw(gm, "BoomLevels/Level0/BoomDynamite/Explosion");
         Wait(0.75f);
         Assert.False(Shown("winRoundWindow"));
         Wait(0.5f);
         Assert.True(Shown("winRoundWindow"));
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Crached").activeSelf);
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Crached").activeSelf);
         Wait(0.5f);
         int reward = gm.GetActualNumberStat();
         Assert.Equal(20, reward);
@@ -113,8 +113,8 @@ public class BoomTests : System.IDisposable
         Assert.Equal(coins + reward, gm.playerData.coins);
         Assert.Equal(1, gm.playerDataU7.boomLevel);
         Assert.True(Exited("winRoundWindow"));
-        Assert.False(PlayerActions.FindObject("Level0").activeSelf);
-        Assert.True(PlayerActions.FindObject("Level1").activeSelf);
+        Assert.False(PlayerActions.FindObject("BoomLevels/Level0").activeSelf);
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level1").activeSelf);
 
         PlayerActions.Press("GuiManager", "ButtonHome");
         GameScene.Start(folder);
@@ -181,7 +181,7 @@ public class BoomTests : System.IDisposable
         GameManager gm = Boom(folder);
         LoseAttempts(gm, 2);
 
-        Throw(gm, "Level0/BoomDynamite/Explosion");
+        Throw(gm, "BoomLevels/Level0/BoomDynamite/Explosion");
         PlayerActions.Collide(gm.GetCurrentWeapons().name + "/Blade", "BoomGameOverTrigger");
         Wait(2f);
         Assert.Equal(1, gm.BoomAttempt);
@@ -205,14 +205,14 @@ public class BoomTests : System.IDisposable
         Assert.Equal(4, gm.playerDataU7.boomRocketsCount);
         Assert.True(Exited("buyRocketWindowGo"));
 
-        PlayerActions.Pointer("Rockets", "down", new Vector2(900, 300));
-        PlayerActions.Pointer("Rockets", "up", new Vector2(900, 300));
+        PlayerActions.Pointer("BoomRoot/Rockets", "down", new Vector2(900, 300));
+        PlayerActions.Pointer("BoomRoot/Rockets", "up", new Vector2(900, 300));
         Wait(1.5f);
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Full").activeSelf);
-        PlayerActions.Collide("Rockets/Rocket3", "Level0/Shelf/Full");
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Full").activeSelf);
+        PlayerActions.Collide("BoomRoot/Rockets/Rocket3", "BoomLevels/Level0/Shelf/Full");
         Engine.Frame();
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
-        Assert.False(PlayerActions.FindObject("Rockets/Rocket3").activeSelf);
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Broked").activeSelf);
+        Assert.False(PlayerActions.FindObject("BoomRoot/Rockets/Rocket3").activeSelf);
         Assert.Equal(3, gm.playerDataU7.boomRocketsCount);
     }
 
@@ -222,9 +222,9 @@ public class BoomTests : System.IDisposable
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         GameManager gm = Boom(folder, 1);
         int coins = gm.playerData.coins;
-        Throw(gm, "Level1/Shelf/Full");
+        Throw(gm, "BoomLevels/Level1/Shelf/Full");
         Wait(1.5f);
-        Throw(gm, "Level1/BoomDynamite/Explosion");
+        Throw(gm, "BoomLevels/Level1/BoomDynamite/Explosion");
         Wait(2f);
         Assert.Equal("20", ((Text)PlayerActions.Show("BoomGeneration.rewardCount")).text);
         Assert.Equal("40", ((Text)PlayerActions.Show("BoomGeneration.adsRewardCount")).text);
@@ -233,7 +233,7 @@ public class BoomTests : System.IDisposable
         Assert.Equal(coins + 40, gm.playerData.coins);
         Assert.Equal(2, gm.playerDataU7.boomLevel);
 
-        Throw(gm, "Level2/BoomDynamite/Explosion");
+        Throw(gm, "BoomLevels/Level2/BoomDynamite/Explosion");
         Wait(2f);
         Assert.True(Shown("winBattleWindow"));
         PlayerActions.Press("BoomGeneration", "ButtonTakeReward");
@@ -251,15 +251,15 @@ public class BoomTests : System.IDisposable
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         Boom(folder);
-        PlayerActions.Pointer("MachineGun", "up", new Vector2(540, 900));
+        PlayerActions.Pointer("BoomRoot/MachineGun", "up", new Vector2(540, 900));
         Assert.Empty(AdNetwork.Shown);
         Wait(5f);
         Assert.Contains("Ready", ((Animator)PlayerActions.Show("MachineGunControl.animator")).triggers);
-        PlayerActions.Pointer("MachineGun", "up", new Vector2(540, 900));
+        PlayerActions.Pointer("BoomRoot/MachineGun", "up", new Vector2(540, 900));
         Assert.Equal(new[] { "rewarded:BoomMachineGun" }, AdNetwork.Shown);
         Wait(2.25f);
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Full").activeSelf);
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Full").activeSelf);
         Wait(0.5f);
-        Assert.True(PlayerActions.FindObject("Level0/Shelf/Broked").activeSelf);
+        Assert.True(PlayerActions.FindObject("BoomLevels/Level0/Shelf/Broked").activeSelf);
     }
 }
