@@ -1379,7 +1379,7 @@ public class GuiManager : MonoBehaviour
                 break;
 
             case GameMode.Meditation:
-                GameObject.Find("TNT/Bone/tnt_base").SetActive(false);
+                GameObject.Find("TNT/Bone/tnt_base")?.SetActive(false);
                 GameObject.Find("TNT/Bone").GetComponentInChildren<MeshRenderer>().enabled = false;
                 prevModeButtonText.text = LocalizationManager.Instance.GetTextByKey("g_mod7");
                 nextModeButtonText.text = LocalizationManager.Instance.GetTextByKey("g_mod2");

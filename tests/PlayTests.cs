@@ -14,7 +14,7 @@ public class PlayTests : System.IDisposable
     }
 
     /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
-    static GameManager Play(string folder, bool tutorComplete)
+    internal static GameManager Play(string folder, bool tutorComplete)
     {
         GameScene.Start(folder);
         PlayerActions.Press("GameManager", "GDPRPlayNow");
@@ -26,7 +26,7 @@ public class PlayTests : System.IDisposable
     }
 
     /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>
-    static void Swipe()
+    internal static void Swipe()
     {
         PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
         Engine.Frame();
@@ -43,7 +43,7 @@ public class PlayTests : System.IDisposable
     }
 
     /// <summary>Lets time pass in quarter-second frames.</summary>
-    static void Wait(float seconds)
+    internal static void Wait(float seconds)
     {
         Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }

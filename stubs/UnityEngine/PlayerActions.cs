@@ -36,12 +36,19 @@ namespace UnityEngine
             Component target = Find(typeName);
             if (target == null) throw new ArgumentException("no " + typeName + " in the scene");
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length && Fits(x, args));
             if (m == null) throw new ArgumentException(typeName + " has no " + method + " taking " + args.Length + " arguments");
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
             object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
             try { return m.Invoke(target, values); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+
+        /// <summary>Whether the arguments read as the handler's parameter types (a listener names its overload by them).</summary>
+        static bool Fits(MethodInfo m, string[] args)
+        {
+            try { foreach (ParameterInfo p in m.GetParameters()) Parse(args[p.Position], p.ParameterType); return true; }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) { return false; }
         }
 
         static object Parse(string text, Type type)

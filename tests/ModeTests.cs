@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Switching modes, and the Meditation and Endless modes: combo bars and golden rush, golden bag and the saved run.</summary>
+public class ModeTests : System.IDisposable
+{
+    readonly string folder = GameScene.NewSaveFolder();
+
+    public void Dispose()
+    {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    static GameMode Mode()
+    {
+        return GameScene.Get<Generator>().mode;
+    }
+
+    /// <summary>How many bars of a counter the player sees lit.</summary>
+    static int Bars(string counter)
+    {
+        return PlayerActions.FindObject(counter + "/Bars").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+    }
+
+    static void StickOnStump(string knife)
+    {
+        PlayTests.Swipe();
+        PlayerActions.Collide(knife + "/HeightTrigger", "Stump");
+        PlayerActions.Collide(knife + "/Blade", "Stump");
+        Engine.Frame();
+    }
+
+    /// <summary>A throw onto the nearest platform ahead: the knife lands there (the physics' part) and its blade hits it.</summary>
+    static Transform StickOnNextPlatform(Transform knife)
+    {
+        Transform next = PlayerActions.FindObject("Generator/Endless").transform.Cast<Transform>()
+            .Append(PlayerActions.FindObject("EndlessNotRandom/TV").transform)
+            .Where(t => t.gameObject.activeSelf && t.position.x > knife.position.x + 1)
+            .OrderBy(t => t.position.x).First();
+        Transform hit = next.GetComponent<Collider>() != null ? next : next.GetChild(0);
+        PlayTests.Swipe();
+        PlayerActions.Collide(knife.name + "/HeightTrigger", next.name);
+        knife.position = hit.position;
+        PlayerActions.Collide(knife.name + "/Blade", hit == next ? next.name : next.name + "/" + hit.name);
+        Engine.Frame();
+        return next;
+    }
+
+    [Fact]
+    public void TheModeButtonsLandInTheModeTheCodeMapsAndRebuildTheField()
+    {
+        GameManager gm = PlayTests.Play(folder, true);
+        Assert.Equal(GameMode.Meditation, Mode());
+
+        GameMode[] next = { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Race, GameMode.Fight, GameMode.Boom, GameMode.Meditation };
+        foreach (GameMode mode in next)
+        {
+            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+            Assert.Equal(mode, Mode());
+        }
+        GameMode[] previous = { GameMode.Boom, GameMode.Fight, GameMode.Race, GameMode.Target, GameMode.Trees, GameMode.Endless, GameMode.Meditation };
+        foreach (GameMode mode in previous)
+        {
+            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "False");
+            Assert.Equal(mode, Mode());
+        }
+        GameMode[] byIndex = { GameMode.Meditation, GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.EndlessMultiPlayer, GameMode.Race, GameMode.Fight, GameMode.Boom };
+        for (int i = byIndex.Length - 1; i >= 0; i--)
+        {
+            PlayerActions.Press("GuiManager", "ButtonSwitchMode", i.ToString());
+            Assert.Equal(byIndex[i], Mode());
+        }
+
+        // Meditation: the stump and its combo bars.
+        Assert.True(PlayerActions.FindObject("Stump").activeInHierarchy);
+        Assert.False(PlayerActions.FindObject("Generator/Endless").activeSelf);
+        Assert.True(PlayerActions.FindObject("Canvas/ZenCombo").activeSelf);
+        Assert.Equal(PlayerActions.FindObject("Stump").transform.position, gm.GetCurrentWeapons().position);
+
+        // Endless: its platforms, the knife on the first one, the golden bag counter, its mode labels.
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        Assert.False(PlayerActions.FindObject("Stump").activeInHierarchy);
+        Transform endless = PlayerActions.FindObject("Generator/Endless").transform;
+        Assert.True(endless.gameObject.activeSelf);
+        Assert.Contains(endless.Cast<Transform>(), t => t.gameObject.activeSelf && t.position.x == gm.GetCurrentWeapons().position.x);
+        Assert.False(PlayerActions.FindObject("Canvas/ZenCombo").activeSelf);
+        Assert.True(PlayerActions.FindObject("Canvas/GamePlay/EndlessPrize").activeSelf);
+        Assert.Equal(LocalizationManager.Instance.GetTextByKey("g_mod3"), PlayerActions.Show("GuiManager.nextModeButtonText.text"));
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
+
+    [Fact]
+    public void InEndlessSticksUpToTheGoldenBagPayItsPrizeAndTheRunSurvivesAReload()
+    {
+        GameManager gm = PlayTests.Play(folder, true);
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        Transform knife = gm.GetCurrentWeapons();
+        int coins = gm.playerData.coins;
+
+        // Every fifth platform from the start one carries the golden bag; the counter fills on the way.
+        for (int i = 1; i < 5; i++)
+        {
+            StickOnNextPlatform(knife);
+            Assert.Equal(GameState.GamePlay, gm.gameState);
+            Assert.Equal(i, Bars("Canvas/GamePlay/EndlessPrize"));
+        }
+        StickOnNextPlatform(knife);
+        Assert.Equal(5, Bars("Canvas/GamePlay/EndlessPrize"));
+        Assert.Equal(1, gm.playerDataU2.goldenBagCount);
+        Assert.Equal(coins, gm.playerData.coins);
+        PlayTests.Wait(2.5f);
+        Assert.Equal(coins + 50, gm.playerData.coins);
+        Assert.Equal(0, Bars("Canvas/GamePlay/EndlessPrize"));
+        Transform last = StickOnNextPlatform(knife);
+        Assert.Equal(1, Bars("Canvas/GamePlay/EndlessPrize"));
+        // The run is saved anew only once the knife stands on another platform than the one saved last.
+        while (last.name == gm.playerData.lastEndlessThrustedPlatformName) last = StickOnNextPlatform(knife);
+
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        Vector3 lastPos = knife.position;
+        int toBag = Bars("Canvas/GamePlay/EndlessPrize");
+        GameScene.Start(folder);
+        gm = GameScene.Get<GameManager>();
+        Assert.Equal(coins + 50, gm.playerData.coins);
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        PlayerActions.Press("GuiManager", "ButtonPlay");
+        Assert.Equal(GameMode.Endless, Mode());
+        Assert.Equal(lastPos, gm.GetCurrentWeapons().position);
+        Assert.Equal(toBag, Bars("Canvas/GamePlay/EndlessPrize"));
+    }
+
+    [Fact]
+    public void InMeditationEightSticksStartTheGoldenRushAFallResetsTheBarsAndTheDetonatorStartsItAtOnce()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gm = PlayTests.Play(folder, true);
+        string knife = gm.GetCurrentWeapons().name;
+        GameObject rushParticles = PlayerActions.FindObject(knife + "/GoldenRush");
+        List<string> rush = (List<string>)PlayerActions.Show("GoldenRushControl.anim.triggers");
+
+        for (int i = 1; i <= 7; i++)
+        {
+            StickOnStump(knife);
+            Assert.Equal(i, Bars("Canvas/ZenCombo"));
+        }
+        Assert.False(gm.InZenCombo());
+        StickOnStump(knife);
+        Assert.True(gm.InZenCombo());
+        Assert.Equal(8, Bars("Canvas/ZenCombo"));
+        Assert.Contains("enter", rush);
+        Assert.True(rushParticles.activeSelf);
+        PlayTests.Wait(1f);
+        Assert.Equal(7, Bars("Canvas/ZenCombo"));
+
+        PlayTests.Swipe();
+        PlayerActions.Collide(knife + "/HeightTrigger", "Stump");
+        PlayerActions.Collide(knife + "/Blade", "GameOverTrigger");
+        Assert.Equal(GameState.GameOver, gm.gameState);
+        Assert.False(gm.InZenCombo());
+        Assert.False(rushParticles.activeSelf);
+        PlayTests.Wait(0.75f);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(0, Bars("Canvas/ZenCombo"));
+
+        // The detonator arms after its first reload; a tap on it brings the rush two seconds later, and it does not drain.
+        PlayTests.Wait(5f);
+        PlayerActions.Pointer("MeditationBg/Detonator", "up", new Vector2(500, 500));
+        PlayTests.Wait(1.75f);
+        Assert.False(gm.InZenCombo());
+        PlayTests.Wait(0.5f);
+        Assert.True(gm.InZenCombo());
+        PlayTests.Wait(2f);
+        Assert.Equal(8, Bars("Canvas/ZenCombo"));
+    }
+}
