@@ -43,9 +43,10 @@ public class ModeTests : System.IDisposable
             .OrderBy(t => t.position.x).First();
         Transform hit = next.GetComponent<Collider>() != null ? next : next.GetChild(0);
         PlayTests.Swipe();
-        PlayerActions.Collide(knife.name + "/HeightTrigger", next.name);
+        string path = next.parent.name + "/" + next.name;
+        PlayerActions.Collide(knife.name + "/HeightTrigger", path);
         knife.position = hit.position;
-        PlayerActions.Collide(knife.name + "/Blade", hit == next ? next.name : next.name + "/" + hit.name);
+        PlayerActions.Collide(knife.name + "/Blade", hit == next ? path : path + "/" + hit.name);
         Engine.Frame();
         return next;
     }
