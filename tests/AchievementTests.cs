@@ -14,10 +14,7 @@ public class AchievementTests : System.IDisposable
     /// <summary>Consent given and the tutorial done, as a returning player.</summary>
     GameManager StartPlayed()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        GameManager gameManager = GameScene.Get<GameManager>();
+        GameManager gameManager = GameScene.Consented(folder);
         gameManager.RestoreSetTutorComplete();
         return gameManager;
     }

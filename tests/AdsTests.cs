@@ -25,9 +25,7 @@ public class AdsTests : System.IDisposable
             FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
             File.WriteAllText(FirebaseRemoteConfig.OverrideFile, remoteValues);
         }
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        GameScene.Consented(folder);
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frames(5);
         return GameScene.Get<GameManager>();

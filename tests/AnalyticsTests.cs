@@ -27,9 +27,7 @@ public class AnalyticsTests : IDisposable
 
     GameManager StartPlaying()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        GameScene.Consented(folder);
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frames(5);
         return GameScene.Get<GameManager>();

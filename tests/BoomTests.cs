@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static GameScene;
 
 /// <summary>Boom mode: the dynamite wins a round, game overs spend attempts, rockets and the purchases.</summary>
 public class BoomTests : System.IDisposable
@@ -22,11 +23,7 @@ public class BoomTests : System.IDisposable
     /// <summary>From a fresh save to play, then the mode arrow back from Meditation: Boom.</summary>
     static GameManager Boom(string folder, int level = 0)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         gm.playerDataU7.boomLevel = level;
@@ -40,21 +37,10 @@ public class BoomTests : System.IDisposable
     static void Throw(GameManager gm, string target)
     {
         string knife = gm.GetCurrentWeapons().name;
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
+        GameScene.Swipe();
         PlayerActions.Collide(knife + "/HeightTrigger", "BoomSpawn");
         PlayerActions.Collide(knife + "/Blade", target);
         Engine.Frame();
-    }
-
-    /// <summary>Lets time pass in quarter-second frames.</summary>
-    static void Wait(float seconds)
-    {
-        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }
 
     static bool Shown(string window)

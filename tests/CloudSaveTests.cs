@@ -6,6 +6,7 @@ using Firebase.Storage;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 public class CloudSaveTests : System.IDisposable
 {
@@ -22,11 +23,7 @@ public class CloudSaveTests : System.IDisposable
     /// <summary>A first start (the platform sign-in hands its user to the cloud): consent, disclaimer, the tutorial done.</summary>
     void FirstStartSignedIn()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         Engine.Frames(5);
     }
 

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
+using static GameScene;
 
 /// <summary>Fight mode: rounds against the bot, their rewards and saved levels, and the invites that unlock it.</summary>
 public class FightTests : System.IDisposable
@@ -21,9 +22,7 @@ public class FightTests : System.IDisposable
     /// <summary>From a fresh save to play, then the mode button for Fight (index 6).</summary>
     static GameManager ToFight(string folder, bool tutorComplete, int level = 0)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        GameScene.Consented(folder);
         if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frame();
@@ -32,29 +31,6 @@ public class FightTests : System.IDisposable
         GameScene.Get<GuiManager>().ButtonSwitchMode(6);
         Engine.Frame();
         return gm;
-    }
-
-    /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>
-    static void Swipe()
-    {
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
-    }
-
-    static void Collide(string a, string b)
-    {
-        PlayerActions.Collide(a, b);
-        Engine.Frame();
-    }
-
-    /// <summary>Lets time pass in quarter-second frames.</summary>
-    static void Wait(float seconds)
-    {
-        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }
 
     /// <summary>The player's knife flies from its platform over `over` and sticks in `platform` of the level.</summary>

@@ -37,4 +37,56 @@ static class GameScene
     {
         return (bool)PlayerActions.Show(path + ".activeSelf");
     }
+
+    /// <summary>A first run to the menu: consent, disclaimer, tutorial done, premium window closed, home.</summary>
+    public static GameManager ToMenu(string folder)
+    {
+        Play(folder);
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        Engine.Frames(3);
+        return Get<GameManager>();
+    }
+
+    /// <summary>From a fresh save past the consent and disclaimer windows.</summary>
+    public static GameManager Consented(string folder)
+    {
+        Start(folder);
+        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        return Get<GameManager>();
+    }
+
+    /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
+    public static GameManager Play(string folder, bool tutorComplete = true)
+    {
+        Consented(folder);
+        if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Engine.Frame();
+        return Get<GameManager>();
+    }
+
+    /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>
+    public static void Swipe()
+    {
+        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
+        Engine.Frame();
+        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
+        Engine.Frame();
+    }
+
+    /// <summary>A collision the physics engine reports, then a frame.</summary>
+    public static void Collide(string a, string b)
+    {
+        PlayerActions.Collide(a, b);
+        Engine.Frame();
+    }
+
+    /// <summary>Lets time pass in quarter-second frames.</summary>
+    public static void Wait(float seconds)
+    {
+        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
+    }
 }

@@ -4,6 +4,7 @@ using Firebase.RemoteConfig;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameScene;
 
 public class GoldenShopTests : IDisposable
 {
@@ -38,7 +39,7 @@ public class GoldenShopTests : IDisposable
     public void AVideoGives100CoinsAnd200After12HoursThenTheCooldownShows()
     {
         Remote("{\"RewardedVideoPortion\": 2, \"RewardedVideoPauseMinutes\": 60}");
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         gameManager.playerData.lastShopGetCoins = DateTime.Now;
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
@@ -62,7 +63,7 @@ public class GoldenShopTests : IDisposable
     [Fact]
     public void ACoinPackAddsItsCoinsOnlyWhenPaidAndKeepsThem()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         int coins = gameManager.playerData.coins;
 
@@ -82,7 +83,7 @@ public class GoldenShopTests : IDisposable
     [Fact]
     public void APaidWeaponPackOpensItsKnivesAndShowsAsOwned()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         Assert.Equal("0.99 USD", PlayerActions.Show("GoldenShopControl.pack1.text"));
         Assert.True(GameScene.Shown("GoldenShopControl.weaponsPack1Button"));
@@ -105,7 +106,7 @@ public class GoldenShopTests : IDisposable
     public void TheShopNeedsTheInternetAndShowsTheOfferwallWhenRemoteSaysSo()
     {
         Remote("{\"NeedShowOfferwall\": true}");
-        FirstRun.ToMenu(folder);
+        ToMenu(folder);
         Application.internetReachability = NetworkReachability.NotReachable;
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         Assert.False(GameScene.Shown("GuiManager.goldenShop.gameObject"));

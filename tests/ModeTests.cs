@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 /// <summary>Switching modes, and the Meditation and Endless modes: combo bars and golden rush, golden bag and the saved run.</summary>
 public class ModeTests : System.IDisposable
@@ -28,7 +29,7 @@ public class ModeTests : System.IDisposable
 
     static void StickOnStump(string knife)
     {
-        PlayTests.Swipe();
+        Swipe();
         PlayerActions.Collide(knife + "/HeightTrigger", "Stump");
         PlayerActions.Collide(knife + "/Blade", "Stump");
         Engine.Frame();
@@ -42,7 +43,7 @@ public class ModeTests : System.IDisposable
             .Where(t => t.gameObject.activeSelf && t.position.x > knife.position.x + 1)
             .OrderBy(t => t.position.x).First();
         Transform hit = next.GetComponent<Collider>() != null ? next : next.GetChild(0);
-        PlayTests.Swipe();
+        Swipe();
         string path = next.parent.name + "/" + next.name;
         PlayerActions.Collide(knife.name + "/HeightTrigger", path);
         knife.position = hit.position;
@@ -54,7 +55,7 @@ public class ModeTests : System.IDisposable
     [Fact]
     public void TheModeButtonsLandInTheModeTheCodeMapsAndRebuildTheField()
     {
-        GameManager gm = PlayTests.Play(folder, true);
+        GameManager gm = Play(folder, true);
         Assert.Equal(GameMode.Meditation, Mode());
 
         GameMode[] next = { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Race, GameMode.Fight, GameMode.Boom, GameMode.Meditation };
@@ -97,7 +98,7 @@ public class ModeTests : System.IDisposable
     [Fact]
     public void InEndlessSticksUpToTheGoldenBagPayItsPrizeAndTheRunSurvivesAReload()
     {
-        GameManager gm = PlayTests.Play(folder, true);
+        GameManager gm = Play(folder, true);
         PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
         Transform knife = gm.GetCurrentWeapons();
         int coins = gm.playerData.coins;
@@ -113,7 +114,7 @@ public class ModeTests : System.IDisposable
         Assert.Equal(5, Bars("Canvas/GamePlay/EndlessPrize"));
         Assert.Equal(1, gm.playerDataU2.goldenBagCount);
         Assert.Equal(coins, gm.playerData.coins);
-        PlayTests.Wait(2.5f);
+        Wait(2.5f);
         Assert.Equal(coins + 50, gm.playerData.coins);
         Assert.Equal(0, Bars("Canvas/GamePlay/EndlessPrize"));
         Transform last = StickOnNextPlatform(knife);
@@ -138,7 +139,7 @@ public class ModeTests : System.IDisposable
     public void InMeditationEightSticksStartTheGoldenRushAFallResetsTheBarsAndTheDetonatorStartsItAtOnce()
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
-        GameManager gm = PlayTests.Play(folder, true);
+        GameManager gm = Play(folder, true);
         string knife = gm.GetCurrentWeapons().name;
         GameObject rushParticles = PlayerActions.FindObject(knife + "/GoldenRush");
         List<string> rush = (List<string>)PlayerActions.Show("GoldenRushControl.anim.triggers");
@@ -154,27 +155,27 @@ public class ModeTests : System.IDisposable
         Assert.Equal(8, Bars("Canvas/ZenCombo"));
         Assert.Contains("enter", rush);
         Assert.True(rushParticles.activeSelf);
-        PlayTests.Wait(1f);
+        Wait(1f);
         Assert.Equal(7, Bars("Canvas/ZenCombo"));
 
-        PlayTests.Swipe();
+        Swipe();
         PlayerActions.Collide(knife + "/HeightTrigger", "Stump");
         PlayerActions.Collide(knife + "/Blade", "GameOverTrigger");
         Assert.Equal(GameState.GameOver, gm.gameState);
         Assert.False(gm.InZenCombo());
         Assert.False(rushParticles.activeSelf);
-        PlayTests.Wait(0.75f);
+        Wait(0.75f);
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(0, Bars("Canvas/ZenCombo"));
 
         // The detonator arms after its first reload; a tap on it brings the rush two seconds later, and it does not drain.
-        PlayTests.Wait(5f);
+        Wait(5f);
         PlayerActions.Pointer("MeditationBg/Detonator", "up", new Vector2(500, 500));
-        PlayTests.Wait(1.75f);
+        Wait(1.75f);
         Assert.False(gm.InZenCombo());
-        PlayTests.Wait(0.5f);
+        Wait(0.5f);
         Assert.True(gm.InZenCombo());
-        PlayTests.Wait(2f);
+        Wait(2f);
         Assert.Equal(8, Bars("Canvas/ZenCombo"));
     }
 }

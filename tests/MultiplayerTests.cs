@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
 using Xunit;
+using static GameScene;
 
 /// <summary>
 /// Multiplayer (#12): the game's LobbyController is one device and hosts the match; a plain
@@ -49,11 +50,7 @@ public class MultiplayerTests : System.IDisposable
     /// <summary>From a fresh save to play, then the mode menu's multiplayer button; the other device joins.</summary>
     static GameManager Duel(string folder, out OtherDevice other, List<MessageBase> gameGot)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         Engine.Frame();
         PlayerActions.Press("GuiManager", "ButtonSwitchMode", "4");
         Engine.Frames(3);

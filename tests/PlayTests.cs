@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 /// <summary>The core loop in the start mode (Meditation): throw, stick, score, game over and restart.</summary>
 public class PlayTests : System.IDisposable
@@ -11,41 +12,6 @@ public class PlayTests : System.IDisposable
     public void Dispose()
     {
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
-    }
-
-    /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
-    internal static GameManager Play(string folder, bool tutorComplete)
-    {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-        Engine.Frame();
-        return GameScene.Get<GameManager>();
-    }
-
-    /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>
-    internal static void Swipe()
-    {
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
-    }
-
-    static void Collide(string a, string b)
-    {
-        PlayerActions.Collide(a, b);
-        Engine.Frame();
-    }
-
-    /// <summary>Lets time pass in quarter-second frames.</summary>
-    internal static void Wait(float seconds)
-    {
-        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }
 
     static List<string> Hints()

@@ -6,6 +6,7 @@ using Firebase.RemoteConfig;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameScene;
 
 public class PremiumTests : IDisposable
 {
@@ -47,7 +48,7 @@ public class PremiumTests : IDisposable
     [Fact]
     public void APaidWeekTurnsPremiumOnOpensItsKnivesAndStopsAdsAnUnpaidOneChangesNothing()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         Engine.Frames(480);
         Assert.True(AdNetwork.BannerShown);
         FirebaseAnalytics.Logged.Clear();
@@ -75,7 +76,7 @@ public class PremiumTests : IDisposable
     [Fact]
     public void PremiumDailyCoinsPayOnceADay()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         int coins = gameManager.playerData.coins;
         BuyWeekFromTheShop();
         Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
@@ -111,7 +112,7 @@ public class PremiumTests : IDisposable
     public void AnOfferInsideItsDaysShowsItsPackUntilThePackIsOwned()
     {
         Offer(15, 3, DateTime.Now.AddHours(-30));
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         Assert.True(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
         Assert.Equal("0.99 USD", PlayerActions.Show("SpecialOfferManager.priceText.text"));
@@ -127,7 +128,7 @@ public class PremiumTests : IDisposable
     public void AnOfferPastItsDaysIsNotShown()
     {
         Offer(1, 3, DateTime.Now.AddDays(-4));
-        FirstRun.ToMenu(folder);
+        ToMenu(folder);
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");
         Assert.False(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
     }

@@ -5,6 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameScene;
 
 public class PurchaseTests : IDisposable
 {
@@ -46,7 +47,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void UnpaidPurchasesGrantNothingAndPaidOnesGrantOnceAndAreKept()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         int coins = gameManager.playerData.coins;
 
         Press("PurchaseNoAds");
@@ -76,7 +77,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void OnlyAReceiptTheStoreIssuedForTheProductGrantsIt()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         int coins = gameManager.playerData.coins;
         IAPManager iap = GameScene.Get<IAPManager>();
 
@@ -102,7 +103,7 @@ public class PurchaseTests : IDisposable
     [Fact]
     public void RestoreBringsBackAPaidNonConsumable()
     {
-        GameManager gameManager = FirstRun.ToMenu(folder);
+        GameManager gameManager = ToMenu(folder);
         StandInStore.MarkPaid(NoAds);
         Press("PurchaseNoAds");
         StandInStore.MarkPaid(Coins1);

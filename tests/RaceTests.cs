@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameScene;
 
 /// <summary>Race mode: the track, the knife that climbs with each stick, lives, saving the knife and the scissors.</summary>
 public class RaceTests : System.IDisposable
@@ -20,11 +21,7 @@ public class RaceTests : System.IDisposable
     /// <summary>Plays Race from a fresh start; a negative knife counts back from the last one.</summary>
     static GameManager PlayRace(string folder, int knife = 0)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         if (knife != 0) gm.playerDataU2.raceWeaponsIndex = (knife + gm.GetAllWeaponsCount()) % gm.GetAllWeaponsCount();
@@ -51,16 +48,6 @@ public class RaceTests : System.IDisposable
     static Transform Ahead(GameManager gm, int n)
     {
         return Track().Where(t => t.position.x > gm.GetCurrentWeapons().position.x).ElementAt(n - 1);
-    }
-
-    static void Swipe()
-    {
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
     }
 
     /// <summary>A throw that lands blade first on a platform; the knife is carried there as the physics would.</summary>

@@ -29,9 +29,7 @@ public class RemoteConfigTests : IDisposable
         Directory.CreateDirectory(folder);
         FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
         File.WriteAllText(FirebaseRemoteConfig.OverrideFile, remoteValues);
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        GameScene.Consented(folder);
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frames(5);
         PlayerActions.Press("GuiManager", "ButtonGoldenShop");

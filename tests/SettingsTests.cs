@@ -16,10 +16,7 @@ public class SettingsTests : System.IDisposable
 
     static GameManager StartPlayed(string folder)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        GameManager gameManager = GameScene.Get<GameManager>();
+        GameManager gameManager = GameScene.Consented(folder);
         gameManager.RestoreSetTutorComplete();
         return gameManager;
     }

@@ -14,10 +14,7 @@ public class SoundTests : System.IDisposable
 
     GameManager StartPlayed()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        GameManager gameManager = GameScene.Get<GameManager>();
+        GameManager gameManager = GameScene.Consented(folder);
         gameManager.RestoreSetTutorComplete();
         return gameManager;
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 /// <summary>Target mode: zone points on the board, the chest freed by eight hits and paid on its burst, a miss and the restart.</summary>
 public class TargetTests : System.IDisposable
@@ -16,34 +17,15 @@ public class TargetTests : System.IDisposable
     /// <summary>From a fresh save to play, then the mode button for Target.</summary>
     static GameManager PlayTarget(string folder)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         PlayerActions.Press("GuiManager", "ButtonSwitchMode", "3");
         Engine.Frame();
         return GameScene.Get<GameManager>();
     }
 
-    static void Swipe()
-    {
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
-    }
-
     static bool Active(string path)
     {
         return PlayerActions.FindObject(path).activeSelf;
-    }
-
-    static void Wait(float seconds)
-    {
-        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }
 
     /// <summary>A throw whose blade meets the board <paramref name="below"/> units under its top, as the physics engine reports it.</summary>

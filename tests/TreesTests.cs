@@ -3,6 +3,7 @@ using System.Linq;
 using Scripts.Utilities;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 /// <summary>Trees (climb): height as the score, the best height and its flag, the revive and the drone.</summary>
 public class TreesTests : System.IDisposable
@@ -19,38 +20,13 @@ public class TreesTests : System.IDisposable
     static GameManager PlayTrees(string folder)
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        Play(folder);
         PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
         PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
         return gm;
-    }
-
-    static void Swipe()
-    {
-        PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "drag", new Vector2(540, 1400));
-        Engine.Frame();
-        PlayerActions.Pointer("ClickDetector", "up", new Vector2(540, 1400));
-        Engine.Frame();
-    }
-
-    static void Collide(string a, string b)
-    {
-        PlayerActions.Collide(a, b);
-        Engine.Frame();
-    }
-
-    static void Wait(float seconds)
-    {
-        Engine.Frames(Mathf.RoundToInt(seconds / 0.25f), 0.25f);
     }
 
     /// <summary>The tree of the group the generator placed around a height (the start group at 0).</summary>
