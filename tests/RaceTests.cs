@@ -19,11 +19,12 @@ public class RaceTests : System.IDisposable
 
     /// <summary>From a fresh save to Race: consent, disclaimer, tutorial done, then "next mode" four times from Meditation.</summary>
     /// <summary>Plays Race from a fresh start; a negative knife counts back from the last one.</summary>
-    static GameManager PlayRace(string folder, int knife = 0)
+    static GameManager PlayRace(string folder, int knife = 0, bool tutor = false)
     {
         Play(folder);
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
+        gm.playerDataU2.raceTutor = tutor;
         if (knife != 0) gm.playerDataU2.raceWeaponsIndex = (knife + gm.GetAllWeaponsCount()) % gm.GetAllWeaponsCount();
         for (int i = 0; i < 4; i++)
         {
@@ -212,5 +213,89 @@ public class RaceTests : System.IDisposable
         Engine.Frames(3, 0.25f);
         Assert.Null(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(99, gm.playerDataU5.raceScissors);
+    }
+
+    /// <summary>Sticks on the next platform until the object is on the track (the pools are drawn at random).</summary>
+    static void StickUntil(GameManager gm, System.Func<bool> there)
+    {
+        for (int i = 0; i < 40 && !there(); i++) Stick(gm, Ahead(gm, 1));
+        Assert.True(there());
+    }
+
+    [Fact]
+    public void TheRaceTutorialLetsATapCloseItOnlyOnceItsFirstSlideHasPlayed()
+    {
+        GameManager gm = PlayRace(folder, tutor: true);
+        Animator slides = PlayerActions.FindObject("RaceTutor").GetComponent<Animator>();
+        Assert.True(PlayerActions.FindObject("RaceTutor").activeSelf);
+        Assert.False(PlayerActions.FindObject("RaceTutor/Close").activeSelf);
+        Assert.Equal(false, PlayerActions.Show("RaceTutorControl.mainTutorAnimator.enabled"));
+
+        PlayerActions.Press("RaceTutorControl", "NextSlide");
+        Assert.DoesNotContain("exit", slides.triggers);
+
+        Wait(1.25f);
+        Assert.Contains("skip", slides.triggers);
+        Assert.True(PlayerActions.FindObject("RaceTutor/Close").activeSelf);
+        PlayerActions.Press("RaceTutorControl", "NextSlide");
+        Assert.Equal("exit", slides.triggers.Last());
+        Assert.Equal(true, PlayerActions.Show("RaceTutorControl.mainTutorAnimator.enabled"));
+        Assert.Equal(0, PlayerActions.Show("GuiManager.fadeStatus"));
+    }
+
+    [Fact]
+    public void ACaskIsSetIdleWhenLaidOnTheTrackAndResetWhenTheKnifeSticksInIt()
+    {
+        GameManager gm = PlayRace(folder);
+        Transform cask = PlayerActions.FindObject("RaceCask").transform;
+        StickUntil(gm, () => Ahead(gm, 1) == cask);
+        Animator anim = cask.GetComponent<Animator>();
+        Assert.Equal("idle", anim.triggers.Last());
+        Assert.True(cask.GetComponent<AudioSource>().enabled);
+
+        Stick(gm, cask);
+        Assert.Equal(cask.position, gm.GetCurrentWeapons().position);
+        Assert.Equal("reset", anim.triggers.Last());
+        Assert.False(cask.GetComponent<AudioSource>().enabled);
+    }
+
+    [Fact]
+    public void AMarioBlockHitOnTheRightPopsACoinThatPaysOnceAndHitOnTheLeftFalls()
+    {
+        GameManager gm = PlayRace(folder);
+        GameObject mario = PlayerActions.FindObject("RaceMario");
+        StickUntil(gm, () => mario.activeSelf);
+        string blade = gm.GetCurrentWeapons().name + "/Blade";
+        int coins = gm.playerData.coins;
+        int pay = gm.GetKnifeCoinsMultiplier() * gm.GetProfessionalClubCoinsMultiplier();
+
+        Collide(blade, "RaceMario/Right");
+        Assert.Equal("right", mario.GetComponent<Animator>().triggers.Last());
+        Assert.True(PlayerActions.FindObject("RaceMario/Coins/Coin0").activeSelf);
+        Collide(blade, "RaceMario/Coins/Coin0");
+        Collide(blade, "RaceMario/Coins/Coin0");
+        Wait(2.5f);
+        Assert.Equal(coins + pay, gm.playerData.coins);
+        Assert.False(PlayerActions.FindObject("RaceMario/Coins/Coin0").activeSelf);
+
+        Collide(blade, "RaceMario/Left");
+        Assert.Equal("left", mario.GetComponent<Animator>().triggers.Last());
+        Assert.False(mario.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
+    public void ARaceCoinTouchedByTheKnifePaysOnceAndGoesBackToThePool()
+    {
+        GameManager gm = PlayRace(folder);
+        Transform coin = PlayerActions.FindObject("RaceGeneration/RaceCoins").transform.Cast<Transform>().First(t => t.gameObject.activeSelf);
+        string blade = gm.GetCurrentWeapons().name + "/Blade";
+        int coins = gm.playerData.coins;
+        int pay = gm.GetKnifeCoinsMultiplier() * gm.GetProfessionalClubCoinsMultiplier();
+
+        Collide(blade, "RaceCoins/" + coin.name);
+        Collide(blade, "RaceCoins/" + coin.name);
+        Wait(1.5f);
+        Assert.Equal(coins + pay, gm.playerData.coins);
+        Assert.False(coin.gameObject.activeSelf);
     }
 }

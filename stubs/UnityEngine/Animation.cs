@@ -1,7 +1,8 @@
 // Stand-in for Unity's animation types. Animator and AnimatorStateInfo are plain: the animator
 // records the triggers it is given and the state last played, and animates nothing; the animation
 // events of the clip a trigger plays (the clips are not written: the scene gives them in `events`)
-// call their function by name on the object's scripts after their time, as Unity's do.
+// call their function by name on the object's scripts after their time, as Unity's do; events with
+// an empty trigger are the entry clip's, played each time the animator is enabled (Engine wakes it).
 // AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
 // Hermite) and holds the end values outside the keys' range; its keys sit in the public field
 // m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
@@ -26,6 +27,14 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            PlayEvents(name);
+        }
+
+        /// <summary>The entry clip plays when the animator is enabled: its events have an empty trigger.</summary>
+        void OnEnable() { PlayEvents(""); }
+
+        void PlayEvents(string name)
+        {
             foreach (TriggerEvent e in events)
                 if (e.trigger == name && isActiveAndEnabled)
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())

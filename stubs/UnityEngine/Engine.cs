@@ -99,7 +99,7 @@ namespace UnityEngine
             if (b != null && b.enabled && !b.onEnabled && !b.destroyed && b.gameObject.activeInHierarchy)
             {
                 b.onEnabled = true;
-                if (b is MonoBehaviour) Call(b, "OnEnable");
+                if (b is MonoBehaviour || b is Animator) Call(b, "OnEnable");
             }
         }
 
