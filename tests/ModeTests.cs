@@ -178,4 +178,50 @@ public class ModeTests : System.IDisposable
         Wait(2f);
         Assert.Equal(8, Bars("Canvas/ZenCombo"));
     }
+    [Fact]
+    public void InEndlessAMarioBlockHitOnTheRightPopsACoinThatPaysAndHitOnTheLeftFalls()
+    {
+        GameManager gm = Play(folder, true);
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        string blade = gm.GetCurrentWeapons().name + "/Blade";
+        GameObject mario = PlayerActions.FindObject("EndlessStuff/Mario");
+        GameObject coin = PlayerActions.FindObject("EndlessStuff/Mario/Coins/Coin0");
+        Assert.True(mario.activeSelf);
+        int coins = gm.playerData.coins;
+
+        Collide(blade, "EndlessStuff/Mario/Right");
+        Assert.True(coin.activeSelf);
+        Collide(blade, "EndlessStuff/Mario/Coins/Coin0");
+        Wait(2.5f);
+        Assert.False(coin.activeSelf);
+        Assert.Equal(coins + 1, gm.playerData.coins);
+
+        Collide(blade, "EndlessStuff/Mario/Left");
+        Assert.False(mario.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
+    public void InEndlessTheWheelsScissorsCutItsRopeForAVideoAndTheWheelComesBackWholeWhenPlacedAgain()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        Transform knife = Play(folder, true).GetCurrentWeapons();
+        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        Assert.True(PlayerActions.FindObject("EndlessStuff/Wheel").activeSelf);
+        GameObject joint = PlayerActions.FindObject("EndlessStuff/Wheel/Scissors/RopeJoint");
+
+        PlayerActions.Pointer("EndlessStuff/Wheel/Scissors", "up", new Vector2(500, 500));
+        Assert.True(PlayerActions.FindObject("EndlessStuff/Wheel/Scissors/ScissorsBuyWindow").activeSelf);
+        // The buy window's video button.
+        PlayerActions.FindObject("EndlessStuff/Wheel/Scissors").GetComponent<ScissorsControl>().AdsRewardBreak();
+        Wait(0.5f);
+        Assert.Null(joint.GetComponent<FixedJoint>());
+
+        // The knife climbs on until the wheel, left behind, is placed ahead again.
+        Transform wheel = PlayerActions.FindObject("EndlessStuff/Wheel").transform;
+        float x = wheel.position.x;
+        for (int i = 0; i < 20 && wheel.position.x == x; i++) StickOnNextPlatform(knife);
+        Assert.NotEqual(x, wheel.position.x);
+        Assert.True(wheel.gameObject.activeSelf);
+        Assert.NotNull(joint.GetComponent<FixedJoint>());
+    }
 }

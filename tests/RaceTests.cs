@@ -191,18 +191,18 @@ public class RaceTests : System.IDisposable
         GameManager gm = PlayRace(folder);
         PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
         Engine.Frames(3, 0.25f);
-        Assert.True(GameScene.Shown("ScissorsControl.buyWindow"));
-        Assert.NotNull(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.True(PlayerActions.FindObject("RaceScissors/ScissorsBuyWindow").activeSelf);
+        Assert.NotNull(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
 
-        PlayerActions.Press("ScissorsControl", "ButtonConfirmBuy");
+        PlayerActions.FindObject("RaceScissors").GetComponent<ScissorsControl>().ButtonConfirmBuy();
         Engine.Frames(3, 0.25f);
-        Assert.NotNull(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.NotNull(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(0, gm.playerDataU5.raceScissors);
 
         StandInStore.MarkPaid("com.velsazo.flippyknife.scissors");
-        PlayerActions.Press("ScissorsControl", "ButtonConfirmBuy");
+        PlayerActions.FindObject("RaceScissors").GetComponent<ScissorsControl>().ButtonConfirmBuy();
         Engine.Frames(3, 0.25f);
-        Assert.Null(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.Null(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(100, gm.playerDataU5.raceScissors);
 
         PlayerActions.Press("GuiManager", "ButtonHome");
@@ -210,7 +210,7 @@ public class RaceTests : System.IDisposable
         Assert.Equal(100, gm.playerDataU5.raceScissors);
         PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
         Engine.Frames(3, 0.25f);
-        Assert.Null(PlayerActions.FindObject("RopeJoint").GetComponent<FixedJoint>());
+        Assert.Null(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(99, gm.playerDataU5.raceScissors);
     }
 }
