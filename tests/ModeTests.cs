@@ -178,6 +178,7 @@ public class ModeTests : System.IDisposable
         Wait(2f);
         Assert.Equal(8, Bars("Canvas/ZenCombo"));
     }
+
     [Fact]
     public void InEndlessAMarioBlockHitOnTheRightPopsACoinThatPaysAndHitOnTheLeftFalls()
     {
