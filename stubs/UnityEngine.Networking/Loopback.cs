@@ -161,25 +161,10 @@ namespace UnityEngine.Networking
         public static void SetAccessTokenForNetwork(NetworkID netId, NetworkAccessToken accessToken) { }
     }
 
-    /// <summary>Not a UNET type: a hidden object whose Update delivers, once a frame, what was queued before it.</summary>
-    internal sealed class Loopback : MonoBehaviour
+    /// <summary>Not a UNET type: delivers, in the next frame, what was sent in this one.</summary>
+    internal static class Loopback
     {
-        static Loopback pump;
-        static readonly List<Action> queue = new List<Action>();
-
-        internal static void Later(Action action)
-        {
-            if (pump == null)
-            {
-                // A pump destroyed by an engine reset takes the old scene's queue with it.
-                if (!ReferenceEquals(pump, null)) queue.Clear();
-                GameObject go = new GameObject("NetworkLoopback");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                pump = go.AddComponent<Loopback>();
-            }
-            queue.Add(action);
-        }
+        internal static void Later(Action action) { Engine.NextFrame(action); }
 
         internal static void Post(NetworkConnection target, short msgType, byte[] bytes)
         {
@@ -192,17 +177,6 @@ namespace UnityEngine.Networking
                 else if (msgType != MsgType.Connect && msgType != MsgType.Disconnect)
                     Debug.LogError("Unknown message ID " + msgType + " connId:" + target.connectionId);
             });
-        }
-
-        void Update()
-        {
-            Action[] due = queue.ToArray();
-            queue.Clear();
-            foreach (Action action in due)
-            {
-                try { action(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
         }
     }
 }

@@ -265,37 +265,9 @@ namespace UnityEngine.Purchasing
             return transaction != null && issued.TryGetValue(transaction, out at) ? at : (DateTime?)null;
         }
 
-        // ---- callbacks on the next frame, from a hidden object; a callback's exception is logged
+        // ---- callbacks on the next frame; a callback's exception is logged
 
-        static StoreFrames pump;
-        static readonly List<Action> queue = new List<Action>();
-
-        internal static void Later(Action action)
-        {
-            if (pump == null)
-            {
-                if (!ReferenceEquals(pump, null)) queue.Clear();
-                GameObject go = new GameObject("StandInStore");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                Object.DontDestroyOnLoad(go);
-                pump = go.AddComponent<StoreFrames>();
-            }
-            queue.Add(action);
-        }
-
-        internal sealed class StoreFrames : MonoBehaviour
-        {
-            void Update()
-            {
-                Action[] due = queue.ToArray();
-                queue.Clear();
-                foreach (Action action in due)
-                {
-                    try { action(); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            }
-        }
+        internal static void Later(Action action) { Engine.NextFrame(action); }
     }
 }
 

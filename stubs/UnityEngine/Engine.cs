@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static int wakeSuspended;
 
@@ -49,6 +50,7 @@ namespace UnityEngine
             coroutines.Clear();
             invocations.Clear();
             destroyQueue.Clear();
+            nextFrame.Clear();
             Loading = false;
             Time.Reset();
             Resources.Reset();
@@ -64,6 +66,13 @@ namespace UnityEngine
                 if (!b.started && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
             Run(behaviours, "FixedUpdate");
             Run(behaviours, "Update");
+            Action[] due = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (Action action in due)
+            {
+                try { action(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             RunInvokes();
             RunCoroutines(false);
             Run(behaviours, "LateUpdate");
@@ -83,6 +92,9 @@ namespace UnityEngine
             foreach (Behaviour b in behaviours)
                 if (b.started && b.isActiveAndEnabled) Call(b, method);
         }
+
+        /// <summary>For the stand-ins (network, store): runs an action in the next frame, after Update; its exception is logged.</summary>
+        internal static void NextFrame(Action action) { nextFrame.Add(action); }
 
         internal static IEnumerable<GameObject> Live { get { return all.Where(g => !g.destroyed).ToArray(); } }
 
