@@ -11,18 +11,10 @@ public class AchievementTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>Consent given and the tutorial done, as a returning player.</summary>
-    GameManager StartPlayed()
-    {
-        GameManager gameManager = GameScene.Consented(folder);
-        gameManager.RestoreSetTutorComplete();
-        return gameManager;
-    }
-
     [Fact]
     public void TheTwentiethVisitOpensTheAchievementWhoseRewardIsPaidOnceAndKept()
     {
-        GameManager gameManager = StartPlayed();
+        GameManager gameManager = GameScene.StartPlayed(folder);
         gameManager.playerData.gameVisit = 19;
         Engine.Frames(9, 1f);
         Assert.Equal(AchivmentState.Closed, gameManager.playerData.achivmentStates[17]);
@@ -57,7 +49,7 @@ public class AchievementTests : System.IDisposable
     [Fact]
     public void AKnifeRewardOpensTheKnifeAndTheShop()
     {
-        GameManager gameManager = StartPlayed();
+        GameManager gameManager = GameScene.StartPlayed(folder);
         for (int i = 42; i <= 44; i++) gameManager.playerData.achivmentStates[i] = AchivmentState.Rewarded;
         gameManager.playerDataU2.allEarnedCoins = 99990;
         gameManager.SavePlayerData();
@@ -82,7 +74,7 @@ public class AchievementTests : System.IDisposable
     [Fact]
     public void AClosedAchievementShowsItsProgressAndPaysNothingAndTheVideoPaysTwiceTheReward()
     {
-        GameManager gameManager = StartPlayed();
+        GameManager gameManager = GameScene.StartPlayed(folder);
         gameManager.playerData.gameVisit = 5;
         int coins = gameManager.playerData.coins;
         PlayerActions.Press("GuiManager", "ButtonAchivments");

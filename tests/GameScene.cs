@@ -56,6 +56,14 @@ static class GameScene
         return Get<GameManager>();
     }
 
+    /// <summary>Consent given and the tutorial done, as a returning player, still on the first screen.</summary>
+    public static GameManager StartPlayed(string folder)
+    {
+        GameManager gameManager = Consented(folder);
+        gameManager.RestoreSetTutorComplete();
+        return gameManager;
+    }
+
     /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
     public static GameManager Play(string folder, bool tutorComplete = true)
     {

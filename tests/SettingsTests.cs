@@ -14,13 +14,6 @@ public class SettingsTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    static GameManager StartPlayed(string folder)
-    {
-        GameManager gameManager = GameScene.Consented(folder);
-        gameManager.RestoreSetTutorComplete();
-        return gameManager;
-    }
-
     static string SettingsTitle()
     {
         PlayerActions.Press("GuiManager", "ButtonSettings");
@@ -32,7 +25,7 @@ public class SettingsTests : System.IDisposable
     public void TheDeviceLanguageComesFirstThenTheChosenOneIsKeptOverIt()
     {
         Application.systemLanguage = SystemLanguage.Russian;
-        GameManager gameManager = StartPlayed(folder);
+        GameManager gameManager = GameScene.StartPlayed(folder);
         Assert.Equal("Russian", gameManager.playerData.language);
         Assert.Equal("Настройки", SettingsTitle());
 
@@ -47,7 +40,7 @@ public class SettingsTests : System.IDisposable
         Assert.Equal("Settings", PlayerActions.FindObject("Canvas/Settings/Title").GetComponent<Text>().text);
         Engine.Call(gameManager, "OnApplicationFocus", false);
 
-        gameManager = StartPlayed(folder);
+        gameManager = GameScene.StartPlayed(folder);
         Assert.Equal("English", gameManager.playerData.language);
         Assert.Equal("Settings", SettingsTitle());
     }
@@ -56,7 +49,7 @@ public class SettingsTests : System.IDisposable
     public void AnUnknownDeviceLanguageIsEnglishAndAMissingKeyShowsItself()
     {
         Application.systemLanguage = SystemLanguage.Unknown;
-        GameManager gameManager = StartPlayed(folder);
+        GameManager gameManager = GameScene.StartPlayed(folder);
         Assert.Equal("English", gameManager.playerData.language);
         Assert.Equal("Settings", SettingsTitle());
 
@@ -70,7 +63,7 @@ public class SettingsTests : System.IDisposable
     [Fact]
     public void MusicOffStopsTheThemeAndOnPlaysItSoundOffSilencesTheSwitches()
     {
-        GameManager gameManager = StartPlayed(folder);
+        GameManager gameManager = GameScene.StartPlayed(folder);
         AudioClip theme = Clip("mainTheme");
         Assert.True(Playing(theme));
 

@@ -12,13 +12,6 @@ public class SoundTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    GameManager StartPlayed()
-    {
-        GameManager gameManager = GameScene.Consented(folder);
-        gameManager.RestoreSetTutorComplete();
-        return gameManager;
-    }
-
     /// <summary>Raises a game event as a script does; as the engine, a handler's exception is only logged.</summary>
     static void Raise(System.Action raise)
     {
@@ -50,7 +43,7 @@ public class SoundTests : System.IDisposable
     [Fact]
     public void AStickPlaysTheWeaponsStickSoundAndAWeaponChangeSwitchesIt()
     {
-        StartPlayed();
+        GameScene.StartPlayed(folder);
         Stick();
         Assert.Same(Clip("lightHit"), Effects().oneShots.Last());
 
@@ -65,7 +58,7 @@ public class SoundTests : System.IDisposable
     [Fact]
     public void TheAmbienceLoopsUntilTheMenuAndWithSoundOffNothingPlays()
     {
-        StartPlayed();
+        GameScene.StartPlayed(folder);
         PlayerActions.Press("SoundController", "SwitchSoundMode", "Target");
         Engine.Frames(120);
         Assert.True(Playing(Clip("ambienceTarget")));
@@ -85,7 +78,7 @@ public class SoundTests : System.IDisposable
     [Fact]
     public void AThrottledKeyDoesNotPlayTwiceWithinItsTime()
     {
-        GameManager gameManager = StartPlayed();
+        GameManager gameManager = GameScene.StartPlayed(folder);
         Engine.Frames(10);
         AudioClip coin = Clip("guiCoin");
         int played = Effects().oneShots.Count(c => c == coin);
