@@ -21,9 +21,7 @@ public class AdsTests : System.IDisposable
     {
         if (remoteValues != null)
         {
-            Directory.CreateDirectory(folder);
-            FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
-            File.WriteAllText(FirebaseRemoteConfig.OverrideFile, remoteValues);
+            GameScene.RemoteValues(folder, remoteValues);
         }
         GameScene.Consented(folder);
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");

@@ -1,3 +1,4 @@
+using Firebase.RemoteConfig;
 using System;
 using System.IO;
 using System.Reflection;
@@ -26,6 +27,14 @@ static class GameScene
         Application.persistentDataPath = saveFolder;
         SceneBuilder.Build(typeof(GameManager).Assembly);
         Engine.Frame();
+    }
+
+    /// <summary>The remote config values the Firebase stand-in fetches for this save folder's runs.</summary>
+    public static void RemoteValues(string folder, string json)
+    {
+        Directory.CreateDirectory(folder);
+        FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
+        File.WriteAllText(FirebaseRemoteConfig.OverrideFile, json);
     }
 
     public static T Get<T>() where T : Component

@@ -19,9 +19,7 @@ public class GoldenShopTests : IDisposable
 
     void Remote(string json)
     {
-        Directory.CreateDirectory(folder);
-        FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
-        File.WriteAllText(FirebaseRemoteConfig.OverrideFile, json);
+        GameScene.RemoteValues(folder, json);
     }
 
     static void Press(string method, params string[] args)

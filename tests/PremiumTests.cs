@@ -102,10 +102,8 @@ public class PremiumTests : IDisposable
 
     void Offer(int packIndex, int daysCount, DateTime startTime)
     {
-        Directory.CreateDirectory(folder);
-        FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
         string data = "{\"packIndex\":" + packIndex + ",\"daysCount\":" + daysCount + ",\"startTime\":\"" + startTime.ToString("s") + "\"}";
-        File.WriteAllText(FirebaseRemoteConfig.OverrideFile, "{\"LimitedTimeOfferData\": " + Newtonsoft.Json.JsonConvert.ToString(data) + "}");
+        GameScene.RemoteValues(folder, "{\"LimitedTimeOfferData\": " + Newtonsoft.Json.JsonConvert.ToString(data) + "}");
     }
 
     [Fact]

@@ -26,9 +26,7 @@ public class RemoteConfigTests : IDisposable
 
     void OpenGoldenShop(string remoteValues)
     {
-        Directory.CreateDirectory(folder);
-        FirebaseRemoteConfig.OverrideFile = Path.Combine(folder, "remote.json");
-        File.WriteAllText(FirebaseRemoteConfig.OverrideFile, remoteValues);
+        GameScene.RemoteValues(folder, remoteValues);
         GameScene.Consented(folder);
         PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
         Engine.Frames(5);
