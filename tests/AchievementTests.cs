@@ -50,7 +50,7 @@ public class AchievementTests : System.IDisposable
     public void AKnifeRewardOpensTheKnifeAndTheShop()
     {
         GameManager gameManager = GameScene.StartPlayed(folder);
-        for (int i = 42; i <= 44; i++) gameManager.playerData.achivmentStates[i] = AchivmentState.Rewarded;
+        for (int i = 42; i <= 43; i++) gameManager.playerData.achivmentStates[i] = AchivmentState.Rewarded;
         gameManager.playerDataU2.allEarnedCoins = 99990;
         gameManager.SavePlayerData();
         GameScene.Start(folder);
@@ -58,7 +58,14 @@ public class AchievementTests : System.IDisposable
 
         gameManager.SetMoney(10);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[45]);
+        // Both reached together: two toasts, one after the other.
+        Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_44"), PlayerActions.Show("TextNotificationManager.m_text.text"));
+        Engine.Frames(9, 0.25f);
+        Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_45"), PlayerActions.Show("TextNotificationManager.m_text.text"));
+        Assert.Equal(new[] { "play", "play" }, GameScene.Get<TextNotificationManager>().GetComponent<Animator>().triggers);
         PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("AchivmentsManager", "RewardButton");
+        PlayerActions.Press("AchivmentsManager", "NextReward");
         Assert.True((bool)PlayerActions.Show("AchivmentsManager.takeKnifeRewardButtonGo.activeSelf"));
         PlayerActions.Press("AchivmentsManager", "RewardButton");
         Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[96]);

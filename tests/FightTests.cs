@@ -125,8 +125,12 @@ public class FightTests : System.IDisposable
         Assert.True(PlayerActions.FindObject("Fight/Level1").activeInHierarchy);
         Assert.Equal("Bot1", PlayerActions.Show("BotsManager.curBotControl.name"));
 
+        // The round window's exit clip hides it.
+        Wait(1f);
+        Assert.False(GameScene.Shown("FightGeneration.winRoundWindow"));
+
         // The second round won, the reward doubled by the rewarded video: 2 × 10 × 2.
-        Wait(2.5f);
+        Wait(1.5f);
         PlayerSticks(gm, 1, "Start", "Final");
         Wait(1f);
         Assert.Equal("#2", PlayerActions.Show("FightGeneration.roundText.text"));

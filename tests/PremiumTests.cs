@@ -82,6 +82,8 @@ public class PremiumTests : IDisposable
         Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
         Press("SubscriptionControl", "ButtonPremiumDailyRewardOk");
         Assert.Equal(coins + 1000, gameManager.playerData.coins);
+        Engine.Frames(4, 0.25f);
+        Assert.False(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
         LoseFocus();
 
         GameScene.Start(folder);

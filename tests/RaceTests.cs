@@ -171,18 +171,21 @@ public class RaceTests : System.IDisposable
         Fall(gm);
         Assert.Equal(1, gm.RaceWeaponIndex);
 
-        // Back in the race later, the saved knife is kept; the next costs more than is left.
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        gm = PlayRace(folder);
-        Assert.Equal(1, gm.RaceWeaponIndex);
+        // Opened again once the first window's exit clip has hidden it: the next knife costs more than is left.
         Stick(gm, Ahead(gm, 1));
         Assert.Equal(400, gm.GetRaceWeaponSaveCost());
         PlayerActions.Press("RaceSaveKnifeControl", "SetSaveWindow");
+        Assert.Equal("400", PlayerActions.Show("RaceSaveKnifeControl.costText.text"));
         Assert.False(GameScene.Shown("RaceSaveKnifeControl.saveButton"));
         Assert.True(GameScene.Shown("RaceSaveKnifeControl.getButton"));
         PlayerActions.Press("RaceSaveKnifeControl", "SetGetWindow");
         Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
         Assert.Equal(0, gm.playerData.coins);
+        Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
+
+        // Back in the race later, the saved knife is kept.
+        PlayerActions.Press("GuiManager", "ButtonHome");
+        gm = PlayRace(folder);
         Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
     }
 

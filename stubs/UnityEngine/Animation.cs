@@ -3,11 +3,14 @@
 // events of the clip a trigger plays (the clips are not written: the scene gives them in `events`)
 // call their function by name on the object's scripts after their time, as Unity's do; events with
 // an empty trigger are the entry clip's, played each time the animator is enabled (Engine wakes it).
+// An event that keys the active state instead of a function sets the object's active state at its
+// time, as a clip that animates it does (a closing clip that ends with its object hidden).
 // AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
 // Hermite) and holds the end values outside the keys' range; its keys sit in the public field
 // m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,6 +27,9 @@ namespace UnityEngine
         /// <summary>The animation events of the clips the triggers play; not a Unity member (the scene sets it).</summary>
         public TriggerEvent[] events = new TriggerEvent[0];
 
+        /// <summary>The active states the playing clips still key, with the time each is due.</summary>
+        readonly List<KeyValuePair<float, bool>> keyed = new List<KeyValuePair<float, bool>>();
+
         public void SetTrigger(string name)
         {
             triggers.Add(name);
@@ -31,12 +37,29 @@ namespace UnityEngine
         }
 
         /// <summary>The entry clip plays when the animator is enabled: its events have an empty trigger.</summary>
-        void OnEnable() { PlayEvents(""); }
+        void OnEnable()
+        {
+            keyed.Clear();
+            PlayEvents("");
+        }
 
+        void Update()
+        {
+            foreach (KeyValuePair<float, bool> state in keyed.Where(k => k.Key <= Time.time).ToArray())
+            {
+                keyed.Remove(state);
+                gameObject.SetActive(state.Value);
+            }
+        }
+
+        /// <summary>A clip that plays replaces the one playing, with the states it still keyed.</summary>
         void PlayEvents(string name)
         {
+            if (events.Any(e => e.trigger == name)) keyed.Clear();
             foreach (TriggerEvent e in events)
-                if (e.trigger == name && isActiveAndEnabled)
+                if (e.trigger == name && isActiveAndEnabled && e.active.HasValue)
+                    keyed.Add(new KeyValuePair<float, bool>(Time.time + e.time, e.active.Value));
+                else if (e.trigger == name && isActiveAndEnabled)
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
                         if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f);
         }
@@ -47,13 +70,15 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
     }
 
-    /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger.</summary>
+    /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger,
+    /// or, where `active` is given, the object's active state is keyed to it then.</summary>
     [Serializable]
     public class TriggerEvent
     {
         public string trigger;
         public float time;
         public string function;
+        public bool? active;
     }
 
     public struct AnimatorStateInfo
