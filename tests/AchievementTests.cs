@@ -21,7 +21,7 @@ public class AchievementTests : System.IDisposable
         Engine.Frames(2, 1f);
         Assert.Equal(20, gameManager.playerData.gameVisit);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[17]);
-        Assert.Equal("achivment_17", PlayerActions.Show("TextNotificationManager.m_text.text"));
+        Assert.Equal("Come back to the game 20 times", PlayerActions.Show("TextNotificationManager.m_text.text"));
 
         int coins = gameManager.playerData.coins;
         PlayerActions.Press("GuiManager", "ButtonAchivments");

@@ -76,7 +76,7 @@ public class DailyQuestTests : IDisposable
 
         for (int i = 0; i < 5; i++) Quests.ComboThrust();
         Assert.True((bool)PlayerActions.Show("DailyQuestNotifyControl.active"));
-        Assert.Equal("quest_0_description", (string)PlayerActions.Show("DailyQuestNotifyControl.notifyText.text"));
+        Assert.Equal("Stick 5 knives in Meditation", (string)PlayerActions.Show("DailyQuestNotifyControl.notifyText.text"));
         Quests.TargetThrust();
         Assert.False(Quests.CurrentDayQuests[1].completed);
 

@@ -57,7 +57,8 @@ public class SettingsTests : System.IDisposable
         PlayerActions.Press("GuiManager", "ButtonAchivments");
         Engine.Frame();
         PlayerActions.FindObject("Group/Toggle (0)").GetComponent<Toggle>().isOn = true;
-        Assert.Equal("achivment_0", PlayerActions.Show("AchivmentsManager.discription.text"));
+        Assert.Equal("Воткни нож 10 раз", PlayerActions.Show("AchivmentsManager.discription.text"));
+        Assert.Equal("no_such_key", LocalizationManager.Instance.GetTextByKey("no_such_key"));
     }
 
     [Fact]
