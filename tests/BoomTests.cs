@@ -230,6 +230,18 @@ public class BoomTests : System.IDisposable
         Assert.Equal(PrizeType.Knife, prize.prizeType);
         Assert.True(GameScene.Shown("RewardWindow.weaponGo"));
         Assert.Equal(coins + 40, gm.playerData.coins);
+
+        // No knife left to win: the last level pays its coins.
+        gm = Boom(folder, 2);
+        coins = gm.playerData.coins;
+        foreach (ShopItem item in ((ShopItems)PlayerActions.Show("ShopManager.shopData")).GetAllClosedNonDonateWeapons()) item.state = ItemState.Open;
+        Throw(gm, "BoomLevels/Level2/BoomDynamite/Explosion");
+        Wait(2f);
+        PlayerActions.Press("BoomGeneration", "ButtonTakeReward");
+        Assert.Equal("500", PlayerActions.Show("RewardWindow.coinsAmountText.text"));
+        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        Wait(4f);
+        Assert.Equal(coins + 500, gm.playerData.coins);
     }
 
     [Fact]

@@ -25,6 +25,8 @@ static class GameScene
         // The editor's step: the sound list's hashes from its keys (string hashes differ between runs).
         ((SoundList)Resources.Load("SoundData/SoundListData")).Save();
         Application.persistentDataPath = saveFolder;
+        // One seed for every run, so the random picks (the knife on sale, the bots) are the same each time.
+        UnityEngine.Random.InitState(1);
         SceneBuilder.Build(typeof(GameManager).Assembly);
         Engine.Frame();
     }

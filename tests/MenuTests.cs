@@ -18,6 +18,7 @@ public class MenuTests : IDisposable
     {
         AndroidJavaObject.Handlers.Remove("exit");
         SystemInfo.deviceModel = "Stand-in Android device";
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
@@ -54,6 +55,15 @@ public class MenuTests : IDisposable
         Assert.True(GameScene.Shown("GuiManager.menu.gameObject"));
         Assert.False(GameScene.Shown("GuiManager.gamePlay.gameObject"));
         Assert.Empty(activity);
+
+        // Offline, the rate button opens the no-connection pop-up: the back key closes it first.
+        Application.internetReachability = NetworkReachability.NotReachable;
+        PlayerActions.Press("GuiManager", "ButtonRate");
+        Assert.True(GameScene.Shown("GuiManager.popUpNoConnection.gameObject"));
+        BackKey();
+        Assert.False(GameScene.Shown("GuiManager.popUpNoConnection.gameObject"));
+        Assert.Empty(activity);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         gameManager.SetMoney(25);
         int coins = gameManager.playerData.coins;

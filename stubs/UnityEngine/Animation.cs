@@ -3,8 +3,9 @@
 // events of the clip a trigger plays (the clips are not written: the scene gives them in `events`)
 // call their function by name on the object's scripts after their time, as Unity's do; events with
 // an empty trigger are the entry clip's, played each time the animator is enabled (Engine wakes it).
-// An event that keys the active state instead of a function sets the object's active state at its
-// time, as a clip that animates it does (a closing clip that ends with its object hidden).
+// An event that keys the active state instead of a function sets the active state of the object or
+// of its child at `path` at its time, as a clip that animates it does (a closing clip that ends with
+// its object hidden); an event's string parameter is passed to its function.
 // AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
 // Hermite) and holds the end values outside the keys' range; its keys sit in the public field
 // m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
@@ -28,7 +29,7 @@ namespace UnityEngine
         public TriggerEvent[] events = new TriggerEvent[0];
 
         /// <summary>The active states the playing clips still key, with the time each is due.</summary>
-        readonly List<KeyValuePair<float, bool>> keyed = new List<KeyValuePair<float, bool>>();
+        readonly List<KeyValuePair<float, TriggerEvent>> keyed = new List<KeyValuePair<float, TriggerEvent>>();
 
         public void SetTrigger(string name)
         {
@@ -45,10 +46,10 @@ namespace UnityEngine
 
         void Update()
         {
-            foreach (KeyValuePair<float, bool> state in keyed.Where(k => k.Key <= Time.time).ToArray())
+            foreach (KeyValuePair<float, TriggerEvent> state in keyed.Where(k => k.Key <= Time.time).ToArray())
             {
                 keyed.Remove(state);
-                gameObject.SetActive(state.Value);
+                (string.IsNullOrEmpty(state.Value.path) ? transform : transform.Find(state.Value.path)).gameObject.SetActive(state.Value.active.Value);
             }
         }
 
@@ -58,10 +59,10 @@ namespace UnityEngine
             if (events.Any(e => e.trigger == name)) keyed.Clear();
             foreach (TriggerEvent e in events)
                 if (e.trigger == name && isActiveAndEnabled && e.active.HasValue)
-                    keyed.Add(new KeyValuePair<float, bool>(Time.time + e.time, e.active.Value));
+                    keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
                 else if (e.trigger == name && isActiveAndEnabled)
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
-                        if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f);
+                        if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f, e.parameter == null ? new object[0] : new object[] { e.parameter });
         }
 
         /// <summary>Records the state that GetCurrentAnimatorStateInfo then reports.</summary>
@@ -71,14 +72,17 @@ namespace UnityEngine
     }
 
     /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger,
-    /// or, where `active` is given, the object's active state is keyed to it then.</summary>
+    /// with its string `parameter` if it has one, or, where `active` is given, the active state of the object (or of its
+    /// child at `path`) is keyed to it then.</summary>
     [Serializable]
     public class TriggerEvent
     {
         public string trigger;
         public float time;
         public string function;
+        public string parameter;
         public bool? active;
+        public string path;
     }
 
     public struct AnimatorStateInfo

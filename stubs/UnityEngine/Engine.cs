@@ -28,6 +28,7 @@ namespace UnityEngine
             public string method;
             public float due;
             public float repeat;
+            public object[] args;
         }
 
         /// <summary>While a scene is being built, scripts are not woken as they are added; EndLoad wakes them.</summary>
@@ -286,9 +287,9 @@ namespace UnityEngine
 
         // ---- Invoke
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat, params object[] args)
         {
-            invocations.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat });
+            invocations.Add(new Invocation { owner = owner, method = method, due = Time.time + time, repeat = repeat, args = args });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -309,7 +310,7 @@ namespace UnityEngine
                 if (i.owner.destroyed) { invocations.Remove(i); continue; }
                 if (i.repeat > 0f) i.due += i.repeat;
                 else invocations.Remove(i);
-                if (!Call(i.owner, i.method)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
+                if (!Call(i.owner, i.method, i.args)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
             }
         }
 

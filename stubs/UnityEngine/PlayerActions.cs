@@ -60,12 +60,17 @@ namespace UnityEngine
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>A pointer phase ("down", "drag", "up") at a screen position, sent to the object's handlers.</summary>
+        static Vector2 lastPointer;
+
+        /// <summary>A pointer phase ("down", "drag", "up") at a screen position, sent to the object's handlers; its delta is the
+        /// move since the pointer's last event.</summary>
         public static void Pointer(string objectPath, string phase, Vector2 position)
         {
             GameObject go = FindObject(objectPath);
             if (go == null) throw new ArgumentException("no object " + objectPath);
-            PointerEventData data = new PointerEventData(EventSystem.current) { position = position, pressPosition = position, dragging = phase == "drag" };
+            if (phase == "down") lastPointer = position;
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = position, delta = position - lastPointer, pressPosition = position, dragging = phase == "drag" };
+            lastPointer = position;
             string[] handlers = phase == "down" ? new[] { "OnPointerDown" }
                 : phase == "drag" ? new[] { "OnBeginDrag", "OnDrag" }
                 : new[] { "OnPointerUp", "OnEndDrag", "OnPointerClick" };
