@@ -13,7 +13,7 @@ public static class AdNetwork
     /// <summary>What was shown, in order: "interstitial:placement", "rewarded:placement", "offerwall".</summary>
     public static readonly List<string> Shown = new List<string>();
 
-    /// <summary>Coins the offerwall credits on its next showing; set only by a test's own call.</summary>
+    /// <summary>Coins the offerwall credits on its next showing (offers the player did); set by the host or a test.</summary>
     public static int OfferwallCoins { get; set; }
 
     /// <summary>Rewarded videos close before their end; set only by a test's own call.</summary>

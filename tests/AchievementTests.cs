@@ -24,18 +24,18 @@ public class AchievementTests : System.IDisposable
         Assert.Equal("Come back to the game 20 times", PlayerActions.Show("TextNotificationManager.m_text.text"));
 
         int coins = gameManager.playerData.coins;
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("ButtonBadges");
         Assert.True((bool)PlayerActions.Show("AchivmentsManager.popUp.gameObject.activeSelf"));
         Assert.Equal("150", PlayerActions.Show("AchivmentsManager.rewardText.text"));
-        PlayerActions.Press("AchivmentsManager", "RewardButton");
+        PlayerActions.Press("PopUp/Take");
         Assert.Equal(coins + 150, gameManager.playerData.coins);
         Assert.False((bool)PlayerActions.Show("AchivmentsManager.rewardButton.interactable"));
-        PlayerActions.Press("AchivmentsManager", "NextReward");
+        ClosingClip();
         Assert.False((bool)PlayerActions.Show("AchivmentsManager.popUp.gameObject.activeSelf"));
 
         // Shown again: nothing left to take.
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("Achivments/ButtonClose");
+        PlayerActions.Press("ButtonBadges");
         Assert.Equal(GuiState.Achivments, GameScene.Get<GuiManager>().GetCurrentGuiState());
         Assert.False((bool)PlayerActions.Show("AchivmentsManager.popUp.gameObject.activeSelf"));
         Assert.Equal(coins + 150, gameManager.playerData.coins);
@@ -51,25 +51,32 @@ public class AchievementTests : System.IDisposable
     {
         GameManager gameManager = GameScene.StartPlayed(folder);
         for (int i = 42; i <= 43; i++) gameManager.playerData.achivmentStates[i] = AchivmentState.Rewarded;
-        gameManager.playerDataU2.allEarnedCoins = 99990;
-        gameManager.SavePlayerData();
+        gameManager.playerDataU2.allEarnedCoins = 99999;
+        PlayerActions.Background(true);
         GameScene.Start(folder);
         gameManager = GameScene.Get<GameManager>();
 
-        gameManager.SetMoney(10);
+        // A stick in Meditation earns the last coins once its series is counted.
+        PlayerActions.Press("ButtonPlay");
+        string knife = gameManager.GetCurrentWeapons().name;
+        GameScene.Swipe();
+        GameScene.Collide(knife + "/HeightTrigger", "Stump");
+        GameScene.Collide(knife + "/TurnTrigger", "TurnZone");
+        GameScene.Collide(knife + "/Blade", "Stump");
+        for (int i = 0; i < 40 && gameManager.playerDataU2.allEarnedCoins == 99999; i++) Engine.Frame(0.25f);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[45]);
         // Both reached together: two toasts, one after the other.
         Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_44"), PlayerActions.Show("TextNotificationManager.m_text.text"));
         Engine.Frames(9, 0.25f);
         Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_45"), PlayerActions.Show("TextNotificationManager.m_text.text"));
         Assert.Equal(new[] { "play", "play" }, GameScene.Get<TextNotificationManager>().GetComponent<Animator>().triggers);
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
-        PlayerActions.Press("AchivmentsManager", "RewardButton");
-        PlayerActions.Press("AchivmentsManager", "NextReward");
+        PlayerActions.Press("ButtonBadges");
+        PlayerActions.Press("PopUp/Take");
+        ClosingClip();
         Assert.True((bool)PlayerActions.Show("AchivmentsManager.takeKnifeRewardButtonGo.activeSelf"));
-        PlayerActions.Press("AchivmentsManager", "RewardButton");
+        PlayerActions.Press("PopUp/TakeKnife");
         Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[96]);
-        PlayerActions.Press("AchivmentsManager", "NextReward");
+        ClosingClip();
         Assert.Equal(GuiState.Weapons, GameScene.Get<GuiManager>().GetCurrentGuiState());
 
         GameScene.Start(folder);
@@ -79,15 +86,15 @@ public class AchievementTests : System.IDisposable
     }
 
     [Fact]
-    public void AClosedAchievementShowsItsProgressAndPaysNothingAndTheVideoPaysTwiceTheReward()
+    public void AClosedAchievementShowsItsProgressAndPaysNothingAndOnceReachedPaysItsRewardWithoutAVideoOffer()
     {
         GameManager gameManager = GameScene.StartPlayed(folder);
         gameManager.playerData.gameVisit = 5;
         int coins = gameManager.playerData.coins;
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("ButtonBadges");
         Engine.Frame();
         Assert.False((bool)PlayerActions.Show("AchivmentsManager.popUp.gameObject.activeSelf"));
-        Toggle(17).isOn = true;
+        PlayerActions.Press("Group/Toggle (17)");
         Assert.True(GameScene.Shown("AchivmentsManager.progressGo"));
         Assert.Equal(0.25f, ((Vector3)PlayerActions.Show("AchivmentsManager.progressFillImage.rectTransform.localScale")).x, 3);
         Assert.Equal(coins, gameManager.playerData.coins);
@@ -96,17 +103,20 @@ public class AchievementTests : System.IDisposable
         // Reached: the pop-up offers 150, or 300 after a video.
         gameManager.playerData.gameVisit = 19;
         Engine.Frames(11, 1f);
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("Achivments/ButtonClose");
+        PlayerActions.Press("ButtonBadges");
         Assert.Equal("300", PlayerActions.Show("AchivmentsManager.x2rewardText.text"));
-        PlayerActions.Press("AchivmentsManager", "AdsRewardButton");
+        // The game never shows the video button (NextReward hides x2takeRewardButtonGo): the plain reward is taken.
+        Assert.False(PlayerActions.Press("PopUp/TakeX2"));
+        PlayerActions.Press("PopUp/Take");
         Engine.Frames(5);
-        Assert.Equal(coins + 300, gameManager.playerData.coins);
+        Assert.Equal(coins + 150, gameManager.playerData.coins);
         Assert.Equal(AchivmentState.Rewarded, gameManager.playerData.achivmentStates[17]);
     }
 
-    static UnityEngine.UI.Toggle Toggle(int index)
+    /// <summary>The reward pop-up's closing clip plays to its end, whose event moves on to the next reward.</summary>
+    static void ClosingClip()
     {
-        return PlayerActions.FindObject("Group/Toggle (" + index + ")").GetComponent<UnityEngine.UI.Toggle>();
+        Engine.Frames(3, 0.25f);
     }
 }

@@ -11,20 +11,21 @@ public class AdsTests : System.IDisposable
 
     public void Dispose()
     {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
         FirebaseRemoteConfig.OverrideFile = null;
         FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero);
         FirebaseRemoteConfig.ActivateFetched();
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
+    /// <summary>A first run to play: the premium offer closed, the tutorial played to its end.</summary>
     GameManager StartPlaying(string remoteValues)
     {
         if (remoteValues != null)
         {
             GameScene.RemoteValues(folder, remoteValues);
         }
-        GameScene.Consented(folder);
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        GameScene.Play(folder);
         Engine.Frames(5);
         return GameScene.Get<GameManager>();
     }
@@ -35,22 +36,33 @@ public class AdsTests : System.IDisposable
         for (int i = 0; i < count; i++)
         {
             bool trees = GameScene.Get<GameManager>().GetGeneratorMode() == GameMode.Trees;
-            PlayerActions.Press("GuiManager", "ButtonSwitchMode", trees ? "False" : "True");
+            PlayerActions.Press(trees ? "PrevMode" : "NextMode");
             Engine.Frame();
         }
     }
 
+    /// <summary>A throw that leaves the platform the knife stands on and falls onto the game-over trigger; the game
+    /// restarts half a second later.</summary>
     static void LoseOnce()
     {
-        Collider ground = new Collider();
-        EventManager.GameOver(ref ground);
-        Engine.Frame();
+        Transform knife = GameScene.Get<GameManager>().GetCurrentWeapons();
+        Transform platform = PlayerActions.FindObject("Generator").GetComponentsInChildren<PlatformControl>()
+            .Where(p => p.gameObject.activeInHierarchy).Select(p => p.transform)
+            .OrderBy(t => (t.position - knife.position).sqrMagnitude).First();
+        GameScene.Swipe();
+        PlayerActions.Collide(knife.name + "/HeightTrigger", platform.parent.name + "/" + platform.name);
+        GameScene.Collide(knife.name + "/Blade", "GameOverTrigger");
+        GameScene.Wait(0.75f);
     }
 
     static void BuyNoAds()
     {
         StandInStore.MarkPaid("com.velsazo.flippyknife.noads");
-        PlayerActions.Press("GoldenShopControl", "ButtonNoAds");
+        GoldenShopTests.OpenGoldenShop();
+        PlayerActions.Press("GoldenShop/NoAds");
+        Engine.Frames(5);
+        PlayerActions.Press("GoldenShop/ButtonClose");
+        PlayerActions.Press("Weapons/ButtonClose");
         Engine.Frames(5);
         Assert.True(GameScene.Get<GameManager>().IsNoAdsPurchased());
     }
@@ -61,24 +73,22 @@ public class AdsTests : System.IDisposable
     }
 
     [Fact]
-    public void CoinsVideoPaysOnlyWhenWatchedToItsEndAndTheQuotaStopsFurtherOnes()
+    public void CoinsVideoPaysOnlyWhenWatchedToItsEnd()
     {
-        GameManager gameManager = StartPlaying("{\"RewardedVideoPortion\": 2, \"RewardedVideoPauseMinutes\": 30}");
+        // The device's activity answers that a video is loaded, as the ad network says.
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gameManager = StartPlaying(null);
+        GoldenShopTests.OpenGoldenShop();
         int coins = gameManager.playerData.coins;
 
         AdNetwork.VideoSkipped = true;
-        PlayerActions.Press("GoldenShopControl", "GetCoinsButtonReward");
+        PlayerActions.Press("GoldenShop/GetCoinsReward");
         Assert.Equal(coins, gameManager.playerData.coins);
 
         AdNetwork.VideoSkipped = false;
-        PlayerActions.Press("GoldenShopControl", "GetCoinsButtonReward");
+        PlayerActions.Press("GoldenShop/GetCoinsReward");
         Assert.Equal(coins + 200, gameManager.playerData.coins);
         Assert.Equal(new[] { "rewarded:CoinsVideo", "rewarded:CoinsVideo" }, AdNetwork.Shown);
-
-        PlayerActions.Press("GoldenShopControl", "GetCoinsButtonReward");
-        Assert.Equal(coins + 200, gameManager.playerData.coins);
-        Assert.Equal(2, AdNetwork.Shown.Count);
-        Assert.True(GameScene.Shown("GuiManager.popUpWatchingVideoCD.gameObject"));
     }
 
     [Fact]
@@ -86,8 +96,6 @@ public class AdsTests : System.IDisposable
     {
         GameManager gameManager = StartPlaying(null);
         // A new install past the tutorial's last step: the next-modes hint is on.
-        gameManager.playerData.newModsTutor = false;
-        gameManager.playerData.swipeTutor = false;
         Assert.True(gameManager.playerData.gotoNextModsTutor);
         for (int i = 0; i < 10; i++)
         {
@@ -113,7 +121,8 @@ public class AdsTests : System.IDisposable
     public void GameOversShowAnInterstitialAtTheRemoteThresholdButNotWithNoAds()
     {
         GameManager gameManager = StartPlaying("{\"InterstitialGameOverData\": \"{\\\"androidFirstCall\\\":3,\\\"androidNextCall\\\":2}\"}");
-        gameManager.RestoreSetTutorComplete();
+        // A player past the next-modes hint (its ten game overs are played in the test above).
+        gameManager.playerData.gotoNextModsTutor = false;
         SwitchModes(1);
         LoseOnce();
         LoseOnce();

@@ -4,7 +4,6 @@ using System.Linq;
 using com.adjust.sdk;
 using Facebook.Unity;
 using Firebase.Analytics;
-using Scripts.Utilities;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -25,14 +24,6 @@ public class AnalyticsTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    GameManager StartPlaying()
-    {
-        GameScene.Consented(folder);
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-        Engine.Frames(5);
-        return GameScene.Get<GameManager>();
-    }
-
     static object Parameter(string eventName, string parameter)
     {
         return FirebaseAnalytics.Logged.Single(e => e.Name == eventName).Parameters.Single(p => p.Name == parameter).Value;
@@ -46,36 +37,47 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void AThrowAndAStickInArcadeRecordTheArcadeEventsWithThePlayersState()
     {
-        GameManager gameManager = StartPlaying();
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        GameManager gameManager = GameScene.Play(folder);
+        PlayerActions.Press("NextMode");
         Engine.Frame();
+        Assert.Equal(GameMode.Endless, gameManager.GetGeneratorMode());
+        long throws = gameManager.playerDataU9.allThrows, sticks = gameManager.playerDataU9.allSuccesfullSticks;
         FirebaseAnalytics.Logged.Clear();
 
-        // What the knife raises: the swipe, then a stick on the platform it stands on.
-        float up = 90;
-        EventManager.KnifeSwiped(ref up);
-        EventManager.KnifeThrusted(new Vector3(0, 10, 0), false);
+        // A throw onto the nearest platform ahead: the knife lands there (the physics' part) and its blade hits it.
+        Transform knife = gameManager.GetCurrentWeapons();
+        Transform next = PlayerActions.FindObject("Generator/Endless").transform.Cast<Transform>()
+            .Where(t => t.gameObject.activeSelf && t.position.x > knife.position.x + 1).OrderBy(t => t.position.x).First();
+        Transform hit = next.GetComponent<Collider>() != null ? next : next.GetChild(0);
+        string path = "Endless/" + next.name;
+        GameScene.Swipe();
+        PlayerActions.Collide(knife.name + "/HeightTrigger", path);
+        knife.position = hit.position;
+        PlayerActions.Collide(knife.name + "/Blade", hit == next ? path : path + "/" + hit.name);
         Engine.Frame();
 
         Assert.Equal(new[] { "ArcadeModeThrowKnife", "ArcadeModeThrowKnifeStickedSuccesfull" }, FirebaseAnalytics.Logged.Select(e => e.Name));
         Assert.Equal((long)gameManager.playerData.coins, Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "GoldAmount"));
         Assert.Equal("false", Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "NoAdsStatus"));
-        Assert.Equal(1L, Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "AllThrowKnife"));
-        Assert.Equal(1L, Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "AllThrowKnifeStickedSuccesfull"));
-        Assert.Equal(0L, Parameter("ArcadeModeThrowKnife", "AllThrowKnifeStickedSuccesfull"));
+        Assert.Equal(throws + 1, Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "AllThrowKnife"));
+        Assert.Equal(sticks + 1, Parameter("ArcadeModeThrowKnifeStickedSuccesfull", "AllThrowKnifeStickedSuccesfull"));
+        Assert.Equal(sticks, Parameter("ArcadeModeThrowKnife", "AllThrowKnifeStickedSuccesfull"));
     }
 
     [Fact]
     public void APaidPurchaseRecordsItsRevenueOnceAndTheFirstPurchaseOnlyOnce()
     {
-        StartPlaying();
-        PlayerActions.Press("GoldenShopControl", "ButtonGetCoinsPack", "1");
+        GameScene.Play(folder);
+        GoldenShopTests.OpenGoldenShop();
+        // Only what the shop's presses track (the first run tracked its tutorial's end).
+        Adjust.Tracked.Clear();
+        PlayerActions.Press("GoldenShop/CoinsPack1");
         Engine.Frames(3);
         Assert.Empty(Adjust.Tracked);
         Assert.Empty(FB.Purchases);
 
         StandInStore.MarkPaid("com.velsazo.flippyknife.coinspack1");
-        PlayerActions.Press("GoldenShopControl", "ButtonGetCoinsPack", "1");
+        PlayerActions.Press("GoldenShop/CoinsPack1");
         Engine.Frames(3);
         AdjustEvent revenue = Adjust.Tracked.Single(e => e.EventToken == "s3oq4y");
         Assert.False(string.IsNullOrEmpty(revenue.TransactionId));
@@ -83,8 +85,8 @@ public class AnalyticsTests : IDisposable
         Assert.Equal(1, Tracked("6z49gm"));
         Assert.Equal(1, Tracked("a7hqed"));
 
-        StandInStore.MarkPaid("com.velsazo.flippyknife.coinspack2");
-        PlayerActions.Press("GoldenShopControl", "ButtonGetCoinsPack", "2");
+        StandInStore.MarkPaid("com.velsazo.flippyknife.coinspack3");
+        PlayerActions.Press("GoldenShop/CoinsPack3");
         Engine.Frames(3);
         Assert.Equal(2, Tracked("s3oq4y"));
         Assert.Equal(2, FB.Purchases.Count);
@@ -94,28 +96,25 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void TheComplexityEventNamesTheBandOfThePlayedModesAverageRatio()
     {
-        GameManager gameManager = StartPlaying();
-        // Arcade 30:70 and Climb 40:60 played, the other modes not (0:100): (0.43 + 0.67) / 2.
-        gameManager.playerComplexity.arcadeComplexitySticks = 30;
-        gameManager.playerComplexity.arcadeComplexityNotSticks = 70;
-        gameManager.playerComplexity.climbComplexitySticks = 40;
-        gameManager.playerComplexity.climbComplexityNotSticks = 60;
-        Engine.Frames(3, 1f);
-        Assert.Equal("SkillCheckMedium", FirebaseAnalytics.Logged.Single(e => e.Name.StartsWith("SkillCheck")).Name);
-        Assert.Equal(5, FirebaseAnalytics.Logged.Single(e => e.Name.StartsWith("SkillCheck")).Parameters.Length);
-
+        GameManager gameManager = GameScene.Play(folder);
         FirebaseAnalytics.Logged.Clear();
-        gameManager.playerComplexity.climbComplexitySticks = 0;
-        gameManager.playerComplexity.climbComplexityNotSticks = 100;
-        gameManager.playerComplexity.arcadeComplexitySticks = 20;
-        gameManager.playerComplexity.arcadeComplexityNotSticks = 80;
-        Singleton<FirebaseAnalyticsControl>.Instance.ComplexityEvent();
-        gameManager.playerComplexity.arcadeComplexitySticks = 80;
-        gameManager.playerComplexity.arcadeComplexityNotSticks = 20;
-        Singleton<FirebaseAnalyticsControl>.Instance.ComplexityEvent();
-        gameManager.playerComplexity.arcadeComplexitySticks = 0;
-        gameManager.playerComplexity.arcadeComplexityNotSticks = 100;
-        Singleton<FirebaseAnalyticsControl>.Instance.ComplexityEvent();
-        Assert.Equal(new[] { "SkillCheckLow", "SkillCheckHigh" }, FirebaseAnalytics.Logged.Select(e => e.Name));
+        // Each start sends the event three seconds in. Arcade 30:70 and Climb 40:60 played, the other modes not (0:100):
+        // (0.43 + 0.67) / 2; then Arcade alone at 20:80, at 80:20, and no mode played.
+        foreach (int[] sticks in new[] { new[] { 30, 40 }, new[] { 20, 0 }, new[] { 80, 0 }, new[] { 0, 0 } })
+        {
+            gameManager.playerComplexity.comboComplexitySticks = 0;
+            gameManager.playerComplexity.comboComplexityNotSticks = 100;
+            gameManager.playerComplexity.arcadeComplexitySticks = sticks[0];
+            gameManager.playerComplexity.arcadeComplexityNotSticks = 100 - sticks[0];
+            gameManager.playerComplexity.climbComplexitySticks = sticks[1];
+            gameManager.playerComplexity.climbComplexityNotSticks = 100 - sticks[1];
+            PlayerActions.Background(true);
+            GameScene.Start(folder);
+            Engine.Frames(3, 1f);
+            gameManager = GameScene.Get<GameManager>();
+        }
+        var checks = FirebaseAnalytics.Logged.Where(e => e.Name.StartsWith("SkillCheck")).ToArray();
+        Assert.Equal(new[] { "SkillCheckMedium", "SkillCheckLow", "SkillCheckHigh" }, checks.Select(e => e.Name));
+        Assert.Equal(5, checks[0].Parameters.Length);
     }
 }

@@ -27,7 +27,7 @@ public class BoomTests : System.IDisposable
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         gm.playerDataU7.boomLevel = level;
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "False");
+        PlayerActions.Press("PrevMode");
         Engine.Frame();
         Assert.Equal(GameMode.Boom, gm.GetGeneratorMode());
         return gm;
@@ -94,7 +94,7 @@ public class BoomTests : System.IDisposable
         Assert.Equal(20, reward);
         Assert.Equal(3, gm.BoomAttempt);
 
-        PlayerActions.Press("BoomGeneration", "ButtonNextRound", "False");
+        Assert.True(PlayerActions.Press("WinRound/ButtonNext"));
         Engine.Frame();
         Assert.Equal(coins + reward, gm.playerData.coins);
         Assert.Equal(1, gm.playerDataU7.boomLevel);
@@ -102,7 +102,7 @@ public class BoomTests : System.IDisposable
         Assert.False(PlayerActions.FindObject("BoomLevels/Level0").activeSelf);
         Assert.True(PlayerActions.FindObject("BoomLevels/Level1").activeSelf);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         GameScene.Start(folder);
         gm = GameScene.Get<GameManager>();
         Assert.Equal(1, gm.playerDataU7.boomLevel);
@@ -123,13 +123,13 @@ public class BoomTests : System.IDisposable
         Assert.True(Shown("gameOverWindowIAP"));
         Assert.False(gm.GetCurrentWeapons().gameObject.activeSelf);
 
-        PlayerActions.Press("BoomGeneration", "ButtonGetFullAmmo");
+        Assert.True(PlayerActions.Press("GameOverIAP/ButtonFullAmmo"));
         Wait(0.5f);
         Assert.False(gm.playerDataU7.attemptsPower);
         Assert.Equal(0, gm.BoomAttempt);
         Assert.False(Exited("gameOverWindowIAP"));
 
-        PlayerActions.Press("BoomGeneration", "ButtonGameOverRestart");
+        Assert.True(PlayerActions.Press("GameOverIAP/ButtonRestart"));
         Engine.Frame();
         Assert.True(Exited("gameOverWindowIAP"));
         Assert.Equal(3, gm.BoomAttempt);
@@ -145,7 +145,7 @@ public class BoomTests : System.IDisposable
         Assert.True(Shown("gameOverWindowIAP"));
 
         StandInStore.MarkPaid(Attempts);
-        PlayerActions.Press("BoomGeneration", "ButtonGetFullAmmo");
+        Assert.True(PlayerActions.Press("GameOverIAP/ButtonFullAmmo"));
         Wait(0.5f);
         Assert.True(gm.playerDataU7.attemptsPower);
         Assert.True(Exited("gameOverWindowIAP"));
@@ -155,7 +155,7 @@ public class BoomTests : System.IDisposable
         LoseAttempts(gm, 6);
         Assert.Equal(0, gm.BoomAttempt);
         Assert.True(Shown("gameOverWindow"));
-        PlayerActions.Press("BoomGeneration", "ButtonGameOverRestart");
+        Assert.True(PlayerActions.Press("GameOver/ButtonRestart"));
         Engine.Frame();
         Assert.True(Exited("gameOverWindow"));
         Assert.Equal(6, gm.BoomAttempt);
@@ -179,14 +179,14 @@ public class BoomTests : System.IDisposable
     public void ARocketBreaksTheShelvesAndSpendsARocket()
     {
         GameManager gm = Boom(folder);
-        PlayerActions.Press("BoomGeneration", "SetBuyRocketsWindow");
-        PlayerActions.Press("BoomGeneration", "BuyRockets");
+        Assert.True(PlayerActions.Press("BoomRoot/ButtonBuyRockets"));
+        Assert.True(PlayerActions.Press("BuyRockets/ButtonBuy"));
         Wait(0.5f);
         Assert.Equal(0, gm.playerDataU7.boomRocketsCount);
         Assert.False(Exited("buyRocketWindowGo"));
 
         StandInStore.MarkPaid(Rockets);
-        PlayerActions.Press("BoomGeneration", "BuyRockets");
+        Assert.True(PlayerActions.Press("BuyRockets/ButtonBuy"));
         Wait(0.5f);
         Assert.Equal(4, gm.playerDataU7.boomRocketsCount);
         Assert.True(Exited("buyRocketWindowGo"));
@@ -214,7 +214,7 @@ public class BoomTests : System.IDisposable
         Wait(2f);
         Assert.Equal("20", ((Text)PlayerActions.Show("BoomGeneration.rewardCount")).text);
         Assert.Equal("40", ((Text)PlayerActions.Show("BoomGeneration.adsRewardCount")).text);
-        PlayerActions.Press("BoomGeneration", "ButtonNextRound", "True");
+        Assert.True(PlayerActions.Press("WinRound/ButtonNextAds"));
         Engine.Frames(3);
         Assert.Equal(coins + 40, gm.playerData.coins);
         Assert.Equal(2, gm.playerDataU7.boomLevel);
@@ -222,7 +222,7 @@ public class BoomTests : System.IDisposable
         Throw(gm, "BoomLevels/Level2/BoomDynamite/Explosion");
         Wait(2f);
         Assert.True(Shown("winBattleWindow"));
-        PlayerActions.Press("BoomGeneration", "ButtonTakeReward");
+        Assert.True(PlayerActions.Press("WinBattle/ButtonTakeReward"));
         Engine.Frame();
         Assert.Equal(0, gm.playerDataU7.boomLevel);
         Assert.True(Exited("winBattleWindow"));
@@ -231,15 +231,21 @@ public class BoomTests : System.IDisposable
         Assert.True(GameScene.Shown("RewardWindow.weaponGo"));
         Assert.Equal(coins + 40, gm.playerData.coins);
 
-        // No knife left to win: the last level pays its coins.
-        gm = Boom(folder, 2);
+        // No knife left to win: the last level, played again from the menu, pays its coins.
+        Assert.True(PlayerActions.Press("rewardWindowGo/GetGift"));
+        Wait(4f);
+        // The shop the prize opened closes back to the menu.
+        Assert.True(PlayerActions.Press("Weapons/ButtonClose"));
+        gm.playerDataU7.boomLevel = 2;
+        Assert.True(PlayerActions.Press("ButtonPlay"));
+        Engine.Frame();
         coins = gm.playerData.coins;
         foreach (ShopItem item in ((ShopItems)PlayerActions.Show("ShopManager.shopData")).GetAllClosedNonDonateWeapons()) item.state = ItemState.Open;
         Throw(gm, "BoomLevels/Level2/BoomDynamite/Explosion");
         Wait(2f);
-        PlayerActions.Press("BoomGeneration", "ButtonTakeReward");
+        Assert.True(PlayerActions.Press("WinBattle/ButtonTakeReward"));
         Assert.Equal("500", PlayerActions.Show("RewardWindow.coinsAmountText.text"));
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        Assert.True(PlayerActions.Press("rewardWindowGo/GetGift"));
         Wait(4f);
         Assert.Equal(coins + 500, gm.playerData.coins);
     }

@@ -16,7 +16,7 @@ public class CheatTests : IDisposable
 
     static void Presses(int count)
     {
-        for (int i = 0; i < count; i++) PlayerActions.Pointer("CheatArea", "down", Vector2.zero);
+        for (int i = 0; i < count; i++) PlayerActions.Pointer("CheatArea", "down", new Vector2(0f, 0f));
     }
 
     [Fact]
@@ -31,28 +31,28 @@ public class CheatTests : IDisposable
         GameManager gameManager = GameScene.Get<GameManager>();
         int coins = gameManager.playerData.coins;
 
-        PlayerActions.Press("GuiManager", "ButtonSettings");
+        PlayerActions.Press("Menu/ButtonSettings");
         Presses(5);
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        PlayerActions.Press("GuiManager", "ButtonSettings");
+        PlayerActions.Press("Settings/ButtonClose");
+        PlayerActions.Press("Menu/ButtonSettings");
         Presses(9);
         Assert.False(GameScene.Shown("CheatController.cheatGo"));
         Presses(1);
         Assert.True(GameScene.Shown("CheatController.cheatGo"));
 
-        PlayerActions.Press("CheatController", "OnEndEdit", "test-money");
+        PlayerActions.Press("cheatGo/Code", "test-money");
         Assert.False(GameScene.Shown("CheatController.cheatGo"));
         Assert.Equal(coins, gameManager.playerData.coins);
 
         Presses(10);
-        PlayerActions.Press("CheatController", "OnEndEdit", "TEST-KEY");
+        PlayerActions.Press("cheatGo/Code", "TEST-KEY");
         Assert.True(GameScene.Shown("CheatController.cheatGo"));
-        PlayerActions.Press("CheatController", "OnEndEdit", "test-money");
+        PlayerActions.Press("cheatGo/Code", "test-money");
         Assert.Equal(coins + 500000, gameManager.playerData.coins);
         Assert.Contains(ItemState.Closed, gameManager.playerData.weaponStates);
 
         Presses(10);
-        PlayerActions.Press("CheatController", "OnEndEdit", "test-knives");
+        PlayerActions.Press("cheatGo/Code", "test-knives");
         Assert.Equal(new[] { 3 }, gameManager.playerData.weaponStates.Select((s, i) => s == ItemState.Closed ? i : -1).Where(i => i >= 0));
     }
 }

@@ -38,12 +38,15 @@ public class CloudSaveTests : System.IDisposable
     public void UploadedSaveIsRestoredOnAFreshInstall()
     {
         FirstStartSignedIn();
-        gameManager.SetMoney(400);
+        int coins = gameManager.playerData.coins + 400;
+        gameManager.playerData.coins = coins;
         gameManager.playerData.weaponStates[3] = ItemState.Open;
         gameManager.playerDataU4.maxFightLevel = 4;
         gameManager.playerDataU7.maxBoomLevel = 2;
-        PlayerActions.Press("GuiManager", "ButtonCloudSavePopUp");
-        PlayerActions.Press("GuiManager", "ButtonCloudSaveUpload");
+        PlayerActions.Press("ButtonHome");
+        PlayerActions.Press("Menu/ButtonSettings");
+        PlayerActions.Press("Settings/ButtonCloudSave");
+        PlayerActions.Press("popUpCloudSave/Upload");
         Engine.Frames(5);
         Assert.Equal(LocalizationManager.Instance.GetTextByKey("cs_complete"), PlayerActions.Show("GuiManager.cloudResultText.text"));
 
@@ -53,17 +56,17 @@ public class CloudSaveTests : System.IDisposable
         Assert.True(GameScene.Shown("GuiManager.popUpRestoreCloudSave.gameObject"));
         Assert.True(GameScene.Shown("SplashScreenController.splashScreenGo"));
 
-        PlayerActions.Press("GuiManager", "ButtonRestoreCloudSaveOk");
+        PlayerActions.Press("popUpRestoreCloudSave/Ok");
         Engine.Frames(70);
         Assert.False(GameScene.Shown("SplashScreenController.splashScreenGo"));
-        // The restore writes the cloud's 500 coins back, then SetMoney(1) adds one.
-        Assert.Equal(501, gameManager.playerData.coins);
+        // The restore writes the cloud's coins back, then SetMoney(1) adds one.
+        Assert.Equal(coins + 1, gameManager.playerData.coins);
         // The back key in the menu saves and exits.
         Input.SetKeyDown(KeyCode.Escape);
         Engine.Frame();
 
         GameScene.Start(folder);
-        Assert.Equal(501, gameManager.playerData.coins);
+        Assert.Equal(coins + 1, gameManager.playerData.coins);
         Assert.Equal(ItemState.Open, gameManager.playerData.weaponStates[3]);
         Assert.Equal(4, gameManager.playerDataU4.maxFightLevel);
         Assert.Equal(2, gameManager.playerDataU7.maxBoomLevel);
@@ -96,14 +99,14 @@ public class CloudSaveTests : System.IDisposable
         IOSARKitChecker.Supported = true;
         FirstStartSignedIn();
         PutSisterAppFile();
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
 
         GameScene.Start(folder);
         Engine.Frames(5);
         Assert.True(GameScene.Get<FirebaseStorageControl>().Synced);
         Assert.True(gameManager.IsFlippyFriendsPlayed);
         Assert.Equal(ItemState.Selected, gameManager.playerData.weaponStates[99]);
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
 
         GameScene.Start(folder);
         Engine.Frames(5);
@@ -116,7 +119,7 @@ public class CloudSaveTests : System.IDisposable
     {
         IOSARKitChecker.Supported = true;
         FirstStartSignedIn();
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
 
         // No sister-app file: nothing to give, and the splash does not wait its full time for it.
         GameScene.Start(folder);

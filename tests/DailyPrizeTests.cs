@@ -12,14 +12,11 @@ public class DailyPrizeTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>A player who agreed and finished the tutorial, as saved by the game.</summary>
+    /// <summary>A player who agreed and played the tutorial through, then left the app (the game saves).</summary>
     GameManager Agreed()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        GameManager gameManager = GameScene.Get<GameManager>();
-        gameManager.RestoreSetTutorComplete();
-        gameManager.SavePlayerData();
+        GameManager gameManager = GameScene.Play(folder);
+        PlayerActions.Background(true);
         return gameManager;
     }
 
@@ -43,9 +40,10 @@ public class DailyPrizeTests : IDisposable
         Assert.Equal(GuiState.DailyPrize, State());
         Assert.True(GameScene.Shown("GuiManager.dailyPrize.gameObject"));
 
-        PlayerActions.Press("DailyPrizeControl", "ButtonCollectGift");
-        PlayerActions.Press("DailyPrizeControl", "ButtonGetGift");
-        PlayerActions.Press("DailyPrizeControl", "ButtonGetGift");
+        PlayerActions.Press("DailyPrize/ButtonGet");
+        Engine.Frames(6, 0.1f);
+        PlayerActions.Press("CollectGroup/GetButton");
+        PlayerActions.Press("CollectGroup/GetButton");
         Engine.Frames(40, 0.1f);
         Assert.Equal(coins + 100, gameManager.playerData.coins);
         Assert.Equal(GuiState.Menu, State());
@@ -59,10 +57,11 @@ public class DailyPrizeTests : IDisposable
         gameManager.SavePlayerData();
         gameManager = Restart(folder);
         Assert.Equal(GuiState.DailyPrize, State());
-        PlayerActions.Press("DailyPrizeControl", "ButtonCollectGift");
+        PlayerActions.Press("DailyPrize/ButtonGet");
         Assert.True(GameScene.Shown("DailyPrizeControl.weaponGo"));
         Assert.True(PlayerActions.FindObject("Canvas/DailyPrize/Weapon/Knife60").activeSelf);
-        PlayerActions.Press("DailyPrizeControl", "ButtonGetGift");
+        Engine.Frames(6, 0.1f);
+        PlayerActions.Press("CollectGroup/GetButton");
         Engine.Frames(10, 0.1f);
         Assert.True(GameScene.Get<ShopManager>().Exists(60));
         Assert.Equal(GuiState.Weapons, State());
@@ -74,7 +73,7 @@ public class DailyPrizeTests : IDisposable
     public void AClaimTwoDaysAheadResetsTheStreakAndLocksTheDailyKnives()
     {
         GameManager gameManager = Agreed();
-        GameScene.Get<ShopManager>().SetNew(60);
+        gameManager.playerData.weaponStates[60] = ItemState.Open;
         gameManager.playerDataU4.dailyPrizeDay = 3;
         gameManager.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow.AddHours(36);
         gameManager.SavePlayerData();
@@ -100,7 +99,7 @@ public class DailyPrizeTests : IDisposable
         RewardWindow rewardWindow = GameScene.Get<RewardWindow>();
         rewardWindow.ButtonCollectGift(new PrizeParams { prizeType = PrizeType.Knife, knifeIndex = 70 });
         Assert.True(GameScene.Shown("RewardWindow.rewardWindowGo"));
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        PlayerActions.Press("rewardWindowGo/GetGift");
         Engine.Frames(10, 0.1f);
         Assert.True(GameScene.Get<ShopManager>().Exists(70));
         Assert.Equal(GuiState.Weapons, State());
@@ -108,7 +107,7 @@ public class DailyPrizeTests : IDisposable
 
         int coins = gameManager.playerData.coins;
         rewardWindow.ButtonCollectGift(new PrizeParams { prizeType = PrizeType.Money, coinsAmount = 300 });
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        PlayerActions.Press("rewardWindowGo/GetGift");
         Engine.Frames(40, 0.1f);
         Assert.Equal(coins + 300, gameManager.playerData.coins);
         Assert.False(GameScene.Shown("RewardWindow.rewardWindowGo"));

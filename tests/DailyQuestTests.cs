@@ -32,14 +32,14 @@ public class DailyQuestTests : IDisposable
         return PlayerActions.FindObject("Canvas/DailyQuestsPopUp/Cards/Card" + card + "/" + path).activeSelf;
     }
 
-    /// <summary>An agreed player whose saved day holds these quests (id, progress, completed, rewarded).</summary>
+    /// <summary>A returning player (today's daily prize already taken) whose saved day holds these quests (id, progress,
+    /// completed, rewarded); the save is the game's own on going to the background.</summary>
     GameManager StartWith(params CurrentDayQuestSavedData[] quests)
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        Manager.RestoreSetTutorComplete();
+        GameScene.Play(folder);
         Manager.dailyQuestsSaveData.currentDayQuests = quests.ToList();
-        Manager.SavePlayerData();
+        Manager.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow;
+        PlayerActions.Background(true);
         GameScene.Start(folder);
         return Manager;
     }
@@ -52,9 +52,8 @@ public class DailyQuestTests : IDisposable
     [Fact]
     public void ANewDayPicksAFullSetUntilSixThatSurvivesAReload()
     {
-        GameScene.Start(folder);
-        Manager.RestoreSetTutorComplete();
-        Manager.SavePlayerData();
+        GameScene.Play(folder);
+        PlayerActions.Background(true);
         List<int> ids = Ids();
         Assert.Equal(3, ids.Distinct().Count());
         DateTime update = Manager.dailyQuestsSaveData.updateDate;
@@ -70,19 +69,30 @@ public class DailyQuestTests : IDisposable
     public void ProgressCallsCompleteAQuestWhoseRewardPaysOnce()
     {
         GameManager gameManager = StartWith(Quest(0), Quest(13), Quest(30));
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
+        Assert.True(PlayerActions.Press("DailyQuestsButton"));
         Assert.Equal("0/5", CardText(0, "BaseInfo/Progress/Bar/Count"));
         Assert.False(CardShows(0, "BaseInfo/GetButton"));
+        Assert.True(PlayerActions.Press("DailyQuestsPopUp/ButtonClose"));
+        GameScene.Wait(1f);
 
-        for (int i = 0; i < 5; i++) Quests.ComboThrust();
+        // Five sticks in Meditation make the quest's progress; four fall short of it.
+        Assert.True(PlayerActions.Press("ButtonPlay"));
+        Engine.Frames(3);
+        string knife = gameManager.GetCurrentWeapons().name;
+        for (int i = 0; i < 4; i++) Stick(knife);
+        Assert.False(Quests.CurrentDayQuests[0].completed);
+        Assert.False((bool)PlayerActions.Show("DailyQuestNotifyControl.active"));
+        Stick(knife);
         Assert.True((bool)PlayerActions.Show("DailyQuestNotifyControl.active"));
         Assert.Equal("Stick 5 knives in Meditation", (string)PlayerActions.Show("DailyQuestNotifyControl.notifyText.text"));
-        Quests.TargetThrust();
         Assert.False(Quests.CurrentDayQuests[1].completed);
 
+        Assert.True(PlayerActions.Press("ButtonHome"));
+        Engine.Frames(3);
         int coins = gameManager.playerData.coins;
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetQuestReward", "0");
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetQuestReward", "0");
+        Assert.True(PlayerActions.Press("DailyQuestsButton"));
+        Assert.True(PlayerActions.Press("Card0/BaseInfo/GetButton"));
+        PlayerActions.Press("Card0/BaseInfo/GetButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 50, gameManager.playerData.coins);
         Assert.True(CardShows(0, "CompleteInfo"));
@@ -91,38 +101,47 @@ public class DailyQuestTests : IDisposable
 
         GameScene.Start(folder);
         Assert.True(Quests.CurrentDayQuests[0].rewarded);
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetQuestReward", "0");
+        Assert.True(PlayerActions.Press("DailyQuestsButton"));
+        PlayerActions.Press("Card0/BaseInfo/GetButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 50, Manager.playerData.coins);
+    }
+
+    /// <summary>A throw that sticks in the Meditation stump.</summary>
+    static void Stick(string knife)
+    {
+        GameScene.Swipe();
+        PlayerActions.Collide(knife + "/HeightTrigger", "Stump");
+        PlayerActions.Collide(knife + "/Blade", "Stump");
+        Engine.Frame();
     }
 
     [Fact]
     public void TheTotalRewardPaysOnceAllQuestsAreRewarded()
     {
         GameManager gameManager = StartWith(Quest(0, 5, true), Quest(13, 5, true), Quest(30, 5, true));
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
+        PlayerActions.Press("DailyQuestsButton");
         int coins = gameManager.playerData.coins;
         for (int i = 0; i < 3; i++)
         {
             Assert.False(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
-            PlayerActions.Press("DailyQuestUIManager", "ButtonGetQuestReward", i.ToString());
+            PlayerActions.Press("Card" + i + "/BaseInfo/GetButton");
             Engine.Frames(25, 0.1f);
         }
         Assert.Equal(coins + 150, gameManager.playerData.coins);
         Assert.True(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
         Assert.False(GameScene.Shown("DailyQuestUIManager.cardsGroup"));
 
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetTotalReward");
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetTotalReward");
+        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
+        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 300, gameManager.playerData.coins);
         Assert.False(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
 
         GameScene.Start(folder);
         Assert.True(Manager.dailyQuestsSaveData.totalRewardReceived);
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
-        PlayerActions.Press("DailyQuestUIManager", "ButtonGetTotalReward");
+        PlayerActions.Press("DailyQuestsButton");
+        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 300, Manager.playerData.coins);
     }
@@ -132,10 +151,10 @@ public class DailyQuestTests : IDisposable
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         StartWith(Quest(0, 2), Quest(13), Quest(30));
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
+        PlayerActions.Press("DailyQuestsButton");
         Assert.True(CardShows(0, "BaseInfo/AdsButton"));
 
-        PlayerActions.Press("DailyQuestUIManager", "ButtonSkipByAdsQuest", "0");
+        PlayerActions.Press("Card0/BaseInfo/AdsButton");
         Engine.Frames(5);
         List<int> ids = Ids();
         Assert.DoesNotContain(0, ids);
@@ -149,8 +168,10 @@ public class DailyQuestTests : IDisposable
     public void PlayOnAShopQuestOpensTheShopAndClosesThePanel()
     {
         StartWith(Quest(13), Quest(30), Quest(31));
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
-        PlayerActions.Press("DailyQuestUIManager", "ButtonSetQuestMode", "1");
+        Assert.True(PlayerActions.Press("DailyQuestsButton"));
+        Assert.True(PlayerActions.Press("Card1/BaseInfo/PlayButton"));
+        // The play button's pointer click reaches ButtonPlayQuestMode through an EventTrigger, which the stand-in lacks
+        // (a gap: no control raises it), so the test calls it as that trigger would.
         GameScene.Get<DailyQuestUIManager>().ButtonPlayQuestMode(new PointerEventData(EventSystem.current));
         Engine.Frames(10, 0.1f);
         Assert.Equal(GuiState.Weapons, GameScene.Get<GuiManager>().GetCurrentGuiState());
@@ -163,7 +184,7 @@ public class DailyQuestTests : IDisposable
         GameManager gameManager = StartWith(Quest(0, 5, true, true), Quest(13, 5, true, true), Quest(30, 5, true, true));
         gameManager.dailyQuestsSaveData.totalRewardReceived = true;
         gameManager.dailyQuestsSaveData.updateDate = DateTime.Now.AddDays(-1);
-        gameManager.SavePlayerData();
+        PlayerActions.Background(true);
 
         GameScene.Start(folder);
         gameManager = Manager;
@@ -171,7 +192,7 @@ public class DailyQuestTests : IDisposable
         Assert.False(gameManager.dailyQuestsSaveData.totalRewardReceived);
         Assert.Equal(3, Quests.CurrentDayQuests.Count(q => q.progress == 0 && !q.completed && !q.rewarded));
 
-        PlayerActions.Press("GuiManager", "ButtonShowDailyQuests");
+        PlayerActions.Press("DailyQuestsButton");
         Quests.CurrentDayQuests[0].progress = 1;
         gameManager.dailyQuestsSaveData.updateDate = DateTime.Now.AddDays(-1);
         Engine.Frames(25, 0.1f);

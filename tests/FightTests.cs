@@ -19,16 +19,16 @@ public class FightTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>From a fresh save to play, then the mode button for Fight (index 6).</summary>
-    static GameManager ToFight(string folder, bool tutorComplete, int level = 0)
+    /// <summary>From a fresh save to play, then "previous mode" twice from Meditation: Fight. The mode is unlocked by two
+    /// invites (the last test plays them); here the save is set up as unlocked unless asked not to.</summary>
+    static GameManager ToFight(string folder, bool unlocked, int level = 0)
     {
-        GameScene.Consented(folder);
-        if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        GameManager gm = Play(folder);
         Engine.Frame();
-        GameManager gm = GameScene.Get<GameManager>();
         gm.playerDataU4.fightLevel = level;
-        GameScene.Get<GuiManager>().ButtonSwitchMode(6);
+        gm.playerDataU4.fightLevelUnlocked = unlocked;
+        PlayerActions.Press("PrevMode");
+        PlayerActions.Press("PrevMode");
         Engine.Frame();
         return gm;
     }
@@ -46,7 +46,7 @@ public class FightTests : System.IDisposable
     static void WinRound(GameManager gm)
     {
         int level = gm.playerDataU4.fightLevel;
-        PlayerActions.Press("GuiManager", "FightModeActivate");
+        Assert.True(PlayerActions.Press("fightBossMessage/ButtonFight"));
         Wait(2f);
         PlayerSticks(gm, level, "Start", "Final");
         Wait(1f);
@@ -91,7 +91,7 @@ public class FightTests : System.IDisposable
         int coins = gm.playerData.coins;
 
         // The boss message starts the 2 s timer; then the bot throws on its own.
-        PlayerActions.Press("GuiManager", "FightModeActivate");
+        Assert.True(PlayerActions.Press("fightBossMessage/ButtonFight"));
         Assert.True(GameScene.Shown("GuiManager.fightTimer"));
         Wait(1.75f);
         Assert.False(BotThrown());
@@ -118,7 +118,7 @@ public class FightTests : System.IDisposable
         Assert.Equal("20", PlayerActions.Show("FightGeneration.adsRewardCount.text"));
         Assert.Equal(1, gm.playerDataU4.maxFightLevel);
 
-        PlayerActions.Press("FightGeneration", "ButtonNextRound", "False");
+        Assert.True(PlayerActions.Press("FightGeneration/winRoundWindow/ButtonNext"));
         Assert.Equal(coins + 15, gm.playerData.coins);
         Assert.Equal(1, gm.playerDataU4.fightLevel);
         Assert.False(PlayerActions.FindObject("Fight/Level0").activeInHierarchy);
@@ -135,11 +135,11 @@ public class FightTests : System.IDisposable
         Wait(1f);
         Assert.Equal("#2", PlayerActions.Show("FightGeneration.roundText.text"));
         Assert.True((bool)PlayerActions.Show("FightGeneration.nextRoundAdsButton.interactable"));
-        PlayerActions.Press("FightGeneration", "ButtonNextRound", "True");
+        Assert.True(PlayerActions.Press("FightGeneration/winRoundWindow/ButtonNextAds"));
         Assert.Equal(coins + 55, gm.playerData.coins);
         Assert.Equal(2, gm.playerDataU4.fightLevel);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         GameScene.Start(folder);
         gm = GameScene.Get<GameManager>();
         Assert.Equal(2, gm.playerDataU4.fightLevel);
@@ -152,7 +152,7 @@ public class FightTests : System.IDisposable
     {
         GameManager gm = ToFight(folder, true, 1);
         int coins = gm.playerData.coins;
-        PlayerActions.Press("GuiManager", "FightModeActivate");
+        Assert.True(PlayerActions.Press("fightBossMessage/ButtonFight"));
         Wait(4f);
         Assert.True(BotThrown());
 
@@ -186,7 +186,7 @@ public class FightTests : System.IDisposable
         Assert.Equal(0, gm.playerDataU4.maxFightLevel);
 
         // Continue keeps the level; letting the countdown run out goes back to the first level.
-        PlayerActions.Press("FightGeneration", "ButtonContinueYes");
+        Assert.True(PlayerActions.Press("FightGeneration/loseRoundWindow/ButtonYes"));
         Assert.Equal(1, gm.playerDataU4.fightLevel);
         Assert.True(PlayerActions.FindObject("Fight/Level1").activeInHierarchy);
         Wait(4f);
@@ -209,12 +209,12 @@ public class FightTests : System.IDisposable
         Assert.Equal(3, gm.playerDataU4.maxFightLevel);
 
         // Through the reward window: the knife shown there becomes the player's.
-        PlayerActions.Press("FightGeneration", "ButtonTakeReward");
+        Assert.True(PlayerActions.Press("FightGeneration/winBattleWindow/ButtonTakeReward"));
         Assert.True(GameScene.Shown("RewardWindow.rewardWindowGo"));
         int knife = (int)PlayerActions.Show("RewardWindow.rewardPrizeParams.knifeIndex");
         Assert.Equal(ItemState.Closed, Shop()[knife].state);
         Assert.True(PlayerActions.FindObject("weaponGo/Knife" + knife).activeSelf);
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        Assert.True(PlayerActions.Press("rewardWindowGo/GetGift"));
         Wait(0.5f);
         Assert.Equal(ItemState.Selected, Shop()[knife].state);
         Assert.Equal(closed - 1, ClosedKnives());
@@ -223,10 +223,12 @@ public class FightTests : System.IDisposable
 
         // Through the knife button: the knife it picks becomes the player's too.
         gm.playerDataU4.fightLevel = 2;
-        PlayerActions.Press("GuiManager", "ButtonPlay");
+        // The shop opened from the menu closes back to it.
+        Assert.True(PlayerActions.Press("Weapons/ButtonClose"));
+        Assert.True(PlayerActions.Press("ButtonPlay"));
         Engine.Frame();
         WinRound(gm);
-        PlayerActions.Press("FightGeneration", "ButtonTakeKnifeReward");
+        Assert.True(PlayerActions.Press("FightGeneration/winBattleWindow/ButtonTakeKnife"));
         Engine.Frame();
         Assert.Equal(closed - 2, ClosedKnives());
         int picked = Shop().GetShopItemIndex(Shop().GetSelected());
@@ -237,13 +239,15 @@ public class FightTests : System.IDisposable
         // No knife left to win: the reward window pays the coins.
         foreach (ShopItem item in Shop().GetAllClosedNonDonateWeapons()) item.state = ItemState.Open;
         gm.playerDataU4.fightLevel = 2;
-        PlayerActions.Press("GuiManager", "ButtonPlay");
+        Assert.True(PlayerActions.Press("Weapons/ButtonClose"));
+        Assert.True(PlayerActions.Press("ButtonHome"));
+        Assert.True(PlayerActions.Press("ButtonPlay"));
         Engine.Frame();
         WinRound(gm);
         int coins = gm.playerData.coins;
-        PlayerActions.Press("FightGeneration", "ButtonTakeReward");
+        Assert.True(PlayerActions.Press("FightGeneration/winBattleWindow/ButtonTakeReward"));
         Assert.Equal("500", PlayerActions.Show("RewardWindow.coinsAmountText.text"));
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        Assert.True(PlayerActions.Press("rewardWindowGo/GetGift"));
         Wait(4f);
         Assert.Equal(coins + 500, gm.playerData.coins);
         Assert.Equal(GuiState.Menu, gm.GetGuiState());
@@ -260,21 +264,25 @@ public class FightTests : System.IDisposable
     {
         GameManager gm = ToFight(folder, false);
         Assert.False(gm.IsFightLevelUnlocked());
-        PlayerActions.Press("GuiManager", "FightModeActivate");
+        Assert.True(PlayerActions.Press("fightBossMessage/ButtonFight"));
         Assert.True(GameScene.Shown("GuiManager.invitePopUp"));
         Assert.False(GameScene.Shown("GuiManager.fightTimer"));
         InviteControl invite = GameScene.Get<InviteControl>();
         typeof(InviteControl).GetField("inviteLag", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(invite, 0.5f);
 
         // A sheet closed at once counts nothing; each one kept open past the lag counts one invite.
-        PlayerActions.Press("InviteControl", "Invite", "https://invite.invalid/fight");
+        // The pop-up's invite button comes in with its entry clip.
+        Wait(1f);
+        Assert.True(PlayerActions.Press("invitePopUp/ButtonYes"));
+        Assert.Contains("http://onelink.example/app", NPBinding.Sharing.LastSheet.Text);
         Assert.Contains("Can you beat it?", NPBinding.Sharing.LastSheet.Text);
         NPBinding.Sharing.Finish(eShareResult.CLOSED);
         Assert.True(((Image[])PlayerActions.Show("InviteControl.locked"))[0].enabled);
         for (int i = 1; i <= 2; i++)
         {
             Assert.False(gm.IsFightLevelUnlocked());
-            PlayerActions.Press("InviteControl", "Invite", "https://invite.invalid/fight");
+            Assert.True(PlayerActions.Press("invitePopUp/ButtonYes"));
+            // The game times the open sheet by the wall clock (DateTime.Now), not by engine time: a real wait.
             Thread.Sleep(600);
             NPBinding.Sharing.Finish(eShareResult.CLOSED);
             Assert.Equal(i + "/2", PlayerActions.Show("InviteControl.countText.text"));
@@ -290,7 +298,7 @@ public class FightTests : System.IDisposable
         Assert.True(BotThrown());
 
         // Kept in the save written on the way home (a reload in the swipe tutorial starts afresh).
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         PlayerDataU4 saved;
         Assert.True(new DataManager(SerializerType.Json).TryLoad(Path.Combine(folder, "playerData"), "save5", out saved));
         Assert.True(saved.fightLevelUnlocked);

@@ -10,20 +10,17 @@ public class GachaTests : IDisposable
 
     public void Dispose()
     {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
     /// <summary>Starts the game past consent and tutorial, in the menu, with no coins; the device has a video or not.</summary>
     GameManager StartInMenu(bool videoLoaded)
     {
-        GameScene.Start(folder);
         AndroidJavaObject.Handlers["hasVideoAds"] = a => videoLoaded && AdNetwork.RewardedVideoLoaded;
+        GameManager gameManager = GameScene.ToMenu(folder);
         NotificationManager.CancelAll();
-        GameManager gameManager = GameScene.Get<GameManager>();
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        gameManager.Coins = 0;
+        gameManager.playerData.coins = 0;
         return gameManager;
     }
 
@@ -32,16 +29,16 @@ public class GachaTests : IDisposable
         Engine.Frames((int)Math.Ceiling(seconds / 0.25f), 0.25f);
     }
 
-    static void Press(string method)
+    static void Press(string control)
     {
-        PlayerActions.Press("GachaControl", method);
+        PlayerActions.Press(control);
         Engine.Frame();
     }
 
     /// <summary>Opens the ready chest and taps through it; answers the coin piles shown.</summary>
     static int OpenChest()
     {
-        Press("ButtonGacha");
+        Press("Menu/ButtonGacha");
         Assert.True(GameScene.Shown("GachaControl.gachaPack"));
         Wait(1);
         return TapThrough();
@@ -49,7 +46,7 @@ public class GachaTests : IDisposable
 
     static int TapThrough()
     {
-        for (int i = 0; i < 8; i++) Press("ButtonTapGacha");
+        for (int i = 0; i < 8; i++) Press("gachaPack/Tap");
         return ((GameObject[])PlayerActions.Show("GachaControl.coins")).Count(c => c.activeSelf);
     }
 
@@ -69,7 +66,7 @@ public class GachaTests : IDisposable
         Wait(2.5f);
         Assert.True(GameScene.Shown("GachaControl.rewardNewChest"));
 
-        Press("ButtonRewardGachaOk");
+        Press("rewardNewChest/Ok");
         TapThrough();
         Wait(5);
         int second = gameManager.playerData.coins - piles * 25;
@@ -97,18 +94,18 @@ public class GachaTests : IDisposable
 
         Wait(2);
         Assert.True(GameScene.Shown("GachaControl.popUpRemind.gameObject"));
-        Press("ButtonYes");
+        Press("popUpRemind/Yes");
         Assert.Equal(TimeSpan.FromMinutes(30), ((NotificationParams)NotificationManager.Scheduled.Single()).Delay);
         Wait(2);
         Assert.True(GameScene.Shown("GuiManager.weapons.gameObject"));
 
-        PlayerActions.Press("GuiManager", "ButtonCloseWeapons", "True");
+        PlayerActions.Press("Weapons/ButtonClose");
         gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow.AddMinutes(-31);
         Wait(2.5f);
         OpenChest();
         Wait(10);
         Assert.Single(NotificationManager.Scheduled);
-        Press("ButtonNo");
+        Press("popUpRemind/No");
         Assert.Empty(NotificationManager.Scheduled);
     }
 
@@ -117,19 +114,26 @@ public class GachaTests : IDisposable
     {
         GameManager gameManager = StartInMenu(true);
         gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow.AddMinutes(-10);
-        Press("ButtonGacha");
+        Press("Menu/ButtonGacha");
         Assert.False(GameScene.Shown("GachaControl.gachaPack"));
         Assert.Equal("29", Minutes());
 
-        Press("ButtonGacha");
+        Press("Menu/ButtonGacha");
         Assert.False(GameScene.Shown("GachaControl.gachaPack"));
         Assert.True(GameScene.Shown("GachaControl.popUpSkip.gameObject"));
         Assert.Equal(0, gameManager.playerData.coins);
 
-        Press("ButtonSkipYes");
+        Press("popUpSkip/Yes");
         Wait(2.5f);
         Assert.Equal("00", Minutes());
-        Press("ButtonGacha");
-        Assert.True(GameScene.Shown("GachaControl.gachaPack"));
+
+        // The device clock goes back an hour (the stand-in has no device clock: the saved spin time moves an hour ahead,
+        // which is what the game compares): the ready chest does not open and the wait starts again from now.
+        gameManager.playerData.lastGachaSpinDate = gameManager.playerData.lastGachaSpinDate.AddHours(1);
+        Press("Menu/ButtonGacha");
+        Assert.False(GameScene.Shown("GachaControl.gachaPack"));
+        Assert.Equal("29", Minutes());
+        Assert.InRange((DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate).TotalMinutes, 0, 1);
+        Assert.Equal(0, gameManager.playerData.gachaOpenCount);
     }
 }

@@ -49,11 +49,11 @@ static class GameScene
         return (bool)PlayerActions.Show(path + ".activeSelf");
     }
 
-    /// <summary>A first run to the menu: consent, disclaimer, tutorial done, premium window closed, home.</summary>
+    /// <summary>A first run to the menu: consent, disclaimer, premium window closed, the tutorial played, home.</summary>
     public static GameManager ToMenu(string folder)
     {
         Play(folder);
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         Engine.Frames(3);
         return Get<GameManager>();
     }
@@ -62,27 +62,69 @@ static class GameScene
     public static GameManager Consented(string folder)
     {
         Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("gdprWindow/PlayNow");
+        PlayerActions.Press("disclaimer/Ok");
         return Get<GameManager>();
     }
 
-    /// <summary>Consent given and the tutorial done, as a returning player, still on the first screen.</summary>
+    /// <summary>A returning player: the first run played with today's daily prize taken, the app left (it saves), started again.</summary>
     public static GameManager StartPlayed(string folder)
     {
-        GameManager gameManager = Consented(folder);
-        gameManager.RestoreSetTutorComplete();
-        return gameManager;
+        Play(folder).playerDataU4.dailyPrizeLastDay = DateTime.UtcNow;
+        PlayerActions.Background(true);
+        Start(folder);
+        return Get<GameManager>();
     }
 
-    /// <summary>From a fresh save to play: consent, disclaimer, then closing the subscription window starts play.</summary>
+    /// <summary>A returning start: the daily prize window's gift taken, then play.</summary>
+    public static void TakeDailyPrizeAndPlay()
+    {
+        Xunit.Assert.True(PlayerActions.Press("DailyPrize/ButtonGet"));
+        Wait(0.5f);
+        Xunit.Assert.True(PlayerActions.Press("CollectGroup/GetButton"));
+        Wait(5f);
+        Xunit.Assert.True(PlayerActions.Press("ButtonPlay"));
+    }
+
+    /// <summary>From a fresh save to play: consent, disclaimer, then closing the premium offer starts play; the first run's
+    /// tutorial is played to its end unless asked not to.</summary>
     public static GameManager Play(string folder, bool tutorComplete = true)
     {
         Consented(folder);
-        if (tutorComplete) PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        PlayerActions.Press("subscriptionWindow/Close");
         Engine.Frame();
+        if (tutorComplete) Tutorial();
         return Get<GameManager>();
+    }
+
+    /// <summary>The first run's tutorial: a stick, a fall, two knives looked at in the shop, the shop closed, a stick.</summary>
+    public static void Tutorial()
+    {
+        Stick();
+        Swipe();
+        PlayerActions.Collide("Knife0/HeightTrigger", "Stump");
+        Collide("Knife0/Blade", "GameOverTrigger");
+        Engine.Frames(60);
+        PlayerActions.Press("ButtonCollect");
+        Engine.Frame();
+        foreach (string knife in new[] { "groupL/Item2", "groupL/Item3" })
+        {
+            PlayerActions.Pointer(knife, "up", new Vector2(0f, 0f));
+            Engine.Frame();
+        }
+        PlayerActions.Press("Weapons/ButtonClose");
+        Engine.Frames(3);
+        Stick();
+        Engine.Frames(30);
+    }
+
+    /// <summary>A throw that turns and sticks in the Meditation stump.</summary>
+    static void Stick()
+    {
+        Swipe();
+        PlayerActions.Collide("Knife0/HeightTrigger", "Stump");
+        PlayerActions.Collide("Knife0/TurnTrigger", "TurnZone");
+        Collide("Knife0/Blade", "Stump");
     }
 
     /// <summary>A swipe up on the click detector, as the host's down/drag/up do.</summary>

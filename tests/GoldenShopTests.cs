@@ -13,6 +13,7 @@ public class GoldenShopTests : IDisposable
     public void Dispose()
     {
         FirebaseRemoteConfig.OverrideFile = null;
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
@@ -22,9 +23,10 @@ public class GoldenShopTests : IDisposable
         GameScene.RemoteValues(folder, json);
     }
 
-    static void Press(string method, params string[] args)
+    /// <summary>A tap on a control of the golden shop or its pop-ups, then two frames.</summary>
+    static void Press(string control)
     {
-        PlayerActions.Press("GoldenShopControl", method, args);
+        PlayerActions.Press(control);
         Engine.Frames(2);
     }
 
@@ -33,27 +35,46 @@ public class GoldenShopTests : IDisposable
         return ((ShopItems)PlayerActions.Show("ShopManager.shopData"))[index].state;
     }
 
+    /// <summary>The golden shop as a player reaches it: the knife shop, a coin knife dearer than the coins held, then its
+    /// get-coins button (the menu's and bottom bar's shop buttons are hidden by the game).</summary>
+    public static void OpenGoldenShop()
+    {
+        if (!GameScene.Shown("GuiManager.weapons.gameObject")) { PlayerActions.Press("ButtonCollect"); Engine.Frame(); }
+        ShopItems shop = (ShopItems)PlayerActions.Show("ShopManager.shopData");
+        for (int i = 0; i < shop.Length; i++)
+        {
+            ShopItem knife = shop[i];
+            if (knife.state != ItemState.Closed || knife.priceType != PriceType.Coins || knife.isNowSale) continue;
+            PlayerActions.Pointer(knife.toggle.transform.parent.name + "/" + knife.toggle.name, "up", new Vector2(0f, 0f));
+            Engine.Frame();
+            if (GameScene.Shown("ShopManager.getCoinsButton.gameObject")) break;
+        }
+        Assert.True(PlayerActions.Press("Weapons/GetCoinsButton"));
+        Engine.Frame();
+    }
+
     [Fact]
     public void AVideoGives100CoinsAnd200After12HoursThenTheCooldownShows()
     {
         Remote("{\"RewardedVideoPortion\": 2, \"RewardedVideoPauseMinutes\": 60}");
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         GameManager gameManager = ToMenu(folder);
         gameManager.playerData.lastShopGetCoins = DateTime.Now;
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        OpenGoldenShop();
         Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
         Assert.Equal("100", PlayerActions.Show("GoldenShopControl.coinsRewardText.text"));
         int coins = gameManager.playerData.coins;
 
-        Press("GetCoinsButtonReward");
+        Press("GoldenShop/GetCoinsReward");
         Assert.Equal(coins + 100, gameManager.playerData.coins);
         Assert.True(GameScene.Shown("GoldenShopControl.popupEarnedGold"));
-        Press("ButtonEarnedGoldOk");
+        Press("popupEarnedGold/Ok");
 
         gameManager.playerData.lastShopGetCoins = DateTime.Now.AddHours(-13);
-        Press("GetCoinsButtonReward");
+        Press("GoldenShop/GetCoinsReward");
         Assert.Equal(coins + 300, gameManager.playerData.coins);
 
-        Press("GetCoinsButtonReward");
+        Press("GoldenShop/GetCoinsReward");
         Assert.Equal(coins + 300, gameManager.playerData.coins);
         Assert.True(GameScene.Shown("GuiManager.popUpWatchingVideoCD"));
     }
@@ -62,34 +83,35 @@ public class GoldenShopTests : IDisposable
     public void ACoinPackAddsItsCoinsOnlyWhenPaidAndKeepsThem()
     {
         GameManager gameManager = ToMenu(folder);
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        OpenGoldenShop();
         int coins = gameManager.playerData.coins;
 
-        Press("ButtonGetCoinsPack", "2");
+        Press("GoldenShop/CoinsPack1");
         Assert.Equal(coins, gameManager.playerData.coins);
         Assert.False(GameScene.Shown("GoldenShopControl.popupBuyGold"));
 
-        StandInStore.MarkPaid("com.velsazo.flippyknife.coinspack2");
-        Press("ButtonGetCoinsPack", "2");
-        Assert.Equal(coins + 5000, gameManager.playerData.coins);
+        StandInStore.MarkPaid("com.velsazo.flippyknife.coinspack1");
+        Press("GoldenShop/CoinsPack1");
+        Assert.Equal(coins + 25000, gameManager.playerData.coins);
         Assert.True(GameScene.Shown("GoldenShopControl.popupBuyGold"));
+        Press("popupBuyGold/Ok");
 
         GameScene.Start(folder);
-        Assert.Equal(coins + 5000, GameScene.Get<GameManager>().playerData.coins);
+        Assert.Equal(coins + 25000, GameScene.Get<GameManager>().playerData.coins);
     }
 
     [Fact]
     public void APaidWeaponPackOpensItsKnivesAndShowsAsOwned()
     {
         GameManager gameManager = ToMenu(folder);
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        OpenGoldenShop();
         Assert.Equal("0.99 USD", PlayerActions.Show("GoldenShopControl.pack1.text"));
         Assert.True(GameScene.Shown("GoldenShopControl.weaponsPack1Button"));
 
-        Press("ButtonGetWeaponsPack", "1");
+        Press("GoldenShop/WeaponsPack1");
         Assert.Equal(ItemState.Closed, KnifeState(12));
         StandInStore.MarkPaid("com.velsazo.flippyknife.weaponspack1");
-        Press("ButtonGetWeaponsPack", "1");
+        Press("GoldenShop/WeaponsPack1");
         Assert.True(gameManager.playerData.weaponsPack1);
         Assert.False(GameScene.Shown("GoldenShopControl.weaponsPack1Button"));
         Assert.True(GameScene.Shown("GoldenShopControl.weaponsPack1Okay"));
@@ -106,12 +128,12 @@ public class GoldenShopTests : IDisposable
         Remote("{\"NeedShowOfferwall\": true}");
         ToMenu(folder);
         Application.internetReachability = NetworkReachability.NotReachable;
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        OpenGoldenShop();
         Assert.False(GameScene.Shown("GuiManager.goldenShop.gameObject"));
         Assert.True(GameScene.Shown("GuiManager.popUpNoConnection.gameObject"));
 
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        OpenGoldenShop();
         Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
         Assert.True(GameScene.Shown("GoldenShopControl.buttonGetCoinsOfferwallGo"));
         Assert.False(GameScene.Shown("GoldenShopControl.buttonGetCoinsRewardGo"));

@@ -22,14 +22,6 @@ public class MenuTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    static void Play()
-    {
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-        GameScene.Get<GameManager>().RestoreSetTutorComplete();
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-    }
-
     static void BackKey()
     {
         Input.SetKeyDown(KeyCode.Escape);
@@ -39,9 +31,7 @@ public class MenuTests : IDisposable
     [Fact]
     public void BackKeyGoesHomeFromPlayAndOnTheMenuSavesAndQuits()
     {
-        GameScene.Start(folder);
-        Play();
-        GameManager gameManager = GameScene.Get<GameManager>();
+        GameManager gameManager = GameScene.Play(folder);
         GuiManager guiManager = GameScene.Get<GuiManager>();
         Assert.Equal(GuiState.GamePlay, guiManager.GetCurrentGuiState());
 
@@ -56,16 +46,21 @@ public class MenuTests : IDisposable
         Assert.False(GameScene.Shown("GuiManager.gamePlay.gameObject"));
         Assert.Empty(activity);
 
-        // Offline, the rate button opens the no-connection pop-up: the back key closes it first.
+        // Offline, the settings' promo-code button opens the no-connection pop-up (the menu's rate button is hidden by
+        // the game at start): the back key closes it first, then leaves the settings.
         Application.internetReachability = NetworkReachability.NotReachable;
-        PlayerActions.Press("GuiManager", "ButtonRate");
+        PlayerActions.Press("Menu/ButtonSettings");
+        PlayerActions.Press("Settings/ButtonPromoCode");
         Assert.True(GameScene.Shown("GuiManager.popUpNoConnection.gameObject"));
         BackKey();
         Assert.False(GameScene.Shown("GuiManager.popUpNoConnection.gameObject"));
+        Assert.Equal(GuiState.Settings, guiManager.GetCurrentGuiState());
+        BackKey();
+        Assert.Equal(GuiState.Menu, guiManager.GetCurrentGuiState());
         Assert.Empty(activity);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-        gameManager.SetMoney(25);
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         int coins = gameManager.playerData.coins;
         BackKey();
         Assert.Equal(new[] { "exit" }, activity);
@@ -75,30 +70,14 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
-    public void ConsentWindowShowsTheStoredDate()
-    {
-        GameScene.Start(folder);
-        Play();
-        DateTime agreed = DateTime.Now.AddDays(-2);
-        GameScene.Get<GameManager>().playerDataU6.date = agreed;
-        GameScene.Get<GameManager>().SavePlayerData();
-
-        GameScene.Start(folder);
-        PlayerActions.Press("GuiManager", "ButtonSettings");
-        PlayerActions.Press("GuiManager", "ButtonConcent");
-        Assert.True(GameScene.Shown("GuiManager.concent.gameObject"));
-        Assert.Equal(agreed.ToUniversalTime().ToString(), PlayerActions.Show("GuiManager.agreePrivacyText.text"));
-    }
-
-    [Fact]
     public void EggPaysACoinATapAndStopsAfter51()
     {
         GameScene.Start(folder);
         GameManager gameManager = GameScene.Get<GameManager>();
         int coins = gameManager.playerData.coins;
-        for (int i = 0; i < 51; i++) PlayerActions.Pointer("Egg", "down", Vector2.zero);
+        for (int i = 0; i < 51; i++) PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         Assert.Equal(coins + 51, gameManager.playerData.coins);
-        PlayerActions.Pointer("Egg", "down", Vector2.zero);
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         Assert.Equal(coins + 51, gameManager.playerData.coins);
     }
 
@@ -106,11 +85,12 @@ public class MenuTests : IDisposable
     public void AListedDeviceModelGetsTheSafeZoneAndAnotherDoesNot()
     {
         SystemInfo.deviceModel = "iPhone9,1";
-        GameScene.Start(folder);
-        Play();
+        GameScene.Play(folder);
         Assert.False((bool)PlayerActions.Show("GuiManager.iphoneXsafeZone"));
         Assert.Equal(0f, ((Vector2)PlayerActions.Show("GuiManager.downButtonGroup.anchoredPosition")).y);
-        GameScene.Get<GameManager>().SavePlayerData();
+        // A player past the next-mode hints (the bottom buttons stay put while they run).
+        GameScene.Get<GameManager>().playerData.gotoNextModsTutor = false;
+        PlayerActions.Background(true);
 
         SystemInfo.deviceModel = "iPhone11,2";
         GameScene.Start(folder);

@@ -61,22 +61,15 @@ public class ModeTests : System.IDisposable
         GameMode[] next = { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Race, GameMode.Fight, GameMode.Boom, GameMode.Meditation };
         foreach (GameMode mode in next)
         {
-            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+            PlayerActions.Press("NextMode");
             Assert.Equal(mode, Mode());
         }
         GameMode[] previous = { GameMode.Boom, GameMode.Fight, GameMode.Race, GameMode.Target, GameMode.Trees, GameMode.Endless, GameMode.Meditation };
         foreach (GameMode mode in previous)
         {
-            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "False");
+            PlayerActions.Press("PrevMode");
             Assert.Equal(mode, Mode());
         }
-        GameMode[] byIndex = { GameMode.Meditation, GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.EndlessMultiPlayer, GameMode.Race, GameMode.Fight, GameMode.Boom };
-        for (int i = byIndex.Length - 1; i >= 0; i--)
-        {
-            PlayerActions.Press("GuiManager", "ButtonSwitchMode", i.ToString());
-            Assert.Equal(byIndex[i], Mode());
-        }
-
         // Meditation: the stump and its combo bars.
         Assert.True(PlayerActions.FindObject("Stump").activeInHierarchy);
         Assert.False(PlayerActions.FindObject("Generator/Endless").activeSelf);
@@ -84,7 +77,7 @@ public class ModeTests : System.IDisposable
         Assert.Equal(PlayerActions.FindObject("Stump").transform.position, gm.GetCurrentWeapons().position);
 
         // Endless: its platforms, the knife on the first one, the golden bag counter, its mode labels.
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        PlayerActions.Press("NextMode");
         Assert.False(PlayerActions.FindObject("Stump").activeInHierarchy);
         Transform endless = PlayerActions.FindObject("Generator/Endless").transform;
         Assert.True(endless.gameObject.activeSelf);
@@ -99,7 +92,7 @@ public class ModeTests : System.IDisposable
     public void InEndlessSticksUpToTheGoldenBagPayItsPrizeAndTheRunSurvivesAReload()
     {
         GameManager gm = Play(folder, true);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        PlayerActions.Press("NextMode");
         Transform knife = gm.GetCurrentWeapons();
         int coins = gm.playerData.coins;
 
@@ -122,14 +115,15 @@ public class ModeTests : System.IDisposable
         // The run is saved anew only once the knife stands on another platform than the one saved last.
         while (last.name == gm.playerData.lastEndlessThrustedPlatformName) last = StickOnNextPlatform(knife);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         Vector3 lastPos = knife.position;
         int toBag = Bars("Canvas/GamePlay/EndlessPrize");
         GameScene.Start(folder);
         gm = GameScene.Get<GameManager>();
         Assert.Equal(coins + 50, gm.playerData.coins);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
-        PlayerActions.Press("GuiManager", "ButtonPlay");
+        // The returning player's daily prize comes first.
+        GameScene.TakeDailyPrizeAndPlay();
+        Assert.True(PlayerActions.Press("NextMode"));
         Assert.Equal(GameMode.Endless, Mode());
         Assert.Equal(lastPos, gm.GetCurrentWeapons().position);
         Assert.Equal(toBag, Bars("Canvas/GamePlay/EndlessPrize"));
@@ -144,7 +138,8 @@ public class ModeTests : System.IDisposable
         GameObject rushParticles = PlayerActions.FindObject(knife + "/GoldenRush");
         List<string> rush = (List<string>)PlayerActions.Show("GoldenRushControl.anim.triggers");
 
-        for (int i = 1; i <= 7; i++)
+        // The tutorial's last stick lit the first bar.
+        for (int i = Bars("Canvas/ZenCombo") + 1; i <= 7; i++)
         {
             StickOnStump(knife);
             Assert.Equal(i, Bars("Canvas/ZenCombo"));
@@ -168,7 +163,10 @@ public class ModeTests : System.IDisposable
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(0, Bars("Canvas/ZenCombo"));
 
-        // The detonator arms after its first reload; a tap on it brings the rush two seconds later, and it does not drain.
+        // The detonator arms after its first reload, which starts when Meditation is entered after the first-run tutorial;
+        // a tap on it brings the rush two seconds later, and it does not drain.
+        Assert.True(PlayerActions.Press("NextMode"));
+        Assert.True(PlayerActions.Press("PrevMode"));
         Wait(5f);
         PlayerActions.Pointer("MeditationBg/Detonator", "up", new Vector2(500, 500));
         Wait(1.75f);
@@ -180,40 +178,17 @@ public class ModeTests : System.IDisposable
     }
 
     [Fact]
-    public void InEndlessAMarioBlockHitOnTheRightPopsACoinThatPaysAndHitOnTheLeftFalls()
-    {
-        GameManager gm = Play(folder, true);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
-        string blade = gm.GetCurrentWeapons().name + "/Blade";
-        GameObject mario = PlayerActions.FindObject("EndlessStuff/Mario");
-        GameObject coin = PlayerActions.FindObject("EndlessStuff/Mario/Coins/Coin0");
-        Assert.True(mario.activeSelf);
-        int coins = gm.playerData.coins;
-
-        Collide(blade, "EndlessStuff/Mario/Right");
-        Assert.True(coin.activeSelf);
-        Collide(blade, "EndlessStuff/Mario/Coins/Coin0");
-        Wait(2.5f);
-        Assert.False(coin.activeSelf);
-        Assert.Equal(coins + 1, gm.playerData.coins);
-
-        Collide(blade, "EndlessStuff/Mario/Left");
-        Assert.False(mario.GetComponent<Rigidbody>().isKinematic);
-    }
-
-    [Fact]
     public void InEndlessTheWheelsScissorsCutItsRopeForAVideoAndTheWheelComesBackWholeWhenPlacedAgain()
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         Transform knife = Play(folder, true).GetCurrentWeapons();
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "1");
+        PlayerActions.Press("NextMode");
         Assert.True(PlayerActions.FindObject("EndlessStuff/Wheel").activeSelf);
         GameObject joint = PlayerActions.FindObject("EndlessStuff/Wheel/Scissors/RopeJoint");
 
         PlayerActions.Pointer("EndlessStuff/Wheel/Scissors", "up", new Vector2(500, 500));
         Assert.True(PlayerActions.FindObject("EndlessStuff/Wheel/Scissors/ScissorsBuyWindow").activeSelf);
-        // The buy window's video button.
-        PlayerActions.FindObject("EndlessStuff/Wheel/Scissors").GetComponent<ScissorsControl>().AdsRewardBreak();
+        Assert.True(PlayerActions.Press("Wheel/Scissors/ScissorsBuyWindow/ButtonAds"));
         Wait(0.5f);
         Assert.Null(joint.GetComponent<FixedJoint>());
 

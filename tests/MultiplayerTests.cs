@@ -24,41 +24,31 @@ public class MultiplayerTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>The other device: finds the listed match, joins it and says which knife it plays; keeps what it receives.</summary>
-    sealed class OtherDevice
+    /// <summary>The other device: joins the listed match and says which knife it plays; keeps what it receives.</summary>
+    static OtherPhone OtherDevice(int knifeId)
     {
-        readonly NetworkClient client = new NetworkClient();
-        public readonly List<MessageBase> got = new List<MessageBase>();
-
-        public OtherDevice(int knifeId)
-        {
-            foreach (NetworkMessages.Type t in new[] { NetworkMessages.Type.StartGame, NetworkMessages.Type.PlayerTurnInfo, NetworkMessages.Type.PlayerEndTurn })
-                client.RegisterHandler(NetworkMessages.ConvertToGlobalMessageType(t), m => got.Add(NetworkMessages.ReadMessage(m)));
-            client.RegisterHandler(MsgType.Connect, m => Send(NetworkMessages.Type.PlayerConnected,
-                new NetworkMessages.PlayerConnected { playerId = client.connection.connectionId, knifeId = knifeId }));
-            NetworkMatch match = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
-            match.ListMatches(0, 20, "", true, 0, 0, (ok, info, list) =>
-                match.JoinMatch(list[0].networkId, "", "", "", 0, 0, (joined, joinInfo, matchInfo) => client.Connect(matchInfo)));
-        }
-
-        public void Send(NetworkMessages.Type type, MessageBase message)
-        {
-            client.Send(NetworkMessages.ConvertToGlobalMessageType(type), message);
-        }
+        return new OtherPhone(Id(NetworkMessages.Type.PlayerConnected), id => new NetworkMessages.PlayerConnected { playerId = id, knifeId = knifeId },
+            NetworkMessages.ReadMessage, Id(NetworkMessages.Type.StartGame), Id(NetworkMessages.Type.PlayerTurnInfo), Id(NetworkMessages.Type.PlayerEndTurn));
     }
 
-    /// <summary>From a fresh save to play, then the mode menu's multiplayer button; the other device joins.</summary>
-    static GameManager Duel(string folder, out OtherDevice other, List<MessageBase> gameGot)
+    static short Id(NetworkMessages.Type type)
+    {
+        return NetworkMessages.ConvertToGlobalMessageType(type);
+    }
+
+    /// <summary>From a fresh save to play, then Endless and its multiplayer button; the other device joins.</summary>
+    static GameManager Duel(string folder, out OtherPhone other, List<MessageBase> gameGot)
     {
         Play(folder);
         Engine.Frame();
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "4");
+        Assert.True(PlayerActions.Press("NextMode"));
+        Assert.True(PlayerActions.Press("endlessMultiPlayer/ButtonMultiplayer"));
         Engine.Frames(3);
         // What the game's client receives for StartGame, beside the scene's listener.
         LobbyController lobby = GameScene.Get<LobbyController>();
         object startGame = ((NetworkMessages.Message[])Field(lobby, "m_messages"))[0];
         ((NetworkMessages.OnNetworkMessage)Field(startGame, "onMessageEvent")).AddListener(gameGot.Add);
-        other = new OtherDevice(3);
+        other = OtherDevice(3);
         Engine.Frames(6);
         return GameScene.Get<GameManager>();
     }
@@ -72,7 +62,7 @@ public class MultiplayerTests : System.IDisposable
     public void ASecondDeviceJoinsTheGamesMatchAndItsThrowAndEndOfTurnAreReplayedOnTheOpponentsKnife()
     {
         List<MessageBase> gameGot = new List<MessageBase>();
-        OtherDevice other;
+        OtherPhone other;
         GameManager gm = Duel(folder, out other, gameGot);
         Assert.Equal(GameMode.EndlessMultiPlayer, GameScene.Get<Generator>().mode);
         Assert.Equal(0, GameScene.Get<LobbyController>().PlayerId);
@@ -85,14 +75,14 @@ public class MultiplayerTests : System.IDisposable
         Assert.True(opponent.gameObject.activeSelf);
         Assert.Equal(12, opponent.gameObject.layer);
 
-        other.Send(NetworkMessages.Type.PlayerTurnInfo, new NetworkMessages.PlayerTurnInfo { playerId = 1, force = new Vector2(10, 120), torque = 30, direction = -1 });
+        other.Send(Id(NetworkMessages.Type.PlayerTurnInfo), new NetworkMessages.PlayerTurnInfo { playerId = 1, force = new Vector2(10, 120), torque = 30, direction = -1 });
         Engine.Frames(2);
         Rigidbody rig = opponent.GetComponent<Rigidbody>();
         Assert.False(rig.isKinematic);
         Assert.Equal(new Vector3(10, 120, 0), rig.velocity);
         Assert.True(gm.GetCurrentKnifeRig().isKinematic);
 
-        other.Send(NetworkMessages.Type.PlayerEndTurn, new NetworkMessages.PlayerEndTurn { playerId = 1, success = true, position = new Vector2(24, 3), rotation = new Vector3(0, 0, 30) });
+        other.Send(Id(NetworkMessages.Type.PlayerEndTurn), new NetworkMessages.PlayerEndTurn { playerId = 1, success = true, position = new Vector2(24, 3), rotation = new Vector3(0, 0, 30) });
         Engine.Frames(2);
         Assert.Equal(new Vector3(24, 3, 0), opponent.position);
         Assert.Equal(30f, opponent.eulerAngles.z, 3);
@@ -102,7 +92,7 @@ public class MultiplayerTests : System.IDisposable
     [Fact]
     public void TheGamesOwnThrowGoesOutAndComesBackAndItsLandingIsSentAsAnEndOfTurn()
     {
-        OtherDevice other;
+        OtherPhone other;
         GameManager gm = Duel(folder, out other, new List<MessageBase>());
         other.got.Clear();
 

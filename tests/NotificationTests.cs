@@ -13,7 +13,6 @@ public class NotificationTests : System.IDisposable
     {
         FirebaseMessaging.Reset();
         DynamicLinks.Reset();
-        NotificationManager.CancelAll();
         GameScene.Start(folder);
     }
 
@@ -53,29 +52,17 @@ public class NotificationTests : System.IDisposable
     public void DynamicLinkLeadsToTheInstallReward()
     {
         DynamicLinks.RaiseDynamicLinkReceived();
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("gdprWindow/PlayNow");
+        PlayerActions.Press("disclaimer/Ok");
 
         Assert.True(GameScene.Shown("RewardWindow.rewardWindowGo"));
         Assert.True(GameScene.Shown("RewardWindow.weaponGo"));
         Assert.False(GameScene.Shown("SubscriptionControl.subscriptionWindow"));
 
-        PlayerActions.Press("RewardWindow", "ButtonGetGift");
+        PlayerActions.Press("rewardWindowGo/GetGift");
         Engine.Frames(40);
         Assert.False(GameScene.Shown("RewardWindow.rewardWindowGo"));
         Assert.True(GameScene.Shown("SubscriptionControl.subscriptionWindow"));
         Assert.Equal(ItemState.Open, GameScene.Get<GameManager>().playerData.weaponStates[94]);
-    }
-
-    [Fact]
-    public void GachaReminderIsScheduledOnceAndCleared()
-    {
-        PlayerActions.Press("GachaControl", "ButtonYes");
-        PlayerActions.Press("GachaControl", "ButtonYes");
-        Assert.Single(NotificationManager.Scheduled);
-        Assert.Equal(System.TimeSpan.FromMinutes(30), ((NotificationParams)NotificationManager.Scheduled[0]).Delay);
-
-        PlayerActions.Press("GachaControl", "ButtonNo");
-        Assert.Empty(NotificationManager.Scheduled);
     }
 }

@@ -23,29 +23,38 @@ public class PlayTests : System.IDisposable
     public void ASwipeAndAStickAtTheRightAngleScoreAndTheBestIsSaved()
     {
         GameManager gm = Play(folder, true);
+        // A new run from the menu; the best so far is a series of one such stick (the tutorial's).
+        PlayerActions.Press("ButtonHome");
+        PlayerActions.Press("Menu/ButtonPlay");
+        Engine.Frame();
         Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(2, gm.playerData.meditationMaxThrust);
+        int coins = gm.playerData.coins;
 
-        Swipe();
         string knife = gm.GetCurrentWeapons().name;
-        Assert.False(gm.GetCurrentKnifeRig().isKinematic);
-        Collide(knife + "/HeightTrigger", "Stump");
-        Collide(knife + "/TurnTrigger", "TurnZone");
-        Collide(knife + "/Blade", "Stump");
+        for (int stick = 1; stick <= 2; stick++)
+        {
+            Swipe();
+            Assert.False(gm.GetCurrentKnifeRig().isKinematic);
+            Collide(knife + "/HeightTrigger", "Stump");
+            Collide(knife + "/TurnTrigger", "TurnZone");
+            Collide(knife + "/Blade", "Stump");
+            Assert.Equal(2 * stick, gm.GetActualNumberStat());
+        }
         Assert.True(gm.GetCurrentKnifeRig().isKinematic);
         Assert.Equal(GameState.GamePlay, gm.gameState);
-        Assert.Equal(2, gm.GetActualNumberStat());
 
         Wait(2f);
-        Assert.Equal(2, gm.CurrentNumberStat);
+        Assert.Equal(4, gm.CurrentNumberStat);
         Wait(1.5f);
-        Assert.Equal(2, gm.playerData.meditationMaxThrust);
-        Assert.Equal(102, gm.playerData.coins);
+        Assert.Equal(4, gm.playerData.meditationMaxThrust);
+        Assert.Equal(coins + 4, gm.playerData.coins);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         GameScene.Start(folder);
         gm = GameScene.Get<GameManager>();
-        Assert.Equal(2, gm.playerData.meditationMaxThrust);
-        Assert.Equal(102, gm.playerData.coins);
+        Assert.Equal(4, gm.playerData.meditationMaxThrust);
+        Assert.Equal(coins + 4, gm.playerData.coins);
     }
 
     [Fact]
@@ -72,6 +81,8 @@ public class PlayTests : System.IDisposable
     public void AWrongAngleTheGameOverTriggerTheHandleOrNoLandingEndTheRunAndItRestarts()
     {
         GameManager gm = Play(folder, true);
+        // The tutorial's last stick is still in the series.
+        int series = gm.GetActualNumberStat(), coins = gm.playerData.coins;
         string knife = gm.GetCurrentWeapons().name;
         Quaternion spawn = gm.GetCurrentWeapons().rotation;
 
@@ -81,7 +92,7 @@ public class PlayTests : System.IDisposable
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Collide(knife + "/HeightTrigger", "Stump");
         Collide(knife + "/Blade", "Stump");
-        Assert.Equal(1, gm.GetActualNumberStat());
+        Assert.Equal(series + 1, gm.GetActualNumberStat());
 
         string[][] endings =
         {
@@ -101,9 +112,9 @@ public class PlayTests : System.IDisposable
             Assert.True(gm.GetCurrentKnifeRig().isKinematic);
             Assert.Equal(0, gm.GetActualNumberStat());
         }
-        // The fall banked the series of one stick.
-        Assert.Equal(1, gm.playerData.meditationMaxThrust);
-        Assert.Equal(101, gm.playerData.coins);
+        // The fall banked the series with its one stick more.
+        Assert.Equal(series + 1, gm.playerData.meditationMaxThrust);
+        Assert.Equal(coins + series + 1, gm.playerData.coins);
 
         Swipe();
         Wait(3.75f);
@@ -118,6 +129,8 @@ public class PlayTests : System.IDisposable
     public void WithoutASwipeTheModeHintShowsAfterTheIdlePauseAndASwipeTakesItDown()
     {
         GameManager gm = Play(folder, true);
+        // The idle pause counts from the last stick or a restart.
+        PlayerActions.Press("ButtonRestart");
         Wait(4.75f);
         Assert.DoesNotContain("mediation", Hints());
         Wait(0.5f);

@@ -20,9 +20,9 @@ public class PremiumTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    static void Press(string type, string method, params string[] args)
+    static void Press(string control)
     {
-        PlayerActions.Press(type, method, args);
+        PlayerActions.Press(control);
         Engine.Frames(3);
     }
 
@@ -34,15 +34,15 @@ public class PremiumTests : IDisposable
     /// <summary>The app goes to the background: the game saves.</summary>
     static void LoseFocus()
     {
-        Engine.Call(GameScene.Get<GameManager>(), "OnApplicationFocus", false);
+        PlayerActions.Background(true);
     }
 
     static void BuyWeekFromTheShop()
     {
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
-        Press("SubscriptionControl", "ButtonSetPopUpFullSubscription");
+        GoldenShopTests.OpenGoldenShop();
+        Press("GoldenShop/JoinClub");
         StandInStore.MarkPaid(PremiumWeek);
-        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+        Press("subscriptionPopUpFull/Week");
     }
 
     [Fact]
@@ -52,19 +52,19 @@ public class PremiumTests : IDisposable
         Engine.Frames(480);
         Assert.True(AdNetwork.BannerShown);
         FirebaseAnalytics.Logged.Clear();
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
-        Press("SubscriptionControl", "ButtonSetPopUpFullSubscription");
+        GoldenShopTests.OpenGoldenShop();
+        Press("GoldenShop/JoinClub");
         Assert.True(GameScene.Shown("SubscriptionControl.subscriptionPopUpFull"));
         Assert.Equal("0.99 USD", PlayerActions.Show("SubscriptionControl.weekPriceTextPopUpFull.text"));
 
-        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+        Press("subscriptionPopUpFull/Week");
         Assert.False(gameManager.PremiumActivated);
         Assert.Equal(ItemState.Closed, KnifeState(6));
-        Press("SubscriptionControl", "ButtonSubscriptionPopUpFullClose");
+        Press("subscriptionPopUpFull/Close");
         Assert.True(AdNetwork.BannerShown);
 
         StandInStore.MarkPaid(PremiumWeek);
-        Press("SubscriptionControl", "ButtonActivateSubscription", "1");
+        Press("subscriptionPopUpFull/Week");
         Assert.True(gameManager.PremiumActivated);
         Assert.True(gameManager.IsNoAdsPurchased());
         Assert.False(AdNetwork.BannerShown);
@@ -80,7 +80,7 @@ public class PremiumTests : IDisposable
         int coins = gameManager.playerData.coins;
         BuyWeekFromTheShop();
         Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
-        Press("SubscriptionControl", "ButtonPremiumDailyRewardOk");
+        Press("premiumDailyRewardPopUp/Ok");
         Assert.Equal(coins + 1000, gameManager.playerData.coins);
         Engine.Frames(4, 0.25f);
         Assert.False(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
@@ -98,7 +98,7 @@ public class PremiumTests : IDisposable
         GameScene.Start(folder);
         Engine.Frames(3);
         Assert.True(GameScene.Shown("SubscriptionControl.premiumDailyRewardPopUp"));
-        Press("SubscriptionControl", "ButtonPremiumDailyRewardOk");
+        Press("premiumDailyRewardPopUp/Ok");
         Assert.Equal(coins + 2000, GameScene.Get<GameManager>().playerData.coins);
     }
 
@@ -113,13 +113,13 @@ public class PremiumTests : IDisposable
     {
         Offer(15, 3, DateTime.Now.AddHours(-30));
         GameManager gameManager = ToMenu(folder);
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        GoldenShopTests.OpenGoldenShop();
         Assert.True(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
         Assert.Equal("0.99 USD", PlayerActions.Show("SpecialOfferManager.priceText.text"));
         Assert.NotEqual("", PlayerActions.Show("SpecialOfferManager.timerText.text"));
 
         StandInStore.MarkPaid("com.velsazo.flippyknife.weaponspack15");
-        Press("SpecialOfferManager", "ButtonGetWeaponsPack");
+        Press("specialOfferGroupGo/Buy");
         Assert.True(gameManager.playerDataU5.weaponsPack15);
         Assert.False(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
     }
@@ -129,7 +129,7 @@ public class PremiumTests : IDisposable
     {
         Offer(1, 3, DateTime.Now.AddDays(-4));
         ToMenu(folder);
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
+        GoldenShopTests.OpenGoldenShop();
         Assert.False(GameScene.Shown("SpecialOfferManager.specialOfferGroupGo"));
     }
 }

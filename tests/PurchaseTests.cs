@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 using static GameScene;
 
@@ -20,10 +21,28 @@ public class PurchaseTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    static void Press(string method, params string[] args)
+    static void Press(string control)
     {
-        PlayerActions.Press("IAPManager", method, args);
+        PlayerActions.Press(control);
         Engine.Frames(2);
+    }
+
+    /// <summary>A buy button of the golden shop (opened from the knife shop).</summary>
+    static void Golden(string control)
+    {
+        if (!GameScene.Shown("GuiManager.goldenShop.gameObject")) GoldenShopTests.OpenGoldenShop();
+        Press("GoldenShop/" + control);
+    }
+
+    /// <summary>The knife shop's USD buy button with the knife (the FantasyWeapon) selected.</summary>
+    static void BuyFantasyKnife()
+    {
+        if (GameScene.Shown("GuiManager.goldenShop.gameObject")) Press("GoldenShop/ButtonClose");
+        if (!GameScene.Shown("GuiManager.weapons.gameObject")) Press("ButtonCollect");
+        Toggle toggle = ((ShopItems)PlayerActions.Show("ShopManager.shopData"))[99].toggle;
+        PlayerActions.Pointer(toggle.transform.parent.name + "/" + toggle.name, "up", new Vector2(0f, 0f));
+        Engine.Frame();
+        Press("Weapons/BuyButtonUSD");
     }
 
     static ItemState KnifeState(int index)
@@ -50,23 +69,25 @@ public class PurchaseTests : IDisposable
         GameManager gameManager = ToMenu(folder);
         int coins = gameManager.playerData.coins;
 
-        Press("PurchaseNoAds");
-        Press("PurchaseCoins", "1");
-        Press("PurchaseWeapon", "FantasyWeapon");
+        BuyFantasyKnife();
+        Golden("NoAds");
+        Golden("CoinsPack1");
         Assert.False(gameManager.playerData.noAds);
         Assert.Equal(coins, gameManager.playerData.coins);
         Assert.Equal(ItemState.Closed, KnifeState(99));
 
-        StandInStore.MarkPaid(NoAds);
-        Press("PurchaseNoAds");
-        StandInStore.MarkPaid(Coins1);
-        Press("PurchaseCoins", "1");
+        // The knife first: with the coins bought, no coin knife leads to the golden shop any more.
         StandInStore.MarkPaid(FantasyWeapon);
-        Press("PurchaseWeapon", "FantasyWeapon");
-        Press("PurchaseCoins", "1");
+        BuyFantasyKnife();
+        // Bought in the knife shop, it is also the knife in hand.
+        Assert.Equal(ItemState.Selected, KnifeState(99));
+        StandInStore.MarkPaid(NoAds);
+        Golden("NoAds");
+        StandInStore.MarkPaid(Coins1);
+        Golden("CoinsPack1");
+        Golden("CoinsPack1");
         Assert.True(gameManager.playerData.noAds);
         Assert.Equal(coins + 25000, gameManager.playerData.coins);
-        Assert.Equal(ItemState.Open, KnifeState(99));
 
         GameScene.Start(folder);
         gameManager = GameScene.Get<GameManager>();
@@ -88,13 +109,13 @@ public class PurchaseTests : IDisposable
         Assert.Equal(coins, gameManager.playerData.coins);
 
         StandInStore.MarkPaid(Coins1);
-        Press("PurchaseCoins", "1");
+        Golden("CoinsPack1");
         iap.ProcessPurchase(Delivery(NoAds, Receipt(Coins1)));
         Assert.False(gameManager.playerData.noAds);
 
         // A duplicate whose receipt validates is granted again.
         StandInStore.MarkPaid(NoAds);
-        Press("PurchaseNoAds");
+        Golden("NoAds");
         gameManager.playerData.noAds = false;
         Assert.Throws<Exception>(() => iap.OnPurchaseFailed(Delivery(NoAds, Receipt(NoAds)).purchasedProduct, PurchaseFailureReason.DuplicateTransaction));
         Assert.True(gameManager.playerData.noAds);
@@ -105,18 +126,20 @@ public class PurchaseTests : IDisposable
     {
         GameManager gameManager = ToMenu(folder);
         StandInStore.MarkPaid(NoAds);
-        Press("PurchaseNoAds");
+        Golden("NoAds");
         StandInStore.MarkPaid(Coins1);
-        Press("PurchaseCoins", "1");
+        Golden("CoinsPack1");
         int coins = gameManager.playerData.coins;
-        // The save loses the purchase, as after a reinstall.
+        // The save loses the purchase, as after a reinstall; today's daily prize is taken.
         gameManager.playerData.noAds = false;
-        gameManager.SavePlayerData();
+        gameManager.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow;
+        PlayerActions.Background(true);
 
         GameScene.Start(folder);
         gameManager = GameScene.Get<GameManager>();
         Assert.False(gameManager.playerData.noAds);
-        PlayerActions.Press("GuiManager", "ButtonRestoreIAP");
+        Assert.True(PlayerActions.Press("Menu/ButtonSettings"));
+        Assert.True(PlayerActions.Press("Settings/ButtonRestoreIAP"));
         Engine.Frames(3);
         Assert.True(gameManager.playerData.noAds);
         Assert.Equal(coins, gameManager.playerData.coins);

@@ -28,9 +28,20 @@ public class RaceTests : System.IDisposable
         if (knife != 0) gm.playerDataU2.raceWeaponsIndex = (knife + gm.GetAllWeaponsCount()) % gm.GetAllWeaponsCount();
         for (int i = 0; i < 4; i++)
         {
-            PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+            PlayerActions.Press("NextMode");
             Engine.Frame();
         }
+        Assert.Equal(GameMode.Race, gm.GetGeneratorMode());
+        return gm;
+    }
+
+    /// <summary>The game started again on the save: the returning player's daily prize taken, play, then Race.</summary>
+    static GameManager RaceAgain(string folder)
+    {
+        GameScene.Start(folder);
+        GameScene.TakeDailyPrizeAndPlay();
+        for (int i = 0; i < 4; i++) PlayerActions.Press("NextMode");
+        GameManager gm = GameScene.Get<GameManager>();
         Assert.Equal(GameMode.Race, gm.GetGeneratorMode());
         return gm;
     }
@@ -102,8 +113,8 @@ public class RaceTests : System.IDisposable
         Assert.Equal(3, gm.playerDataU2.raceTotalObjects);
         Vector3 reached = next.position;
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        gm = PlayRace(folder);
+        PlayerActions.Press("ButtonHome");
+        gm = RaceAgain(folder);
         Assert.Equal("Knife3", gm.GetCurrentWeapons().name);
         Assert.Equal(reached, gm.GetCurrentWeapons().position);
     }
@@ -143,29 +154,33 @@ public class RaceTests : System.IDisposable
     {
         GameManager gm = PlayRace(folder, -2);
         string last = "Knife" + (gm.GetAllWeaponsCount() - 1);
+        int coins = gm.playerData.coins;
         Stick(gm, Ahead(gm, 1));
         Assert.Equal(last, gm.GetCurrentWeapons().name);
-        Assert.Equal(100, gm.playerData.coins);
+        Assert.Equal(coins, gm.playerData.coins);
 
         Stick(gm, Ahead(gm, 1));
         Assert.Equal(last, gm.GetCurrentWeapons().name);
-        Assert.Equal(200, gm.playerData.coins);
+        Assert.Equal(coins + 100, gm.playerData.coins);
     }
 
     [Fact]
     public void SavingTheKnifeWithEnoughCoinsKeepsItAndSpendsThemWithoutEnoughItOpensTheGoldenShop()
     {
         GameManager gm = PlayRace(folder);
+        int coins = gm.playerData.coins;
         Stick(gm, Ahead(gm, 1));
         Assert.Equal(100, gm.GetRaceWeaponSaveCost());
-        Assert.Equal(100, gm.playerData.coins);
+        Assert.True(coins >= 100);
 
-        PlayerActions.Press("RaceSaveKnifeControl", "SetSaveWindow");
+        // The HUD's save button, once it has faded in.
+        Wait(0.5f);
+        Assert.True(PlayerActions.Press("RaceSaveKnife/ButtonSaveKnife"));
         Assert.True(GameScene.Shown("RaceSaveKnifeControl.saveWindow"));
         Assert.True(GameScene.Shown("RaceSaveKnifeControl.saveButton"));
         Assert.Equal("100", PlayerActions.Show("RaceSaveKnifeControl.costText.text"));
-        PlayerActions.Press("RaceSaveKnifeControl", "ButtonConfirmSave");
-        Assert.Equal(0, gm.playerData.coins);
+        Assert.True(PlayerActions.Press("SaveWindow/ButtonConfirm"));
+        Assert.Equal(coins - 100, gm.playerData.coins);
         Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
         // With no lives a fall would take the knife down, but not below the saved one.
         Fall(gm);
@@ -174,18 +189,21 @@ public class RaceTests : System.IDisposable
         // Opened again once the first window's exit clip has hidden it: the next knife costs more than is left.
         Stick(gm, Ahead(gm, 1));
         Assert.Equal(400, gm.GetRaceWeaponSaveCost());
-        PlayerActions.Press("RaceSaveKnifeControl", "SetSaveWindow");
+        Assert.True(gm.playerData.coins < 400);
+        Wait(0.5f);
+        Assert.True(PlayerActions.Press("RaceSaveKnife/ButtonSaveKnife"));
         Assert.Equal("400", PlayerActions.Show("RaceSaveKnifeControl.costText.text"));
         Assert.False(GameScene.Shown("RaceSaveKnifeControl.saveButton"));
         Assert.True(GameScene.Shown("RaceSaveKnifeControl.getButton"));
-        PlayerActions.Press("RaceSaveKnifeControl", "SetGetWindow");
+        Assert.True(PlayerActions.Press("SaveWindow/ButtonGet"));
         Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
-        Assert.Equal(0, gm.playerData.coins);
+        Assert.Equal(coins - 100, gm.playerData.coins);
         Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
 
         // Back in the race later, the saved knife is kept.
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        gm = PlayRace(folder);
+        Assert.True(PlayerActions.Press("GoldenShop/ButtonClose"));
+        Assert.True(PlayerActions.Press("ButtonHome"));
+        gm = RaceAgain(folder);
         Assert.Equal(1, gm.playerDataU2.raceWeaponSaveIndex);
     }
 
@@ -193,26 +211,29 @@ public class RaceTests : System.IDisposable
     public void WithoutAChargeTheScissorsOfferThePurchaseOnlyAPaidOneCutsAndAChargeCutsAndIsSpent()
     {
         GameManager gm = PlayRace(folder);
-        PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
+        PlayerActions.Pointer("RaceScissors", "up", new Vector2(0f, 0f));
         Engine.Frames(3, 0.25f);
         Assert.True(PlayerActions.FindObject("RaceScissors/ScissorsBuyWindow").activeSelf);
         Assert.NotNull(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
 
-        PlayerActions.FindObject("RaceScissors").GetComponent<ScissorsControl>().ButtonConfirmBuy();
+        Assert.True(PlayerActions.Press("RaceScissors/ScissorsBuyWindow/ButtonBuy"));
         Engine.Frames(3, 0.25f);
         Assert.NotNull(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(0, gm.playerDataU5.raceScissors);
+        Assert.False(PlayerActions.FindObject("RaceScissors/ScissorsBuyWindow").activeSelf);
 
+        // Paid: a tap on the scissors opens the window again, and its buy button cuts.
         StandInStore.MarkPaid("com.velsazo.flippyknife.scissors");
-        PlayerActions.FindObject("RaceScissors").GetComponent<ScissorsControl>().ButtonConfirmBuy();
+        PlayerActions.Pointer("RaceScissors", "up", new Vector2(0f, 0f));
+        Assert.True(PlayerActions.Press("RaceScissors/ScissorsBuyWindow/ButtonBuy"));
         Engine.Frames(3, 0.25f);
         Assert.Null(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(100, gm.playerDataU5.raceScissors);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
-        gm = PlayRace(folder);
+        PlayerActions.Press("ButtonHome");
+        gm = RaceAgain(folder);
         Assert.Equal(100, gm.playerDataU5.raceScissors);
-        PlayerActions.Pointer("RaceScissors", "up", Vector2.zero);
+        PlayerActions.Pointer("RaceScissors", "up", new Vector2(0f, 0f));
         Engine.Frames(3, 0.25f);
         Assert.Null(PlayerActions.FindObject("RaceScissors/RopeJoint").GetComponent<FixedJoint>());
         Assert.Equal(99, gm.playerDataU5.raceScissors);
@@ -234,13 +255,13 @@ public class RaceTests : System.IDisposable
         Assert.False(PlayerActions.FindObject("RaceTutor/Close").activeSelf);
         Assert.Equal(false, PlayerActions.Show("RaceTutorControl.mainTutorAnimator.enabled"));
 
-        PlayerActions.Press("RaceTutorControl", "NextSlide");
+        Assert.True(PlayerActions.Press("RaceTutor/TapArea"));
         Assert.DoesNotContain("exit", slides.triggers);
 
         Wait(1.25f);
         Assert.Contains("skip", slides.triggers);
         Assert.True(PlayerActions.FindObject("RaceTutor/Close").activeSelf);
-        PlayerActions.Press("RaceTutorControl", "NextSlide");
+        Assert.True(PlayerActions.Press("RaceTutor/TapArea"));
         Assert.Equal("exit", slides.triggers.Last());
         Assert.Equal(true, PlayerActions.Show("RaceTutorControl.mainTutorAnimator.enabled"));
         Assert.Equal(0, PlayerActions.Show("GuiManager.fadeStatus"));

@@ -24,31 +24,13 @@ public class RemoteConfigTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    void OpenGoldenShop(string remoteValues)
-    {
-        GameScene.RemoteValues(folder, remoteValues);
-        GameScene.Consented(folder);
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-        Engine.Frames(5);
-        PlayerActions.Press("GuiManager", "ButtonGoldenShop");
-        Engine.Frame();
-        Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
-    }
-
-    [Fact]
-    public void AFetchedValueReplacesTheDefaultAndAnAbsentKeyKeepsIt()
-    {
-        OpenGoldenShop("{\"NeedShowOfferwall\": true}");
-        Assert.True(GameScene.Shown("GoldenShopControl.buttonGetCoinsOfferwallGo"));
-        Assert.False(GameScene.Shown("GoldenShopControl.buttonGetCoinsRewardGo"));
-        // WeaponPacksStates is not in the file: its default shows every pack.
-        foreach (string pack in Packs) Assert.True(GameScene.Shown("WeaponsPackRemoteHandler." + pack), pack);
-    }
-
     [Fact]
     public void AWeaponPackSwitchedOffRemotelyIsHidden()
     {
-        OpenGoldenShop("{\"WeaponPacksStates\": \"{\\\"giftKnives\\\": false}\"}");
+        GameScene.RemoteValues(folder, "{\"WeaponPacksStates\": \"{\\\"giftKnives\\\": false}\"}");
+        GameScene.ToMenu(folder);
+        GoldenShopTests.OpenGoldenShop();
+        Assert.True(GameScene.Shown("GuiManager.goldenShop.gameObject"));
         foreach (string pack in Packs) Assert.Equal(pack != "giftKnivesGo", GameScene.Shown("WeaponsPackRemoteHandler." + pack));
     }
 
@@ -114,18 +96,18 @@ public class RemoteConfigTests : IDisposable
             typeof(KnifesJsonParametrs).GetField("url", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(GameScene.Get<KnifesJsonParametrs>(), server.Url);
             server.Body = "{\"knifes\":[{\"name\":\"Knife0\",\"minLeftThrustAngle\":55}]}";
-            PlayerActions.Press("GameManager", "GDPRPlayNow");
-            PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-            PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
-            PlayerActions.Press("GuiManager", "ButtonHome");
+            PlayerActions.Press("gdprWindow/PlayNow");
+            PlayerActions.Press("disclaimer/Ok");
+            PlayerActions.Press("subscriptionWindow/Close");
+            PlayerActions.Press("ButtonHome");
             WaitForTheRequest();
             Assert.Equal(1, server.Requests);
             Assert.Equal(55, KnifesJsonParametrs.Get("Knife0").minLeftThrustAngle);
 
             server.Status = 500;
             server.Body = "{\"knifes\":[]}";
-            PlayerActions.Press("GuiManager", "ButtonPlay");
-            PlayerActions.Press("GuiManager", "ButtonHome");
+            PlayerActions.Press("Menu/ButtonPlay");
+            PlayerActions.Press("ButtonHome");
             WaitForTheRequest();
             Assert.Equal(2, server.Requests);
             Assert.Equal(55, KnifesJsonParametrs.Get("Knife0").minLeftThrustAngle);

@@ -16,33 +16,25 @@ public class SettingsTests : System.IDisposable
 
     static string SettingsTitle()
     {
-        PlayerActions.Press("GuiManager", "ButtonSettings");
+        PlayerActions.Press("Menu/ButtonSettings");
         Engine.Frame();
         return PlayerActions.FindObject("Canvas/Settings/Title").GetComponent<Text>().text;
     }
 
     [Fact]
-    public void TheDeviceLanguageComesFirstThenTheChosenOneIsKeptOverIt()
+    public void TheDeviceLanguageComesFirstThenTheStoredOneIsKeptOverIt()
     {
         Application.systemLanguage = SystemLanguage.Russian;
         GameManager gameManager = GameScene.StartPlayed(folder);
         Assert.Equal("Russian", gameManager.playerData.language);
         Assert.Equal("Настройки", SettingsTitle());
+        PlayerActions.Background(true);
 
-        PlayerActions.Press("GuiManager", "ButtonLanguage");
-        Engine.Frame();
-        Assert.True(PlayerActions.FindObject("Canvas/Language/Toggles/Russian").GetComponent<Toggle>().isOn);
-        Assert.Equal("Язык", PlayerActions.FindObject("Canvas/Language/Title").GetComponent<TMPro.TMP_Text>().text);
-        PlayerActions.FindObject("Canvas/Language/Toggles/English").GetComponent<Toggle>().isOn = true;
-        Assert.Equal("English", gameManager.playerData.language);
-        Assert.Equal("Language", PlayerActions.FindObject("Canvas/Language/Title").GetComponent<TMPro.TMP_Text>().text);
-        Assert.Equal(GuiState.Settings, GameScene.Get<GuiManager>().GetCurrentGuiState());
-        Assert.Equal("Settings", PlayerActions.FindObject("Canvas/Settings/Title").GetComponent<Text>().text);
-        Engine.Call(gameManager, "OnApplicationFocus", false);
-
-        gameManager = GameScene.StartPlayed(folder);
-        Assert.Equal("English", gameManager.playerData.language);
-        Assert.Equal("Settings", SettingsTitle());
+        // The device's language changes: the stored one stays (the game hides the settings' Language button).
+        Application.systemLanguage = SystemLanguage.English;
+        GameScene.Start(folder);
+        Assert.Equal("Russian", GameScene.Get<GameManager>().playerData.language);
+        Assert.Equal("Настройки", SettingsTitle());
     }
 
     [Fact]
@@ -53,11 +45,11 @@ public class SettingsTests : System.IDisposable
         Assert.Equal("English", gameManager.playerData.language);
         Assert.Equal("Settings", SettingsTitle());
 
-        gameManager.SetLanguage("Russian");
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("Settings/ButtonClose");
+        PlayerActions.Press("ButtonBadges");
         Engine.Frame();
-        PlayerActions.FindObject("Group/Toggle (0)").GetComponent<Toggle>().isOn = true;
-        Assert.Equal("Воткни нож 10 раз", PlayerActions.Show("AchivmentsManager.discription.text"));
+        PlayerActions.Press("Group/Toggle (0)");
+        Assert.Equal("Stick the knife 10 times", PlayerActions.Show("AchivmentsManager.discription.text"));
         Assert.Equal("no_such_key", LocalizationManager.Instance.GetTextByKey("no_such_key"));
     }
 
@@ -68,22 +60,22 @@ public class SettingsTests : System.IDisposable
         AudioClip theme = Clip("mainTheme");
         Assert.True(Playing(theme));
 
-        PlayerActions.Press("GuiManager", "ButtonSettings");
-        PlayerActions.Press("SettingsControl", "SwitchMusic");
+        PlayerActions.Press("Menu/ButtonSettings");
+        PlayerActions.Press("Settings/SwitchMusic");
         Engine.Frames(70);
         Assert.False(gameManager.playerDataU1.music);
         Assert.False(Playing(theme));
-        PlayerActions.Press("SettingsControl", "SwitchMusic");
+        PlayerActions.Press("Settings/SwitchMusic");
         Assert.True(gameManager.playerDataU1.music);
         Assert.True(Playing(theme));
 
         AudioSource gui = GameObject.Find("SoundManagerContainer").GetComponent<AudioSource>();
         int played = gui.oneShots.Count;
-        PlayerActions.Press("SettingsControl", "SwitchSound");
+        PlayerActions.Press("Settings/SwitchSound");
         Assert.False(gameManager.playerDataU1.sound);
-        PlayerActions.Press("SettingsControl", "SwitchDrag");
+        PlayerActions.Press("Settings/SwitchDrag");
         Assert.Equal(played, gui.oneShots.Count);
-        PlayerActions.Press("SettingsControl", "SwitchSound");
+        PlayerActions.Press("Settings/SwitchSound");
         Assert.Equal(played + 1, gui.oneShots.Count);
     }
 

@@ -7,31 +7,38 @@ using Xunit;
 public class ShopTests : System.IDisposable
 {
     readonly string folder = GameScene.NewSaveFolder();
+    bool played;
 
     public void Dispose()
     {
+        AndroidJavaObject.Handlers.Remove("hasVideoAds");
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>Starts the game past consent and tutorial, in the menu, with the given coins.</summary>
+    /// <summary>Starts the game in the menu with the given coins: a first run played through its tutorial, or a returning player.</summary>
     GameManager StartInMenu(int coins)
     {
-        GameScene.Start(folder);
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
-        GameManager gameManager = GameScene.Get<GameManager>();
-        if (!gameManager.playerDataU6.policyAgree)
+        GameManager gameManager;
+        if (played)
         {
-            PlayerActions.Press("GameManager", "GDPRPlayNow");
-            PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
-            PlayerActions.Press("GameManager", "RestoreSetTutorComplete");
+            GameScene.Start(folder);
+            gameManager = GameScene.Get<GameManager>();
         }
-        gameManager.Coins = coins;
+        else
+        {
+            gameManager = GameScene.ToMenu(folder);
+            // Today's daily prize is taken, so the returning starts open in the menu.
+            gameManager.playerDataU4.dailyPrizeLastDay = System.DateTime.UtcNow;
+        }
+        played = true;
+        gameManager.playerData.coins = coins;
         return gameManager;
     }
 
     static void OpenShop()
     {
-        PlayerActions.Press("GuiManager", "ButtonWeapons");
+        PlayerActions.Press("ButtonCollect");
         Engine.Frame();
     }
 
@@ -43,7 +50,7 @@ public class ShopTests : System.IDisposable
     /// <summary>The player taps a knife's row in the shop.</summary>
     static void Tap(ShopItem item)
     {
-        PlayerActions.Pointer(item.toggle.transform.parent.name + "/" + item.toggle.name, "up", Vector2.zero);
+        PlayerActions.Pointer(item.toggle.transform.parent.name + "/" + item.toggle.name, "up", new Vector2(0f, 0f));
         Engine.Frame();
     }
 
@@ -62,7 +69,7 @@ public class ShopTests : System.IDisposable
         Assert.True(Shown("buyButton"));
         Assert.Equal("Knife0", gameManager.GetCurrentWeapons().name);
 
-        PlayerActions.Press("ShopManager", "BuyButton");
+        PlayerActions.Press("Weapons/BuyButton");
         Assert.Equal(50, gameManager.playerData.coins);
         Assert.Equal(ItemState.Selected, Shop()[1].state);
         Assert.Equal(ItemState.Open, Shop()[0].state);
@@ -97,7 +104,7 @@ public class ShopTests : System.IDisposable
         Tap(sale);
         Assert.True(Shown("buyButton"));
         Assert.Equal("175", sale.priceText.text);
-        PlayerActions.Press("ShopManager", "BuyButton");
+        PlayerActions.Press("Weapons/BuyButton");
         Assert.Equal(25, gameManager.playerData.coins);
         Assert.Equal(ItemState.Selected, sale.state);
         Assert.Equal(ItemState.Closed, full.state);
@@ -113,8 +120,8 @@ public class ShopTests : System.IDisposable
         Assert.Equal(3f, knife.price);
         Tap(knife);
         Assert.True(Shown("watchAdsButton"));
-        PlayerActions.Press("ShopManager", "WatchAdsButton");
-        PlayerActions.Press("ShopManager", "WatchAdsButton");
+        PlayerActions.Press("Weapons/WatchAdsButton");
+        PlayerActions.Press("Weapons/WatchAdsButton");
         Assert.Equal(ItemState.Closed, knife.state);
         Assert.Equal("1", knife.priceText.text);
 
@@ -123,7 +130,7 @@ public class ShopTests : System.IDisposable
         OpenShop();
         knife = Shop()[5];
         Tap(knife);
-        PlayerActions.Press("ShopManager", "WatchAdsButton");
+        PlayerActions.Press("Weapons/WatchAdsButton");
         Assert.Equal(ItemState.Selected, knife.state);
         Assert.Equal(0, gameManager.playerData.coins);
         Assert.Equal("Knife5", gameManager.GetCurrentWeapons().name);
@@ -135,7 +142,7 @@ public class ShopTests : System.IDisposable
         GameManager gameManager = StartInMenu(0);
         List<ItemState> states = gameManager.playerData.weaponStates;
         for (int i = 1; i < 12; i++) states[i] = ItemState.Open;
-        gameManager.SavePlayerData();
+        PlayerActions.Background(true);
         gameManager = StartInMenu(0);
         Engine.Frame(5.1f);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[14]);
@@ -143,7 +150,7 @@ public class ShopTests : System.IDisposable
 
         states = gameManager.playerData.weaponStates;
         for (int i = 12; i < states.Count; i++) states[i] = ItemState.Open;
-        gameManager.SavePlayerData();
+        PlayerActions.Background(true);
         gameManager = StartInMenu(0);
         Engine.Frame(5.1f);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[19]);

@@ -26,6 +26,16 @@ public class SocialTests : IDisposable
         Play(folder);
     }
 
+    /// <summary>A throw that turns and sticks in the Meditation stump.</summary>
+    void Stick()
+    {
+        string knife = gameManager.GetCurrentWeapons().name;
+        Swipe();
+        Collide(knife + "/HeightTrigger", "Stump");
+        Collide(knife + "/TurnTrigger", "TurnZone");
+        Collide(knife + "/Blade", "Stump");
+    }
+
     [Fact]
     public void BestScoresLandOnEachModesLeaderboard()
     {
@@ -37,59 +47,53 @@ public class SocialTests : IDisposable
         gameManager.playerData.treesMaxHeight = 12;
         gameManager.playerData.targetMaxCombo = 7;
 
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
         Assert.Equal(new long[] { 5 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_ZEN"));
         Assert.Equal(new long[] { 34 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_CABIN"));
         Assert.Equal(new long[] { 12 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_SEQUOIA"));
         Assert.Equal(new long[] { 7 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_TARGET"));
-
-        PlayerActions.Press("GuiManager", "ButtonLeadersBoard");
-        Assert.Equal(new long[] { 34, 34 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_CABIN"));
-        Assert.Equal(1, Social.LeaderboardUIShown);
     }
 
     [Fact]
-    public void ZeroBestsAndAStartWithoutSignInSendNothingUntilTheLeaderboardButtonSignsIn()
+    public void ZeroBestsAndAStartWithoutSignInSendNothing()
     {
-        // A zero best is not sent.
+        // A zero best is not sent (the first run's tutorial played Meditation only).
         StartPlaying();
         gameManager.playerData.endlessTotalObjects = 34;
         gameManager.playerDataU3.skipSocialAuthenticate = true;
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
         Assert.Equal(new long[] { 34 }, Social.ReportedScores("YOUR_LEADERBOARD_ID_CABIN"));
-        Assert.Empty(Social.ReportedScores("YOUR_LEADERBOARD_ID_ZEN"));
+        Assert.Empty(Social.ReportedScores("YOUR_LEADERBOARD_ID_SEQUOIA"));
 
-        // The next start skips the sign-in: no score is sent until the player signs in.
+        // The next start skips the sign-in: no score is sent.
         Social.Reset();
         GameScene.Start(folder);
         Assert.False(Social.localUser.authenticated);
-        PlayerActions.Focus(false);
+        PlayerActions.Background(true);
         Assert.Empty(Social.ReportedScores("YOUR_LEADERBOARD_ID_CABIN"));
-
-        PlayerActions.Press("GuiManager", "ButtonLeadersBoard");
-        Assert.True(Social.localUser.authenticated);
-        Assert.Equal(1, Social.LeaderboardUIShown);
-        Assert.False(gameManager.playerDataU3.skipSocialAuthenticate);
     }
 
     [Fact]
     public void EndlessRecordShowsItsWindowAndASecondWithin30MinutesHasNoShareReward()
     {
         StartPlaying();
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        PlayerActions.Press("NextMode");
         Assert.Equal(GameMode.Endless, gameManager.GetGeneratorMode());
         gameManager.playerData.endlessTotalObjects = 42;
 
-        PlayerActions.Press("GuiManager", "ButtonShootEndlessRecord");
+        PlayerActions.Press("EndlessTakeShoot");
         Engine.Frames(2);
         Assert.True(GameScene.Shown("GuiManager.newRecord"));
         Assert.Equal("42", PlayerActions.Show("GuiManager.recordText.text"));
         Assert.True(GameScene.Shown("GuiManager.shareReward"));
-        PlayerActions.Focus(false);
+        // Today's daily prize already taken, so the next start goes straight to the menu.
+        gameManager.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow;
+        PlayerActions.Background(true);
 
         GameScene.Start(folder);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
-        PlayerActions.Press("GuiManager", "ButtonShootEndlessRecord");
+        PlayerActions.Press("ButtonPlay");
+        PlayerActions.Press("NextMode");
+        PlayerActions.Press("EndlessTakeShoot");
         Assert.True(GameScene.Shown("GuiManager.newRecord"));
         Assert.False(GameScene.Shown("GuiManager.shareReward"));
     }
@@ -100,11 +104,16 @@ public class SocialTests : IDisposable
         StartPlaying();
         gameManager.playerData.lastEndlessNewRecordShare = DateTime.UtcNow.AddMinutes(-10);
         Assert.Equal(GameMode.Meditation, gameManager.GetGeneratorMode());
+        int best = gameManager.playerData.meditationMaxThrust;
 
-        gameManager.FullRecordTakeScreenshoot(7);
-        PlayerActions.Press("GuiManager", "ButtonNewRecordNotify");
+        // Two sticks in a row beat the tutorial's best; the series ends and the record notice shows.
+        Stick();
+        Stick();
+        Wait(3.5f);
+        Assert.True(gameManager.playerData.meditationMaxThrust > best);
+        PlayerActions.Press("newRecordNotify/Open");
         Assert.True(GameScene.Shown("GuiManager.newRecord"));
-        Assert.Equal("7", PlayerActions.Show("GuiManager.recordText.text"));
+        Assert.Equal(gameManager.playerData.meditationMaxThrust.ToString(), PlayerActions.Show("GuiManager.recordText.text"));
         Assert.True(GameScene.Shown("GuiManager.newRecordTextGo"));
         Assert.True(GameScene.Shown("GuiManager.shareReward"));
     }

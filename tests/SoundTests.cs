@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SoundTests : System.IDisposable
@@ -12,16 +13,13 @@ public class SoundTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>Raises a game event as a script does; as the engine, a handler's exception is only logged.</summary>
-    static void Raise(System.Action raise)
+    /// <summary>A throw that sticks in the Meditation stump.</summary>
+    static void Stick(GameManager gm)
     {
-        try { raise(); }
-        catch (System.Exception e) { Debug.LogException(e); }
-    }
-
-    static void Stick()
-    {
-        Raise(() => EventManager.KnifeThrusted(Vector3.zero, false));
+        string knife = gm.GetCurrentWeapons().name;
+        GameScene.Swipe();
+        GameScene.Collide(knife + "/HeightTrigger", "Stump");
+        GameScene.Collide(knife + "/Blade", "Stump");
     }
 
     /// <summary>The source that plays the sound effects (SoundManager.Play without a position).</summary>
@@ -43,34 +41,52 @@ public class SoundTests : System.IDisposable
     [Fact]
     public void AStickPlaysTheWeaponsStickSoundAndAWeaponChangeSwitchesIt()
     {
-        GameScene.StartPlayed(folder);
-        Stick();
-        Assert.Same(Clip("lightHit"), Effects().oneShots.Last());
+        GameManager gm = GameScene.Play(folder);
+        int played = Effects().oneShots.Count;
+        Stick(gm);
+        Assert.Contains(Clip("lightHit"), Effects().oneShots.Skip(played));
 
-        Raise(() => EventManager.ChangeWeapon(10));
-        Stick();
-        Assert.Same(Clip("axeHit"), Effects().oneShots.Last());
-        float force = 1f;
-        Raise(() => EventManager.KnifeSwiped(ref force));
-        Assert.Same(Clip("axeUp"), Effects().oneShots.Last());
+        // Knife 10 (an axe) bought in the knife shop.
+        gm.playerData.coins = 250;
+        PlayerActions.Press("ButtonCollect");
+        Engine.Frame();
+        Toggle item = ((ShopItems)Resources.Load("Shop/ShopItems"))[10].toggle;
+        PlayerActions.Pointer(item.transform.parent.name + "/" + item.name, "up", new Vector2(0f, 0f));
+        Engine.Frame();
+        PlayerActions.Press("Weapons/BuyButton");
+        PlayerActions.Press("Weapons/ButtonClose");
+        Engine.Frames(3);
+        Assert.Equal("Knife10", gm.GetCurrentWeapons().name);
+        played = Effects().oneShots.Count;
+        Stick(gm);
+        Assert.Contains(Clip("axeUp"), Effects().oneShots.Skip(played));
+        Assert.Contains(Clip("axeHit"), Effects().oneShots.Skip(played));
+        Assert.DoesNotContain(Clip("lightHit"), Effects().oneShots.Skip(played));
     }
 
     [Fact]
     public void TheAmbienceLoopsUntilTheMenuAndWithSoundOffNothingPlays()
     {
-        GameScene.StartPlayed(folder);
-        PlayerActions.Press("SoundController", "SwitchSoundMode", "Target");
+        GameScene.Play(folder);
+        // Meditation, Endless, Trees, Target.
+        for (int i = 0; i < 3; i++) PlayerActions.Press("NextMode");
         Engine.Frames(120);
         Assert.True(Playing(Clip("ambienceTarget")));
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         Assert.False(Playing(Clip("ambienceTarget")));
 
-        PlayerActions.Press("GuiManager", "ButtonSettings");
-        PlayerActions.Press("SettingsControl", "SwitchSound");
+        PlayerActions.Press("Menu/ButtonSettings");
+        PlayerActions.Press("Settings/SwitchSound");
         int played = Effects().oneShots.Count;
-        PlayerActions.Press("SoundController", "SwitchSoundMode", "Target");
-        Stick();
-        PlayerActions.Press("GuiManager", "ButtonAchivments");
+        PlayerActions.Press("Settings/ButtonClose");
+        PlayerActions.Press("Menu/ButtonPlay");
+        Engine.Frames(120);
+        // A throw into the Target board.
+        string knife = GameScene.Get<GameManager>().GetCurrentWeapons().name;
+        GameScene.Swipe();
+        GameScene.Collide(knife + "/HeightTrigger", "TargetSpawn");
+        GameScene.Collide(knife + "/Blade", "TargetBoard");
+        PlayerActions.Press("ButtonBadges");
         Assert.False(Playing(Clip("ambienceTarget")));
         Assert.Equal(played, Effects().oneShots.Count);
     }
@@ -82,14 +98,16 @@ public class SoundTests : System.IDisposable
         Engine.Frames(10);
         AudioClip coin = Clip("guiCoin");
         int played = Effects().oneShots.Count(c => c == coin);
-        gameManager.SetMoney(10);
-        gameManager.SetMoney(10);
+        int coins = gameManager.playerData.coins;
+        // The menu's egg pays a coin a tap.
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         Engine.Frames(3);
-        gameManager.SetMoney(10);
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         Assert.Equal(played + 1, Effects().oneShots.Count(c => c == coin));
         Engine.Frames(4);
-        gameManager.SetMoney(10);
+        PlayerActions.Pointer("Egg", "down", new Vector2(0f, 0f));
         Assert.Equal(played + 2, Effects().oneShots.Count(c => c == coin));
-        Assert.Equal(140, gameManager.playerData.coins);
+        Assert.Equal(coins + 4, gameManager.playerData.coins);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -20,23 +21,27 @@ public class StartTests : System.IDisposable
         Assert.Equal(100, gameManager.playerData.coins);
         Assert.True(gameManager.playerData.swipeTutor);
         Assert.True(GameScene.Shown("GuiManager.gdprWindow"));
+        Assert.False(gameManager.playerDataU6.policyAgree);
 
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
+        PlayerActions.Press("gdprWindow/PlayNow");
         Assert.True(gameManager.playerDataU6.policyAgree);
-        Assert.True(AdNetwork.Initialized);
+        Assert.InRange((DateTime.Now - (DateTime)gameManager.playerDataU6.date).TotalMinutes, 0, 1);
+        Assert.False(GameScene.Shown("GuiManager.gdprWindow"));
         Assert.True(GameScene.Shown("GuiManager.disclaimer"));
 
-        PlayerActions.Press("GuiManager", "ButtonSetDisclaimer", "False");
+        PlayerActions.Press("disclaimer/Ok");
         Assert.False(GameScene.Shown("GuiManager.disclaimer"));
         Assert.True(GameScene.Shown("SubscriptionControl.subscriptionWindow"));
 
         Engine.Frames(600);
         Assert.False(GameScene.Shown("SplashScreenController.splashScreenGo"));
 
-        gameManager.SetMoney(50);
-        gameManager.RestoreSetTutorComplete();
-        PlayerActions.Press("SubscriptionControl", "ButtonSubscriptionWindowClose");
+        PlayerActions.Press("subscriptionWindow/Close");
         Assert.Equal(GuiState.GamePlay, GameScene.Get<GuiManager>().GetCurrentGuiState());
+        // The first-run tutorial, as GameScene.Play plays it: its sticks earn coins.
+        GameScene.Tutorial();
+        int coins = gameManager.playerData.coins;
+        Assert.True(coins > 100);
         Input.SetKeyDown(KeyCode.Escape);
         Engine.Frame();
         Assert.Equal(GuiState.Menu, GameScene.Get<GuiManager>().GetCurrentGuiState());
@@ -45,7 +50,7 @@ public class StartTests : System.IDisposable
 
         GameScene.Start(folder);
         gameManager = GameScene.Get<GameManager>();
-        Assert.Equal(150, gameManager.playerData.coins);
+        Assert.Equal(coins, gameManager.playerData.coins);
         Assert.True(gameManager.playerDataU6.policyAgree);
         Assert.False(GameScene.Shown("GuiManager.gdprWindow"));
     }

@@ -14,11 +14,11 @@ public class TargetTests : System.IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    /// <summary>From a fresh save to play, then the mode button for Target.</summary>
+    /// <summary>From a fresh save to play, then "next mode" three times from Meditation: Target.</summary>
     static GameManager PlayTarget(string folder)
     {
         Play(folder);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "3");
+        for (int i = 0; i < 3; i++) PlayerActions.Press("NextMode");
         Engine.Frame();
         return GameScene.Get<GameManager>();
     }

@@ -21,8 +21,13 @@ public class TreesTests : System.IDisposable
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         Play(folder);
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
-        PlayerActions.Press("GuiManager", "ButtonSwitchMode", "True");
+        return ToTrees();
+    }
+
+    static GameManager ToTrees()
+    {
+        PlayerActions.Press("NextMode");
+        PlayerActions.Press("NextMode");
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
@@ -84,7 +89,7 @@ public class TreesTests : System.IDisposable
         Assert.Equal(185f, flag.position.y, 3);
         Assert.Equal("6", flag.GetComponentInChildren<TextMesh>().text);
 
-        PlayerActions.Press("GuiManager", "ButtonHome");
+        PlayerActions.Press("ButtonHome");
         GameScene.Start(folder);
         Assert.Equal(6, GameScene.Get<GameManager>().playerData.treesMaxHeight);
         Assert.Equal(185f / 30f, GameScene.Get<GameManager>().TreesFlagHeight, 3);
@@ -104,7 +109,7 @@ public class TreesTests : System.IDisposable
         Wait(0.75f);
         Assert.True(GameScene.Shown("GuiManager.popUpReviveToReward.gameObject"));
         Assert.Equal(GameState.GameOver, gm.gameState);
-        PlayerActions.Press("GameManager", "ButtonReviveNo");
+        Assert.True(PlayerActions.Press("popUpReviveToReward/No"));
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(0, gm.CurrentNumberStat);
         Assert.Equal(0f, gm.GetKnifePositionY());
@@ -119,7 +124,7 @@ public class TreesTests : System.IDisposable
             Fall(gm);
             Wait(0.75f);
             Assert.Equal(GameState.GameOver, gm.gameState);
-            PlayerActions.Press("GameManager", "ButtonReviveYes");
+            Assert.True(PlayerActions.Press("popUpReviveToReward/Yes"));
             Engine.Frames(3);
             Assert.Equal(GameState.GamePlay, gm.gameState);
             Assert.Equal(305f, gm.GetKnifePositionY());
@@ -141,13 +146,14 @@ public class TreesTests : System.IDisposable
     [Fact]
     public void TheDroneClimbsWithTheKnifeAndAKickCountsAndDropsTheChestPrize()
     {
-        GameScene.Start(folder);
-        PlayerActions.Press("GameManager", "GDPRPlayNow");
-        GameManager gm = GameScene.Get<GameManager>();
-        gm.RestoreSetTutorComplete();
+        // The day's quests are set in the save the first run writes as it loses focus; the game is started again, its
+        // daily prize taken, and Trees played.
+        GameManager gm = PlayTrees(folder);
         gm.dailyQuestsSaveData.currentDayQuests = new[] { 10, 11, 0 }.Select(id => new CurrentDayQuestSavedData(id, 0, false, false)).ToList();
-        gm.SavePlayerData();
-        gm = PlayTrees(folder);
+        PlayerActions.Background(true);
+        GameScene.Start(folder);
+        GameScene.TakeDailyPrizeAndPlay();
+        gm = ToTrees();
         Assert.True(GameScene.Shown("GuiManager.droneMessage.gameObject"));
         Transform drone = PlayerActions.FindObject("Drone/Body").transform;
 

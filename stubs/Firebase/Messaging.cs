@@ -1,5 +1,5 @@
 // Stand-in for Firebase.Messaging: no messages arrive by themselves; the host or a test raises the
-// TokenReceived and MessageReceived events with RaiseTokenReceived / RaiseMessageReceived. As in the
+// MessageReceived event with RaiseMessageReceived (no registration token ever arrives). As in the
 // engine, an exception thrown by a handler is logged and the others still run. Written from the
 // game's calls.
 using System;
@@ -17,8 +17,6 @@ namespace Firebase.Messaging
 
     public class TokenReceivedEventArgs : EventArgs
     {
-        public TokenReceivedEventArgs(string token) { Token = token; }
-
         public string Token { get; private set; }
     }
 
@@ -33,9 +31,6 @@ namespace Firebase.Messaging
     {
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
-
-        /// <summary>Called by the host or a test: the device got a registration token.</summary>
-        public static void RaiseTokenReceived(string token) { Raise(TokenReceived, new TokenReceivedEventArgs(token)); }
 
         /// <summary>Called by the host or a test: a message with this data arrived.</summary>
         public static void RaiseMessageReceived(IDictionary<string, string> data) { Raise(MessageReceived, new MessageReceivedEventArgs(new FirebaseMessage(data))); }

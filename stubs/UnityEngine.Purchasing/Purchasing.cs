@@ -188,6 +188,9 @@ namespace UnityEngine.Purchasing
         /// <summary>Test-only: the next purchase of this product is paid.</summary>
         public static void MarkPaid(string productId) { paid.Add(productId); }
 
+        /// <summary>A new engine: payments marked and not yet spent are forgotten.</summary>
+        internal static void Reset() { paid.Clear(); }
+
         public ProductCollection products { get; private set; }
 
         public void InitiatePurchase(string productId)

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.UI (uGUI widgets): plain components that hold what they are given. Real
 // only where the game's logic runs on it: a Toggle's isOn raises onValueChanged, a Toggle that
 // turns on in a ToggleGroup turns the group's other toggles off first, and a click on an active,
-// interactable Toggle flips it. Written from the game's calls.
+// interactable Toggle flips it; a Button's onClick and an InputField's onEndEdit hold the calls the
+// scene gives them. Written from the game's calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,11 +53,21 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
 
     public class InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         public string text = "";
+        public SubmitEvent onEndEdit = new SubmitEvent();
     }
 
     public class Toggle : Selectable

@@ -1,5 +1,5 @@
 // Stand-in for Unity's animation types. Animator and AnimatorStateInfo are plain: the animator
-// records the triggers it is given and the state last played, and animates nothing; the animation
+// records the triggers it is given, reports an unnamed current state, and animates nothing; the animation
 // events of the clip a trigger plays (the clips are not written: the scene gives them in `events`)
 // call their function by name on the object's scripts after their time, as Unity's do; events with
 // an empty trigger are the entry clip's, played each time the animator is enabled (Engine wakes it).
@@ -17,8 +17,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        string stateName = "";
-
         /// <summary>Every trigger set, in order (the record tests read).</summary>
         public readonly List<string> triggers = new List<string>();
 
@@ -53,10 +51,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A clip that plays replaces the one playing, with the states it still keyed.</summary>
+        /// <summary>A clip that plays replaces the one playing, with the events and states it still had to come.</summary>
         void PlayEvents(string name)
         {
-            if (events.Any(e => e.trigger == name)) keyed.Clear();
+            if (events.Any(e => e.trigger == name))
+            {
+                keyed.Clear();
+                foreach (TriggerEvent e in events.Where(e => e.function != null))
+                    foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>()) Engine.CancelInvoke(m, e.function);
+            }
             foreach (TriggerEvent e in events)
                 if (e.trigger == name && isActiveAndEnabled && e.active.HasValue)
                     keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
@@ -65,10 +68,7 @@ namespace UnityEngine
                         if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f, e.parameter == null ? new object[0] : new object[] { e.parameter });
         }
 
-        /// <summary>Records the state that GetCurrentAnimatorStateInfo then reports.</summary>
-        public void Play(string stateName, int layer = -1) { this.stateName = stateName; }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(""); }
     }
 
     /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger,

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Application: the save folder (which the host and the tests set), the log
-// event, the device's answers (language, network) which the host may set, and the last URL opened.
+// Stand-in for UnityEngine.Application: the save folder (which the host and the tests set) and the
+// device's answers (language, network) which the host may set; OpenURL opens nothing and logs the URL.
 // Quit sends OnApplicationQuit to the scripts and raises quitRequested for the host.
 // Written from the game's calls.
 using System;
@@ -18,8 +18,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
         static string dataFolder = Path.Combine(Path.GetTempPath(), "game-save");
 
         /// <summary>The save folder. Setting it makes PlayerPrefs read its file there again.</summary>
@@ -32,26 +30,15 @@ namespace UnityEngine
         /// <summary>The folder that holds Resources/, so dataPath + "/Resources/..." names a resource file.</summary>
         public static string dataPath { get { return Path.GetDirectoryName(Resources.Root.TrimEnd('/', '\\')); } }
 
-        public static string identifier { get; set; } = "com.example.game";
+        public static string identifier { get; } = "com.example.game";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-        /// <summary>The last URL the game asked to open (nothing is opened).</summary>
-        public static string lastOpenedURL { get; set; }
 
         /// <summary>Raised by Quit; the host reads it and stops.</summary>
         public static bool quitRequested { get; set; }
 
-        public static event LogCallback logMessageReceived;
-
-        internal static void RaiseLog(string text, LogType type)
-        {
-            if (logMessageReceived != null) logMessageReceived(text, "", type);
-        }
-
         public static void OpenURL(string url)
         {
-            lastOpenedURL = url;
             Debug.Log("Application.OpenURL: " + url);
         }
 

@@ -23,7 +23,6 @@ namespace UnityEngine
     public class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
-        public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
 

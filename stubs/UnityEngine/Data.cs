@@ -12,45 +12,29 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             Console.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
-            Application.RaiseLog(text, type);
         }
 
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void Break() { }
     }
 
     public static class PlayerPrefs
     {
         class Store
         {
-            public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -75,25 +59,10 @@ namespace UnityEngine
         /// <summary>Drops what is held in memory: the next call reads the file again.</summary>
         internal static void Unload() { store = null; }
 
-        static void Remove(string key)
-        {
-            Current.ints.Remove(key);
-            Current.floats.Remove(key);
-            Current.strings.Remove(key);
-        }
-
-        public static void SetInt(string key, int value) { Remove(key); Current.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Current.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); Current.strings[key] = value; Save(); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { int v; return Current.ints.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { float v; return Current.floats.TryGetValue(key, out v) ? v : defaultValue; }
+        public static void SetString(string key, string value) { Current.strings[key] = value; Save(); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return Current.strings.TryGetValue(key, out v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Current.ints.ContainsKey(key) || Current.floats.ContainsKey(key) || Current.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
+        public static bool HasKey(string key) { return Current.strings.ContainsKey(key); }
 
         public static void Save()
         {
@@ -105,21 +74,17 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string content;
-        readonly byte[] data;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { content = text; data = System.Text.Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { data = bytes; content = System.Text.Encoding.UTF8.GetString(bytes); }
+        internal TextAsset(byte[] bytes) { content = System.Text.Encoding.UTF8.GetString(bytes); }
 
         public string text { get { return content; } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return content; }
     }
 
     public static class Resources
     {
         /// <summary>The folder that holds the game's resources: src/Resources, copied beside the build.</summary>
-        public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string Root { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
@@ -176,18 +141,9 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string folder = Path.Combine(Root, path);
-            if (!Directory.Exists(folder)) return new T[0];
-            return Directory.GetFiles(folder).OrderBy(f => f).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
-        }
 
         /// <summary>Forgets the loaded assets: a new start (Engine.Reset) loads them anew, as a new run of the game does.</summary>
         internal static void Reset() { loaded.Clear(); }
-
-        public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object asset) { }
     }
 
     public interface ISerializationCallbackReceiver
@@ -240,7 +196,6 @@ namespace UnityEngine
             FloatFormatHandling = FloatFormatHandling.DefaultValue,
         };
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";

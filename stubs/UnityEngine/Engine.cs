@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -56,6 +57,7 @@ namespace UnityEngine
             Time.Reset();
             Resources.Reset();
             Input.Reset();
+            Purchasing.StandInStore.Reset();
         }
 
         /// <summary>Runs one frame of the player loop.</summary>
@@ -100,8 +102,6 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Live { get { return all.Where(g => !g.destroyed).ToArray(); } }
 
         internal static void Register(GameObject go) { all.Add(go); }
-
-        internal static int RootIndex(Transform t) { return all.Where(g => !g.destroyed && g.transform.parent == null).ToList().IndexOf(t.gameObject); }
 
         // ---- lifecycle
 
@@ -181,6 +181,12 @@ namespace UnityEngine
         {
             MethodInfo method = FindMethod(target.GetType(), name, args.Length);
             if (method == null) return false;
+            Call(target, method, args);
+            return true;
+        }
+
+        static void Call(object target, MethodInfo method, object[] args)
+        {
             try
             {
                 object result = method.Invoke(target, method.GetParameters().Length == 0 ? null : args);
@@ -190,7 +196,23 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
-            return true;
+        }
+
+        /// <summary>A persistent call's fixed argument: the overload of `name` whose one parameter reads the text is called with it.</summary>
+        internal static void DeliverText(GameObject go, string name, string text)
+        {
+            foreach (MonoBehaviour m in go.components.OfType<MonoBehaviour>().ToArray())
+            {
+                MethodInfo method = m.destroyed ? null : m.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1 && Read(text, x.GetParameters()[0].ParameterType) != null);
+                if (method != null) Call(m, method, new[] { Read(text, method.GetParameters()[0].ParameterType) });
+            }
+        }
+
+        static object Read(string text, Type type)
+        {
+            try { return type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text) : System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture); }
+            catch (Exception) { return null; }
         }
 
         internal static bool Deliver(GameObject go, string name, object value)
@@ -203,7 +225,7 @@ namespace UnityEngine
 
         // ---- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -211,16 +233,16 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine coroutine = new Coroutine(owner, routine, name);
+            Coroutine coroutine = new Coroutine(owner, routine);
             coroutines.Add(coroutine);
             Step(coroutine);
             return coroutine;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, object routine)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
             foreach (Coroutine c in coroutines.ToArray())
-                if (c.owner == owner && (c == routine || c.routine == routine || (routine is string && c.name == (string)routine)))
+                if (c.owner == owner && c == routine)
                     Finish(c);
         }
 
@@ -295,11 +317,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invocations.Any(i => i.owner == owner && (method == null || i.method == method));
         }
 
         static void RunInvokes()
@@ -514,18 +531,14 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
-        internal readonly string name;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal float resumeAt;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
-            this.name = name;
             stack.Push(routine);
         }
     }
@@ -550,13 +563,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
@@ -564,22 +570,11 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     /// <summary>An operation that finishes at once unless its owner (a scene load, a web request) holds it open.</summary>
     public class AsyncOperation : YieldInstruction
     {
         bool finished = true;
-        public bool isDone { get { return finished; } protected internal set { finished = value; if (value && completed != null) completed(this); } }
-        public float progress { get { return finished ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
+        public bool isDone { get { return finished; } protected internal set { finished = value; } }
     }
 
     public static class Time
@@ -588,14 +583,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float timeSinceLevelLoad { get { return time; } }
-        /// <summary>Runs with the frames (unscaled), so a run is the same each time.</summary>
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

@@ -5,13 +5,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -21,9 +18,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return instanceId; }
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -46,8 +40,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -55,12 +47,7 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Clone(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, true, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, true, position, rotation); }
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, true, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type).FirstOrDefault(); }
@@ -102,7 +89,6 @@ namespace UnityEngine
         {
             get { return !destroyed && active && (ownTransform.parent == null || ownTransform.parent.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -136,13 +122,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -166,31 +149,17 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Engine.Deliver(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform t in ownTransform.SelfAndDescendants()) if (t.gameObject.activeInHierarchy) Engine.Deliver(t.gameObject, methodName, parameter);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = ownTransform; t != null; t = t.parent) Engine.Deliver(t.gameObject, methodName, value);
-        }
 
         public static GameObject Find(string name) { return Engine.FindByPath(name); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Component : Object
     {
@@ -202,25 +171,16 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner == null ? null : owner.transform; } }
         public override string name { get { return owner == null ? base.name : owner.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public string tag { get { return owner.tag; } }
 
         public bool CompareTag(string tag) { return owner.CompareTag(tag); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, parameter, options); }
     }
 
     public class Behaviour : Component
@@ -242,27 +202,9 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = Engine.FindMethod(GetType(), methodName);
-            object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-            return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, args), methodName);
-        }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, methodName); }
         public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
-
-        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -276,10 +218,6 @@ namespace UnityEngine
             Engine.Call(instance, "Awake");
             Engine.Call(instance, "OnEnable");
             return instance;
-        }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            return CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).First(t => t != null));
         }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
         public bool isEmitting { get; private set; }
-        public int particleCount { get { return particles.Count; } }
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }

@@ -1,12 +1,12 @@
-// Stand-in for what the engine does for a player: a UI button calling its handler by name (as a
-// persistent listener does), pointer down/drag/up reaching an object's handlers, a collision between two
-// objects, the app losing or regaining focus, and reading a value. Not a Unity type: the host's commands
-// and the tests use it.
+// Stand-in for what the engine does for a player: a tap on a control of the scene raising its event (only
+// while it is active and interactable), pointer down/drag/up reaching an active object's handlers, a collision
+// between two active objects, the app going to the background and back, and reading a value (of a scene
+// component or a static member). Not a Unity type: the host's commands and the tests use it.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -22,42 +22,38 @@ namespace UnityEngine
         public static GameObject FindObject(string path)
         {
             string[] parts = path.Split('/');
-            return Engine.Live.FirstOrDefault(g =>
-            {
-                Transform t = g.transform;
-                for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
-                    if (t == null || t.name != parts[i]) return false;
-                return true;
-            });
+            return Engine.Live.FirstOrDefault(g => Ends(g.transform, parts));
         }
 
-        /// <summary>Calls a component's handler by name with the given arguments, as a button's listener does.</summary>
-        public static object Press(string typeName, string method, params string[] args)
+        /// <summary>Whether the object's path ends with these names.</summary>
+        static bool Ends(Transform t, string[] parts)
         {
-            Component target = Find(typeName);
-            if (target == null) throw new ArgumentException("no " + typeName + " in the scene");
-            MethodInfo[] found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(x => x.Name == method && x.GetParameters().Length == args.Length).ToArray();
-            // A button's listener names one overload: the first whose parameters the arguments read as.
-            MethodInfo m = found.FirstOrDefault(x => x.GetParameters().Select((p, i) => Parses(args[i], p.ParameterType)).All(ok => ok)) ?? found.FirstOrDefault();
-            if (m == null) throw new ArgumentException(typeName + " has no " + method + " taking " + args.Length + " arguments");
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// A tap on a control of the scene (a Button, Toggle or InputField, by its object's name or path; an InputField
+        /// takes the typed text): the event system raises the control's event only while the control is active in the
+        /// hierarchy, enabled and interactable. Returns whether it was raised.
+        /// </summary>
+        public static bool Press(string control, string text = null)
+        {
+            string[] parts = control.Split('/');
+            Selectable[] found = Engine.Live.Where(g => Ends(g.transform, parts)).Select(g => g.GetComponent<Selectable>()).Where(c => c != null).ToArray();
+            if (found.Length == 0) throw new ArgumentException("no control " + control + " in the scene");
+            Selectable target = found.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? found[0];
+            if (!target.isActiveAndEnabled || !target.interactable) return false;
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
-            object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
-            try { return m.Invoke(target, values); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        }
-
-        static bool Parses(string text, Type type)
-        {
-            try { Parse(text, type); return true; }
-            catch (Exception) { return false; }
-        }
-
-        static object Parse(string text, Type type)
-        {
-            if (type == typeof(string)) return text;
-            if (type.IsEnum) return Enum.Parse(type, text);
-            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            if (target is Button) ((Button)target).onClick.Invoke();
+            else if (target is Toggle) ((Toggle)target).isOn = !((Toggle)target).isOn;
+            else if (target is InputField)
+            {
+                ((InputField)target).text = text ?? "";
+                ((InputField)target).onEndEdit.Invoke(((InputField)target).text);
+            }
+            return true;
         }
 
         static Vector2 lastPointer;
@@ -68,6 +64,7 @@ namespace UnityEngine
         {
             GameObject go = FindObject(objectPath);
             if (go == null) throw new ArgumentException("no object " + objectPath);
+            if (!go.activeInHierarchy) return;
             if (phase == "down") lastPointer = position;
             PointerEventData data = new PointerEventData(EventSystem.current) { position = position, delta = position - lastPointer, pressPosition = position, dragging = phase == "drag" };
             lastPointer = position;
@@ -86,6 +83,7 @@ namespace UnityEngine
         {
             GameObject a = FindObject(first), b = FindObject(second);
             if (a == null || b == null) throw new ArgumentException("no object " + (a == null ? first : second));
+            if (!a.activeInHierarchy || !b.activeInHierarchy) return;
             Touch(a, b);
             Touch(b, a);
         }
@@ -103,21 +101,24 @@ namespace UnityEngine
             else foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnCollisionEnter", new Collision(theirs, new ContactPoint(other.transform.position, mine)));
         }
 
-        /// <summary>The app loses or regains focus: OnApplicationFocus reaches every active object's scripts.</summary>
-        public static void Focus(bool hasFocus)
+        /// <summary>The app goes to the background (OnApplicationFocus(false), then OnApplicationPause(true)) or comes back
+        /// (OnApplicationPause(false), then OnApplicationFocus(true)), as on Android; each reaches every active object's scripts.</summary>
+        public static void Background(bool background)
         {
-            foreach (GameObject go in Engine.Live.Where(g => g.activeInHierarchy).ToArray()) Engine.Deliver(go, "OnApplicationFocus", hasFocus);
+            foreach (string message in background ? new[] { "OnApplicationFocus", "OnApplicationPause" } : new[] { "OnApplicationPause", "OnApplicationFocus" })
+                foreach (GameObject go in Engine.Live.Where(g => g.activeInHierarchy).ToArray())
+                    Engine.Deliver(go, message, message == "OnApplicationPause" ? background : !background);
         }
 
-        /// <summary>A value by path: Type.member.member…</summary>
+        /// <summary>A value by path: Type.member.member…, from the scene's component of that type, else from the type's static member.</summary>
         public static object Show(string path)
         {
             string[] parts = path.Split('.');
             object value = Find(parts[0]);
-            if (value == null) throw new ArgumentException("no " + parts[0] + " in the scene");
+            Type type = value != null ? value.GetType() : StaticType(parts[0]);
+            if (type == null) throw new ArgumentException("no " + parts[0] + " in the scene");
             foreach (string member in parts.Skip(1))
             {
-                Type type = value.GetType();
                 FieldInfo f = null;
                 PropertyInfo p = null;
                 for (Type t = type; t != null && f == null && p == null; t = t.BaseType)
@@ -126,10 +127,21 @@ namespace UnityEngine
                     if (f == null) p = t.GetProperty(member, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 }
                 if (f == null && p == null) throw new ArgumentException(type.Name + " has no " + member);
+                if (value == null && !(f != null ? f.IsStatic : p.GetGetMethod(true).IsStatic)) throw new ArgumentException("no " + parts[0] + " in the scene");
                 value = f != null ? f.GetValue(value) : p.GetValue(value);
                 if (value == null) return null;
+                type = value.GetType();
             }
             return value;
+        }
+
+        /// <summary>A type of the stand-ins or of an assembly built on them (the game), by class name.</summary>
+        static Type StaticType(string name)
+        {
+            Assembly stubs = typeof(Object).Assembly;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a == stubs || a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name))
+                .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name);
         }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
         }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
@@ -67,18 +66,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentTransform == null ? Engine.RootIndex(this) : parentTransform.children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            List<Transform> siblings = parentTransform.children;
-            siblings.Remove(this);
-            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.parentTransform) if (t == other) return true; return false; }
-        public void DetachChildren() { foreach (Transform child in children.ToArray()) child.SetParent(null); }
 
         /// <summary>Finds a descendant by name or by a path of names separated by '/', inactive ones too.</summary>
         public Transform Find(string path)
@@ -94,7 +81,6 @@ namespace UnityEngine
             }
             return current;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
@@ -117,12 +103,11 @@ namespace UnityEngine
             get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point) { return position + rotation * Vector3.Scale(lossyScale, point); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 local = Quaternion.Inverse(rotation) * (point - position);
@@ -130,41 +115,17 @@ namespace UnityEngine
             return new Vector3(Div(local.x, scale.x), Div(local.y, scale.y), Div(local.z, scale.z));
         }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public Vector3 TransformVector(Vector3 vector) { return rotation * Vector3.Scale(lossyScale, vector); }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * turn;
-            else rotation = turn * rotation;
         }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self) localRot = localRot * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            position = point + turn * (position - point);
-            rotation = turn * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 direction = worldPosition - position;
-            if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction, worldUp);
         }
     }
 }
