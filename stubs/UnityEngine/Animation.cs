@@ -60,10 +60,9 @@ namespace UnityEngine
                 foreach (TriggerEvent e in events.Where(e => e.function != null))
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>()) Engine.CancelInvoke(m, e.function);
             }
-            foreach (TriggerEvent e in events)
-                if (e.trigger == name && isActiveAndEnabled && e.active.HasValue)
-                    keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
-                else if (e.trigger == name && isActiveAndEnabled)
+            foreach (TriggerEvent e in events.Where(e => e.trigger == name && isActiveAndEnabled))
+                if (e.active.HasValue) keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
+                else
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
                         if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f, e.parameter == null ? new object[0] : new object[] { e.parameter });
         }

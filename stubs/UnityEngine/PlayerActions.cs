@@ -47,7 +47,7 @@ namespace UnityEngine
             if (!target.isActiveAndEnabled || !target.interactable) return false;
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(target.gameObject);
             if (target is Button) ((Button)target).onClick.Invoke();
-            else if (target is Toggle) ((Toggle)target).isOn = !((Toggle)target).isOn;
+            else if (target is Toggle) ((Toggle)target).OnPointerClick(null);
             else if (target is InputField)
             {
                 ((InputField)target).text = text ?? "";
