@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Scripts.Utilities;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -124,7 +123,7 @@ public class DailyQuestTests : IDisposable
         int coins = gameManager.playerData.coins;
         for (int i = 0; i < 3; i++)
         {
-            Assert.False(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
+            Assert.False(PlayerActions.Press("Congrats/TotalRewardButton"));
             PlayerActions.Press("Card" + i + "/BaseInfo/GetButton");
             Engine.Frames(25, 0.1f);
         }
@@ -132,8 +131,8 @@ public class DailyQuestTests : IDisposable
         Assert.True(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
         Assert.False(GameScene.Shown("DailyQuestUIManager.cardsGroup"));
 
-        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
-        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
+        PlayerActions.Press("Congrats/TotalRewardButton");
+        PlayerActions.Press("Congrats/TotalRewardButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 300, gameManager.playerData.coins);
         Assert.False(GameScene.Shown("DailyQuestUIManager.congratsGroup"));
@@ -141,7 +140,7 @@ public class DailyQuestTests : IDisposable
         GameScene.Start(folder);
         Assert.True(Manager.dailyQuestsSaveData.totalRewardReceived);
         PlayerActions.Press("DailyQuestsButton");
-        PlayerActions.Press("DailyQuestsPopUp/TotalRewardButton");
+        PlayerActions.Press("Congrats/TotalRewardButton");
         Engine.Frames(25, 0.1f);
         Assert.Equal(coins + 300, Manager.playerData.coins);
     }
@@ -170,9 +169,6 @@ public class DailyQuestTests : IDisposable
         StartWith(Quest(13), Quest(30), Quest(31));
         Assert.True(PlayerActions.Press("DailyQuestsButton"));
         Assert.True(PlayerActions.Press("Card1/BaseInfo/PlayButton"));
-        // The play button's pointer click reaches ButtonPlayQuestMode through an EventTrigger, which the stand-in lacks
-        // (a gap: no control raises it), so the test calls it as that trigger would.
-        GameScene.Get<DailyQuestUIManager>().ButtonPlayQuestMode(new PointerEventData(EventSystem.current));
         Engine.Frames(10, 0.1f);
         Assert.Equal(GuiState.Weapons, GameScene.Get<GuiManager>().GetCurrentGuiState());
         Assert.False(GameScene.Shown("GuiManager.dailyQuestsPopUp"));

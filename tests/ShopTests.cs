@@ -65,6 +65,10 @@ public class ShopTests : System.IDisposable
         GameManager gameManager = StartInMenu(300);
         OpenShop();
         Assert.True(GameScene.Shown("GuiManager.weapons.gameObject"));
+        // A swipe to the left on the knives turns to the next page.
+        foreach (string phase in new[] { "down", "drag", "up" }) PlayerActions.Pointer("groupL/Item5", phase, new Vector2(phase == "down" ? 900f : 500f, 800f));
+        Engine.Frames(70);
+        Assert.Equal(-650f, ((RectTransform)PlayerActions.Show("AutoScroller.rect")).offsetMin.x);
         Tap(Shop()[1]);
         Assert.True(Shown("buyButton"));
         Assert.Equal("Knife0", gameManager.GetCurrentWeapons().name);

@@ -70,7 +70,7 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }

@@ -35,8 +35,8 @@ namespace UnityEngine
 
         /// <summary>
         /// A tap on a control of the scene (a Button, Toggle or InputField, by its object's name or path; an InputField
-        /// takes the typed text): the event system raises the control's event only while the control is active in the
-        /// hierarchy, enabled and interactable. Returns whether it was raised.
+        /// takes the typed text): the event system raises the control's event, then the object's EventTrigger click, only
+        /// while the control is active in the hierarchy, enabled and interactable. Returns whether it was raised.
         /// </summary>
         public static bool Press(string control, string text = null)
         {
@@ -53,28 +53,69 @@ namespace UnityEngine
                 ((InputField)target).text = text ?? "";
                 ((InputField)target).onEndEdit.Invoke(((InputField)target).text);
             }
+            // The same tap reaches the object's other click handler, an EventTrigger, after the control's own.
+            EventTrigger trigger = target.GetComponent<EventTrigger>();
+            if (trigger != null) trigger.Raise("OnPointerClick", new PointerEventData(EventSystem.current));
             return true;
         }
 
-        static Vector2 lastPointer;
+        static PointerEventData pointer;
 
-        /// <summary>A pointer phase ("down", "drag", "up") at a screen position, sent to the object's handlers; its delta is the
-        /// move since the pointer's last event.</summary>
+        /// <summary>A pointer phase ("down", "drag", "up") at a screen position on an object. Each event goes to the nearest
+        /// object, from this one up through its parents, that handles it (a script with the event's handler interface, or an
+        /// EventTrigger entry for it); "up" raises the pointer up, the click (unless another object took the drag), then the end
+        /// of a drag. The event data lasts from "down" to "up": pressPosition is the down's, delta the move since the pointer's
+        /// last event, and dragging is true from the first drag through the click that ends it.</summary>
         public static void Pointer(string objectPath, string phase, Vector2 position)
         {
             GameObject go = FindObject(objectPath);
             if (go == null) throw new ArgumentException("no object " + objectPath);
             if (!go.activeInHierarchy) return;
-            if (phase == "down") lastPointer = position;
-            PointerEventData data = new PointerEventData(EventSystem.current) { position = position, delta = position - lastPointer, pressPosition = position, dragging = phase == "drag" };
-            lastPointer = position;
-            string[] handlers = phase == "down" ? new[] { "OnPointerDown" }
-                : phase == "drag" ? new[] { "OnBeginDrag", "OnDrag" }
-                : new[] { "OnPointerUp", "OnEndDrag", "OnPointerClick" };
+            if (phase == "down" || pointer == null) pointer = new PointerEventData(EventSystem.current) { position = position, pressPosition = position };
+            pointer.delta = position - pointer.position;
+            pointer.position = position;
             // The finger is a touch at that position while the handlers run; after "up" it is lifted.
             Input.SetTouches(new Touch(position));
-            foreach (string handler in handlers) Engine.Deliver(go, handler, data);
-            if (phase == "up") Input.SetTouches();
+            if (phase == "down") Send(go, "OnPointerDown");
+            else if (phase == "drag")
+            {
+                if (!pointer.dragging) Send(go, "OnBeginDrag");
+                pointer.dragging = true;
+                Send(go, "OnDrag");
+            }
+            else
+            {
+                Send(go, "OnPointerUp");
+                // A drag that another object took cancels the click.
+                if (!pointer.dragging || HandlerObject(go, "OnPointerClick") == HandlerObject(go, "OnDrag")) Send(go, "OnPointerClick");
+                if (pointer.dragging) Send(go, "OnEndDrag");
+                pointer = null;
+                Input.SetTouches();
+            }
+        }
+
+        /// <summary>The scripts of the nearest object, from this one up through its parents, that handle the event.</summary>
+        static MonoBehaviour[] Handlers(GameObject go, string handler)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                MonoBehaviour[] scripts = t.gameObject.components.OfType<MonoBehaviour>().Where(m => !m.destroyed && m.isActiveAndEnabled
+                    && (m is EventTrigger ? ((EventTrigger)m).Handles(handler) : m.GetType().GetInterface("I" + handler.Substring(2) + "Handler") != null)).ToArray();
+                if (scripts.Length > 0) return scripts;
+            }
+            return new MonoBehaviour[0];
+        }
+
+        static GameObject HandlerObject(GameObject go, string handler)
+        {
+            return Handlers(go, handler).Select(m => m.gameObject).FirstOrDefault();
+        }
+
+        static void Send(GameObject go, string handler)
+        {
+            foreach (MonoBehaviour m in Handlers(go, handler))
+                if (m is EventTrigger) ((EventTrigger)m).Raise(handler, pointer);
+                else Engine.Call(m, handler, pointer);
         }
 
         /// <summary>Delivers a collision between two objects to both, as the physics engine would (a trigger is passed
