@@ -32,7 +32,9 @@ static class Program
         // The device, given at start: --language SystemLanguage, --model deviceModel.
         List<string> given = args.ToList();
         string language = Option(given, "--language"), model = Option(given, "--model");
-        if (language != null) Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), language);
+        // A language the game doesn't name is Unknown to it.
+        SystemLanguage device;
+        if (language != null) Application.systemLanguage = Enum.TryParse(language, out device) ? device : SystemLanguage.Unknown;
         if (model != null) SystemInfo.deviceModel = model;
         Application.persistentDataPath = Path.GetFullPath(given.Count > 0 ? given[0] : "save");
         if (given.Count > 1) FirebaseRemoteConfig.OverrideFile = Path.GetFullPath(given[1]);

@@ -1,6 +1,7 @@
 // Stand-in for the ad network SDK that the game's AdsManager shows ads through: plain. It loads at
-// once, shows at once and reports each ad as watched to its end (a rewarded video closed early only
-// when a test sets VideoSkipped); it records what it was asked to show.
+// once (a rewarded video only while the device is online), shows at once and reports each ad as
+// watched to its end (a rewarded video closed early only when a test sets VideoSkipped); it records
+// what it showed.
 using System;
 using System.Collections.Generic;
 
@@ -19,7 +20,8 @@ public static class AdNetwork
     /// <summary>Rewarded videos close before their end; set only by a test's own call.</summary>
     public static bool VideoSkipped { get; set; }
 
-    public static bool RewardedVideoLoaded { get { return Initialized; } }
+    /// <summary>A video loads only while the device is online.</summary>
+    public static bool RewardedVideoLoaded { get { return Initialized && UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable; } }
     public static bool OfferwallAvailable { get { return Initialized; } }
 
     public static void Initialize(Action onInitialized)
@@ -39,8 +41,9 @@ public static class AdNetwork
 
     public static void ShowRewardedVideo(string placement, Action<bool> onClosed)
     {
-        Shown.Add("rewarded:" + placement);
-        onClosed(!VideoSkipped);
+        // With no video loaded nothing shows, and it is reported as not watched.
+        if (RewardedVideoLoaded) Shown.Add("rewarded:" + placement);
+        onClosed(RewardedVideoLoaded && !VideoSkipped);
     }
 
     public static void ShowOfferwall(Action<int> onCredited)

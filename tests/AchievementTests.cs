@@ -50,7 +50,7 @@ public class AchievementTests : System.IDisposable
     public void AKnifeRewardOpensTheKnifeAndTheShop()
     {
         GameManager gameManager = GameScene.StartPlayed(folder);
-        for (int i = 42; i <= 43; i++) gameManager.playerData.achivmentStates[i] = AchivmentState.Rewarded;
+        gameManager.playerData.achivmentStates[42] = AchivmentState.Rewarded;
         gameManager.playerDataU2.allEarnedCoins = 99999;
         PlayerActions.Background(true);
         GameScene.Start(folder);
@@ -65,13 +65,22 @@ public class AchievementTests : System.IDisposable
         GameScene.Collide(knife + "/Blade", "Stump");
         for (int i = 0; i < 40 && gameManager.playerDataU2.allEarnedCoins == 99999; i++) Engine.Frame(0.25f);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[45]);
-        // Both reached together: two toasts, one after the other.
-        Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_44"), PlayerActions.Show("TextNotificationManager.m_text.text"));
-        Engine.Frames(9, 0.25f);
-        Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_45"), PlayerActions.Show("TextNotificationManager.m_text.text"));
-        Assert.Equal(new[] { "play", "play" }, GameScene.Get<TextNotificationManager>().GetComponent<Animator>().triggers);
+        // All three reached together: three toasts, one after the other.
+        foreach (int reached in new[] { 43, 44, 45 })
+        {
+            Assert.Equal(LocalizationManager.Instance.GetTextByKey("achivment_" + reached), PlayerActions.Show("TextNotificationManager.m_text.text"));
+            Engine.Frames(9, 0.25f);
+        }
+        Assert.Equal(new[] { "play", "play", "play" }, GameScene.Get<TextNotificationManager>().GetComponent<Animator>().triggers);
+        // Two coin rewards in one window: the pop-up's opening clip gives the next one its Take back.
         PlayerActions.Press("ButtonBadges");
+        int coins = gameManager.playerData.coins;
         PlayerActions.Press("PopUp/Take");
+        ClosingClip();
+        int first = gameManager.playerData.coins;
+        Assert.True(first > coins);
+        Assert.True(PlayerActions.Press("PopUp/Take"));
+        Assert.True(gameManager.playerData.coins > first);
         ClosingClip();
         Assert.True((bool)PlayerActions.Show("AchivmentsManager.takeKnifeRewardButtonGo.activeSelf"));
         PlayerActions.Press("PopUp/TakeKnife");

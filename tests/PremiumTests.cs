@@ -42,7 +42,7 @@ public class PremiumTests : IDisposable
         GoldenShopTests.OpenGoldenShop();
         Press("GoldenShop/JoinClub");
         StandInStore.MarkPaid(PremiumWeek);
-        Press("subscriptionPopUpFull/Week");
+        Press("subscriptionPopUpFull/WeekFree");
     }
 
     [Fact]
@@ -57,14 +57,14 @@ public class PremiumTests : IDisposable
         Assert.True(GameScene.Shown("SubscriptionControl.subscriptionPopUpFull"));
         Assert.Equal("0.99 USD", PlayerActions.Show("SubscriptionControl.weekPriceTextPopUpFull.text"));
 
-        Press("subscriptionPopUpFull/Week");
+        Press("subscriptionPopUpFull/WeekFree");
         Assert.False(gameManager.PremiumActivated);
         Assert.Equal(ItemState.Closed, KnifeState(6));
         Press("subscriptionPopUpFull/Close");
         Assert.True(AdNetwork.BannerShown);
 
         StandInStore.MarkPaid(PremiumWeek);
-        Press("subscriptionPopUpFull/Week");
+        Press("subscriptionPopUpFull/WeekFree");
         Assert.True(gameManager.PremiumActivated);
         Assert.True(gameManager.IsNoAdsPurchased());
         Assert.False(AdNetwork.BannerShown);

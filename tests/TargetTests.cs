@@ -28,16 +28,15 @@ public class TargetTests : System.IDisposable
         return PlayerActions.FindObject(path).activeSelf;
     }
 
-    /// <summary>A throw whose blade meets the board <paramref name="below"/> units under its top, as the physics engine reports it.</summary>
+    /// <summary>A throw whose flight ends <paramref name="below"/> units under the board's top, where its blade meets the board.</summary>
     static void Hit(GameManager gm, float below)
     {
         Transform knife = gm.GetCurrentWeapons();
         Swipe();
         PlayerActions.Collide(knife.name + "/HeightTrigger", "TargetSpawn");
         Transform board = PlayerActions.FindObject("TargetBoard").transform;
-        Vector3 point = new Vector3(board.position.x, board.position.y - below, board.position.z);
-        knife.gameObject.SendMessage("OnCollisionEnter",
-            new Collision(board.GetComponent<Collider>(), new ContactPoint(point, knife.Find("Blade").GetComponent<Collider>())));
+        knife.position = new Vector3(board.position.x, board.position.y - below, board.position.z);
+        PlayerActions.Collide(knife.name + "/Blade", "TargetBoard");
         Engine.Frame();
     }
 

@@ -5,7 +5,8 @@
 // an empty trigger are the entry clip's, played each time the animator is enabled (Engine wakes it).
 // An event that keys the active state instead of a function sets the active state of the object or
 // of its child at `path` at its time, as a clip that animates it does (a closing clip that ends with
-// its object hidden); an event's string parameter is passed to its function.
+// its object hidden), and one may key a control's interactable state the same way; an event's string
+// parameter is passed to its function.
 // AnimationCurve is real: Evaluate interpolates between the keys with their tangents (cubic
 // Hermite) and holds the end values outside the keys' range; its keys sit in the public field
 // m_Keys so the JsonUtility stand-in can read and write curves. Written from the game's calls.
@@ -47,7 +48,9 @@ namespace UnityEngine
             foreach (KeyValuePair<float, TriggerEvent> state in keyed.Where(k => k.Key <= Time.time).ToArray())
             {
                 keyed.Remove(state);
-                (string.IsNullOrEmpty(state.Value.path) ? transform : transform.Find(state.Value.path)).gameObject.SetActive(state.Value.active.Value);
+                Transform target = string.IsNullOrEmpty(state.Value.path) ? transform : transform.Find(state.Value.path);
+                if (state.Value.active.HasValue) target.gameObject.SetActive(state.Value.active.Value);
+                else target.GetComponent<UI.Selectable>().interactable = state.Value.interactable.Value;
             }
         }
 
@@ -61,7 +64,7 @@ namespace UnityEngine
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>()) Engine.CancelInvoke(m, e.function);
             }
             foreach (TriggerEvent e in events.Where(e => e.trigger == name && isActiveAndEnabled))
-                if (e.active.HasValue) keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
+                if (e.active.HasValue || e.interactable.HasValue) keyed.Add(new KeyValuePair<float, TriggerEvent>(Time.time + e.time, e));
                 else
                     foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
                         if (Engine.FindMethod(m.GetType(), e.function) != null) Engine.Invoke(m, e.function, e.time, 0f, e.parameter == null ? new object[0] : new object[] { e.parameter });
@@ -71,8 +74,8 @@ namespace UnityEngine
     }
 
     /// <summary>An animation event of the clip a trigger plays: `function` is called `time` seconds after the trigger,
-    /// with its string `parameter` if it has one, or, where `active` is given, the active state of the object (or of its
-    /// child at `path`) is keyed to it then.</summary>
+    /// with its string `parameter` if it has one, or, where `active` (or `interactable`) is given, the active state of the
+    /// object (or the interactable state of its control), or of its child at `path`, is keyed to it then.</summary>
     [Serializable]
     public class TriggerEvent
     {
@@ -81,6 +84,7 @@ namespace UnityEngine
         public string function;
         public string parameter;
         public bool? active;
+        public bool? interactable;
         public string path;
     }
 

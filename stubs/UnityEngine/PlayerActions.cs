@@ -118,18 +118,19 @@ namespace UnityEngine
                 else Engine.Call(m, handler, pointer);
         }
 
-        /// <summary>Delivers a collision between two objects to both, as the physics engine would (a trigger is passed
-        /// through: OnTriggerEnter, then OnTriggerExit). A collider's messages also reach the Rigidbody it belongs to on a parent.</summary>
+        /// <summary>Delivers a collision between two objects to both, at the first one's position, as the physics engine would
+        /// (a trigger is passed through: OnTriggerEnter, then OnTriggerExit). A collider's messages also reach the Rigidbody it belongs to on a parent.</summary>
         public static void Collide(string first, string second)
         {
             GameObject a = FindObject(first), b = FindObject(second);
             if (a == null || b == null) throw new ArgumentException("no object " + (a == null ? first : second));
             if (!a.activeInHierarchy || !b.activeInHierarchy) return;
-            Touch(a, b);
-            Touch(b, a);
+            // They touch where the object in flight, the first, is.
+            Touch(a, b, a.transform.position);
+            Touch(b, a, a.transform.position);
         }
 
-        static void Touch(GameObject self, GameObject other)
+        static void Touch(GameObject self, GameObject other, Vector3 contact)
         {
             Collider mine = self.GetComponent<Collider>(), theirs = other.GetComponent<Collider>() ?? other.AddComponent<Collider>();
             Rigidbody body = self.GetComponentInParent<Rigidbody>();
@@ -139,7 +140,7 @@ namespace UnityEngine
                 foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnTriggerEnter", theirs);
                 foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnTriggerExit", theirs);
             }
-            else foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnCollisionEnter", new Collision(theirs, new ContactPoint(other.transform.position, mine)));
+            else foreach (GameObject receiver in receivers) Engine.Deliver(receiver, "OnCollisionEnter", new Collision(theirs, new ContactPoint(contact, mine)));
         }
 
         /// <summary>The app goes to the background (OnApplicationFocus(false), then OnApplicationPause(true)) or comes back
