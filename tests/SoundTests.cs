@@ -65,6 +65,33 @@ public class SoundTests : System.IDisposable
     }
 
     [Fact]
+    public void WithTheGuitarKnifeASwipePlaysItsThemeInsteadOfTheMainOneUntilGameOver()
+    {
+        // A returning player who has the guitar knife (one of the daily prize's) selects it in the knife shop.
+        GameManager gm = GameScene.Play(folder);
+        gm.playerData.weaponStates[65] = ItemState.Open;
+        gm.playerDataU4.dailyPrizeLastDay = System.DateTime.UtcNow;
+        PlayerActions.Background(true);
+        GameScene.Start(folder);
+        gm = GameScene.Get<GameManager>();
+        PlayerActions.Press("ButtonCollect");
+        Engine.Frame();
+        Toggle item = ((ShopItems)Resources.Load("Shop/ShopItems"))[65].toggle;
+        PlayerActions.Pointer(item.transform.parent.name + "/" + item.name, "up", new Vector2(0f, 0f));
+        PlayerActions.Press("Weapons/PlayButton");
+        Engine.Frames(3);
+        Assert.Equal("Knife65", gm.GetCurrentWeapons().name);
+
+        GameScene.Swipe();
+        Assert.True(Playing(Clip("guitarTheme")));
+        Assert.False(Playing(Clip("mainTheme")));
+        GameScene.Collide("Knife65/HeightTrigger", "Stump");
+        GameScene.Collide("Knife65/Blade", "GameOverTrigger");
+        Assert.False(Playing(Clip("guitarTheme")));
+        Assert.True(Playing(Clip("mainTheme")));
+    }
+
+    [Fact]
     public void TheAmbienceLoopsUntilTheMenuAndWithSoundOffNothingPlays()
     {
         GameScene.Play(folder);
