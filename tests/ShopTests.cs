@@ -48,7 +48,7 @@ public class ShopTests : System.IDisposable
     }
 
     /// <summary>The player taps a knife's row in the shop.</summary>
-    static void Tap(ShopItem item)
+    internal static void Tap(ShopItem item)
     {
         PlayerActions.Pointer(item.toggle.transform.parent.name + "/" + item.toggle.name, "up", new Vector2(0f, 0f));
         Engine.Frame();

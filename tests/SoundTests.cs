@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class SoundTests : System.IDisposable
@@ -50,9 +49,7 @@ public class SoundTests : System.IDisposable
         gm.playerData.coins = 250;
         PlayerActions.Press("ButtonCollect");
         Engine.Frame();
-        Toggle item = ((ShopItems)Resources.Load("Shop/ShopItems"))[10].toggle;
-        PlayerActions.Pointer(item.transform.parent.name + "/" + item.name, "up", new Vector2(0f, 0f));
-        Engine.Frame();
+        ShopTests.Tap(((ShopItems)Resources.Load("Shop/ShopItems"))[10]);
         PlayerActions.Press("Weapons/BuyButton");
         PlayerActions.Press("Weapons/ButtonClose");
         Engine.Frames(3);
@@ -76,8 +73,7 @@ public class SoundTests : System.IDisposable
         gm = GameScene.Get<GameManager>();
         PlayerActions.Press("ButtonCollect");
         Engine.Frame();
-        Toggle item = ((ShopItems)Resources.Load("Shop/ShopItems"))[65].toggle;
-        PlayerActions.Pointer(item.transform.parent.name + "/" + item.name, "up", new Vector2(0f, 0f));
+        ShopTests.Tap(((ShopItems)Resources.Load("Shop/ShopItems"))[65]);
         PlayerActions.Press("Weapons/PlayButton");
         Engine.Frames(3);
         Assert.Equal("Knife65", gm.GetCurrentWeapons().name);
