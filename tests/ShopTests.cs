@@ -141,7 +141,7 @@ public class ShopTests : System.IDisposable
     }
 
     [Fact]
-    public void OwningTheFirstTwelveThenAllKnivesGrantsAchievements14And19()
+    public void OwningTheFirstTwelveThenAllKnivesGrantsAchievements14And19AndTheShopOpensOnTheSelectedKnifesPage()
     {
         GameManager gameManager = StartInMenu(0);
         List<ItemState> states = gameManager.playerData.weaponStates;
@@ -158,5 +158,14 @@ public class ShopTests : System.IDisposable
         gameManager = StartInMenu(0);
         Engine.Frame(5.1f);
         Assert.Equal(AchivmentState.Open, gameManager.playerData.achivmentStates[19]);
+
+        // With a knife of page M3 selected, the shop opens again on that page.
+        OpenShop();
+        Tap(Shop()[65]);
+        PlayerActions.Press("Weapons/ButtonClose");
+        OpenShop();
+        Engine.Frames(70);
+        Assert.Equal("groupM3", Shop()[65].toggle.transform.parent.name);
+        Assert.Equal(-3324f, ((RectTransform)PlayerActions.Show("AutoScroller.rect")).offsetMin.x);
     }
 }
