@@ -307,8 +307,8 @@ public class BoomGeneration : MonoBehaviour
     public void CheckAttempts()
     {
         // With no attempts left, the lose window is not shown at once. It waits until the debris
-        // settles or the timeout is reached.
-        if (gameManager.BoomAttempt <= 0)
+        // settles or the timeout is reached. A dynamite already lit wins the round, so no wait starts.
+        if (gameManager.BoomAttempt <= 0 && !havedResult)
         {
             needWaitResultCoroutine = StartCoroutine(NeedWaitForResult());
         }
@@ -433,7 +433,12 @@ public class BoomGeneration : MonoBehaviour
 
     public void WinRound()
     {
-        OpenWindow(winRoundWindow);
+        StopNeedWaitResultCoroutine();
+        // The last level shows only the battle win window, which CalculateResult opens.
+        if (Curlevel != levels.Length - 1)
+        {
+            OpenWindow(winRoundWindow);
+        }
         calculateResultCoroutine = StartCoroutine(CalculateResult());
     }
 
@@ -572,6 +577,7 @@ public class BoomGeneration : MonoBehaviour
 
     public void LoseRound()
     {
+        selected = false;
         OpenWindow(gameManager.playerDataU7.attemptsPower ? gameOverWindow : gameOverWindowIAP);
     }
 
@@ -655,8 +661,8 @@ public class BoomGeneration : MonoBehaviour
 
     private void Continue()
     {
-        // This flag lets a continue through only once. Nothing in this class sets it back to
-        // false, so later continues return early.
+        // This flag lets a continue through only once for each lost round; LoseRound sets it
+        // back to false.
         if (selected) { return; }
         selected = true;
         StopGameOverTimerCoroutine();

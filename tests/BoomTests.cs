@@ -176,6 +176,33 @@ public class BoomTests : System.IDisposable
     }
 
     [Fact]
+    public void TheLastKnifeFallingOntoTheDynamiteWinsWithNoLoseWindow()
+    {
+        GameManager gm = Boom(folder);
+        LoseAttempts(gm, 2);
+
+        Throw(gm, "BoomGameOverTrigger");
+        PlayerActions.Collide(gm.GetCurrentWeapons().name + "/Blade", "BoomLevels/Level0/BoomDynamite/Explosion");
+        Wait(3f);
+        Assert.Equal(0, gm.BoomAttempt);
+        Assert.True(Shown("winRoundWindow"));
+        Assert.False(Shown("gameOverWindowIAP"));
+    }
+
+    [Fact]
+    public void TheLastLevelShowsOnlyTheBattleWindowAndItsRewardLiftsTheFade()
+    {
+        GameManager gm = Boom(folder, 2);
+        Throw(gm, "BoomLevels/Level2/BoomDynamite/Explosion");
+        Wait(2f);
+        Assert.True(Shown("winBattleWindow"));
+        Assert.False(Shown("winRoundWindow"));
+
+        Assert.True(PlayerActions.Press("WinBattle/ButtonTakeReward"));
+        Assert.Equal(0, PlayerActions.Show("GuiManager.fadeStatus"));
+    }
+
+    [Fact]
     public void ARocketBreaksTheShelvesAndSpendsARocket()
     {
         GameManager gm = Boom(folder);
