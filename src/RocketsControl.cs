@@ -42,7 +42,7 @@ public class RocketsControl : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     }
 
     private bool activated = false;
-    private bool available = false;
+    private bool available = true;
 
     /// <summary>
     /// Scales per-frame movement so speeds stay tuned in units per frame at the given frame rate;
