@@ -197,7 +197,8 @@ public class FightGeneration : MonoBehaviour
 
     /// <summary>
     /// Returns how many platforms forward the hit platform lies from the given index on the level's
-    /// first child line; e.g. from index 3 hitting child 5 returns 2.
+    /// first child line; e.g. from index 3 hitting child 5 returns 2, and hitting child 3 or an
+    /// earlier one returns 0.
     /// </summary>
     int GetThrustPlatformRange(Transform tr, int index)
     {
@@ -205,17 +206,17 @@ public class FightGeneration : MonoBehaviour
         int newTrustRange = 0;
 
         // Counts children after the given index up to and including the hit one; if the collider
-        // is not among them the loop runs out and the count equals the remaining children.
+        // is not among them it lies at or behind the index, and no progress is made.
         for (int i = index + 1; i < levelLines.childCount; i++)
         {
             newTrustRange++;
             if (levelLines.GetChild(i) == tr)
             {
-                break;
+                return newTrustRange;
             }
         }
 
-        return newTrustRange;
+        return 0;
     }
     #endregion
 
