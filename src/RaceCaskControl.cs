@@ -23,8 +23,7 @@ public class RaceCaskControl : BasePlatformAdd
     {
         EventManager.onNewThrust += OnNewThrust;
         EventManager.onFirstGeneration += FirstGeneration;
-        // Follows the sound setting each time it is enabled, even though ResetAdd later turns the
-        // source on without checking it.
+        // Follows the sound setting each time it is enabled, as ResetAdd does.
         aSource.enabled = gameManager.playerDataU1.sound;
     }
 
@@ -49,7 +48,7 @@ public class RaceCaskControl : BasePlatformAdd
         if (anim != null)
         {
             anim.SetTrigger("idle");
-            aSource.enabled = true;
+            aSource.enabled = gameManager.playerDataU1.sound;
         }
     }
 

@@ -199,11 +199,13 @@ public class RaceGeneration : MonoBehaviour
 		}
 		// Rebuilds the background as an evenly spaced row starting raceBgResetDistance behind the
 		// last thrusted platform. With reset 20, offset 50 and three children: x = p-20, p+30,
-		// p+80. This needs lastRaceThrustedPlatform to have been found by name above.
+		// p+80; each piece keeps its own y and z. This needs lastRaceThrustedPlatform to have been
+		// found by name above.
 		Vector3 vector = new Vector3(lastRaceThrustedPlatform.position.x - raceBgResetDistance, 0f, 0f);
 		for (int j = 0; j < raceBg.childCount; j++)
 		{
-			raceBg.GetChild(j).position = vector;
+			Transform bgPiece = raceBg.GetChild(j);
+			bgPiece.position = new Vector3(vector.x, bgPiece.position.y, bgPiece.position.z);
 			vector = new Vector3(vector.x + raceBgOffset, vector.y, vector.z);
 		}
 	}

@@ -19,12 +19,13 @@ public class RaceTests : System.IDisposable
 
     /// <summary>From a fresh save to Race: consent, disclaimer, tutorial done, then "next mode" four times from Meditation.</summary>
     /// <summary>Plays Race from a fresh start; a negative knife counts back from the last one.</summary>
-    static GameManager PlayRace(string folder, int knife = 0, bool tutor = false)
+    static GameManager PlayRace(string folder, int knife = 0, bool tutor = false, bool sound = true)
     {
         Play(folder);
         Engine.Frame();
         GameManager gm = GameScene.Get<GameManager>();
         gm.playerDataU2.raceTutor = tutor;
+        gm.playerDataU1.sound = sound;
         if (knife != 0) gm.playerDataU2.raceWeaponsIndex = (knife + gm.GetAllWeaponsCount()) % gm.GetAllWeaponsCount();
         for (int i = 0; i < 4; i++)
         {
@@ -117,6 +118,16 @@ public class RaceTests : System.IDisposable
         gm = RaceAgain(folder);
         Assert.Equal("Knife3", gm.GetCurrentWeapons().name);
         Assert.Equal(reached, gm.GetCurrentWeapons().position);
+    }
+
+    [Fact]
+    public void AKeptRaceRestoresTheBackdropAtTheDepthTheSceneGivesIt()
+    {
+        GameManager gm = PlayRace(folder);
+        Stick(gm, Ahead(gm, 1));
+        PlayerActions.Press("ButtonHome");
+        RaceAgain(folder);
+        foreach (Transform bg in PlayerActions.FindObject("RaceGeneration/RaceBg").transform) Assert.Equal(40f, bg.position.z);
     }
 
     [Fact]
@@ -280,6 +291,16 @@ public class RaceTests : System.IDisposable
         Stick(gm, cask);
         Assert.Equal(cask.position, gm.GetCurrentWeapons().position);
         Assert.Equal("reset", anim.triggers.Last());
+        Assert.False(cask.GetComponent<AudioSource>().enabled);
+    }
+
+    [Fact]
+    public void WithTheSoundOffACaskLaidOnTheTrackStaysSilent()
+    {
+        GameManager gm = PlayRace(folder, sound: false);
+        Transform cask = PlayerActions.FindObject("RaceCask").transform;
+        StickUntil(gm, () => Ahead(gm, 1) == cask);
+        Assert.Equal("idle", cask.GetComponent<Animator>().triggers.Last());
         Assert.False(cask.GetComponent<AudioSource>().enabled);
     }
 
