@@ -153,6 +153,8 @@ public class CameraControl : MonoBehaviour
         case GameMode.EndlessMultiPlayer:
         case GameMode.Race:
         case GameMode.Fight:
+            if (moveXCoroutine != null)
+                StopCoroutine(moveXCoroutine);
             moveXCoroutine = StartCoroutine(MoveX(pos.x + offsetX));
             break;
 
@@ -602,11 +604,12 @@ public class CameraControl : MonoBehaviour
 
     private IEnumerator MovingRotateDown()
     {
-        // Starts from the current height, so a rise cut short returns smoothly from wherever it
-        // stopped.
+        // Starts from the current height, flare alpha and parallax offset, so a rise cut short
+        // returns smoothly from wherever it stopped.
         var defY = moovingTransform.position.y;
         var timer = Time.time;
-        var startFlareY = parallaxOffset;
+        var startFlareY = mediationParallaxObjects.Length > 0 ? mediationParallaxObjects[0].localPosition.y : parallaxOffset;
+        var startFlareA = mediationFlare.color.a * 255;
         var y = 0f;
         var flareY = 0f;
         var flareA = 0f;
@@ -616,7 +619,7 @@ public class CameraControl : MonoBehaviour
             yield return null;
 
             y = Mathf.Lerp(defY, meditationPos.y, curveUp.Evaluate(Time.time - timer));
-            flareA = Mathf.Lerp(255, 0, curveUp.Evaluate(Time.time - timer));
+            flareA = Mathf.Lerp(startFlareA, 0, curveUp.Evaluate(Time.time - timer));
             flareY = Mathf.Lerp(startFlareY, 0, curveUp.Evaluate(Time.time - timer));
             mediationFlare.color = new Color32(255, 255, 255, (byte)flareA);
             moovingTransform.position = new Vector3(meditationPos.x, y, meditationPos.z);

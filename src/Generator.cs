@@ -1236,7 +1236,7 @@ public class Generator : MonoBehaviour
 
         // Refill runs through GenerateEndless, which calls back here. The two recurse until the
         // minimum is met or the pool runs out.
-        if (activePoolEndless.Count < endlessModeMinActivePool)
+        if (activePoolEndless.Count < endlessModeMinActivePool && endlessPool.Count > 0)
         {
             GenerateEndless();
         }

@@ -13,6 +13,10 @@ public class GoldenRushControl : MonoBehaviour {
 		anim = GetComponent<Animator>();
 		EventManager.onSwitchMode += OnSwitchMode;
 	}
+
+	void OnDestroy () {
+		EventManager.onSwitchMode -= OnSwitchMode;
+	}
 	
 	void OnSwitchMode (GameMode mode) {
 		anim.SetTrigger("reset");

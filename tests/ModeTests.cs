@@ -130,6 +130,42 @@ public class ModeTests : System.IDisposable
     }
 
     [Fact]
+    public void InEndlessTwoQuickSticksLeaveTheViewOnTheKnifeAfterTheLookAheadButton()
+    {
+        Transform knife = Play(folder, true).GetCurrentWeapons();
+        PlayerActions.Press("NextMode");
+        Transform rig = GameScene.Get<CameraControl>().transform.parent;
+
+        // The second stick comes while the view still follows the first; the first's move ends
+        // while the second's runs, then the player looks ahead and lets go.
+        StickOnNextPlatform(knife);
+        Engine.Frames(20);
+        StickOnNextPlatform(knife);
+        float followed = knife.position.x;
+        Engine.Frames(45);
+        Assert.True(PlayerActions.Press("ArrowLeft/MoveDown"));
+        Engine.Frames(10);
+        Assert.True(PlayerActions.Press("ArrowLeft/MoveUp"));
+        Wait(3f);
+        // The slide back ends a frame short of its curve's end, so the view stops near the knife.
+        Assert.InRange(rig.position.x, followed + 19, followed + 22);
+    }
+
+    [Fact]
+    public void AGoldenRushGoneWithItsSceneIsNotCalledOnAModeSwitch()
+    {
+        Play(folder, true);
+        GoldenRushControl rush = GameScene.Get<GoldenRushControl>();
+        List<string> triggers = rush.GetComponent<Animator>().triggers;
+        Object.Destroy(rush.gameObject);
+        Engine.Frame();
+        triggers.Clear();
+
+        PlayerActions.Press("NextMode");
+        Assert.DoesNotContain("reset", triggers);
+    }
+
+    [Fact]
     public void InMeditationEightSticksStartTheGoldenRushAFallResetsTheBarsAndTheDetonatorStartsItAtOnce()
     {
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
