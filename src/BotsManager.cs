@@ -56,6 +56,10 @@ public class BotsManager : MonoBehaviour {
         EventManager.onKnifeThrusted += KnifeThrusted;
     }
 
+    private void OnDestroy() {
+        EventManager.onKnifeThrusted -= KnifeThrusted;
+    }
+
     private void OnGamePlayStarted() {
         print("OnGamePlayStarted");
         // Only fight mode drives the bot; other modes leave it alone.

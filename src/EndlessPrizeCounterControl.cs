@@ -46,7 +46,10 @@ public class EndlessPrizeCounterControl : MonoBehaviour
         // Keeps the count within the bar array, so a distance above the bar count fills all bars
         // and a negative one fills none.
         range = Mathf.Clamp(range, 0, bars.Length);
-        // Hides every bar first so only the first range bars end up shown.
+        // Hides every bar first so only the first range bars end up shown; a pending hide of an
+        // earlier full prize is dropped so it does not wipe this count.
+        if (disableBarsCoroutine != null)
+            StopCoroutine(disableBarsCoroutine);
         DisableEnableBars(bars.Length, false);
         if (animated)
         {

@@ -165,9 +165,9 @@ public class ParticlesManager : MonoBehaviour
                 if (gameManager.GetGeneratorMode() == GameMode.Target)
                 {
                     ParticleSystem.MainModule main = p.main;
-                    // Multiplication binds first, so this is attempt + (1 - attempt * 0.1); an
-                    // attempt of 2 gives 2 + 0.8 = 2.8 as the size multiplier.
-                    float attempt = gameManager.TargetAttempt + 1f * (1f - gameManager.TargetAttempt * 0.1f);
+                    // (attempt + 1) * (1 - attempt * 0.1); an attempt of 2 gives 3 * 0.8 = 2.4 as
+                    // the size multiplier.
+                    float attempt = (gameManager.TargetAttempt + 1f) * (1f - gameManager.TargetAttempt * 0.1f);
                     // This writes to the shared thrust system, so the size stays set until the
                     // next Target thrust changes it.
                     main.startSizeMultiplier = attempt;

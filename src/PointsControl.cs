@@ -59,6 +59,14 @@ public class PointsControl : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onFinishAnimation -= SetAnimationFinishTransform;
+        EventManager.onGameOver -= OnGameOver;
+        EventManager.onSwitchMode -= OnSwitchMode;
+        EventManager.onMenu -= OnMenu;
+    }
+
     private void OnMenu()
     {
         ResetPoints(true);
