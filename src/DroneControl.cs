@@ -297,6 +297,7 @@ public class DroneControl : MonoBehaviour
 			if (tr.position.y + coinsResetDistance < droneTransform.position.y) {
 				activeCoinsPool.Remove(tr);
 				freeCoinsPool.Add(tr);
+				tr.gameObject.SetActive(false);
 
 				i--;
 			}
