@@ -17,6 +17,11 @@ public class TreesTrunksControl : MonoBehaviour
 
     private Transform curTree;
     private Coroutine vibrateCoroutine;
+    // The running shake's trunks and tree, and where it found them.
+    private Transform[] shakenTrunks = new Transform[0];
+    private Vector3[] curTrunksPos;
+    private Transform shakenTree;
+    private Vector3 curTreeEuler;
     private TrunksSide side;
     private float curveLenght;
     private const float offset = 50f;
@@ -40,6 +45,13 @@ public class TreesTrunksControl : MonoBehaviour
     {
         EventManager.onNewThrust -= NewThrust;
         EventManager.onKnifeThrusted -= Thrust;
+
+        // A shake the disable cuts short puts its trunks and tree back too.
+        if (vibrateCoroutine != null)
+        {
+            PutBack();
+            vibrateCoroutine = null;
+        }
     }
 
     private void Thrust(Vector3 pos, bool newThrust)
@@ -60,9 +72,13 @@ public class TreesTrunksControl : MonoBehaviour
             }
         }
 
-        // A new thrust cancels a running shake, so trunks it moved stay offset and become the rest
-        // positions of the next shake.
-        if (vibrateCoroutine != null) StopCoroutine(vibrateCoroutine);
+        // A new thrust cancels a running shake and puts back the trunks and the tree it moved, so
+        // the next shake starts from their rest positions.
+        if (vibrateCoroutine != null)
+        {
+            StopCoroutine(vibrateCoroutine);
+            PutBack();
+        }
         if (curTrunks.Count > 0) vibrateCoroutine = StartCoroutine(Vibrate());
     }
 
@@ -85,8 +101,10 @@ public class TreesTrunksControl : MonoBehaviour
 
     private IEnumerator Vibrate()
     {
-        var curTrunksPos = new Vector3[curTrunks.Count];
-        var curTreeEuler = curTree.eulerAngles;
+        curTrunksPos = new Vector3[curTrunks.Count];
+        shakenTrunks = curTrunks.ToArray();
+        shakenTree = curTree;
+        curTreeEuler = curTree.eulerAngles;
 
         for (int i = 0; i < curTrunks.Count; ++i)
             curTrunksPos[i] = curTrunks[i].position;
@@ -121,10 +139,19 @@ public class TreesTrunksControl : MonoBehaviour
             yield return null;
         }
 
-        // The tree's rotation is set to all zeros here, not back to the angles read at the start,
-        // while trunks stay at the last curve offset.
-        curTree.eulerAngles = new Vector3(0f, 0f, 0f);
+        PutBack();
 
         vibrateCoroutine = null;
+    }
+
+    /// <summary>
+    /// Returns the trunks and the tree of the last shake to the places and angles it started from.
+    /// </summary>
+    private void PutBack()
+    {
+        for (int i = 0; i < shakenTrunks.Length; ++i)
+            shakenTrunks[i].position = curTrunksPos[i];
+
+        shakenTree.eulerAngles = curTreeEuler;
     }
 }
