@@ -15,6 +15,8 @@ public class GrassControll : MonoBehaviour
 	private Transform thisTransform;
 	private bool canVibrate;
 	private float curveLenght;
+	private Coroutine vibrateCoroutine;
+	private Vector3 startPos;
 
 	#endregion
 
@@ -37,6 +39,13 @@ public class GrassControll : MonoBehaviour
     private void OnDisable()
     {
         EventManager.onRestart -= Restart; 
+
+        // A shake the disable cuts short puts the grass back.
+        if (vibrateCoroutine != null)
+        {
+            thisTransform.position = startPos;
+            vibrateCoroutine = null;
+        }
     }
 
     private void Restart()
@@ -50,7 +59,7 @@ public class GrassControll : MonoBehaviour
 		if(!canVibrate || other.CompareTag("TurnTrigger") || other.CompareTag("GameOverTrigger"))
 			return;
 
-		StartCoroutine(Vibrate());
+		vibrateCoroutine = StartCoroutine(Vibrate());
 	}
 
 	#endregion
@@ -60,7 +69,7 @@ public class GrassControll : MonoBehaviour
 	private IEnumerator Vibrate()
 	{
 		SoundManager.Play("leafsFall");
-		var startPos = thisTransform.position;
+		startPos = thisTransform.position;
 		// Only one shake per restart, until onRestart fires again.
 		canVibrate = false;
 		var timer = Time.time;
@@ -74,6 +83,9 @@ public class GrassControll : MonoBehaviour
 			thisTransform.position = new Vector3(startPos.x + ratio * k1, startPos.y + ratio * k2, startPos.z);
 			yield return null;
 		}
+
+		thisTransform.position = startPos;
+		vibrateCoroutine = null;
 	}
 
     #endregion

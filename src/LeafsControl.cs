@@ -21,6 +21,8 @@ public class LeafsControl : MonoBehaviour
 	private Transform thisTransform;
 	private bool canVibrate;
 	private float curveLenght;
+	private Coroutine vibrateCoroutine;
+	private Vector3 startPos;
 
 	#endregion
 
@@ -45,6 +47,13 @@ public class LeafsControl : MonoBehaviour
     {
         EventManager.onKnifeSwiped -= Restart;
         EventManager.onKnifeTarget -= KnifeTarget;
+
+        // A shake the disable cuts short puts the leaves back.
+        if (vibrateCoroutine != null)
+        {
+            thisTransform.position = startPos;
+            vibrateCoroutine = null;
+        }
 	}
 
     /// <summary>
@@ -86,7 +95,13 @@ public class LeafsControl : MonoBehaviour
 
 	private void VibrateLeafs(bool sound = true)
 	{
-		StartCoroutine(Vibrate(sound));
+		// A new shake cancels a running one and starts from the leaves' place, not a shaken one.
+		if (vibrateCoroutine != null)
+		{
+			StopCoroutine(vibrateCoroutine);
+			thisTransform.position = startPos;
+		}
+		vibrateCoroutine = StartCoroutine(Vibrate(sound));
 	}
 	
 	#endregion
@@ -100,7 +115,7 @@ public class LeafsControl : MonoBehaviour
 			SoundManager.Play("leafsFall");
 		}
 
-		var startPos = thisTransform.position;
+		startPos = thisTransform.position;
 		// Blocks further trigger shakes until the next knife swipe calls Restart.
 		canVibrate = false;
 		var timer = Time.time;
@@ -114,6 +129,9 @@ public class LeafsControl : MonoBehaviour
 			thisTransform.position = new Vector3(startPos.x + ratio * k2, startPos.y + ratio * k3, startPos.z + ratio * k1);
 			yield return null;
 		}
+
+		thisTransform.position = startPos;
+		vibrateCoroutine = null;
 	}
 	
 	#endregion
