@@ -42,12 +42,13 @@ public class TreesTests : System.IDisposable
         return group + "/Left";
     }
 
-    /// <summary>A throw that the flight carries up to y, where the blade sticks in the tree there.</summary>
-    static void Climb(GameManager gm, float y)
+    /// <summary>A throw that the flight carries up to y (through a trigger on its way, if given), where the blade sticks in the tree there.</summary>
+    static void Climb(GameManager gm, float y, string through = null)
     {
         Transform knife = gm.GetCurrentWeapons();
         string from = TreeAt(knife.position.y);
         Swipe();
+        if (through != null) Collide(knife.name + "/HeightTrigger", through);
         knife.position = new Vector3(knife.position.x, y, knife.position.z);
         Collide(knife.name + "/HeightTrigger", from);
         Collide(knife.name + "/Blade", TreeAt(y));
@@ -179,5 +180,51 @@ public class TreesTests : System.IDisposable
 
         Wait(2.5f);
         Assert.Equal(coins + 50, gm.playerData.coins);
+    }
+
+    /// <summary>Two throws a moment apart, both sticking low in the start tree (the left trunks near them shake).</summary>
+    static void TwoQuickThrows(GameManager gm, string through = null)
+    {
+        Climb(gm, 95, through);
+        Engine.Frames(10);
+        Climb(gm, 105, through);
+    }
+
+    [Fact]
+    public void ASecondThrustDuringTheTrunksShakeLeavesThemAtRest()
+    {
+        GameManager gm = PlayTrees(folder);
+        Transform[] trunks = PlayerActions.FindObject("TrunksLeft").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
+        Vector3[] rest = trunks.Select(t => t.position).ToArray();
+        TwoQuickThrows(gm);
+        Wait(2f);
+        Assert.Equal(rest, trunks.Select(t => t.position));
+    }
+
+    [Fact]
+    public void TwoKnivesThroughTheLeavesDuringOneShakeLeaveThemAtRest()
+    {
+        GameManager gm = PlayTrees(folder);
+        Transform leafs = PlayerActions.FindObject("TreesStart/Leafs").transform;
+        Vector3 rest = leafs.position;
+        TwoQuickThrows(gm, "TreesStart/Leafs");
+        Wait(2f);
+        Assert.Equal(rest, leafs.position);
+    }
+
+    [Fact]
+    public void ARestartAfterAClimbThatRanOutOfDroneCoinsShowsNoneOfThem()
+    {
+        GameManager gm = PlayTrees(folder);
+        // Past about 500 the six coins are all out: the next row takes back those far below the drone.
+        foreach (float y in new float[] { 95, 185, 305, 395, 485, 605 })
+        {
+            Climb(gm, y);
+            Wait(1.25f);
+        }
+        Fall(gm);
+        Wait(0.75f);
+        Assert.True(PlayerActions.Press("popUpReviveToReward/No"));
+        Assert.DoesNotContain(PlayerActions.FindObject("Drone/Coins").transform.Cast<Transform>(), c => c.gameObject.activeSelf);
     }
 }
