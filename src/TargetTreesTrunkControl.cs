@@ -8,6 +8,8 @@ public class TargetTreesTrunkControl : MonoBehaviour
 
     private Transform thisTransform;
     private float curveLenght;
+    private Coroutine vibrateCoroutine;
+    private Vector3 startPos;
 
     private void Awake()
     {
@@ -34,15 +36,21 @@ public class TargetTreesTrunkControl : MonoBehaviour
 
     private void VibrateTrunk()
     {
-        StartCoroutine(Vibrate());
+        // A new hit cancels a running shake and starts from the trunk's rest angles.
+        if (vibrateCoroutine != null)
+        {
+            StopCoroutine(vibrateCoroutine);
+            thisTransform.eulerAngles = startPos;
+        }
+        vibrateCoroutine = StartCoroutine(Vibrate());
     }
 
     private IEnumerator Vibrate()
     {
-        Vector3 startPos = thisTransform.eulerAngles;
+        startPos = thisTransform.eulerAngles;
         float starTime = Time.time;
 
-        // Each hit picks a random tilt direction on X and a random sign for the Y angle.
+        // Each hit picks a random tilt direction on X and a random turn direction on Y.
         int randomSideX = UnityEngine.Random.Range(0, 2) != 0 ? -1 : 1;
         int randomSideY = UnityEngine.Random.Range(0, 2) != 0 ? -1 : 1;
 
@@ -53,9 +61,12 @@ public class TargetTreesTrunkControl : MonoBehaviour
             currentCurveVal = curve.Evaluate(Time.time - starTime);
 
             // Z always gets the unsigned curve value, so the roll side is the same on every hit.
-            thisTransform.eulerAngles = new Vector3(startPos.x + currentCurveVal * randomSideX, startPos.y * randomSideY, startPos.z + currentCurveVal);
+            thisTransform.eulerAngles = new Vector3(startPos.x + currentCurveVal * randomSideX, startPos.y + currentCurveVal * randomSideY, startPos.z + currentCurveVal);
 
             yield return null;
         }
+
+        thisTransform.eulerAngles = startPos;
+        vibrateCoroutine = null;
     }
 }
