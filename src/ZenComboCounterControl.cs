@@ -68,7 +68,7 @@ public class ZenComboCounterControl : MonoBehaviour {
         bar4.localScale = startScale;
     }
 
-    void IncreseNextSegment(float addValue, int barIndex)
+    void IncreseNextSegment(float addValue, int barIndex, bool overflow = false)
     {
 
         RectTransform bar;
@@ -99,15 +99,17 @@ public class ZenComboCounterControl : MonoBehaviour {
         }
 
         // Overflow is rescaled by the ratio of the two segments' fill steps; e.g. 0.2 spilling
-        // from a 0.5-step bar into a 0.25-step bar adds 0.1.
-        addValue *= iPerThrust / iPerThrustPrev;
+        // from a 0.5-step bar into a 0.25-step bar adds 0.1. A throw's own step is already this
+        // segment's.
+        if (overflow)
+            addValue *= iPerThrust / iPerThrustPrev;
         float barScale = bar.localScale.x;
         barScale += addValue;
         float extraValue = (barScale -1);
         // The last segment has nowhere to spill, so its overflow is dropped by the clamp.
         if (extraValue > 0 && barIndex < 4)
         {
-            IncreseNextSegment(extraValue, barIndex + 1);
+            IncreseNextSegment(extraValue, barIndex + 1, true);
         }
 
         barScale = Mathf.Clamp01(barScale);
