@@ -5,7 +5,7 @@ public class MediationFlare : MonoBehaviour
 {
 	[SerializeField] private Transform camTr;
 
-	private SpriteRenderer lens;
+	[SerializeField] private SpriteRenderer lens;
 
 	private Coroutine lightCoroutine;
 
@@ -31,7 +31,7 @@ public class MediationFlare : MonoBehaviour
 
 	private void ResetLight()
 	{
-		// Reset to fully transparent white. lens is never assigned in this class.
+		// Reset to fully transparent white; lens is set in the inspector.
 		lens.color = new Color32(255, 255, 255, 0);
 	}
 
