@@ -94,11 +94,12 @@ public class MarioControl : BasePlatformAdd
 
     private void SpawnCoin()
     {
-        // Once the picked count is used up, a hit only plays the left sound and does not start a
-        // new pause.
+        // Once the picked count is used up, a hit only plays the left sound and leaves the right
+        // zone free for the next hit.
         if (coinsCount == 0)
         {
             SoundManager.Play("marioLeft");
+            pause = false;
             return;
         }
 
