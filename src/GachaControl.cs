@@ -295,7 +295,7 @@ public class GachaControl : MonoBehaviour {
 		while(shopManager.Exists(randomGift) && attemptsCount < giftsCount){
             randomGift = UnityEngine.Random.Range(0, giftsCount);
 			attemptsCount++;
-			if(attemptsCount == giftsCount){
+			if(attemptsCount == giftsCount && shopManager.Exists(randomGift)){
 				// Setting stuffAmount to coins.Length makes the coin branch run and also makes the
 				// tap loop expect coins.Length reveals. With stuffAmount above 1, the collect step
 				// goes through CoinsCollet instead of SetGachaClose.

@@ -110,6 +110,32 @@ public class GachaTests : IDisposable
     }
 
     [Fact]
+    public void AKnifeDropWhoseLastRerollLandsOnTheOnlyUnownedKnifeGivesThatKnife()
+    {
+        GameManager gameManager = StartInMenu(false);
+        gameManager.playerData.gachaOpenCount = 4;
+        // A seed whose 125 draws meet the one unowned knife only at the last one.
+        int[] draws = null;
+        int seed = Enumerable.Range(1, 100).First(s =>
+        {
+            UnityEngine.Random.InitState(s);
+            draws = Enumerable.Range(0, 125).Select(i => UnityEngine.Random.Range(0, 125)).ToArray();
+            return draws[124] != 0 && !draws.Take(124).Contains(draws[124]);
+        });
+        int unowned = draws[124];
+        ShopItems shop = (ShopItems)Resources.Load("Shop/ShopItems");
+        for (int i = 1; i < 125; i++) shop[i].state = i == unowned ? ItemState.Closed : ItemState.Open;
+        Press("Menu/ButtonGacha");
+        Wait(1);
+        Press("gachaPack/Tap");
+        UnityEngine.Random.InitState(seed);
+        Press("gachaPack/Tap");
+        Assert.True(PlayerActions.FindObject("gachaWeapons/Weapon" + unowned).activeSelf);
+        Assert.NotEqual(ItemState.Closed, shop[unowned].state);
+        Assert.Equal(0, ((GameObject[])PlayerActions.Show("GachaControl.coins")).Count(c => c.activeSelf));
+    }
+
+    [Fact]
     public void BeforeThirtyMinutesNothingOpensASkipVideoMakesItReadyAndAClockSetBackRestartsTheWait()
     {
         GameManager gameManager = StartInMenu(true);
