@@ -893,8 +893,9 @@ public class ShopManager : MonoBehaviour
         int coins = gameManager.Coins;
 
         weaponName.text = string.Format("{0}", curItem.name);
-        // Every action control is hidden first so each state below enables only its own.
-        weaponNameGo.SetActive(false);
+        // The weapon name shows unless the cross-promo branch swaps it for its own; every action
+        // control is hidden first so each state below enables only its own.
+        weaponNameGo.SetActive(true);
         crossPromoNameGo.SetActive(false);
         logo.gameObject.SetActive(false);
         siteButton.gameObject.SetActive(false);

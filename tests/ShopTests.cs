@@ -93,6 +93,17 @@ public class ShopTests : System.IDisposable
     }
 
     [Fact]
+    public void ATappedKnifeShowsItsName()
+    {
+        StartInMenu(0);
+        OpenShop();
+        Tap(Shop()[1]);
+        Assert.True(GameScene.Shown("ShopManager.weaponNameGo"));
+        Tap(Shop()[0]);
+        Assert.True(GameScene.Shown("ShopManager.weaponNameGo"));
+    }
+
+    [Fact]
     public void TooFewCoinsOffersCoinsAndTheSaleKnifeCostsItsSalePrice()
     {
         GameManager gameManager = StartInMenu(200);
