@@ -202,12 +202,16 @@ public class DailyQuestsControl : Singleton<DailyQuestsControl>
 
 
     /// <summary>
-    /// Replaces the quest at a slot with a random one not already chosen; the old quest keeps its
-    /// progress fields, and the loop never ends if no unused quest exists.
+    /// Replaces the quest at a slot with a random one not already chosen; the old quest's progress
+    /// fields are cleared so a later draw starts it fresh, and the loop never ends if no unused
+    /// quest exists.
     /// </summary>
     public void SkipQuest(int id)
     {
         DailyQuest randomQuest = currentDayQuests[id];
+        randomQuest.progress = 0;
+        randomQuest.completed = false;
+        randomQuest.rewarded = false;
         do
         {
             int r = UnityEngine.Random.Range(0, dailyQuestsData.Length);

@@ -164,6 +164,22 @@ public class DailyQuestTests : IDisposable
     }
 
     [Fact]
+    public void ASkippedQuestDrawnAgainOnALaterDayStartsFromNothing()
+    {
+        AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
+        GameManager gameManager = StartWith(Quest(0, 4), Quest(13), Quest(30));
+        PlayerActions.Press("DailyQuestsButton");
+        PlayerActions.Press("Card0/BaseInfo/AdsButton");
+        Engine.Frames(5);
+        for (int day = 0; day < 200 && !Ids().Contains(0); day++)
+        {
+            gameManager.dailyQuestsSaveData.updateDate = DateTime.Now.AddDays(-1);
+            Engine.Frames(25, 0.1f);
+        }
+        Assert.Equal("0/5", CardText(Ids().IndexOf(0), "BaseInfo/Progress/Bar/Count"));
+    }
+
+    [Fact]
     public void PlayOnAShopQuestOpensTheShopAndClosesThePanel()
     {
         StartWith(Quest(13), Quest(30), Quest(31));
