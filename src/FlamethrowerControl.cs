@@ -42,7 +42,7 @@ public class FlamethrowerControl : MonoBehaviour
 
     private void OnGameOver(ref Collider col)
     {
-        // run is set only when sound is on, so the fail particles never show when sound is off.
+        // run is set by the first thrust since the last reset, with sound on or off.
         if(run) particlesFailGo.SetActive(true);
 
         // A partial reset keeps the fail particles on after game over; the next swipe or a full
@@ -92,10 +92,9 @@ public class FlamethrowerControl : MonoBehaviour
             SoundManager.Play("flamethrowerStart");
 
             soundLink = SoundManager.PlayLooped("flamethrowerFire");
-
-            run = true;
         }
 
+        run = true;
         particlesMainGo.SetActive(true);
     }
 }

@@ -63,6 +63,7 @@ public class TactitoolControl : MonoBehaviour {
 
         if (canNavigate) {
             if (randBool && value > threshold) {
+                ResetKnife ();
                 navigationCoroutine = StartCoroutine (Navigation ());
             }
         }

@@ -77,8 +77,8 @@ public class VelsaZoControl : MonoBehaviour, IKnivesActions
 
             SoundManager.Play("bgEffect");
 
-            // The previous handle is overwritten without being stopped, so two close swipes can
-            // leave two spins running.
+            // A running spin is stopped first, so two close swipes leave only the newest spin.
+            StopRotate();
             rotateCoroutine = StartCoroutine(Rotate());
         }
         else

@@ -87,6 +87,55 @@ public class SoundTests : System.IDisposable
         Assert.True(Playing(Clip("mainTheme")));
     }
 
+    /// <summary>A returning player who owns this knife selects it in the knife shop, after turning the sound off if asked.</summary>
+    GameManager PlayWithKnife(int index, bool soundOff = false)
+    {
+        GameManager gm = GameScene.Play(folder);
+        gm.playerData.weaponStates[index] = ItemState.Open;
+        gm.playerDataU4.dailyPrizeLastDay = System.DateTime.UtcNow;
+        PlayerActions.Background(true);
+        GameScene.Start(folder);
+        if (soundOff)
+        {
+            PlayerActions.Press("Menu/ButtonSettings");
+            PlayerActions.Press("Settings/SwitchSound");
+            PlayerActions.Press("Settings/ButtonClose");
+        }
+        PlayerActions.Press("ButtonCollect");
+        Engine.Frame();
+        ShopTests.Tap(((ShopItems)Resources.Load("Shop/ShopItems"))[index]);
+        PlayerActions.Press("Weapons/PlayButton");
+        Engine.Frames(3);
+        Assert.Equal("Knife" + index, GameScene.Get<GameManager>().GetCurrentWeapons().name);
+        return GameScene.Get<GameManager>();
+    }
+
+    [Fact]
+    public void WithSoundOffTheFlamethrowerThatFiredShowsItsFailFlamesAtGameOver()
+    {
+        GameManager gm = PlayWithKnife(63, true);
+        Assert.False(gm.playerDataU1.sound);
+        Stick(gm);
+        Assert.True(PlayerActions.FindObject("Knife63/ParticlesMain").activeSelf);
+        GameScene.Swipe();
+        GameScene.Collide("Knife63/HeightTrigger", "Stump");
+        GameScene.Collide("Knife63/Blade", "GameOverTrigger");
+        Assert.True(PlayerActions.FindObject("Knife63/ParticlesFail").activeSelf);
+    }
+
+    [Fact]
+    public void TwoQuickStrongSwipesWithTheTactitoolTurnAndPushTheKnifeOnce()
+    {
+        PlayWithKnife(59);
+        Rigidbody rig = PlayerActions.FindObject("GameManager/Knife59").GetComponent<Rigidbody>();
+        int lasers = Effects().oneShots.Count(c => c == Clip("tacticalLazer"));
+        // Four swipes before the knife rises past its height trigger; one in three starts a turn (three here).
+        for (int i = 0; i < 4; i++) GameScene.Swipe();
+        Engine.Frames(150);
+        Assert.Equal(lasers + 1, Effects().oneShots.Count(c => c == Clip("tacticalLazer")));
+        Assert.Equal(-100f / rig.mass, rig.velocity.y);
+    }
+
     [Fact]
     public void TheAmbienceLoopsUntilTheMenuAndWithSoundOffNothingPlays()
     {
