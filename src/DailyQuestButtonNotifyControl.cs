@@ -30,10 +30,9 @@ public class DailyQuestButtonNotifyControl : MonoBehaviour
     {
         gameManager = ServiceProvider.GameManager;
 
-        // Runs before the wait objects are built, because it only reads quest data.
+        // Runs before the wait object is built, because it only reads quest data.
         UpdateNotify();
 
-        waitRepeat = new WaitForSeconds(repeatNotify);
         waitWave = new WaitForSeconds(waveNotify);
 
         animator = GetComponent<Animator>();
@@ -47,11 +46,12 @@ public class DailyQuestButtonNotifyControl : MonoBehaviour
 
     /// <summary>
     /// Restarts the repeat loop on each enable, since disabling the object stops its coroutines.
-    /// Unity calls OnEnable before Start on the first activation, but the first yield waits on
-    /// waitRepeat, which Start sets before the coroutine resumes.
+    /// Unity calls OnEnable before Start on the first activation, so the repeat wait is built here,
+    /// before the loop's first yield.
     /// </summary>
     private void OnEnable()
     {
+        waitRepeat = new WaitForSeconds(repeatNotify);
         StartCoroutine(RepeatCoroutine());
     }
 

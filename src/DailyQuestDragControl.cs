@@ -104,6 +104,8 @@ public class DailyQuestDragControl : MonoBehaviour
 	{
 		if (closeCoroutine != null)
 			StopCoroutine(closeCoroutine);
+		if (openCoroutine != null)
+			StopCoroutine(openCoroutine);
 		FadeScreen(false);
 		SoundManager.Play("dailyQuestsClose");
 		closeCoroutine = StartCoroutine(CloseCoroutine());

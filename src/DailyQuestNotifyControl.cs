@@ -13,6 +13,7 @@ public class DailyQuestNotifyControl : MonoBehaviour
 	private Animator animator;
 	private WaitForSeconds waitPause;
 	private bool active;
+	private Coroutine closeCoroutine;
 
 	private void Awake()
 	{
@@ -32,9 +33,10 @@ public class DailyQuestNotifyControl : MonoBehaviour
 		SoundManager.Play("dailyQuestsComplete");
 		notifyText.text = text;
 		animator.SetTrigger("Enter");
-		// Each call starts its own timer, so a second notify can be hidden early by the first
-		// timer.
-		StartCoroutine(CloseNotifyPause());
+		// A new notify restarts the timer, so it shows for the whole pause.
+		if (closeCoroutine != null)
+			StopCoroutine(closeCoroutine);
+		closeCoroutine = StartCoroutine(CloseNotifyPause());
 		active = true;
 	}
 

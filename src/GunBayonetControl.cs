@@ -14,6 +14,8 @@ public class GunBayonetControl : MonoBehaviour {
     Animator animator;
     Rigidbody rigibody;
     Coroutine animateCoroutine;
+    Coroutine particlesCoroutine;
+    Coroutine cartridgesCoroutine;
     GameManager gameManager;
 
     WaitForSeconds wait1s;
@@ -69,10 +71,12 @@ public class GunBayonetControl : MonoBehaviour {
         particlesGo.SetActive (true);
         cartridgesParticlesGo.SetActive (true);
         SoundManager.Play (fireSound);
-        // Muzzle particles clear after 1 s and cartridges after 2 s; these coroutines are not
-        // stopped on disable.
-        StartCoroutine (DisableSystem (particlesGo, wait1s));
-        StartCoroutine (DisableSystem (cartridgesParticlesGo, wait2s));
+        // Muzzle particles clear after 1 s and cartridges after 2 s, counted from the latest shot;
+        // these coroutines are not stopped on disable.
+        if (particlesCoroutine != null) StopCoroutine (particlesCoroutine);
+        if (cartridgesCoroutine != null) StopCoroutine (cartridgesCoroutine);
+        particlesCoroutine = StartCoroutine (DisableSystem (particlesGo, wait1s));
+        cartridgesCoroutine = StartCoroutine (DisableSystem (cartridgesParticlesGo, wait2s));
     }
     IEnumerator DisableSystem (GameObject go, WaitForSeconds wait) {
         yield return wait;

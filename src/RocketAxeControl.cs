@@ -54,7 +54,7 @@ public class RocketAxeControl : MonoBehaviour {
     }
 
     void ResetAxe () {
-        // A fresh swipe overwrites turbo, so only the newest coroutine can be stopped here.
+        // A fresh swipe stops the previous turbo before overwriting it, so this stops the only one.
         if (turbo != null) {
             StopCoroutine (turbo);
         }
@@ -75,6 +75,9 @@ public class RocketAxeControl : MonoBehaviour {
     }
 
     void OnKnifeSwiped (ref float value) {
+        if (turbo != null) {
+            StopCoroutine (turbo);
+        }
         turbo = StartCoroutine (TurboCoroutine ());
     }
 

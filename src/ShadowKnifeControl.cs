@@ -38,6 +38,9 @@ public class ShadowKnifeControl : MonoBehaviour, IKnivesActions {
         EventManager.onGameOver -= OnGameOver;
         EventManager.onKnifeThrusted -= OnKnifeThrusted;
         EventManager.onSwitchMode -= OnSwitchMode;
+        if (invisCoroutine != null) {
+            StopCoroutine (invisCoroutine);
+        }
         // Leaves the knife visible when disabled, so it never comes back invisible.
         renderer.enabled = true;
         ready = false;

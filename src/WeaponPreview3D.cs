@@ -125,6 +125,7 @@ public class WeaponPreview3D : Singleton<WeaponPreview3D>
 		RenderSettings.ambientLight = ambientColor;		
 		weaponsGameObject.SetActive(true);
 		camGameObject.SetActive(true);
+		End();
 		Begin(0, 0);		
 	}
 
