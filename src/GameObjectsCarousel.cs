@@ -187,9 +187,9 @@ public class GameObjectsCarousel : MonoBehaviour, IBeginDragHandler, IEndDragHan
             return;
 
 		float posX;
-		// Positive means the finger moved left, which moves items right by one slot and selects
-		// the previous skin.
-		posX = (eventData.pressPosition.x - eventData.position.x) * ratioScreenX;
+		// Positive means the finger moved right, which moves items right by one slot and selects
+		// the previous skin, as the drag moved them.
+		posX = (eventData.position.x - eventData.pressPosition.x) * ratioScreenX;
 		
 		ScrollDirection scrollDirection;
 		if(posX > 0)

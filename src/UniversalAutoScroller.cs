@@ -46,6 +46,8 @@ public class UniversalAutoScroller : MonoBehaviour, IDragHandler, IEndDragHandle
     }
 
     private void OnEnable() {
+        // Disabling stopped any running snap, so its handle no longer blocks new ones.
+        scrollCoroutine = null;
         Init();
     }
 
