@@ -14,6 +14,11 @@ public class FullTutorSoundReciever : MonoBehaviour
         EventManager.onFullTutorFinished += StartMainTheme;
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onFullTutorFinished -= StartMainTheme;
+    }
+
     private void OnEnable()
     {
         // Each time the tutorial is shown the main theme is silenced so the tutorial cues play

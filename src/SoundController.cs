@@ -140,9 +140,10 @@ public class SoundController : MonoBehaviour
             // PlayGoldenRushTheme, the flag stays set.
             needPlayGuitarTheme = !save;
 
-            // After the guitar theme stops, the main theme always starts again, including when
-            // golden rush is about to take over.
-            PlayMainTheme();
+            // After the guitar theme stops, the main theme starts again, except with save false,
+            // when golden rush or the fight theme is about to take over.
+            if (save)
+                PlayMainTheme();
         }
     }
 
@@ -152,7 +153,11 @@ public class SoundController : MonoBehaviour
 
         if (play)
         {
-            PlayMainTheme(false);
+            // Stops whichever theme is resting, as golden rush does.
+            if (!needPlayGuitarTheme)
+                PlayMainTheme(false);
+            else
+                PlayGuitarTheme(false, save: false);
 
             fightModeThemeLink = SoundManager.PlayLooped("fightModeTheme", needFade: fade);
         }
@@ -161,7 +166,10 @@ public class SoundController : MonoBehaviour
             SoundManager.Stop(fightModeThemeLink, fade);
             fightModeThemeLink = null;
 
-            PlayMainTheme(fade: true);
+            if (!needPlayGuitarTheme)
+                PlayMainTheme(fade: true);
+            else
+                PlayGuitarTheme();
         }
     }
 

@@ -2,10 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
+using System.Linq;
 
 /// <summary>
 /// A pool of AudioSources with integer handles. Play uses one shared source and needs no handle,
-/// while PlayLooped and PlayOneShoot take a pool entry that stays busy until it is stopped.
+/// while PlayLooped takes a pool entry that stays busy until it is stopped, and PlayOneShoot one
+/// that is freed when its clip ends.
 /// </summary>
 public static class SoundManager
 {
@@ -14,7 +16,7 @@ public static class SoundManager
     /// <summary>
     /// Handles only go up, so a handle is never reused. Entries are never removed from sourceLinks,
     /// so an old handle still points to its source even after that source has been given to a new
-    /// sound.
+    /// sound; Stop ignores such a handle.
     /// </summary>
     private static int link;
 
@@ -107,6 +109,7 @@ public static class SoundManager
         if (source == null) return null;
 
         source.Play(audioClip, curVolume, pos, true);
+        helper.StopOneShoot(source);
 
         link++;
         sourceLinks.Add(link, source);
@@ -142,6 +145,8 @@ public static class SoundManager
 		// The handle must have come from this manager, otherwise the indexer throws
 		// KeyNotFoundException.
 		SoundEntity source = sourceLinks [link.Value];
+		if (sourceLinks.Any (l => l.Key > link.Value && l.Value == source))
+			return;
 
 		if (needFade)
 			helper.StopFade(source);
@@ -289,13 +294,14 @@ class SoundManagerHelper: MonoBehaviour
 	{
 		float t0 = Time.time;
 
-		// The last frame lerps with t just above 1, and Lerp clamps, so the volume always ends at
-		// the target.
+		// The last lerp uses a ratio of at most 1, so the volume is set to the target after the
+		// loop.
 		while (Time.time - t0 <= fadeTime)
 		{
 			se.Volume = Mathf.Lerp(startVolume, targetVolume, (Time.time - t0) / fadeTime);
 			yield return null;
 		}
+		se.Volume = targetVolume;
 
 		if (stop)
 			se.Stop ();

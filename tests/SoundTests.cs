@@ -133,4 +133,62 @@ public class SoundTests : System.IDisposable
         Assert.Equal(played + 2, Effects().oneShots.Count(c => c == coin));
         Assert.Equal(coins + 4, gameManager.playerData.coins);
     }
+
+    [Fact]
+    public void GoldenRushPlaysAloneOverARestingGuitarThemeAndHandsBackToIt()
+    {
+        GameScene.StartPlayed(folder);
+        SoundController sc = GameScene.Get<SoundController>();
+        sc.PlayGuitarTheme();
+        sc.PlayGoldenRushTheme();
+        Assert.True(Playing(Clip("goldenRushTheme")));
+        Assert.False(Playing(Clip("guitarTheme")));
+        Assert.False(Playing(Clip("mainTheme")));
+        sc.PlayGoldenRushTheme(false);
+        Assert.True(Playing(Clip("guitarTheme")));
+        Assert.False(Playing(Clip("mainTheme")));
+    }
+
+    [Fact]
+    public void TheFightThemePlaysAloneOverARestingGuitarThemeAndHandsBackToIt()
+    {
+        GameScene.StartPlayed(folder);
+        SoundController sc = GameScene.Get<SoundController>();
+        sc.PlayGuitarTheme();
+        sc.PlayFightTheme();
+        Assert.True(Playing(Clip("fightModeTheme")));
+        Assert.False(Playing(Clip("guitarTheme")));
+        Assert.False(Playing(Clip("mainTheme")));
+        sc.PlayFightTheme(false);
+        Assert.True(Playing(Clip("guitarTheme")));
+        Assert.False(Playing(Clip("mainTheme")));
+    }
+
+    [Fact]
+    public void AnEndedOneShotFreesItsSourceAndItsOldHandleStopsNothingElse()
+    {
+        GameScene.StartPlayed(folder);
+        int? first = SoundManager.PlayOneShoot("guiTap");
+        for (int i = 0; i < 20; i++)
+        {
+            Assert.NotNull(SoundManager.PlayOneShoot("guiTap"));
+            Engine.Frames(2);
+        }
+        // The first one-shot's source, free again, loops the fight theme: the old handle leaves it playing.
+        SoundManager.Stop(SoundManager.PlayOneShoot("guiTap"));
+        int? theme = SoundManager.PlayLooped("fightModeTheme");
+        SoundManager.Stop(first);
+        Assert.True(Playing(Clip("fightModeTheme")));
+        SoundManager.Stop(theme);
+    }
+
+    [Fact]
+    public void ADestroyedTutorialNoLongerHearsTheTutorialsEnd()
+    {
+        GameScene.Play(folder);
+        Object.Destroy(PlayerActions.FindObject("Tutor/Full"));
+        Engine.Frame();
+        var handlers = (System.Delegate)typeof(EventManager).GetField("onFullTutorFinished", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(handlers?.GetInvocationList() ?? new System.Delegate[0], h => h.Target is Object o && o == null);
+    }
 }
