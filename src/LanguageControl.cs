@@ -34,8 +34,16 @@ public class LanguageControl : MonoBehaviour
                 cur = toggle;
         }
 
+        // cur points to the toggle that is on while the saved one is switched on, so the old
+        // toggle is uncoloured; uncheck is set only after this restore.
         if (cur != null)
-            cur.isOn = true;
+        {
+            Toggle saved = cur;
+            if (toggleGroup.AnyTogglesOn())
+                cur = toggleGroup.ActiveToggles().FirstOrDefault();
+            saved.isOn = true;
+        }
+        uncheck = true;
     }
 
     void OnValueChanged(bool value)
@@ -47,8 +55,7 @@ public class LanguageControl : MonoBehaviour
 
             cur.GetComponentInChildren<Text>().color = checkColor;
             gameManager.SetLanguage(cur.name);
-            // uncheck is set only after some toggle has been switched off, so the initial restore
-            // in Awake never calls ButtonSettings.
+            // uncheck is set at the end of Awake, so the initial restore never calls ButtonSettings.
             if (uncheck)
             {
                 guiManager.ButtonSettings();
@@ -59,7 +66,6 @@ public class LanguageControl : MonoBehaviour
             // Runs before the newly checked toggle reports true, so cur still refers to the toggle
             // being switched off.
             cur.GetComponentInChildren<Text>().color = uncheckColor;
-            uncheck = true;
         }
     }
 }

@@ -41,4 +41,9 @@ public class TextMeshLocalizationField : MonoBehaviour
 
         Localize(Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetFont(stringID));
     }
+
+    private void OnDestroy()
+    {
+        LocalizationManager.onChangeLanguage -= Localize;
+    }
 }

@@ -37,9 +37,13 @@ public class UILocalizationField : MonoBehaviour
 
         LocalizationManager.onChangeLanguage += Localize;
 
-        // GetFont gets stringID here, not a language code, so it returns standartFont unless the
-        // id matches a listed language name.
-        Localize(Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetFont(stringID));
+        // The font of the language in use, which the player data holds.
+        Localize(Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetFont(ServiceProvider.GameManager.playerData.language));
+    }
+
+    private void OnDestroy()
+    {
+        LocalizationManager.onChangeLanguage -= Localize;
     }
 
 }

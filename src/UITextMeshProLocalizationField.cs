@@ -42,4 +42,9 @@ public class UITextMeshProLocalizationField : MonoBehaviour
         Localize(Scripts.Utilities.Singleton<LocalizationManager>.Instance.GetFont(stringID));
     }
 
+    private void OnDestroy()
+    {
+        LocalizationManager.onChangeLanguage -= Localize;
+    }
+
 }

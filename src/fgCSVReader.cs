@@ -56,8 +56,8 @@ public class fgCSVReader
 				{
 					line.Add(current.ToString());
 					current.Length = 0;
-					// A row is passed on only at '\n' or at a comma that ends the input; plain
-					// text after the last separator is not passed on.
+					// A row is passed on at '\n' or at a comma that ends the input; plain text
+					// after the last separator is passed on after the loop.
 					if(curr=='\n' || pos==nChars)
 					{
 						line_reader(line_index++, line);
@@ -69,6 +69,11 @@ public class fgCSVReader
 				current.Append(curr);
 				break;
 			}
+		}
+		if(current.Length>0 || line.Count>0)
+		{
+			line.Add(current.ToString());
+			line_reader(line_index++, line);
 		}
 	}
 }

@@ -79,6 +79,57 @@ public class SettingsTests : System.IDisposable
         Assert.Equal(played + 1, gui.oneShots.Count);
     }
 
+    [Fact]
+    public void TheLanguageWindowMovesTheCheckToTheStoredLanguageAndStaysOpen()
+    {
+        Application.systemLanguage = SystemLanguage.Russian;
+        GameScene.StartPlayed(folder);
+        // The window as made: its English toggle on.
+        Toggle english = PlayerActions.FindObject("Language/Toggles/English").GetComponent<Toggle>();
+        english.isOn = true;
+        GuiManager guiManager = GameScene.Get<GuiManager>();
+        guiManager.ButtonLanguage();
+        Engine.Frame();
+        Assert.Equal(GuiState.Language, guiManager.GetCurrentGuiState());
+        Assert.False(english.isOn);
+        Assert.Equal((Color)(Color32)PlayerActions.Show("LanguageControl.uncheckColor"), english.GetComponentInChildren<Text>().color);
+    }
+
+    [Theory]
+    [InlineData(typeof(UILocalizationField), typeof(Text))]
+    [InlineData(typeof(UITextMeshProLocalizationField), typeof(TMPro.TextMeshProUGUI))]
+    [InlineData(typeof(TextMeshLocalizationField), typeof(TextMesh))]
+    public void ALocalizedTextDestroyedIsNoLongerCalledOnALanguageChange(System.Type field, System.Type text)
+    {
+        GameManager gameManager = GameScene.StartPlayed(folder);
+        GameObject label = new GameObject("Label");
+        label.AddComponent(text);
+        label.AddComponent(field);
+        Engine.Frame();
+        Object.Destroy(label);
+        Engine.Frame();
+        gameManager.SetLanguage("Russian");
+        var handlers = (System.Delegate)typeof(LocalizationManager).GetField("onChangeLanguage", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(handlers?.GetInvocationList() ?? new System.Delegate[0], h => h.Target is Object o && o == null);
+    }
+
+    [Fact]
+    public void ASettingsTextTakesTheFontOfTheLanguageInUse()
+    {
+        Application.systemLanguage = SystemLanguage.Japanese;
+        GameScene.StartPlayed(folder);
+        SettingsTitle();
+        Assert.Same(PlayerActions.Show("LocalizationManager.additionalFont"), PlayerActions.FindObject("Canvas/Settings/Title").GetComponent<Text>().font);
+    }
+
+    [Fact]
+    public void TheLastCsvRowIsReadWithoutATrailingNewline()
+    {
+        var rows = new System.Collections.Generic.List<string[]>();
+        fgCSVReader.LoadFromString("KEY,English\ns_ok,\"Ok, go\"\ns_back,Back", (i, line) => rows.Add(line.ToArray()));
+        Assert.Equal(new[] { new[] { "KEY", "English" }, new[] { "s_ok", "Ok, go" }, new[] { "s_back", "Back" } }, rows);
+    }
+
     static AudioClip Clip(string key)
     {
         return ((SoundList)Resources.Load("SoundData/SoundListData")).clips.First(c => c.key == key).variants[0];
