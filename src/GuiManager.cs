@@ -1561,7 +1561,7 @@ public class GuiManager : MonoBehaviour
         if (popUpNoConnection.gameObject.activeInHierarchy)
             return;
 
-        FadeScreen(false);
+        FadeScreen();
         popUpNoConnection.gameObject.SetActive(false);
         popUpNoConnection.gameObject.SetActive(true);
     }

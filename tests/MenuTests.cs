@@ -97,4 +97,18 @@ public class MenuTests : IDisposable
         Assert.True((bool)PlayerActions.Show("GuiManager.iphoneXsafeZone"));
         Assert.Equal(105f, ((Vector2)PlayerActions.Show("GuiManager.downButtonGroup.anchoredPosition")).y);
     }
+
+    [Fact]
+    public void TheNoConnectionPopUpDimsTheScreenAndItsOkClearsIt()
+    {
+        GameScene.ToMenu(folder);
+        Application.internetReachability = NetworkReachability.NotReachable;
+        PlayerActions.Press("Menu/ButtonSettings");
+        PlayerActions.Press("Settings/ButtonPromoCode");
+        Assert.Equal(1, PlayerActions.Show("GuiManager.fadeStatus"));
+        Assert.True(PlayerActions.Press("popUpNoConnection/Ok"));
+        Engine.Frames(70);
+        Assert.False((bool)PlayerActions.Show("GuiManager.fadeImage.enabled"));
+        Assert.Equal(0, PlayerActions.Show("GuiManager.fadeStatus"));
+    }
 }
