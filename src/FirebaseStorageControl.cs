@@ -244,6 +244,7 @@ public class FirebaseStorageControl : MonoBehaviour {
                 FlippyFriendsSyncData cloudSave = new FlippyFriendsSyncData ();
                 try {
                     BinaryFormatter bf = new BinaryFormatter ();
+                    bf.Binder = new SaveTypesBinder( typeof( FlippyFriendsSyncData ) );
                     using( MemoryStream outStream = new MemoryStream(saves) ) {
                         using( var zip = new System.IO.Compression.GZipStream( outStream,
                                      System.IO.Compression.CompressionMode.Decompress ) ) {
@@ -322,6 +323,7 @@ public class FirebaseStorageControl : MonoBehaviour {
         CloudSave cloudSave = new CloudSave();
         try {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveTypesBinder( typeof( CloudSave ) );
             using( MemoryStream outStream = new MemoryStream(cloudSaveData) ) {
                 cloudSave = (CloudSave)bf.Deserialize( outStream );
             }

@@ -134,7 +134,8 @@ namespace Assets.Scripts.Tools
     {
         public void Serialize(string fullFilePath, string key, PlayerData data)
         {
-            fullFilePath += ".save";
+            if (!Path.HasExtension(fullFilePath))
+                fullFilePath += ".save";
             CreatePath(fullFilePath);
 
             FileStream fileStream = new FileStream(fullFilePath, FileMode.Create);
@@ -177,6 +178,7 @@ namespace Assets.Scripts.Tools
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new SaveTypesBinder(typeof(PlayerData));
                 using (MemoryStream memoryStream = new MemoryStream(fileBytes))
                 {
                     result = (PlayerData)formatter.Deserialize(memoryStream);
