@@ -216,7 +216,11 @@ public class FirebaseStorageControl : MonoBehaviour {
                 guiManager.CloudCallback( CloudResult.Unavailable );
 
                 // когда нет такого юзера, создаем его и сохраняем данные
-                StartCoroutine( UploadCloudSaveToFirebaseStorage() );
+                // (only when no cloud save is there yet: any other failure keeps the cloud save)
+                StorageException error = task.Exception.GetBaseException() as StorageException;
+                if (error != null && error.ErrorCode == StorageException.ErrorObjectNotFound) {
+                    StartCoroutine( UploadCloudSaveToFirebaseStorage() );
+                }
             }
             else {
                 cloudSaveData = task.Result;

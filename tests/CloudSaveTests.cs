@@ -138,6 +138,22 @@ public class CloudSaveTests : System.IDisposable
         Assert.Equal(ItemState.Closed, gameManager.playerData.weaponStates[99]);
     }
 
+    [Fact]
+    public void AFailedDownloadOnADeviceNotAllowedToUploadKeepsTheCloudSave()
+    {
+        GameScene.Start(folder);
+        Engine.Frames(5);
+        // The cloud save holds more than the download reads, so the download fails.
+        byte[] cloud = new byte[1024 * 1024 + 1];
+        CloudFile("local-user").PutBytesAsync(cloud).Wait();
+
+        Reinstall();
+        Engine.Frames(10);
+        Assert.False(gameManager.playerDataU3.allowUpload);
+        Assert.Equal(LocalizationManager.Instance.GetTextByKey("cs_unavailable"), PlayerActions.Show("GuiManager.cloudResultText.text"));
+        Assert.Equal(cloud.Length, File.ReadAllBytes(Assert.Single(CloudFiles("local-user"))).Length);
+    }
+
     string[] CloudFiles(string name)
     {
         string root = Path.Combine(folder, "firebase-storage");
@@ -147,10 +163,16 @@ public class CloudSaveTests : System.IDisposable
     /// <summary>The sister app's flags ("played") in the player's cloud folder, as that app writes them (GZip + BinaryFormatter).</summary>
     void PutSisterAppFile()
     {
-        string userId = (string)JObject.Parse(File.ReadAllText(Path.Combine(folder, "firebase-auth.json"))).First.First["userId"];
         MemoryStream bytes = new MemoryStream();
         using (GZipStream zip = new GZipStream(bytes, CompressionMode.Compress))
             new BinaryFormatter().Serialize(zip, new FlippyFriendsSyncData { isFlippyFriendsPlayed = true });
-        FirebaseStorage.DefaultInstance.GetReferenceFromUrl("gs://bucket/users/" + userId + "/flippyFriendsSyncData").PutBytesAsync(bytes.ToArray()).Wait();
+        CloudFile("flippyFriendsSyncData").PutBytesAsync(bytes.ToArray()).Wait();
+    }
+
+    /// <summary>A file in the signed-in player's cloud folder.</summary>
+    StorageReference CloudFile(string name)
+    {
+        string userId = (string)JObject.Parse(File.ReadAllText(Path.Combine(folder, "firebase-auth.json"))).First.First["userId"];
+        return FirebaseStorage.DefaultInstance.GetReferenceFromUrl("gs://bucket/users/" + userId + "/" + name);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Firebase.Storage: objects are files under
 // <Application.persistentDataPath>/firebase-storage/<path in the bucket>. Reading a missing object
-// (or one larger than the allowed size) fails the task with a StorageException. Nothing goes over
+// (or one larger than the allowed size) fails the task with a StorageException whose ErrorCode
+// tells a missing object (ErrorObjectNotFound) from other failures. Nothing goes over
 // the network. Written from the game's calls.
 using System;
 using System.IO;
@@ -12,7 +13,12 @@ namespace Firebase.Storage
 {
     public class StorageException : Exception
     {
-        public StorageException(string message) : base(message) { }
+        public const int ErrorUnknown = -13000;
+        public const int ErrorObjectNotFound = -13010;
+
+        public StorageException(int errorCode, string message) : base(message) { ErrorCode = errorCode; }
+
+        public int ErrorCode { get; private set; }
     }
 
     public class StorageMetadata
@@ -59,7 +65,7 @@ namespace Firebase.Storage
 
         public Task<StorageMetadata> PutBytesAsync(byte[] bytes)
         {
-            if (path.Length == 0) return Task.FromException<StorageMetadata>(new StorageException("Cannot upload to the root of the bucket."));
+            if (path.Length == 0) return Task.FromException<StorageMetadata>(new StorageException(StorageException.ErrorUnknown, "Cannot upload to the root of the bucket."));
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(FilePath));
             File.WriteAllBytes(FilePath, bytes);
             return Task.FromResult(new StorageMetadata());
@@ -68,10 +74,10 @@ namespace Firebase.Storage
         public Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes)
         {
             if (path.Length == 0 || !File.Exists(FilePath))
-                return Task.FromException<byte[]>(new StorageException("Object does not exist at location: " + path));
+                return Task.FromException<byte[]>(new StorageException(StorageException.ErrorObjectNotFound, "Object does not exist at location: " + path));
             byte[] bytes = File.ReadAllBytes(FilePath);
             if (bytes.LongLength > maxDownloadSizeBytes)
-                return Task.FromException<byte[]>(new StorageException("The object is larger than the allowed download size."));
+                return Task.FromException<byte[]>(new StorageException(StorageException.ErrorUnknown, "The object is larger than the allowed download size."));
             return Task.FromResult(bytes);
         }
     }
