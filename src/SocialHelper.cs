@@ -59,6 +59,7 @@ public class SocialHelper : Singleton<SocialHelper>
         }
         // Cloud storage starts only after sign-in succeeds, using the platform user id.
         firebaseStorageControl.Init(Social.localUser.id);
+        LoadAchievements();
     }
 
     public void LogOut()
@@ -127,6 +128,7 @@ public class SocialHelper : Singleton<SocialHelper>
             {
                 if (succeed)
                 {
+                    OnProcessAuthentication(succeed);
                     Social.ShowLeaderboardUI();
                     gameManager.playerDataU3.skipSocialAuthenticate = false;
                 }
@@ -150,6 +152,7 @@ public class SocialHelper : Singleton<SocialHelper>
             {
                 if (succeed)
                 {
+                    OnProcessAuthentication(succeed);
                     Social.ShowLeaderboardUI();
                     gameManager.playerDataU3.skipSocialAuthenticate = false;
                 }
@@ -167,6 +170,7 @@ public class SocialHelper : Singleton<SocialHelper>
             {
                 if (succeed)
                 {
+                    OnProcessAuthentication(succeed);
                     Social.ShowAchievementsUI();
                     gameManager.playerDataU3.skipSocialAuthenticate = false;
                 }

@@ -74,6 +74,26 @@ public class SocialTests : IDisposable
     }
 
     [Fact]
+    public void AManualSignInFromTheLeaderboardButtonStartsTheCloudSave()
+    {
+        // A start whose automatic sign-in was skipped, with no platform user handed to the cloud yet.
+        StartPlaying();
+        gameManager.playerDataU3.skipSocialAuthenticate = true;
+        PlayerPrefs.SetString("localUserId", string.Empty);
+        PlayerActions.Background(true);
+        Social.Reset();
+        GameScene.Start(folder);
+        Assert.False(GameScene.Get<FirebaseStorageControl>().Authenticated);
+
+        // The leaderboard button's handler (the scene hides the button at start).
+        GameScene.Get<GuiManager>().ButtonLeadersBoard();
+        Engine.Frames(5);
+        Assert.Equal(1, Social.LeaderboardUIShown);
+        Assert.True(gameManager.IsFirebaseUserSigned);
+        Assert.Equal("local-user", PlayerPrefs.GetString("localUserId"));
+    }
+
+    [Fact]
     public void EndlessRecordShowsItsWindowAndASecondWithin30MinutesHasNoShareReward()
     {
         StartPlaying();
