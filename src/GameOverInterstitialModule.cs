@@ -25,12 +25,20 @@ public class GameOverInterstitialModule : MonoBehaviour
 
         public int GetFirstCall()
         {
+#if UNITY_IOS
+            return iosFirstCall;
+#else
             return androidFirstCall;
+#endif
         }
 
         public int GetNextCall()
         {
+#if UNITY_IOS
+            return iosNextCall;
+#else
             return androidNextCall;
+#endif
         }
     }
 
@@ -60,7 +68,7 @@ public class GameOverInterstitialModule : MonoBehaviour
 
         // Reaching the threshold shows the cached interstitial, resets the counter and switches to
         // the next-call interval.
-        if (needCallCount == gameOverCount)
+        if (gameOverCount >= needCallCount)
         {
             alreadyFirstCall = true;
             gameOverCount = 0;
@@ -75,8 +83,8 @@ public class GameOverInterstitialModule : MonoBehaviour
     private void UpdateInterstitialGameOverData()
     {
         string data = FirebaseRemoteConfig.GetValue("InterstitialGameOverData").StringValue;
-        // Kept when parsing gives null. With all zeros, needCallCount is 0, so counts from 1
-        // upward never match and every counted game-over caches.
+        // Kept when parsing gives null. With all zeros, needCallCount is 0, so every counted
+        // game-over reaches the threshold.
         interstitialGameOverData = new InterstitialGameOverData();
 
         InterstitialGameOverData newData = JsonUtility.FromJson<InterstitialGameOverData>(data);

@@ -137,4 +137,24 @@ public class AdsTests : System.IDisposable
         for (int i = 0; i < 4; i++) LoseOnce();
         Assert.Equal(2, Interstitials());
     }
+
+    [Fact]
+    public void AFetchThatLowersTheThresholdBelowTheCountShowsAtTheNextGameOver()
+    {
+        GameManager gameManager = StartPlaying("{\"InterstitialGameOverData\": \"{\\\"androidFirstCall\\\":5,\\\"androidNextCall\\\":5}\"}");
+        gameManager.playerData.gotoNextModsTutor = false;
+        SwitchModes(1);
+        LoseOnce();
+        LoseOnce();
+        LoseOnce();
+        Assert.Equal(0, Interstitials());
+
+        // A slow fetch arrives now with a threshold of 2, below the 3 game overs counted.
+        GameScene.RemoteValues(folder, "{\"InterstitialGameOverData\": \"{\\\"androidFirstCall\\\":2,\\\"androidNextCall\\\":2}\"}");
+        FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero);
+        FirebaseRemoteConfig.ActivateFetched();
+        EventManager.RemoteConfigFetched();
+        LoseOnce();
+        Assert.Equal(new[] { "interstitial:GameOverVideo" }, AdNetwork.Shown);
+    }
 }
