@@ -65,7 +65,7 @@ public class CrossPromoControl : Singleton<CrossPromoControl>
 		if (IOSAppChecker.IsAppInstalled("com.velsazo.flippyar://")) {
 			Application.OpenURL("com.velsazo.flippyar://");
 		} else {
-			Application.OpenURL("https://itunes.apple.com/app/idYOUR_APP_ID");
+			Application.OpenURL("https://itunes.apple.com/app/id1398800650");
 		}
 
 		FirebaseAnalyticsControl.Instance.FlippyFriendsGetNewGameClick();

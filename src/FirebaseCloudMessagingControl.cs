@@ -20,6 +20,12 @@ public class FirebaseCloudMessagingControl : MonoBehaviour
 		FirebaseMessaging.MessageReceived += OnMessageReceived;
 	}
 
+	private void OnDestroy()
+	{
+		FirebaseMessaging.TokenReceived -= OnTokenReceived;
+		FirebaseMessaging.MessageReceived -= OnMessageReceived;
+	}
+
 	public void OnTokenReceived(object sender, TokenReceivedEventArgs token)
 	{
 		Debug.Log("Received Registration Token: " + token.Token);

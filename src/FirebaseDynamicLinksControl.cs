@@ -17,6 +17,11 @@ public class FirebaseDynamicLinksControl : MonoBehaviour
 		DynamicLinks.DynamicLinkReceived += OnDynamicLink;
 	}
 
+	private void OnDestroy()
+	{
+		DynamicLinks.DynamicLinkReceived -= OnDynamicLink;
+	}
+
 	private void OnDynamicLink(object sender, EventArgs args)
 	{
 		ReceivedDynamicLinkEventArgs receivedDynamicLinkEventArgs = args as ReceivedDynamicLinkEventArgs;

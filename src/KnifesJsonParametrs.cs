@@ -49,12 +49,12 @@ public class KnifesJsonParametrs : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
+        // Cleared even on error or an unreadable reply, so the next menu visit retries.
+        load = null;
         if (string.IsNullOrEmpty(www.error))
         {
             knifesParams = JsonUtility.FromJson<KnifesJson>(www.text);
         }
-        // Cleared even on error, so the next menu visit retries.
-        load = null;
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ public class PremiumMembershipPlacements : Singleton<PremiumMembershipPlacements
     public void SetPlacement(PremiumMembershipPlacement placement)
     {
         currentPlacement = placement;
+        placementClicked = false;
 
         // None, or any placement not listed, sends an empty event name.
         string analyticsEventName = string.Empty;

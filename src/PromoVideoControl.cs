@@ -41,12 +41,11 @@ public class PromoVideoControl : MonoBehaviour
     {
         if (soundLink != null)
         {
-            // If both settings were turned off meanwhile, the loop is not stopped and the handle
-            // is kept.
+            SoundManager.Stop(soundLink, false);
+            soundLink = null;
+            // If both settings were turned off meanwhile, the main theme is not started again.
             if (gameManager.playerDataU1.music || gameManager.playerDataU1.sound)
             {
-                SoundManager.Stop(soundLink, false);
-                soundLink = null;
                 soundController.PlayMainTheme(true, true);
             }
         }

@@ -32,7 +32,7 @@ public class RemoteDate
                 {
                     var addresses = Dns.GetHostEntry("pool.ntp.org").AddressList;
                     var ipEndPoint = new IPEndPoint(addresses[0], 123);
-                    var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                    using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     socket.ReceiveTimeout = 5000;
                     socket.SendTimeout = 5000;
 
@@ -53,10 +53,10 @@ public class RemoteDate
 
                     DateTime networkTime = (new DateTime(1900, 1, 1)).AddMilliseconds((long)milliseconds);
 
-                    // Written from the worker thread into a shared Dictionary with no lock; Add
+                    // Written from the worker thread into the shared Dictionary under its lock; Add
                     // throws on a duplicate key, and any error only leaves the ticket without a
                     // result.
-                    remoteDateTimes.Add(localIndex, networkTime);
+                    lock (remoteDateTimes) remoteDateTimes.Add(localIndex, networkTime);
                 }
                 catch (System.Exception)
                 {
@@ -72,7 +72,7 @@ public class RemoteDate
     public bool GetNetworkTime(int index, out System.DateTime datatime)
     {
         var result = false;
-        result = remoteDateTimes.TryGetValue(index, out datatime);
+        lock (remoteDateTimes) result = remoteDateTimes.TryGetValue(index, out datatime);
         return result;
     }
 }

@@ -65,6 +65,7 @@ public class ScreenShooter : MonoBehaviour
     {
         // Reads whatever the last CaptureScreenshot left in m_texture, so a capture must finish
         // before sharing.
+        if (screenTexture != null) Destroy(screenTexture);
         screenTexture = ConvertRenderTextureToTexture2D(m_texture);
         string text = string.Format("{0} {1}! {2} http://onelink.example/app", Singleton<LocalizationManager>.Instance.GetTextByKey("sh_nrdescr"),
                                                                               record, Singleton<LocalizationManager>.Instance.GetTextByKey("sh_mdescr"));

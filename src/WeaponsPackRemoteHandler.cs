@@ -169,7 +169,13 @@ public class WeaponsPackRemoteHandler : MonoBehaviour
 		WeaponPacksStates json = null;
 
 		// JsonUtility fills only fields named in the JSON, matched by these exact field names.
-		json = JsonUtility.FromJson<WeaponPacksStates>(weaponPacksStatesString);
+		try
+		{
+			json = JsonUtility.FromJson<WeaponPacksStates>(weaponPacksStatesString);
+		}
+		catch (Exception)
+		{
+		}
 
 		if (json != null)
 		{
