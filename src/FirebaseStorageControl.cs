@@ -216,7 +216,11 @@ public class FirebaseStorageControl : MonoBehaviour {
                 guiManager.CloudCallback( CloudResult.Unavailable );
 
                 // когда нет такого юзера, создаем его и сохраняем данные
-                StartCoroutine( UploadCloudSaveToFirebaseStorage() );
+                // (only when no cloud save is there yet: any other failure keeps the cloud save)
+                StorageException error = task.Exception.GetBaseException() as StorageException;
+                if (error != null && error.ErrorCode == StorageException.ErrorObjectNotFound) {
+                    StartCoroutine( UploadCloudSaveToFirebaseStorage() );
+                }
             }
             else {
                 cloudSaveData = task.Result;
@@ -244,6 +248,7 @@ public class FirebaseStorageControl : MonoBehaviour {
                 FlippyFriendsSyncData cloudSave = new FlippyFriendsSyncData ();
                 try {
                     BinaryFormatter bf = new BinaryFormatter ();
+                    bf.Binder = new SaveTypesBinder( typeof( FlippyFriendsSyncData ) );
                     using( MemoryStream outStream = new MemoryStream(saves) ) {
                         using( var zip = new System.IO.Compression.GZipStream( outStream,
                                      System.IO.Compression.CompressionMode.Decompress ) ) {
@@ -322,6 +327,7 @@ public class FirebaseStorageControl : MonoBehaviour {
         CloudSave cloudSave = new CloudSave();
         try {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveTypesBinder( typeof( CloudSave ) );
             using( MemoryStream outStream = new MemoryStream(cloudSaveData) ) {
                 cloudSave = (CloudSave)bf.Deserialize( outStream );
             }
