@@ -2007,8 +2007,10 @@ public class GameManager : MonoBehaviour {
 	// Проверить состояние переменной и активировать экран следующего режима при вбрасывании
 	private void NextModeTutor() {
 		// Asks the Android activity for an interstitial on every game over, before any tutorial
-		// check.
-		Android_GameManager("showInters");
+		// check, unless no-ads is bought or held through a subscription.
+		if (!IsNoAdsPurchased()) {
+			Android_GameManager("showInters");
+		}
 		if (!playerData.gotoNextModsTutor) {
 			return;
 		}

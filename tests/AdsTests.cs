@@ -12,6 +12,7 @@ public class AdsTests : System.IDisposable
     public void Dispose()
     {
         AndroidJavaObject.Handlers.Remove("hasVideoAds");
+        AndroidJavaObject.Handlers.Remove("showInters");
         FirebaseRemoteConfig.OverrideFile = null;
         FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero);
         FirebaseRemoteConfig.ActivateFetched();
@@ -121,6 +122,9 @@ public class AdsTests : System.IDisposable
     public void GameOversShowAnInterstitialAtTheRemoteThresholdButNotWithNoAds()
     {
         GameManager gameManager = StartPlaying("{\"InterstitialGameOverData\": \"{\\\"androidFirstCall\\\":3,\\\"androidNextCall\\\":2}\"}");
+        // The Android activity's own interstitial, asked for at each game over.
+        int activityInterstitials = 0;
+        AndroidJavaObject.Handlers["showInters"] = a => { activityInterstitials++; return null; };
         // A player past the next-modes hint (its ten game overs are played in the test above).
         gameManager.playerData.gotoNextModsTutor = false;
         SwitchModes(1);
@@ -132,10 +136,12 @@ public class AdsTests : System.IDisposable
         LoseOnce();
         LoseOnce();
         Assert.Equal(2, Interstitials());
+        Assert.Equal(5, activityInterstitials);
 
         BuyNoAds();
         for (int i = 0; i < 4; i++) LoseOnce();
         Assert.Equal(2, Interstitials());
+        Assert.Equal(5, activityInterstitials);
     }
 
     [Fact]
