@@ -126,11 +126,11 @@ namespace UnityEngine
             if (a == null || b == null) throw new ArgumentException("no object " + (a == null ? first : second));
             if (!a.activeInHierarchy || !b.activeInHierarchy) return;
             // They touch where the object in flight, the first, is.
-            Touch(a, b, a.transform.position);
-            Touch(b, a, a.transform.position);
+            DeliverCollision(a, b, a.transform.position);
+            DeliverCollision(b, a, a.transform.position);
         }
 
-        static void Touch(GameObject self, GameObject other, Vector3 contact)
+        static void DeliverCollision(GameObject self, GameObject other, Vector3 contact)
         {
             Collider mine = self.GetComponent<Collider>(), theirs = other.GetComponent<Collider>() ?? other.AddComponent<Collider>();
             Rigidbody body = self.GetComponentInParent<Rigidbody>();
