@@ -67,7 +67,7 @@ public class MultiplayerTests : System.IDisposable
         Assert.Equal(GameMode.EndlessMultiPlayer, GameScene.Get<Generator>().mode);
         Assert.Equal(0, GameScene.Get<LobbyController>().PlayerId);
 
-        NetworkMessages.StartGame sent = Assert.IsType<NetworkMessages.StartGame>(Assert.Single(other.got));
+        NetworkMessages.StartGame sent = Assert.IsType<NetworkMessages.StartGame>(Assert.Single(other.received));
         NetworkMessages.StartGame received = Assert.IsType<NetworkMessages.StartGame>(Assert.Single(gameGot));
         Assert.Equal(sent.randomSeed, received.randomSeed);
         Assert.Equal(new[] { 0, 3 }, received.selectedKnifes);
@@ -94,7 +94,7 @@ public class MultiplayerTests : System.IDisposable
     {
         OtherPhone other;
         GameManager gm = Duel(folder, out other, new List<MessageBase>());
-        other.got.Clear();
+        other.received.Clear();
 
         // The swipe only sends the throw; the knife leaves when the server relays it back.
         PlayerActions.Pointer("ClickDetector", "down", new Vector2(540, 300));
@@ -105,7 +105,7 @@ public class MultiplayerTests : System.IDisposable
         Assert.True(gm.GetCurrentKnifeRig().isKinematic);
         Engine.Frames(2);
         Assert.False(gm.GetCurrentKnifeRig().isKinematic);
-        NetworkMessages.PlayerTurnInfo turn = Assert.IsType<NetworkMessages.PlayerTurnInfo>(Assert.Single(other.got));
+        NetworkMessages.PlayerTurnInfo turn = Assert.IsType<NetworkMessages.PlayerTurnInfo>(Assert.Single(other.received));
         Assert.Equal(0, turn.playerId);
         Assert.Equal((Vector2)gm.GetCurrentKnifeRig().velocity, turn.force);
 
@@ -117,11 +117,11 @@ public class MultiplayerTests : System.IDisposable
         Engine.Frame();
         PlayerActions.Collide(knife + "/Blade", "MultiplayerPlatform0");
         Engine.Frames(3);
-        NetworkMessages.PlayerEndTurn end = Assert.IsType<NetworkMessages.PlayerEndTurn>(other.got.Last());
+        NetworkMessages.PlayerEndTurn end = Assert.IsType<NetworkMessages.PlayerEndTurn>(other.received.Last());
         Assert.Equal(0, end.playerId);
         Assert.True(end.success);
         Assert.Equal(new Vector2(15, 7), end.position);
-        Assert.Equal(2, other.got.Count);
+        Assert.Equal(2, other.received.Count);
         Assert.True(gm.GetCurrentKnifeRig().isKinematic);
         Assert.Equal(new Vector3(15, 7, 0), gm.GetCurrentWeapons().position);
         Assert.Equal(GameState.GamePlay, gm.gameState);

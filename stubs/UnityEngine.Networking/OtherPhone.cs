@@ -13,12 +13,12 @@ namespace UnityEngine.Networking
         readonly NetworkClient client = new NetworkClient();
 
         /// <summary>The messages received, in order, as the reader read them.</summary>
-        public readonly List<MessageBase> got = new List<MessageBase>();
+        public readonly List<MessageBase> received = new List<MessageBase>();
 
         /// <summary>Joins the first listed match; keeps the messages with the kept ids, read with read.</summary>
         public OtherPhone(short helloType, Func<int, MessageBase> hello, Func<NetworkMessage, MessageBase> read, params short[] kept)
         {
-            foreach (short msgType in kept) client.RegisterHandler(msgType, m => got.Add(read(m)));
+            foreach (short msgType in kept) client.RegisterHandler(msgType, m => received.Add(read(m)));
             client.RegisterHandler(MsgType.Connect, m => Send(helloType, hello(id)));
             NetworkMatch match = new GameObject("OtherPhone").AddComponent<NetworkMatch>();
             match.ListMatches(0, 20, "", true, 0, 0, (ok, info, list) =>
