@@ -60,13 +60,13 @@ namespace Firebase.Storage
 
         string FilePath
         {
-            get { return System.IO.Path.Combine(new[] { Application.persistentDataPath, "firebase-storage" }.Concat(path.Split('/')).ToArray()); }
+            get { return Path.Combine(new[] { Application.persistentDataPath, "firebase-storage" }.Concat(path.Split('/')).ToArray()); }
         }
 
         public Task<StorageMetadata> PutBytesAsync(byte[] bytes)
         {
             if (path.Length == 0) return Task.FromException<StorageMetadata>(new StorageException(StorageException.ErrorUnknown, "Cannot upload to the root of the bucket."));
-            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(FilePath));
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllBytes(FilePath, bytes);
             return Task.FromResult(new StorageMetadata());
         }

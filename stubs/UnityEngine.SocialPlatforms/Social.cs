@@ -49,7 +49,7 @@ namespace UnityEngine
         public static IList<long> ReportedScores(string board)
         {
             List<long> list;
-            return scores.TryGetValue(board, out list) ? list.AsReadOnly() : (IList<long>)new long[0];
+            return scores.TryGetValue(board, out list) ? list.AsReadOnly() : new long[0];
         }
 
         /// <summary>For tests: signs the local user out and forgets scores and windows (they are static and outlive a scene).</summary>

@@ -61,7 +61,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Current.strings[key] = value; Save(); }
         public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { string v; return Current.strings.TryGetValue(key, out v) ? v : defaultValue; }
+        public static string GetString(string key, string defaultValue) { string value; return Current.strings.TryGetValue(key, out value) ? value : defaultValue; }
         public static bool HasKey(string key) { return Current.strings.ContainsKey(key); }
 
         public static void Save()

@@ -211,7 +211,7 @@ namespace UnityEngine
 
         static object Read(string text, Type type)
         {
-            try { return type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text) : System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture); }
+            try { return type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture); }
             catch (Exception) { return null; }
         }
 
