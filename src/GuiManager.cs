@@ -185,7 +185,7 @@ public class GuiManager : MonoBehaviour
     private GuiState curGuiState;
     private GuiState prevGuiState;
     public bool inits;
-    List<string> button_name = new List<string>(); 
+    List<string> hiddenButtonNames = new List<string>(); 
 
     private void Awake()
     {
@@ -209,16 +209,16 @@ public class GuiManager : MonoBehaviour
     void Start()
     {
         gdprPlayNowButton.interactable = true;
-        button_name.Add("ButtonRate"); 
-        button_name.Add("ButtonLike"); 
-        button_name.Add("ButtonInstagram"); 
-        button_name.Add("ButtonTweet"); 
-        button_name.Add("ButtonGoldShop"); 
-        button_name.Add("ButtonLeaders"); 
+        hiddenButtonNames.Add("ButtonRate"); 
+        hiddenButtonNames.Add("ButtonLike"); 
+        hiddenButtonNames.Add("ButtonInstagram"); 
+        hiddenButtonNames.Add("ButtonTweet"); 
+        hiddenButtonNames.Add("ButtonGoldShop"); 
+        hiddenButtonNames.Add("ButtonLeaders"); 
 
-        for (int i = 0; i < button_name.Count; i++)
+        for (int i = 0; i < hiddenButtonNames.Count; i++)
         {
-            GameObject.Find(button_name[i]).SetActive(false); 
+            GameObject.Find(hiddenButtonNames[i]).SetActive(false); 
         } 
         gachaControl.Init();
         SetLeadersButton();
@@ -304,7 +304,7 @@ public class GuiManager : MonoBehaviour
 
     private void QuitGame()
     {
-        Android_test("exit");
+        CallAndroidActivity("exit");
     }
 
     public void ButtonQuitGameYes()
@@ -492,7 +492,7 @@ public class GuiManager : MonoBehaviour
 
     public void ButtonPlay()
     {
-        Android_test("hideBanner");
+        CallAndroidActivity("hideBanner");
         achievementsButtonImage.color = nonActiveColor;
         weaponsButtonImage.color = nonActiveColor;
         Singleton<WeaponPreview3D>.Instance.Disable();
@@ -508,7 +508,7 @@ public class GuiManager : MonoBehaviour
 
     public void ButtonHome()
     {
-        Android_test("showBanner");
+        CallAndroidActivity("showBanner");
         inits = false;
         achievementsButtonImage.color = nonActiveColor;
         weaponsButtonImage.color = nonActiveColor;
@@ -675,13 +675,13 @@ public class GuiManager : MonoBehaviour
         Query("GDPR");
         Log(111);
 
-        Method_GeneralClose();
+        HideSelectedObject();
 
     }
     public void ButtonGoToTerms()
     {
         Log(222);
-        Method_GeneralClose();
+        HideSelectedObject();
     }
 
     public void CancelConsent()
@@ -1950,29 +1950,29 @@ public class GuiManager : MonoBehaviour
         crossPromoVideo.SetActive(true);
     }
 
-    public void Android_test(string method)
+    public void CallAndroidActivity(string method)
     {
         AndroidJavaClass activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
         activity.Call(method);
     }
 
-    private GameObject[] obj;
+    private GameObject[] allObjects;
 
     public void Test()
     {
-        obj = FindObjectsOfType(typeof(GameObject)) as GameObject[];
-        foreach (GameObject o in obj)
+        allObjects = FindObjectsOfType(typeof(GameObject)) as GameObject[];
+        foreach (GameObject o in allObjects)
         {
             Debug.LogError(o.gameObject.name);
         }
     }
 
-    public void Query(string names)
+    public void Query(string path)
     {
-        for (int i = 0; i < GameObject.Find(names).transform.childCount; i++)
+        for (int i = 0; i < GameObject.Find(path).transform.childCount; i++)
         {
-            Debug.LogError(GameObject.Find(names).transform.GetChild(i).name);
+            Debug.LogError(GameObject.Find(path).transform.GetChild(i).name);
         }
     }
 
@@ -1995,37 +1995,36 @@ public class GuiManager : MonoBehaviour
         GameObject.Find("GDPR/AgreeGroup").SetActive(false);
     }
 
-    void Method_GeneralClose()
+    void HideSelectedObject()
     {
         EventSystem.current.currentSelectedGameObject.SetActive(false);
     }
 
-    public void CloseChild(string names)
+    public void CloseChild(string path)
     {
-        for (int i = 0; i < GameObject.Find(names).transform.childCount; i++)
+        for (int i = 0; i < GameObject.Find(path).transform.childCount; i++)
         {
-            GameObject.Find(names).transform.GetChild(i).gameObject.SetActive(false);
+            GameObject.Find(path).transform.GetChild(i).gameObject.SetActive(false);
         }
 
 
     }
 
-    void Test_Compoent(string TNTS)
+    void LogComponents(string path)
     {
-        List<Component> components = new List<Component>();
-        var m_Components = GameObject.Find(TNTS).GetComponents<Component>();
-        foreach (var item in m_Components)
+        var components = GameObject.Find(path).GetComponents<Component>();
+        foreach (var component in components)
         {
-            Debug.LogError(item.GetType());
+            Debug.LogError(component.GetType());
         }
     }
 
-    void Findson(string obj)
+    void LogChildNames(string path)
     {
-        int childCount = GameObject.Find(obj).transform.childCount;
+        int childCount = GameObject.Find(path).transform.childCount;
         for (int i = 0; i < childCount; i++)
         {
-            Debug.LogError(GameObject.Find(obj).transform.GetChild(i).name);
+            Debug.LogError(GameObject.Find(path).transform.GetChild(i).name);
         }
     }
 

@@ -34,15 +34,15 @@ public class SettingsControl : MonoBehaviour
         this.smileAnimator.SetTrigger((!this.gameManager.playerDataU1.smile) ? "off" : "on");
 
         // Cleared first so repeated enables do not append duplicate names.
-        button_name.Clear();
-        button_name.Add("LanguageButton");
-        button_name.Add("FAQ");
-        button_name.Add("ConcentButton");
-        button_name.Add("Mailto");
-        for (int i = 0; i < button_name.Count; i++)
+        hiddenButtonNames.Clear();
+        hiddenButtonNames.Add("LanguageButton");
+        hiddenButtonNames.Add("FAQ");
+        hiddenButtonNames.Add("ConcentButton");
+        hiddenButtonNames.Add("Mailto");
+        for (int i = 0; i < hiddenButtonNames.Count; i++)
         {
             // GameObject.Find sees only active objects, so buttons already hidden are skipped.
-            GameObject button = GameObject.Find(button_name[i]);
+            GameObject button = GameObject.Find(hiddenButtonNames[i]);
             if (button != null)
             {
                 button.SetActive(false);
@@ -84,32 +84,30 @@ public class SettingsControl : MonoBehaviour
         SoundManager.Play("guiToggle", null);
     }
 
-    GameObject[] obj;
+    GameObject[] allObjects;
 
     public void Test()
     {
-        obj = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
+        allObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
 
-        foreach (GameObject gameObject in obj)
+        foreach (GameObject gameObject in allObjects)
         {
             gameObject.gameObject.SetActive(false);
         }
     }
 
-    static readonly string AndroidBridge = "com.unity3d.player.UnityPlayer";
-
-    static SettingsControl _androidBridge;
+    static readonly string UnityPlayerClass = "com.unity3d.player.UnityPlayer";
 
     /// <summary>
     /// Calls a parameterless Java method by name on the current Android activity; this works only
     /// on Android.
     /// </summary>
-    public void Android_test(string method)
+    public void CallAndroidActivity(string method)
     {
-        AndroidJavaClass jc = new AndroidJavaClass(AndroidBridge);
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        jo.Call(method);
+        AndroidJavaClass activityClass = new AndroidJavaClass(UnityPlayerClass);
+        AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        activity.Call(method);
     }
     
-    List<string> button_name = new List<string>(); 
+    List<string> hiddenButtonNames = new List<string>(); 
 }
