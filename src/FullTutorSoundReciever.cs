@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class FullTutorSoundReciever : MonoBehaviour
 {
-    private SoundController sc;
+    private SoundController soundController;
     private int? themeLink;
 
     private void Awake()
     {
-        sc = ServiceProvider.SoundController;
+        soundController = ServiceProvider.SoundController;
 
         // Subscribed in Awake, so the main theme resumes when the tutorial finishes even if this
         // object is disabled then.
@@ -28,14 +28,14 @@ public class FullTutorSoundReciever : MonoBehaviour
     
     private void StopMainTheme()
     {
-        sc.PlayMainTheme(false, false);
+        soundController.PlayMainTheme(false, false);
     }
 
     private void StartMainTheme()
     {
         // Stops the sound tracked by themeLink before restarting the main theme.
         SoundManager.Stop(themeLink, true);
-        sc.PlayMainTheme(true, true);
+        soundController.PlayMainTheme(true, true);
     }
 
     public void Begin()

@@ -420,9 +420,9 @@ public class SoundController : MonoBehaviour
         bool isGrassFall = false;
         // A fail counts as a grass landing only when the collider that was hit is one of the
         // serialized grass colliders.
-        foreach (var tv in grassColliders)
+        foreach (var grassCollider in grassColliders)
         {
-            if (tv == col)
+            if (grassCollider == col)
             {
                 isGrassFall = true;
                 break;

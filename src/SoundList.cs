@@ -56,11 +56,11 @@ public class SoundList : ScriptableObject
 
     private void CalcHash()
     {
-        foreach (Clip tmp in this.clips)
+        foreach (Clip clip in this.clips)
         {
             // A null key throws here. String hash codes can differ between runtimes, and two keys
             // may collide, in which case GetClip returns the first one.
-            tmp.hash = tmp.key.GetHashCode();
+            clip.hash = clip.key.GetHashCode();
         }
     }
 
