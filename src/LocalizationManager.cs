@@ -74,18 +74,18 @@ public class LocalizationManager : Scripts.Utilities.Singleton<LocalizationManag
     /// <param name="langKey">Код языка, для которого выполняется локализация</param>
     public void SetLanguage(string langKey)
     {
-        string[] tempData = new string[2];
+        string[] languageCodes;
         // The row keyed "KEY" lists the language codes by column; column 0 is skipped because it
         // holds the key. An unknown code leaves the index unchanged.
-        bool result = m_data.TryGetValue("KEY", out tempData);
+        bool result = m_data.TryGetValue("KEY", out languageCodes);
 
         if (result)
         {
-            for (int i = 1; i < tempData.Length; i++)
+            for (int i = 1; i < languageCodes.Length; i++)
             {
-                string curr = tempData[i];
+                string languageCode = languageCodes[i];
 
-                if (curr == langKey)
+                if (languageCode == langKey)
                 {
                     currentLanguageIndex = i;
 
@@ -110,15 +110,15 @@ public class LocalizationManager : Scripts.Utilities.Singleton<LocalizationManag
     /// <returns>значение для объекта с указанным ключом</returns>
     public string GetTextByKey(string key)
     {
-        string[] tempData = new string[2];
-        bool result = m_data.TryGetValue(key, out tempData);
+        string[] row;
+        bool result = m_data.TryGetValue(key, out row);
 
 
         if (result)
         {
             // Index 0 returns the key itself. Every row needs a cell for the current language
             // column, or this throws.
-            return tempData[currentLanguageIndex];
+            return row[currentLanguageIndex];
         }
 
         // A missing key is shown as the key text itself.
