@@ -14,10 +14,10 @@ public class BetterToggleGroup : ToggleGroup
 	
 	public void Start()
 	{
-		var toggels = this.transform.GetComponentsInChildren<Toggle>();
-		foreach( var toggel in toggels )
+		var toggles = this.transform.GetComponentsInChildren<Toggle>();
+		foreach( var toggle in toggles )
 		{
-			toggel.onValueChanged.AddListener( isSelected =>
+			toggle.onValueChanged.AddListener( isSelected =>
 			{
 				if( !isSelected )
 					return;

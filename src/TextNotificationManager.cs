@@ -117,8 +117,8 @@ public class TextNotificationManager : Scripts.Utilities.Singleton<TextNotificat
 
         // Centres the strike line, for example a 600-wide rect with 400-wide text gives a left
         // offset of 100.
-        float xMax = (m_text.rectTransform.rect.width - textWidth) / 2;
-        m_strikeImage.offsetMin = new Vector2(xMax, m_strikeImage.rect.yMin);
+        float leftOffset = (m_text.rectTransform.rect.width - textWidth) / 2;
+        m_strikeImage.offsetMin = new Vector2(leftOffset, m_strikeImage.rect.yMin);
         m_strikeImage.sizeDelta = new Vector2(textWidth, m_strikeImage.sizeDelta.y);
     }
 }
