@@ -143,7 +143,7 @@ public class GameManager : MonoBehaviour {
 		wait05s = new WaitForSeconds(.5f),
 		waitIdleTutor;
 
-	private Coroutine comboECoroutine, idleTutorCoroutine, antiBugCoroutine, comboBarsCoroutine, setPointsCoroutine,
+	private Coroutine comboCoroutine, idleTutorCoroutine, antiBugCoroutine, comboBarsCoroutine, setPointsCoroutine,
 		changeKnifeCoroutine, continueBoomCoroutine;
 
 	private Vector3 lastKnifePos;
@@ -189,8 +189,8 @@ public class GameManager : MonoBehaviour {
 	[HideInInspector]
 	public string advertisingID;
 
-	private AndroidJavaClass jc;
-	private AndroidJavaObject jo;
+	private AndroidJavaClass unityPlayerClass;
+	private AndroidJavaObject currentActivity;
 
 	public bool
 		NeedShowOfferwall => FirebaseRemoteConfig.GetValue("NeedShowOfferwall").BooleanValue;
@@ -476,8 +476,8 @@ public class GameManager : MonoBehaviour {
 
 		LastFocusTime = DateTime.Now;
 
-		jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+		unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
 	}
 
 
@@ -813,32 +813,32 @@ public class GameManager : MonoBehaviour {
 		soundController.PlayFightTheme(false);
 	}
 
-	public void SetNewMode(bool flag) {
+	public void SetNewMode(bool next) {
 		GameMode destMode = generator.mode;
 		switch (destMode) {
 			case GameMode.Endless:
 			case GameMode.EndlessMultiPlayer:
 				// Next and previous mode cycle: Meditation, Endless, Trees, Target, Race, Fight,
 				// Boom, then back to Meditation. Multiplayer is treated as Endless.
-				destMode = flag ? GameMode.Trees : GameMode.Meditation;
+				destMode = next ? GameMode.Trees : GameMode.Meditation;
 				break;
 			case GameMode.Meditation:
-				destMode = flag ? GameMode.Endless : GameMode.Boom;
+				destMode = next ? GameMode.Endless : GameMode.Boom;
 				break;
 			case GameMode.Trees:
-				destMode = flag ? GameMode.Target : GameMode.Endless;
+				destMode = next ? GameMode.Target : GameMode.Endless;
 				break;
 			case GameMode.Target:
-				destMode = flag ? GameMode.Race : GameMode.Trees;
+				destMode = next ? GameMode.Race : GameMode.Trees;
 				break;
 			case GameMode.Race:
-				destMode = flag ? GameMode.Fight : GameMode.Target;
+				destMode = next ? GameMode.Fight : GameMode.Target;
 				break;
 			case GameMode.Fight:
-				destMode = flag ? GameMode.Boom : GameMode.Race;
+				destMode = next ? GameMode.Boom : GameMode.Race;
 				break;
 			case GameMode.Boom:
-				destMode = flag ? GameMode.Meditation : GameMode.Fight;
+				destMode = next ? GameMode.Meditation : GameMode.Fight;
 				break;
 		}
 		EventManager.SwitchMode(destMode);
@@ -983,15 +983,15 @@ public class GameManager : MonoBehaviour {
 				Singleton<FirebaseAnalyticsControl>.Instance.ClimbModeThrowKnifeStickedSuccesfull();
 				// Height is counted in whole steps of 30 world units with integer division: y = 95
 				// rounds to 95, and 95 / 30 = 3.
-				int nowH = Mathf.RoundToInt(pos.y) / 30;
-				int rangeH = nowH - actualCurrentNumberStat;
+				int height = Mathf.RoundToInt(pos.y) / 30;
+				int heightGain = height - actualCurrentNumberStat;
 				// Points and quests fire only for new height this session. Re-sticking at or below
 				// sessionMaxHeight gives nothing.
-				if ((rangeH > 0) && (sessionMaxHeight < nowH)) {
+				if ((heightGain > 0) && (sessionMaxHeight < height)) {
 					pointsControl.SpawnText(curWeapon.position, curWeaponRender.bounds.center,
-						curWeaponRig.angularVelocity.z, rangeH, PoinsType.Thrust, generator.mode);
-					sessionMaxHeight = nowH;
-					Singleton<DailyQuestsControl>.Instance.ClimbUp(nowH);
+						curWeaponRig.angularVelocity.z, heightGain, PoinsType.Thrust, generator.mode);
+					sessionMaxHeight = height;
+					Singleton<DailyQuestsControl>.Instance.ClimbUp(height);
 					if (actualCurrentNumberStat > playerData.treesMaxHeight) {
 						FullRecordTakeScreenshoot(actualCurrentNumberStat);
 						Singleton<DailyQuestsControl>.Instance.ClimbRecord();
@@ -1364,13 +1364,13 @@ public class GameManager : MonoBehaviour {
 		// and ratio 2, the 4th and later 0.5 s and ratio 3. When the window ends, combo resets to
 		// 0.
 		if (combo <= 2) {
-			comboECoroutine = StartCoroutine(Combo(wait1s));
+			comboCoroutine = StartCoroutine(Combo(wait1s));
 			comboRatio = 1;
 		} else if (combo == 3) {
-			comboECoroutine = StartCoroutine(Combo(wait05s));
+			comboCoroutine = StartCoroutine(Combo(wait05s));
 			comboRatio = 2;
 		} else {
-			comboECoroutine = StartCoroutine(Combo(wait05s));
+			comboCoroutine = StartCoroutine(Combo(wait05s));
 			comboRatio = 3;
 		}
 	}
@@ -1383,8 +1383,8 @@ public class GameManager : MonoBehaviour {
 		if (combo == 2) {
 			guiManager.SetComboTimer(false);
 		}
-		if (comboECoroutine != null) {
-			StopCoroutine(comboECoroutine);
+		if (comboCoroutine != null) {
+			StopCoroutine(comboCoroutine);
 		}
 	}
 
@@ -2009,7 +2009,7 @@ public class GameManager : MonoBehaviour {
 		// Asks the Android activity for an interstitial on every game over, before any tutorial
 		// check, unless no-ads is bought or held through a subscription.
 		if (!IsNoAdsPurchased()) {
-			Android_GameManager("showInters");
+			CallActivity("showInters");
 		}
 		if (!playerData.gotoNextModsTutor) {
 			return;
@@ -2258,18 +2258,18 @@ public class GameManager : MonoBehaviour {
 			return;
 		}
 		subscriptionTargetPopUpCount++;
-		int value = 15;
+		int losingsForPopUp = 15;
 		// The counter is per session and only the 15th counted game over shows the popup; later
 		// losses do not repeat it.
-		if (subscriptionTargetPopUpCount == value) {
+		if (subscriptionTargetPopUpCount == losingsForPopUp) {
 			subscriptionControl.SetPopUpFullSubscription();
-			if (value == 15) {
+			if (losingsForPopUp == 15) {
 				Singleton<PremiumMembershipPlacements>.Instance.SetPlacement(PremiumMembershipPlacement.PremiumMembership15Losing);
 			}
-			else if (value == 30) {
+			else if (losingsForPopUp == 30) {
 				Singleton<PremiumMembershipPlacements>.Instance.SetPlacement(PremiumMembershipPlacement.PremiumMembership30Losing);
 			}
-			else if (value == 45) {
+			else if (losingsForPopUp == 45) {
 				Singleton<PremiumMembershipPlacements>.Instance.SetPlacement(PremiumMembershipPlacement.PremiumMembership45Losing);
 			}
 		}
@@ -2381,7 +2381,7 @@ public class GameManager : MonoBehaviour {
 
 	public bool IsRewardedVideoLoaded() {
 		// Asks the Android activity directly; this call exists only on Android.
-		return jo.Call<bool>("hasVideoAds");
+		return currentActivity.Call<bool>("hasVideoAds");
 	}
 
 	public void ShowInterstitial(string placement) {
@@ -3010,7 +3010,7 @@ public class GameManager : MonoBehaviour {
 		GameOver();
 	}
 
-	private void Android_GameManager(string method)
+	private void CallActivity(string method)
 	{
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
