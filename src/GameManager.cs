@@ -498,7 +498,7 @@ public class GameManager : MonoBehaviour {
 	}
 	public void GDPRPlayNow() {
 		playerDataU6.policyAgree = true;
-		playerDataU6.date = (JsonDateTime)DateTime.Now;
+		playerDataU6.date = DateTime.Now;
 		adsManager.ActivateADS();
 		guiManager.ButtonSetGDPR(false);
 		NeedTutor();
@@ -558,7 +558,7 @@ public class GameManager : MonoBehaviour {
 		shopManager = ServiceProvider.ShopManager;
 		subscriptionControl = ServiceProvider.SubscriptionControl;
 		botsManager = ServiceProvider.BotsManager;
-		fightGeneration = (FightGeneration) ServiceProvider.FightGeneration;
+		fightGeneration = ServiceProvider.FightGeneration;
 		boomGeneration = ServiceProvider.BoomGeneration;
 		languageManager = ServiceProvider.LanguageManager;
 		rewardWindow = ServiceProvider.RewardWindow;
@@ -1013,7 +1013,7 @@ public class GameManager : MonoBehaviour {
 					}
 					// Computed before the index grows, so a knife thrown from the last weapon pays
 					// a flat coin bonus instead of switching weapon.
-					bool last = (RaceWeaponIndex + 1 >= weapons.Length) ? true : false;
+					bool last = RaceWeaponIndex + 1 >= weapons.Length;
 					RaceWeaponIndex += raceThrustRange;
 					playerDataU2.raceTotalObjects += raceThrustRange;
 					if (RaceWeaponIndex + 1 > playerDataU2.raceTotalWeapons) {
@@ -2339,7 +2339,7 @@ public class GameManager : MonoBehaviour {
 		}
 		bool canShowRewardedVideo = false;
 		// Если с последнего просмотра прошло не меньше nextRewardVideoWatchingMinutes минут, то
-		if ((DateTime.UtcNow - (DateTime)playerDataU2.lastRewardVideoWatching).TotalMinutes >= playerDataU2.nextRewardVideoWatchingMinutes) {
+		if ((DateTime.UtcNow - playerDataU2.lastRewardVideoWatching).TotalMinutes >= playerDataU2.nextRewardVideoWatchingMinutes) {
 			// Переписать playerDataU2.rewardVideoWatchingCount на RewardedVideoPortion
 			playerDataU2.rewardVideoWatchingCount = RewardedVideoPortion;
 		}
@@ -2364,7 +2364,7 @@ public class GameManager : MonoBehaviour {
 		LockPause = true;
 		showAds = true;
 		adsManager.ShowRewardVideo(callback, placement);
-		playerDataU2.lastRewardVideoWatching = (JsonDateTime)DateTime.UtcNow;
+		playerDataU2.lastRewardVideoWatching = DateTime.UtcNow;
 		// The quota is spent when the video is requested, not when it completes. Reaching 0 starts
 		// the remote-configured pause.
 		playerDataU2.rewardVideoWatchingCount--;
