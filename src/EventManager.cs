@@ -22,7 +22,7 @@ public class EventManager
 	/// after all handlers have run.
 	/// </summary>
 	public delegate void OnGameEventWhithParams(ref int points);
-	public delegate void OnGameEventWhithColliderAndFlag(ref Collider col, bool flag);
+	public delegate void OnGameEventWhithColliderAndFlag(ref Collider col, bool newThrust);
 	public delegate void OnGameEventWhithGameMode(GameMode mode);
 	/// <summary>
 	/// Handlers get the value by ref, so each can change it, and the caller reads the final value
@@ -131,12 +131,12 @@ public class EventManager
 	}
 	//********************************************************************************************
 	public static event OnGameEventWhithColliderAndFlag onNewThrust;   
-	public static void NewThrust(ref Collider col, bool flag)
+	public static void NewThrust(ref Collider col, bool newThrust)
 	{
 		 if (onNewThrust != null) {
-			// Only col is by ref; flag is passed by value, so handlers cannot change the caller's
+			// Only col is by ref; newThrust is passed by value, so handlers cannot change the caller's
 			// flag.
-			onNewThrust( ref col, flag);
+			onNewThrust( ref col, newThrust);
 		}
 	}
 	//********************************************************************************************
