@@ -103,20 +103,20 @@ public class SplashScreenController : MonoBehaviour
 	/// </summary>
 	private IEnumerator LagTime()
 	{
-		var curFrame = 0f;
+		var framesTime = 0f;
 		var lagTimeFrames = 120;
-		var curFps = 0f;
+		var averageFrameTime = 0f;
 		while (true)
 		{
-			curFrame = 0f;
+			framesTime = 0f;
 			for (var frame = 0; frame < lagTimeFrames; frame++)
 			{
-				curFrame += Time.deltaTime;
+				framesTime += Time.deltaTime;
 				yield return null;
 			}
 
-			curFps = curFrame / lagTimeFrames;
-			notLag = curFps <= 0.02f;
+			averageFrameTime = framesTime / lagTimeFrames;
+			notLag = averageFrameTime <= 0.02f;
 		}
 	}
 
