@@ -11,7 +11,7 @@ public struct JsonNullableFloat
             return null;
         }
 
-        return fl.value; ;
+        return fl.value;
     }
 
     public static implicit operator JsonNullableFloat(float? fl)
