@@ -1067,9 +1067,8 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void BoomSpawnPoints(int points, Vector3 position) {
-		int point = points * GetProfessionalClubCoinsMultiplier();
 		pointsControl.SpawnText(position == Vector3.zero ? curWeapon.position : position, curWeaponRender.bounds.center,
-			curWeaponRig.angularVelocity.z, point, PoinsType.Thrust, generator.mode);
+			curWeaponRig.angularVelocity.z, points * GetProfessionalClubCoinsMultiplier(), PoinsType.Thrust, generator.mode);
 	}
 
 	private IEnumerator ChangeKnifeCoroutine() {
