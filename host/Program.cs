@@ -41,8 +41,7 @@ static class Program
         AndroidJavaObject.Handlers["hasVideoAds"] = a => AdNetwork.RewardedVideoLoaded;
         foreach (string logged in new[] { "showInters", "hideBanner", "showBanner", "exit" })
         {
-            string name = logged;
-            AndroidJavaObject.Handlers[name] = a => { Console.WriteLine("[activity] " + name); return null; };
+            AndroidJavaObject.Handlers[logged] = a => { Console.WriteLine("[activity] " + logged); return null; };
         }
         // The editor's step: the sound list's hashes from its keys (string hashes differ between runs).
         ((SoundList)Resources.Load("SoundData/SoundListData")).Save();
