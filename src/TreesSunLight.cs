@@ -23,8 +23,8 @@ public class TreesSunLight : MonoBehaviour
     private float maxLightTrPos;
 
     private float middleLightThreshold;
-    private float lightThreshold;
-    private float lensThreshold;
+    private float lightAlphaSlope;
+    private float lensAlphaSlope;
 
     private Coroutine lightCoroutine;
 
@@ -35,8 +35,8 @@ public class TreesSunLight : MonoBehaviour
         middleLightThreshold = (maxLightThreshold - minLighThreshold) * 0.5f + minLighThreshold;
         // With maxLightAlpha 200 and the range 0 to 100, the slope is 4, so alpha reaches 200 at a
         // height of 50.
-        lightThreshold = maxLightAlpha / (middleLightThreshold - minLighThreshold);
-        lensThreshold = 255.0f / (middleLightThreshold - minLighThreshold);
+        lightAlphaSlope = maxLightAlpha / (middleLightThreshold - minLighThreshold);
+        lensAlphaSlope = 255.0f / (middleLightThreshold - minLighThreshold);
     }
 
     private void OnEnable()
@@ -87,7 +87,7 @@ public class TreesSunLight : MonoBehaviour
                 continue;
             }
 
-            float alpha = lightThreshold * (Mathf.Clamp(camTr.position.y, minLighThreshold, maxLightThreshold) - minLighThreshold);
+            float alpha = lightAlphaSlope * (Mathf.Clamp(camTr.position.y, minLighThreshold, maxLightThreshold) - minLighThreshold);
 
             if (alpha > maxLightAlpha)
             {
@@ -103,7 +103,7 @@ public class TreesSunLight : MonoBehaviour
                 sr.color = new Color32(255, 255, 255, (byte)alpha);
             }
 
-            float lensAlpha = lensThreshold * (Mathf.Clamp(camTr.position.y, minLighThreshold, maxLightThreshold) - minLighThreshold);
+            float lensAlpha = lensAlphaSlope * (Mathf.Clamp(camTr.position.y, minLighThreshold, maxLightThreshold) - minLighThreshold);
             if (lensAlpha > 255)
             {
                 lensAlpha = 255 - (lensAlpha - 255);
@@ -113,8 +113,8 @@ public class TreesSunLight : MonoBehaviour
 
             // This is the camera's 0 to 1 progress through the range, and it moves the glow
             // between its two local Y limits.
-            float newPos = (camTr.position.y - minLighThreshold) / (maxLightThreshold - minLighThreshold);
-            float posY = Mathf.LerpUnclamped(minLightsTrPos, maxLightTrPos, newPos);
+            float progress = (camTr.position.y - minLighThreshold) / (maxLightThreshold - minLighThreshold);
+            float posY = Mathf.LerpUnclamped(minLightsTrPos, maxLightTrPos, progress);
             lightsTr.localPosition = new Vector3(lightsTr.localPosition.x, posY, lightsTr.localPosition.z);
         }
     }

@@ -111,30 +111,30 @@ public class TreesTrunksControl : MonoBehaviour
 
         var startTime = Time.time;
 
-        var xs = new Vector3[curTrunks.Count];
+        var signs = new Vector3[curTrunks.Count];
 
         for (int i = 0; i < curTrunks.Count; ++i)
         {
             // Each axis gets a random sign of -1 or 1, so trunks move in different diagonal
             // directions by the same curve value.
-            xs[i].x = Random.Range(0, 2) != 0 ? -1 : 1;
-            xs[i].y = Random.Range(0, 2) != 0 ? -1 : 1;
-            xs[i].z = Random.Range(0, 2) != 0 ? -1 : 1;
+            signs[i].x = Random.Range(0, 2) != 0 ? -1 : 1;
+            signs[i].y = Random.Range(0, 2) != 0 ? -1 : 1;
+            signs[i].z = Random.Range(0, 2) != 0 ? -1 : 1;
         }
 
         while (Time.time - startTime <= curveLenght)
         {
-            var y = curve.Evaluate(Time.time - startTime);
+            var shake = curve.Evaluate(Time.time - startTime);
 
             for (int i = 0; i < curTrunks.Count; ++i)
             {
                 curTrunks[i].position = new Vector3(
-                    curTrunksPos[i].x + y * xs[i].x,
-                    curTrunksPos[i].y + y * xs[i].y,
-                    curTrunksPos[i].z + y * xs[i].z);
+                    curTrunksPos[i].x + shake * signs[i].x,
+                    curTrunksPos[i].y + shake * signs[i].y,
+                    curTrunksPos[i].z + shake * signs[i].z);
             }
 
-            curTree.eulerAngles = new Vector3(curTreeEuler.x + y, curTreeEuler.y + y, curTreeEuler.z + y);
+            curTree.eulerAngles = new Vector3(curTreeEuler.x + shake, curTreeEuler.y + shake, curTreeEuler.z + shake);
 
             yield return null;
         }
