@@ -74,13 +74,13 @@ public class GrassControll : MonoBehaviour
 		canVibrate = false;
 		var timer = Time.time;
 		// Random sign per axis sends each shake a different diagonal way.
-		var k1 = Random.Range(0, 2) == 0 ? 1 : -1;
-		var k2 = Random.Range(0, 2) == 0 ? 1 : -1;
+		var signX = Random.Range(0, 2) == 0 ? 1 : -1;
+		var signY = Random.Range(0, 2) == 0 ? 1 : -1;
 
 		while (Time.time - timer <= curveLenght)
 		{
 			var ratio = curve.Evaluate(Time.time - timer);
-			thisTransform.position = new Vector3(startPos.x + ratio * k1, startPos.y + ratio * k2, startPos.z);
+			thisTransform.position = new Vector3(startPos.x + ratio * signX, startPos.y + ratio * signY, startPos.z);
 			yield return null;
 		}
 

@@ -120,13 +120,13 @@ public class LeafsControl : MonoBehaviour
 		canVibrate = false;
 		var timer = Time.time;
 		// Independent random signs for x, y and z give each shake a random direction.
-		var k1 = Random.Range(0, 2) == 0 ? 1 : -1;
-		var k2 = Random.Range(0, 2) == 0 ? 1 : -1;
-		var k3 = Random.Range(0, 2) == 0 ? 1 : -1;
+		var signZ = Random.Range(0, 2) == 0 ? 1 : -1;
+		var signX = Random.Range(0, 2) == 0 ? 1 : -1;
+		var signY = Random.Range(0, 2) == 0 ? 1 : -1;
 		while (Time.time - timer <= curveLenght)
 		{
 			var ratio = curve.Evaluate(Time.time - timer);
-			thisTransform.position = new Vector3(startPos.x + ratio * k2, startPos.y + ratio * k3, startPos.z + ratio * k1);
+			thisTransform.position = new Vector3(startPos.x + ratio * signX, startPos.y + ratio * signY, startPos.z + ratio * signZ);
 			yield return null;
 		}
 
