@@ -130,16 +130,16 @@ public class TargetChestControl : MonoBehaviour
 		if (broken)
 			OnRestart();
 
-		int limit = gameManager.TargetAttempt;
+		int attempt = gameManager.TargetAttempt;
 
 		// Only the eighth attempt drops the chest; other hits leave it hanging.
-		if (limit != 8)
+		if (attempt != 8)
 			return;
 
 		var joints = GetComponents<HingeJoint>();
 
-		foreach (var part in joints)
-			Destroy(part);
+		foreach (var joint in joints)
+			Destroy(joint);
 
 		SoundManager.Play("targetChestFall");
 

@@ -34,7 +34,7 @@ public class TargetControl : MonoBehaviour
 	private Transform thisTransform;
 	private Animator anim;
 	private GameManager gameManager;
-	private float start;
+	private float startY;
 	private float curveLenght;
 	private float curveLoopedLenght;
 
@@ -47,7 +47,7 @@ public class TargetControl : MonoBehaviour
 
 		anim = GetComponent<Animator>();
 
-		start = thisTransform.localPosition.y;
+		startY = thisTransform.localPosition.y;
 
 		gameManager = ServiceProvider.GameManager;
 
@@ -86,10 +86,10 @@ public class TargetControl : MonoBehaviour
 		float currPosY = thisTransform.localPosition.y;
 
 		// Rerolls until the new height is at least minOffset from the current one; if
-		// start..height is narrower than that band, this never ends.
+		// startY..height is narrower than that band, this never ends.
 		do
 		{
-			targetY = Random.Range(start, height);
+			targetY = Random.Range(startY, height);
 		}
 		while (currPosY - minOffset < targetY && currPosY + minOffset > targetY);
 
@@ -122,12 +122,12 @@ public class TargetControl : MonoBehaviour
 
 		SoundManager.Play("target");
 
-		float start = Time.time;
+		float startTime = Time.time;
 		float value;
-		while (Time.time - start <= curveLenght)
+		while (Time.time - startTime <= curveLenght)
 		{
 			// Unclamped, so a curve going past 0 or 1 overshoots the endpoints.
-			value = Mathf.LerpUnclamped(currPosY, targetY, curve.Evaluate(Time.time - start));
+			value = Mathf.LerpUnclamped(currPosY, targetY, curve.Evaluate(Time.time - startTime));
 
 			thisTransform.localPosition = new Vector3(thisTransform.localPosition.x, value, thisTransform.localPosition.z);
 
@@ -138,7 +138,7 @@ public class TargetControl : MonoBehaviour
 	IEnumerator LoopMovePos(float targetY, float speed)
 	{
 		float currPosY = thisTransform.localPosition.y;
-		float start = Time.time;
+		float startTime = Time.time;
 
 		// Ratio of the smaller height to the larger, always at most 1, so close heights loop
 		// faster than distant ones; e.g. 2 and 4 give 0.5.
@@ -147,7 +147,7 @@ public class TargetControl : MonoBehaviour
 		float value;
 		while (true)
 		{
-			value = Mathf.Lerp(currPosY, targetY, curveLooped.Evaluate((Time.time - start) * speed * multiplier));
+			value = Mathf.Lerp(currPosY, targetY, curveLooped.Evaluate((Time.time - startTime) * speed * multiplier));
 
 			// Sound plays on frames the target is within 0.001 of either end of its swing.
 			if(Approximately(value, targetY) || Approximately(value, currPosY))
@@ -163,7 +163,7 @@ public class TargetControl : MonoBehaviour
 
 	void SetRandomPos()
 	{
-		thisTransform.localPosition = new Vector3(thisTransform.localPosition.x, Random.Range(start, height), thisTransform.localPosition.z);
+		thisTransform.localPosition = new Vector3(thisTransform.localPosition.x, Random.Range(startY, height), thisTransform.localPosition.z);
 	}
 
 	void Action(ref int points)

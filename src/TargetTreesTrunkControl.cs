@@ -9,7 +9,7 @@ public class TargetTreesTrunkControl : MonoBehaviour
     private Transform thisTransform;
     private float curveLenght;
     private Coroutine vibrateCoroutine;
-    private Vector3 startPos;
+    private Vector3 startAngles;
 
     private void Awake()
     {
@@ -40,14 +40,14 @@ public class TargetTreesTrunkControl : MonoBehaviour
         if (vibrateCoroutine != null)
         {
             StopCoroutine(vibrateCoroutine);
-            thisTransform.eulerAngles = startPos;
+            thisTransform.eulerAngles = startAngles;
         }
         vibrateCoroutine = StartCoroutine(Vibrate());
     }
 
     private IEnumerator Vibrate()
     {
-        startPos = thisTransform.eulerAngles;
+        startAngles = thisTransform.eulerAngles;
         float starTime = Time.time;
 
         // Each hit picks a random tilt direction on X and a random turn direction on Y.
@@ -61,12 +61,12 @@ public class TargetTreesTrunkControl : MonoBehaviour
             currentCurveVal = curve.Evaluate(Time.time - starTime);
 
             // Z always gets the unsigned curve value, so the roll side is the same on every hit.
-            thisTransform.eulerAngles = new Vector3(startPos.x + currentCurveVal * randomSideX, startPos.y + currentCurveVal * randomSideY, startPos.z + currentCurveVal);
+            thisTransform.eulerAngles = new Vector3(startAngles.x + currentCurveVal * randomSideX, startAngles.y + currentCurveVal * randomSideY, startAngles.z + currentCurveVal);
 
             yield return null;
         }
 
-        thisTransform.eulerAngles = startPos;
+        thisTransform.eulerAngles = startAngles;
         vibrateCoroutine = null;
     }
 }
