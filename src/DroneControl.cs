@@ -236,8 +236,7 @@ public class DroneControl : MonoBehaviour
 			// A coin row spawns once the spawn point has risen more than coinsXYoffset above the
 			// previous row, and only while the chest is unopened.
 			if (coinSpawnPoint.position.y - lastCoinsPosY > coinsXYoffset && !kickedChest) {
-				float y = coinSpawnPoint.position.y;
-				GenerateCoins(y);
+				GenerateCoins(coinSpawnPoint.position.y);
 			}
 
 			yield return null;
@@ -266,12 +265,12 @@ public class DroneControl : MonoBehaviour
 			CheckCoins();
 			return;
 		}
-		var newTr = freeCoinsPool[0];
-		freeCoinsPool.Remove(newTr);
-		activeCoinsPool.Add(newTr);
+		var coin = freeCoinsPool[0];
+		freeCoinsPool.Remove(coin);
+		activeCoinsPool.Add(coin);
 
-		newTr.position = new Vector3(x, y, 0);
-		newTr.gameObject.SetActive(true);
+		coin.position = new Vector3(x, y, 0);
+		coin.gameObject.SetActive(true);
 	}
 
 	public void RemoveCoin(ref Transform tr) {
@@ -363,8 +362,8 @@ public class DroneControl : MonoBehaviour
 			}
 
 			droneRig.isKinematic = false;
-			droneRig.AddForce((float) Random.Range(-50, 50), 0, 0, ForceMode.VelocityChange);
-			droneRig.AddTorque(0, (float) Random.Range(-10, 10), 0, ForceMode.VelocityChange);
+			droneRig.AddForce(Random.Range(-50, 50), 0, 0, ForceMode.VelocityChange);
+			droneRig.AddTorque(0, Random.Range(-10, 10), 0, ForceMode.VelocityChange);
 
 			gameManager.playerDataU2.droneKickedCount++;
 			AchivmentsControl.Instance.CheckDroneKicked();
