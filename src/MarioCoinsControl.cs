@@ -24,8 +24,7 @@ public class MarioCoinsControl : MonoBehaviour
 
 		moveCurveLenght = moveCurve.keys[moveCurve.length - 1].time;
 
-		var coinRnd = GetComponentInChildren<Renderer>();
-		coinRnd.sortingOrder = 1;
+		GetComponentInChildren<Renderer>().sortingOrder = 1;
 	}
 
 	private void OnEnable()

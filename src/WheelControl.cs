@@ -9,7 +9,7 @@ public class WheelControl : BasePlatformAdd
     /// </summary>
     public override void ResetAdd()
     {
-        transform.gameObject.SetActive(false);
+        gameObject.SetActive(false);
         scissorsControl.ResetBreak();
     }
 }
