@@ -74,9 +74,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ComboModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ComboModeThrowKnife", parameters);
 		}
 	}
 
@@ -84,9 +84,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ComboModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ComboModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -94,9 +94,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ArcadeModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ArcadeModeThrowKnife", parameters);
 		}
 	}
 
@@ -104,9 +104,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ArcadeModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ArcadeModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -114,9 +114,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ClimbModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ClimbModeThrowKnife", parameters);
 		}
 	}
 
@@ -124,9 +124,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("ClimbModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("ClimbModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -134,9 +134,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("TargetModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("TargetModeThrowKnife", parameters);
 		}
 	}
 
@@ -144,9 +144,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("TargetModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("TargetModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -154,9 +154,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("RaceModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("RaceModeThrowKnife", parameters);
 		}
 	}
 
@@ -164,9 +164,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("RaceModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("RaceModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -174,9 +174,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("FightModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("FightModeThrowKnife", parameters);
 		}
 	}
 
@@ -184,9 +184,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("FightModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("FightModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -194,9 +194,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("BoomModeThrowKnife", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("BoomModeThrowKnife", parameters);
 		}
 	}
 
@@ -204,9 +204,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("BoomModeThrowKnifeStickedSuccesfull", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("BoomModeThrowKnifeStickedSuccesfull", parameters);
 		}
 	}
 
@@ -214,9 +214,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("InviteFightModeClickInvite", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("InviteFightModeClickInvite", parameters);
 		}
 	}
 
@@ -224,9 +224,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("InviteFightModeClickNextMode", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("InviteFightModeClickNextMode", parameters);
 		}
 	}
 
@@ -234,9 +234,9 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 	{
 		if (send)
 		{
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent("FightModeBannerClickBanner", array);
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent("FightModeBannerClickBanner", parameters);
 		}
 	}
 
@@ -248,19 +248,19 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		}
 		// A mode other than Endless or Boom leaves the name empty, and an empty event name is
 		// still passed to LogEvent.
-		string empty = string.Empty;
+		string eventName = string.Empty;
 		switch (mode)
 		{
 		case GameMode.Endless:
-			empty = "FirstChooseModeScreenClickArcade";
+			eventName = "FirstChooseModeScreenClickArcade";
 			break;
 		case GameMode.Boom:
-			empty = "FirstChooseModeScreenClickBoom";
+			eventName = "FirstChooseModeScreenClickBoom";
 			break;
 		}
-		Parameter[] array = new Parameter[5];
-		AddBaseProperties(array);
-		FirebaseAnalytics.LogEvent(empty, array);
+		Parameter[] parameters = new Parameter[5];
+		AddBaseProperties(parameters);
+		FirebaseAnalytics.LogEvent(eventName, parameters);
 	}
 
 	public void ModeClickBadges(GameMode mode)
@@ -271,34 +271,34 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		}
 		// Modes not listed in the switch fall through with an empty event name, which is logged as
 		// is.
-		string empty = string.Empty;
+		string eventName = string.Empty;
 		switch (mode)
 		{
 		case GameMode.Endless:
-			empty = "ArcadeModeClickBadges";
+			eventName = "ArcadeModeClickBadges";
 			break;
 		case GameMode.Meditation:
-			empty = "ComboModeClickBadges";
+			eventName = "ComboModeClickBadges";
 			break;
 		case GameMode.Trees:
-			empty = "ClimbModeClickBadges";
+			eventName = "ClimbModeClickBadges";
 			break;
 		case GameMode.Target:
-			empty = "TargetModeClickBadges";
+			eventName = "TargetModeClickBadges";
 			break;
 		case GameMode.Race:
-			empty = "RaceModeClickBadges";
+			eventName = "RaceModeClickBadges";
 			break;
 		case GameMode.Fight:
-			empty = "FightModeClickBadges";
+			eventName = "FightModeClickBadges";
 			break;
 		case GameMode.Boom:
-			empty = "BoomModeClickBadges";
+			eventName = "BoomModeClickBadges";
 			break;
 		}
-		Parameter[] array = new Parameter[5];
-		AddBaseProperties(array);
-		FirebaseAnalytics.LogEvent(empty, array);
+		Parameter[] parameters = new Parameter[5];
+		AddBaseProperties(parameters);
+		FirebaseAnalytics.LogEvent(eventName, parameters);
 	}
 
 	public void ModeClickKnifes(GameMode mode)
@@ -307,34 +307,34 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		{
 			return;
 		}
-		string empty = string.Empty;
+		string eventName = string.Empty;
 		switch (mode)
 		{
 		case GameMode.Endless:
-			empty = "ArcadeModeClickKnifes";
+			eventName = "ArcadeModeClickKnifes";
 			break;
 		case GameMode.Meditation:
-			empty = "ComboModeClickKnifes";
+			eventName = "ComboModeClickKnifes";
 			break;
 		case GameMode.Trees:
-			empty = "ClimbModeClickKnifes";
+			eventName = "ClimbModeClickKnifes";
 			break;
 		case GameMode.Target:
-			empty = "TargetModeClickKnifes";
+			eventName = "TargetModeClickKnifes";
 			break;
 		case GameMode.Race:
-			empty = "RaceModeClickKnifes";
+			eventName = "RaceModeClickKnifes";
 			break;
 		case GameMode.Fight:
-			empty = "FightModeClickKnifes";
+			eventName = "FightModeClickKnifes";
 			break;
 		case GameMode.Boom:
-			empty = "BoomModeClickKnifes";
+			eventName = "BoomModeClickKnifes";
 			break;
 		}
-		Parameter[] array = new Parameter[5];
-		AddBaseProperties(array);
-		FirebaseAnalytics.LogEvent(empty, array);
+		Parameter[] parameters = new Parameter[5];
+		AddBaseProperties(parameters);
+		FirebaseAnalytics.LogEvent(eventName, parameters);
 	}
 
 	public void ModeClickShop(GameMode mode)
@@ -343,34 +343,34 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		{
 			return;
 		}
-		string empty = string.Empty;
+		string eventName = string.Empty;
 		switch (mode)
 		{
 		case GameMode.Endless:
-			empty = "ArcadeModeClickShop";
+			eventName = "ArcadeModeClickShop";
 			break;
 		case GameMode.Meditation:
-			empty = "ComboModeClickShop";
+			eventName = "ComboModeClickShop";
 			break;
 		case GameMode.Trees:
-			empty = "ClimbModeClickShop";
+			eventName = "ClimbModeClickShop";
 			break;
 		case GameMode.Target:
-			empty = "TargetModeClickShop";
+			eventName = "TargetModeClickShop";
 			break;
 		case GameMode.Race:
-			empty = "RaceModeClickShop";
+			eventName = "RaceModeClickShop";
 			break;
 		case GameMode.Fight:
-			empty = "FightModeClickShop";
+			eventName = "FightModeClickShop";
 			break;
 		case GameMode.Boom:
-			empty = "BoomModeClickShop";
+			eventName = "BoomModeClickShop";
 			break;
 		}
-		Parameter[] array = new Parameter[5];
-		AddBaseProperties(array);
-		FirebaseAnalytics.LogEvent(empty, array);
+		Parameter[] parameters = new Parameter[5];
+		AddBaseProperties(parameters);
+		FirebaseAnalytics.LogEvent(eventName, parameters);
 	}
 
 	/// <summary>
@@ -467,63 +467,63 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = 0f;
-		float modeComplexityRatio = gameManager.GetModeComplexityRatio(GameMode.Meditation);
-		float modeComplexityRatio2 = gameManager.GetModeComplexityRatio(GameMode.Endless);
-		float modeComplexityRatio3 = gameManager.GetModeComplexityRatio(GameMode.Trees);
-		float modeComplexityRatio4 = gameManager.GetModeComplexityRatio(GameMode.Target);
-		float modeComplexityRatio5 = gameManager.GetModeComplexityRatio(GameMode.Race);
-		float modeComplexityRatio6 = gameManager.GetModeComplexityRatio(GameMode.Fight);
-		float modeComplexityRatio7 = gameManager.GetModeComplexityRatio(GameMode.Boom);
+		int countedModes = 0;
+		float ratioSum = 0f;
+		float meditationRatio = gameManager.GetModeComplexityRatio(GameMode.Meditation);
+		float endlessRatio = gameManager.GetModeComplexityRatio(GameMode.Endless);
+		float treesRatio = gameManager.GetModeComplexityRatio(GameMode.Trees);
+		float targetRatio = gameManager.GetModeComplexityRatio(GameMode.Target);
+		float raceRatio = gameManager.GetModeComplexityRatio(GameMode.Race);
+		float fightRatio = gameManager.GetModeComplexityRatio(GameMode.Fight);
+		float boomRatio = gameManager.GetModeComplexityRatio(GameMode.Boom);
 		// Ratios of 0.01 or below count as unplayed and are left out of both the sum and the
 		// count.
-		if (modeComplexityRatio > 0.01f)
+		if (meditationRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio;
+			countedModes++;
+			ratioSum += meditationRatio;
 		}
-		if (modeComplexityRatio2 > 0.01f)
+		if (endlessRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio2;
+			countedModes++;
+			ratioSum += endlessRatio;
 		}
-		if (modeComplexityRatio3 > 0.01f)
+		if (treesRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio3;
+			countedModes++;
+			ratioSum += treesRatio;
 		}
-		if (modeComplexityRatio4 > 0.01f)
+		if (targetRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio4;
+			countedModes++;
+			ratioSum += targetRatio;
 		}
-		if (modeComplexityRatio5 > 0.01f)
+		if (raceRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio5;
+			countedModes++;
+			ratioSum += raceRatio;
 		}
-		if (modeComplexityRatio6 > 0.01f)
+		if (fightRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio6;
+			countedModes++;
+			ratioSum += fightRatio;
 		}
-		if (modeComplexityRatio7 > 0.01f)
+		if (boomRatio > 0.01f)
 		{
-			num++;
-			num2 += modeComplexityRatio7;
+			countedModes++;
+			ratioSum += boomRatio;
 		}
 		// If no mode passes the threshold nothing is logged, which also avoids dividing by zero.
-		if (num != 0)
+		if (countedModes != 0)
 		{
 			// Example: ratios 0.2, 0.5 and 0.8 average to 0.5, giving SkillCheckMedium; below 0.35
 			// is Low and above 0.65 is High.
-			float num3 = num2 / (float)num;
-			string empty = string.Empty;
-			empty = ((!(num3 < 0.35f)) ? ((!(num3 >= 0.35f) || !(num3 <= 0.65f)) ? ((!(num3 > 0.65f)) ? string.Empty : "SkillCheckHigh") : "SkillCheckMedium") : "SkillCheckLow");
-			Parameter[] array = new Parameter[5];
-			AddBaseProperties(array);
-			FirebaseAnalytics.LogEvent(empty, array);
+			float averageRatio = ratioSum / countedModes;
+			string eventName = string.Empty;
+			eventName = ((!(averageRatio < 0.35f)) ? ((!(averageRatio >= 0.35f) || !(averageRatio <= 0.65f)) ? ((!(averageRatio > 0.65f)) ? string.Empty : "SkillCheckHigh") : "SkillCheckMedium") : "SkillCheckLow");
+			Parameter[] parameters = new Parameter[5];
+			AddBaseProperties(parameters);
+			FirebaseAnalytics.LogEvent(eventName, parameters);
 		}
 	}
 }
