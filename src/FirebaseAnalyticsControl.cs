@@ -44,13 +44,13 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 		get
 		{
 			basicUserProperties.goldAmount = gameManager.playerData.coins;
-			basicUserProperties.noAdsStatus = ((!gameManager.playerData.noAds) ? "false" : "true");
+			basicUserProperties.noAdsStatus = ((!gameManager.playerData.noAds) ? noAdsFalse : noAdsTrue);
 			// One is added to the owned weapon count, so a player with an empty list still reports
 			// 1 available knife.
 			basicUserProperties.knivesAvailable = gameManager.playerData.allWeapons.Count + 1;
 			basicUserProperties.throws = gameManager.playerDataU9.allThrows;
 			basicUserProperties.succesfullSticks = gameManager.playerDataU9.allSuccesfullSticks;
-			basicUserProperties.madeInAppPurchase = ((!gameManager.playerDataU9.isMadeIAP) ? "false" : "true");
+			basicUserProperties.madeInAppPurchase = ((!gameManager.playerDataU9.isMadeIAP) ? madeInAppFalse : madeInAppTrue);
 			return basicUserProperties;
 		}
 	}
