@@ -48,7 +48,7 @@ public class FirebaseCloudMessagingControl : MonoBehaviour
 	private void ActivateReward(string value)
 	{
 		// A non-numeric value throws a FormatException here, and the reward is not granted.
-		int num = Convert.ToInt32(value);
-		gameManager.CloudMessagingReward(num);
+		int coins = Convert.ToInt32(value);
+		gameManager.CloudMessagingReward(coins);
 	}
 }

@@ -24,8 +24,7 @@ public class FirebaseDynamicLinksControl : MonoBehaviour
 
 	private void OnDynamicLink(object sender, EventArgs args)
 	{
-		ReceivedDynamicLinkEventArgs receivedDynamicLinkEventArgs = args as ReceivedDynamicLinkEventArgs;
-		Debug.LogFormat("Received dynamic link", new object[0]);
+		Debug.LogFormat("Received dynamic link");
 		// The link arguments are not inspected; only the arrival of a link matters.
 		gameManager.NeedInstallReward = true;
 	}
