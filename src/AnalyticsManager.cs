@@ -102,11 +102,11 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     public void TrackRevenueFB(float unitPrice, string currencyCode, string productId)
     {
-        var dictionary = new Dictionary<string, object>();
-        dictionary["product_id"] = productId;
+        var parameters = new Dictionary<string, object>();
+        parameters["product_id"] = productId;
         // Facebook takes the price as float, unlike the double sent to Adjust, so large or
         // fine-grained prices may lose precision.
-        Facebook.Unity.FB.LogPurchase(unitPrice, currencyCode, dictionary);
+        Facebook.Unity.FB.LogPurchase(unitPrice, currencyCode, parameters);
         if (debug)
             Debug.Log("[AnalyticsManager] TrackRevenueFB");
     }

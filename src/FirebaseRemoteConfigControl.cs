@@ -12,26 +12,26 @@ public class FirebaseRemoteConfigControl : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("NeedShowOfferwall", false);
-		dictionary.Add("StoreVersion", 0);
-		dictionary.Add("OnFocusAdsTime", 5);
-		dictionary.Add("RewardedVideoPortion", 0);
-		dictionary.Add("RewardedVideoPauseMinutes", 0);
-		dictionary.Add("OnFocusSubscriptionPopUpTime", 0);
-		dictionary.Add("SubscriptionForGoodUsers", false);
-		dictionary.Add("SubscriptionColdStart", true);
-		dictionary.Add("Subscription15Losing", false);
-		dictionary.Add("SubscriptionStart", true);
-		dictionary.Add("SubscriptionOnFocus", false);
-		dictionary.Add("InstallRewardKnifeNumber", 95);
+		Dictionary<string, object> defaults = new Dictionary<string, object>();
+		defaults.Add("NeedShowOfferwall", false);
+		defaults.Add("StoreVersion", 0);
+		defaults.Add("OnFocusAdsTime", 5);
+		defaults.Add("RewardedVideoPortion", 0);
+		defaults.Add("RewardedVideoPauseMinutes", 0);
+		defaults.Add("OnFocusSubscriptionPopUpTime", 0);
+		defaults.Add("SubscriptionForGoodUsers", false);
+		defaults.Add("SubscriptionColdStart", true);
+		defaults.Add("Subscription15Losing", false);
+		defaults.Add("SubscriptionStart", true);
+		defaults.Add("SubscriptionOnFocus", false);
+		defaults.Add("InstallRewardKnifeNumber", 95);
 		// Empty strings mean no pack states or offer data until the server supplies them.
-		dictionary.Add("WeaponPacksStates", string.Empty);
-		dictionary.Add("LimitedTimeOfferData", string.Empty);
+		defaults.Add("WeaponPacksStates", string.Empty);
+		defaults.Add("LimitedTimeOfferData", string.Empty);
 		// JSON string holding interstitial timing for game over, separate values for Android and
 		// iOS first and subsequent calls.
-		dictionary.Add("InterstitialGameOverData", "{\"androidFirstCall\":30,\"androidNextCall\":60,\"iosFirstCall\":35,\"iosNextCall\":70}");
-		FirebaseRemoteConfig.SetDefaults(dictionary);
+		defaults.Add("InterstitialGameOverData", "{\"androidFirstCall\":30,\"androidNextCall\":60,\"iosFirstCall\":35,\"iosNextCall\":70}");
+		FirebaseRemoteConfig.SetDefaults(defaults);
 		FetchRemoteConfig();
 	}
 
