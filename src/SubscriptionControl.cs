@@ -373,23 +373,23 @@ public class SubscriptionControl : MonoBehaviour {
     /// The localized text or fallback takes {0} week, {1} month and {2} year price placeholders.
     /// </summary>
     private string GetShortDiscription() {
-        string str = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_shdesc");
-        if (string.IsNullOrEmpty(str)) {
-            str = "Premium Membership for {0} weekly/{1} monthly/{2} yearly offers a subscription after a 3-day free trial for unlocking 15 exclusive knives, getting 1000 coins daily and removing ads. This is Auto-renewable subscription. Subscription automatically renews unless auto-renew is turned off at least 24h before the period ends; account will be charged for renewal as well. You may turn it off in Account Settings. Any unused portion of a free-trial period will be forfeited when the user purchases a subscription. To learn more about Subscribtions conditions, Privacy Policy and Terms of Use tap on this text.";
+        string description = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_shdesc");
+        if (string.IsNullOrEmpty(description)) {
+            description = "Premium Membership for {0} weekly/{1} monthly/{2} yearly offers a subscription after a 3-day free trial for unlocking 15 exclusive knives, getting 1000 coins daily and removing ads. This is Auto-renewable subscription. Subscription automatically renews unless auto-renew is turned off at least 24h before the period ends; account will be charged for renewal as well. You may turn it off in Account Settings. Any unused portion of a free-trial period will be forfeited when the user purchases a subscription. To learn more about Subscribtions conditions, Privacy Policy and Terms of Use tap on this text.";
         }
         // Prices are null before DeferredInit finishes, so those placeholders format as empty
         // until then.
-        return string.Format(str, weekPrice, monthPrice, yearPrice);
+        return string.Format(description, weekPrice, monthPrice, yearPrice);
     }
 
     private string GetTermsOfUse() {
-        string str = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_fulldesc");
-        string byKey = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_decshead");
-        if (string.IsNullOrEmpty(byKey)) {
-            byKey = "SUBSCRIPTION PRICING AND TERMS";
+        string terms = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_fulldesc");
+        string heading = Singleton<LocalizationManager>.Instance.GetTextByKey("sub_decshead");
+        if (string.IsNullOrEmpty(heading)) {
+            heading = "SUBSCRIPTION PRICING AND TERMS";
         }
-        if (string.IsNullOrEmpty(str)) {
-            str = 
+        if (string.IsNullOrEmpty(terms)) {
+            terms = 
                 "\r\n" +
                 "- Weekly Premium Membership  for {0} offers a weekly subscription after a 3-day free trial for unlocking 15 exclusive knives, getting 1000 coins daily and removing ads.\r\n" +
                 "- Monthly Premium Membership for {1} offers a monthly subscription for unlocking 15 exclusive knives, getting 1000 coins daily and removing ads.\r\n" +
@@ -397,6 +397,6 @@ public class SubscriptionControl : MonoBehaviour {
         }
         // The heading is concatenated into the format string, so a brace in the localized heading
         // would break string.Format.
-        return string.Format("<size=30>" + byKey + "</size>\r\n\r\n\r\n" + str, weekPrice, monthPrice, yearPrice);
+        return string.Format("<size=30>" + heading + "</size>\r\n\r\n\r\n" + terms, weekPrice, monthPrice, yearPrice);
     }
 }
