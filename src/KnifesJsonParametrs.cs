@@ -41,8 +41,8 @@ public class KnifesJsonParametrs : MonoBehaviour
 
     private void LoadLocalParametrs()
     {
-        string path = Resources.Load("KnifesParametrs").ToString();
-        knifesParams = JsonUtility.FromJson<KnifesJson>(path);
+        string json = Resources.Load("KnifesParametrs").ToString();
+        knifesParams = JsonUtility.FromJson<KnifesJson>(json);
     }
 
     IEnumerator Load()

@@ -53,9 +53,9 @@ public class SpecialOfferManager : MonoBehaviour
 
   private void UpdateLimitedTimeOfferData()
   {
-    string str = FirebaseRemoteConfig.GetValue("LimitedTimeOfferData").StringValue;
+    string json = FirebaseRemoteConfig.GetValue("LimitedTimeOfferData").StringValue;
     this.limitedTimeOfferData = new SpecialOfferManager.LimitedTimeOfferData();
-    SpecialOfferManager.LimitedTimeOfferData timeOfferData = JsonUtility.FromJson<SpecialOfferManager.LimitedTimeOfferData>(str);
+    SpecialOfferManager.LimitedTimeOfferData timeOfferData = JsonUtility.FromJson<SpecialOfferManager.LimitedTimeOfferData>(json);
     // If parsing yields null, the default data with packIndex 0 stays, which keeps the offer
     // hidden.
     if (timeOfferData == null)

@@ -166,20 +166,20 @@ public class WeaponsPackRemoteHandler : MonoBehaviour
 		// Starts from defaults so an empty or unparsable config value leaves all packs shown.
 		packsStates = new WeaponPacksStates();
 
-		WeaponPacksStates json = null;
+		WeaponPacksStates parsedStates = null;
 
 		// JsonUtility fills only fields named in the JSON, matched by these exact field names.
 		try
 		{
-			json = JsonUtility.FromJson<WeaponPacksStates>(weaponPacksStatesString);
+			parsedStates = JsonUtility.FromJson<WeaponPacksStates>(weaponPacksStatesString);
 		}
 		catch (Exception)
 		{
 		}
 
-		if (json != null)
+		if (parsedStates != null)
 		{
-			packsStates = json;
+			packsStates = parsedStates;
 		}
 	}
 
