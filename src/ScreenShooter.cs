@@ -85,25 +85,25 @@ public class ScreenShooter : MonoBehaviour
     /// </summary>
     public static string SaveImageToFile(Texture2D texture, string screenshotName, System.Action<string> onComplete = null)
     {
-        string m_screenshotPath = string.Format("{0}/{1}", Application.persistentDataPath, screenshotName);
+        string screenshotPath = string.Format("{0}/{1}", Application.persistentDataPath, screenshotName);
         // PNG encoding happens on the calling thread because Texture2D cannot be used from a
         // worker thread.
-        byte[] ssScreenShot = texture.EncodeToPNG();
-        if (File.Exists(m_screenshotPath))
+        byte[] pngBytes = texture.EncodeToPNG();
+        if (File.Exists(screenshotPath))
         {
-            File.Delete(m_screenshotPath);
+            File.Delete(screenshotPath);
         }
 
         new Thread(() =>
         {
             Thread.Sleep(100);
 
-            File.WriteAllBytes(m_screenshotPath, ssScreenShot);
+            File.WriteAllBytes(screenshotPath, pngBytes);
             if (onComplete != null)
-                onComplete(m_screenshotPath);
+                onComplete(screenshotPath);
         }).Start();
 
-        return m_screenshotPath;
+        return screenshotPath;
     }
 
     public static Texture2D ConvertRenderTextureToTexture2D(RenderTexture texture)
