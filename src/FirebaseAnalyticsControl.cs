@@ -519,8 +519,7 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
 			// Example: ratios 0.2, 0.5 and 0.8 average to 0.5, giving SkillCheckMedium; below 0.35
 			// is Low and above 0.65 is High.
 			float averageRatio = ratioSum / countedModes;
-			string eventName = string.Empty;
-			eventName = ((!(averageRatio < 0.35f)) ? ((!(averageRatio >= 0.35f) || !(averageRatio <= 0.65f)) ? ((!(averageRatio > 0.65f)) ? string.Empty : "SkillCheckHigh") : "SkillCheckMedium") : "SkillCheckLow");
+			string eventName = ((!(averageRatio < 0.35f)) ? ((!(averageRatio >= 0.35f) || !(averageRatio <= 0.65f)) ? ((!(averageRatio > 0.65f)) ? string.Empty : "SkillCheckHigh") : "SkillCheckMedium") : "SkillCheckLow");
 			Parameter[] parameters = new Parameter[5];
 			AddBaseProperties(parameters);
 			FirebaseAnalytics.LogEvent(eventName, parameters);
