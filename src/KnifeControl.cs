@@ -176,8 +176,7 @@ public class KnifeControl : MonoBehaviour
     /// </summary>
     public KnifeParametrs GetParametrs()
     {
-        KnifeParametrs parametrs = new KnifeParametrs(transform.name, forceRatio, torqueRatio, thrustParametrs[0].minLeftThrustAngle, thrustParametrs[0].maxLeftThrustAngle, thrustParametrs[0].minRightThrustAngle, thrustParametrs[0].maxRightThrustAngle, particlesAmount, addAngle);
-        return parametrs;
+        return new KnifeParametrs(transform.name, forceRatio, torqueRatio, thrustParametrs[0].minLeftThrustAngle, thrustParametrs[0].maxLeftThrustAngle, thrustParametrs[0].minRightThrustAngle, thrustParametrs[0].maxRightThrustAngle, particlesAmount, addAngle);
     }
 
     private void NeedFall()
@@ -298,11 +297,11 @@ public class KnifeControl : MonoBehaviour
             distance = 35;
         }
         // Swiping right spins negatively (clockwise about Z), and swiping left spins positively.
-        int turnDirection = swipe.x > 0 ? - 1 : 1;
+        int spinDirection = swipe.x > 0 ? - 1 : 1;
         //Call event
         EventManager.KnifeSwiped(ref force.y);
 
-        gameManager.ThrowKnife(force, turnDirection, distance);
+        gameManager.ThrowKnife(force, spinDirection, distance);
     }
 
     /// <summary>
@@ -315,7 +314,7 @@ public class KnifeControl : MonoBehaviour
         thisRig.AddForce(force * thisRig.mass, ForceMode.Impulse);
         // A positive direction maps to Left and any other to Right. OnCollisionEnter chooses
         // its angle window based on this value.
-        turnDirection = direction > 0 ? 0 : Direction.Right;
+        turnDirection = direction > 0 ? Direction.Left : Direction.Right;
         thisRig.AddTorque(0f, 0f, direction * distance * torqueRatio * thisRig.mass);
         if (distance > minTrailSwipe)
         {
@@ -460,7 +459,7 @@ public class KnifeControl : MonoBehaviour
 
                 // Placeholder that matches no contact collider unless the loop below finds one.
                 // The defaults are the first entry's full-difficulty angles.
-                Collider prevCollider = new Collider();
+                Collider matchedCollider = new Collider();
                 float maxRight = thrustParametrs[0].maxRightThrustAngle;
                 float minRight = thrustParametrs[0].minRightThrustAngle;
                 float maxLeft = thrustParametrs[0].maxLeftThrustAngle;
@@ -473,7 +472,7 @@ public class KnifeControl : MonoBehaviour
                 {
                     if(parametrs.contactCollider == contactCollider)
                     {
-                        prevCollider = parametrs.contactCollider;
+                        matchedCollider = parametrs.contactCollider;
                         maxRight = Mathf.Lerp(parametrs.maxLoseRightThrustAngle, parametrs.maxRightThrustAngle, ratio);
                         minRight = Mathf.Lerp(parametrs.minLoseRightThrustAngle, parametrs.minRightThrustAngle, ratio);
                         maxLeft = Mathf.Lerp(parametrs.maxLoseLeftThrustAngle, parametrs.maxLeftThrustAngle, ratio);
@@ -482,23 +481,23 @@ public class KnifeControl : MonoBehaviour
                     }
                 }
 
-                float max = turnDirection == 0 ? maxLeft : maxRight;
-                float min = turnDirection == 0 ? minLeft : minRight;
+                float max = turnDirection == Direction.Left ? maxLeft : maxRight;
+                float min = turnDirection == Direction.Left ? minLeft : minRight;
 
                 // Adds the platform's base angle and wraps negative values up by 360.
                 Z = Z + platformCtrl.baseAngle < 0 ? Z + platformCtrl.baseAngle + 360 : Z + platformCtrl.baseAngle;
 
                 // Accepts Z strictly between max and min, or, when the window wraps (min < max), Z
                 // outside that interval.
-                bool result = Z < min && Z > max || min - max < 0 && (Z < min || Z > max);
+                bool angleFits = Z < min && Z > max || min - max < 0 && (Z < min || Z > max);
 
                 // The contact part has no entry: while contactsCount is at most 2, it allows a
                 // further touch if the angle would fit. Otherwise the game ends.
-                if (prevCollider != contactCollider)
+                if (matchedCollider != contactCollider)
                 {
                     if (contactsCount <= 2)
                     {
-                        if (result)
+                        if (angleFits)
                         {
                             contactsCount++;
                             return;
@@ -508,13 +507,13 @@ public class KnifeControl : MonoBehaviour
                     return;
                 }
 
-                if (result)
+                if (angleFits)
                 {
                     Freeze(ref col, ref point);
                     if (tr.CompareTag("Target"))
                     {
-                        int knifes = CalcTargetPoints(point.y, tr.position.y);
-                        EventManager.KnifeTarget(ref knifes);
+                        int points = CalcTargetPoints(point.y, tr.position.y);
+                        EventManager.KnifeTarget(ref points);
                         return;
                     }
 
@@ -523,13 +522,13 @@ public class KnifeControl : MonoBehaviour
                     SetStartPos(pos);
                     SetStartRot(-platformCtrl.baseAngle);
 
-                    // It counts as a "wall" thrust only for a new collider lying to the right of
+                    // It counts as a new thrust only for a new collider lying to the right of
                     // the previous one.
-                    bool wall = true;
+                    bool newThrust = true;
                     if (col != prevThrustCollider && CheckThrustColliderPosition(ref tr)) prevThrustCollider = col;
-                    else wall = false;
-                    EventManager.NewThrust(ref col, wall);
-                    EventManager.KnifeThrusted(thisTransform.position, wall);
+                    else newThrust = false;
+                    EventManager.NewThrust(ref col, newThrust);
+                    EventManager.KnifeThrusted(thisTransform.position, newThrust);
                     return;
                 }
                 GameOver(ref col, ref point);
@@ -597,9 +596,9 @@ public class KnifeControl : MonoBehaviour
         }
         while (Time.time - startTime <= curveLenght)
         {
-            float point = curve.Evaluate(Time.time - startTime);
-            if (horizontal) thisTransform.eulerAngles = new Vector3(point, thisTransform.eulerAngles.y, thisTransform.eulerAngles.z);
-            else thisTransform.eulerAngles = new Vector3(thisTransform.eulerAngles.x, point, thisTransform.eulerAngles.z);
+            float angle = curve.Evaluate(Time.time - startTime);
+            if (horizontal) thisTransform.eulerAngles = new Vector3(angle, thisTransform.eulerAngles.y, thisTransform.eulerAngles.z);
+            else thisTransform.eulerAngles = new Vector3(thisTransform.eulerAngles.x, angle, thisTransform.eulerAngles.z);
             yield return null;
         }
     }
