@@ -145,7 +145,7 @@ public class Generator : MonoBehaviour
     private readonly List<Transform> activePool = new List<Transform>();
     private List<Transform> activePoolEndless = new List<Transform>();
     private List<Transform> activePoolEndlessMultiplayer = new List<Transform>();
-    private float x;
+    private float firstChunkX;
 
 	#region Initialization
 
@@ -832,11 +832,11 @@ public class Generator : MonoBehaviour
     {
         if (tr.childCount > 0)
         {
-            var secondTr = tr.GetChild(0);
+            var firstChild = tr.GetChild(0);
 
-            if (secondTr != null && secondTr.CompareTag("EndlessMovedPlatform"))
+            if (firstChild != null && firstChild.CompareTag("EndlessMovedPlatform"))
             {
-                tr = secondTr;
+                tr = firstChild;
             }
         }
 
@@ -931,11 +931,11 @@ public class Generator : MonoBehaviour
         float spawnYmax = platformControl.selfUp;
         float spawnYmin = platformControl.selfDown;
 
-        // The first chunk is placed at x, which ResetGenerator sets to -10. Later chunks go after
+        // The first chunk is placed at firstChunkX, which ResetGenerator sets to -10. Later chunks go after
         // the previous right edge.
         float spawnX = prevPos != null
                         ? GetSpawnEndlessX(ref width, ref prevPos)
-                        : x;
+                        : firstChunkX;
 
         switch (tr.tag)
         {
@@ -964,7 +964,7 @@ public class Generator : MonoBehaviour
         
         // Golden bags are only placed in single-player Endless. A platform that receives the bag
         // gets no obstacle.
-        bool flag = mode == GameMode.Endless && SetGoldenBagPlatform(ref tr);
+        bool goldenBagSpawned = mode == GameMode.Endless && SetGoldenBagPlatform(ref tr);
         
         // Obstacles are never placed on the start platform or on a respawn chunk.
         if (genCount == 0)
@@ -978,7 +978,7 @@ public class Generator : MonoBehaviour
             FirstGeneration(lastThrustedPlatform);
             respawn = false;
         }
-        else if (platformControl.canSpawnObstacle && !flag)
+        else if (platformControl.canSpawnObstacle && !goldenBagSpawned)
         {
             GenerateEndlessObstacle(spawnX, width, tr.position.y, ref obstaclesPool, ref activePool);
         }
@@ -1082,12 +1082,12 @@ public class Generator : MonoBehaviour
         // A candidate with no children leaves the bag where it was. It is still reactivated below.
         if (tr.childCount > 0)
         {
-            var secondTr = tr.GetChild(0);
+            var firstChild = tr.GetChild(0);
 
-            if (secondTr != null && secondTr.CompareTag("EndlessMovedPlatform"))
+            if (firstChild != null && firstChild.CompareTag("EndlessMovedPlatform"))
             {
-                endlessGoldenBag.SetParent(secondTr, true);
-                endlessGoldenBag.transform.position = secondTr.position;
+                endlessGoldenBag.SetParent(firstChild, true);
+                endlessGoldenBag.transform.position = firstChild.position;
             }
             else
             {
@@ -1113,9 +1113,9 @@ public class Generator : MonoBehaviour
         return endlessThrustCountFromGoldenBag;
     }
 
-    private float GetSpawnEndlessX(ref float ratio, ref float? prevPos)
+    private float GetSpawnEndlessX(ref float width, ref float? prevPos)
     {
-        return prevPos.Value + ratio * 0.5f +
+        return prevPos.Value + width * 0.5f +
                UnityEngine.Random.Range(5, 10);
     }
 
@@ -1127,8 +1127,8 @@ public class Generator : MonoBehaviour
             return;
 
         var tr = pool[UnityEngine.Random.Range(0, pool.Count)];
-        var tN = tr.GetComponent<StuffControl>();
-        tN.ResetAdd();
+        var stuff = tr.GetComponent<StuffControl>();
+        stuff.ResetAdd();
 
         float minStuffX = spawnX - endlessStuffOffset;
         float maxStuffX = spawnX + endlessStuffOffset;
@@ -1143,13 +1143,13 @@ public class Generator : MonoBehaviour
                     // Top stuff goes above the platform up to 60 when there is room. Otherwise it
                     // goes below the platform, down to a floor of 20. If neither fits, it is
                     // skipped and stays in the pool.
-                    if (spawnYmax + tN.heightDown < 60f)
+                    if (spawnYmax + stuff.heightDown < 60f)
                     {
-                        minY = UnityEngine.Random.Range(spawnYmax + tN.heightDown, 60f);
+                        minY = UnityEngine.Random.Range(spawnYmax + stuff.heightDown, 60f);
                     }
-                    else if (spawnYmin - tN.heightUp > 20)
+                    else if (spawnYmin - stuff.heightUp > 20)
                     {
-                        minY = UnityEngine.Random.Range(spawnYmin - tN.heightUp, 20);
+                        minY = UnityEngine.Random.Range(spawnYmin - stuff.heightUp, 20);
                     }
                     else
                     {
@@ -1164,8 +1164,8 @@ public class Generator : MonoBehaviour
                 {
                     // Middle stuff takes the gap after the platform and pushes prevPos past its
                     // own width plus twice the offset, so the next platform starts further on.
-                    tr.position = new Vector3(prevPos.Value + tN.width * 0.5f + tempOffset, UnityEngine.Random.Range(tN.heightDown, tN.heightUp), tr.position.z);
-                    prevPos = prevPos + tN.width + tempOffset * 2;
+                    tr.position = new Vector3(prevPos.Value + stuff.width * 0.5f + tempOffset, UnityEngine.Random.Range(stuff.heightDown, stuff.heightUp), tr.position.z);
+                    prevPos = prevPos + stuff.width + tempOffset * 2;
                     break;
                 }
             case "EndlessBottom":
@@ -1174,7 +1174,7 @@ public class Generator : MonoBehaviour
                     // platform's lower bound is below the stuff's top.
                     if (tr.tag == tag) return;
 
-                    if (spawnYmin < tr.position.y + tN.heightUp) return;
+                    if (spawnYmin < tr.position.y + stuff.heightUp) return;
 
                     tr.position = new Vector3(UnityEngine.Random.Range(minStuffX, maxStuffX),
                         tr.position.y, tr.position.z);
@@ -1635,7 +1635,7 @@ public class Generator : MonoBehaviour
         genCountTrees = 0;
         // Endless pools are not emptied here. Only the starting x and the respawn flag are reset,
         // so the next GenerateEndless refires first generation on the last thrusted platform.
-        x = -10;
+        firstChunkX = -10;
 
         prevPosTrees = null;
         respawnEndless = true;
