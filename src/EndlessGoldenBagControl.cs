@@ -40,9 +40,9 @@ public class EndlessGoldenBagControl : MonoBehaviour
 	/// Positions are truncated to ints, so the bag counts as hit when both share a whole-number x;
 	/// a thrust past it removes it without a prize.
 	/// </summary>
-	private void CheckThrust(ref Collider col, bool flag)
+	private void CheckThrust(ref Collider col, bool newThrust)
 	{
-		if (!flag) return;
+		if (!newThrust) return;
 		
 		var pos = col.transform.position;
 		int thrustX = (int)pos.x;

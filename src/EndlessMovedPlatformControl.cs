@@ -31,7 +31,7 @@ public class EndlessMovedPlatformControl : MonoBehaviour
 		EventManager.onFirstGeneration -= FirstGeneration;
 	}
 
-	private void OnNewThrust(ref Collider col, bool flag)
+	private void OnNewThrust(ref Collider col, bool newThrust)
 	{
 		// Every other platform keeps moving; the one just landed on stops and plays the stop
 		// sound.

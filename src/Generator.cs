@@ -634,10 +634,10 @@ public class Generator : MonoBehaviour
     /// <summary>
     /// The race and fight generators are notified of every thrust, whatever the current mode.
     /// </summary>
-    private void SetEndlessThrustedPlatfom(ref Collider col, bool flag)
+    private void SetEndlessThrustedPlatfom(ref Collider col, bool newThrust)
 	{
-		raceGenerator.SetRaceThrustedPlatfom(ref col, flag);
-		fightGeneration.SetFightThrustedPlatfom(ref col, flag);
+		raceGenerator.SetRaceThrustedPlatfom(ref col, newThrust);
+		fightGeneration.SetFightThrustedPlatfom(ref col, newThrust);
 
 		if (mode != GameMode.Endless) return;
 
@@ -666,9 +666,9 @@ public class Generator : MonoBehaviour
             }
         }
 
-        // The TV reward check above runs even when flag is false. Range counting and the
+        // The TV reward check above runs even when newThrust is false. Range counting and the
         // last-platform update only happen for a new thrust.
-        if (!flag) return;
+        if (!newThrust) return;
 
         endlessNextThrustRange = 0;
 

@@ -30,7 +30,7 @@ public class PlatformThrustAnimation : BasePlatformAdd
     /// Every platform gets every thrust event; only the one whose collider was hit plays its
     /// animation.
     /// </summary>
-    private void OnNewThrust(ref Collider col, bool flag)
+    private void OnNewThrust(ref Collider col, bool newThrust)
     {
         if(col == thisCollider) animator.SetTrigger("action");
     }

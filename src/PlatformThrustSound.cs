@@ -31,9 +31,9 @@ public class PlatformThrustSound : MonoBehaviour
     }
 
     /// <summary>
-    /// The flag is not used here; any thrust on this collider plays the sound.
+    /// newThrust is not used here; any thrust on this collider plays the sound.
     /// </summary>
-    private void OnNewThrust(ref Collider col, bool flag)
+    private void OnNewThrust(ref Collider col, bool newThrust)
     {
         if(col == thisCollider)
         {
