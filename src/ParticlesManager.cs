@@ -155,56 +155,56 @@ public class ParticlesManager : MonoBehaviour
         }
 
         // Fall particles are the default if type matches neither case.
-        ParticleSystem p = effects.fallParticles;
+        ParticleSystem particles = effects.fallParticles;
 
         switch (type)
         {
             case ParticlesType.Thrust:
-                p = effects.thrustParticles;
+                particles = effects.thrustParticles;
 
                 if (gameManager.GetGeneratorMode() == GameMode.Target)
                 {
-                    ParticleSystem.MainModule main = p.main;
+                    ParticleSystem.MainModule main = particles.main;
                     // (attempt + 1) * (1 - attempt * 0.1); an attempt of 2 gives 3 * 0.8 = 2.4 as
                     // the size multiplier.
-                    float attempt = (gameManager.TargetAttempt + 1f) * (1f - gameManager.TargetAttempt * 0.1f);
+                    float sizeMultiplier = (gameManager.TargetAttempt + 1f) * (1f - gameManager.TargetAttempt * 0.1f);
                     // This writes to the shared thrust system, so the size stays set until the
                     // next Target thrust changes it.
-                    main.startSizeMultiplier = attempt;
+                    main.startSizeMultiplier = sizeMultiplier;
                 }
                 else if (gameManager.GetGeneratorMode() == GameMode.Meditation && gameManager.InZenCombo())
                 {
-                    p = zenComboUniqueParticles;
+                    particles = zenComboUniqueParticles;
                 }
                 else if (gameManager.GetGeneratorMode() == GameMode.Race && gameManager.RaceWeaponIndex == gameManager.GetAllWeaponsCount() - 1)
                 {
-                    p = raceFinalKnifeUniqueParticles;
+                    particles = raceFinalKnifeUniqueParticles;
                 }
 
                 // A special entry whose collider matches the hit collider takes precedence over
                 // the zen combo and final race knife choices made above.
                 if (effects.specialThrustParticles.Length > 0)
                 {
-                    foreach (SpecialParticles s in effects.specialThrustParticles)
+                    foreach (SpecialParticles special in effects.specialThrustParticles)
                     {
-                        if (s.collider == col)
+                        if (special.collider == col)
                         {
-                            p = s.particles;
+                            particles = special.particles;
                             break;
                         }
                     }
                 }
             break;
             case ParticlesType.Fall:
-                p = effects.fallParticles;
+                particles = effects.fallParticles;
 
                 if (effects.specialFallParticles.Length > 0)
                 {
-                    foreach (SpecialParticles s in effects.specialFallParticles)
+                    foreach (SpecialParticles special in effects.specialFallParticles)
                     {
-                        if (s.collider == col)
+                        if (special.collider == col)
                         {
-                            p = s.particles;
+                            particles = special.particles;
                             break;
                         }
                     }
@@ -212,15 +212,15 @@ public class ParticlesManager : MonoBehaviour
             break;
         }
 
-        p.transform.position = pos;
-        p.transform.eulerAngles = rot;
+        particles.transform.position = pos;
+        particles.transform.eulerAngles = rot;
 
         // Effects with play unset emit a fixed burst of amount particles; with play set the whole
         // system plays and amount is ignored.
         if (!effects.play)
-            p.Emit(amount);
+            particles.Emit(amount);
         else
-            p.Play();
+            particles.Play();
     }
 
     /// <summary>
