@@ -181,14 +181,14 @@ public class CameraControl : MonoBehaviour
             movingRotateLeftCoroutine = null;
         }
 
-        var lerpF = moovingTransform.position.x;
+        var startX = moovingTransform.position.x;
         var moveTime = Time.time;
         float lerpX;
         // Runs for the length of the curve's last key; curve.Evaluate gets seconds since start, so
         // the curve's time axis is in seconds.
         while (Time.time - moveTime <= curveLenght)
         {
-            lerpX = Mathf.Lerp(lerpF, targetX, curve.Evaluate(Time.time - moveTime));
+            lerpX = Mathf.Lerp(startX, targetX, curve.Evaluate(Time.time - moveTime));
             moovingTransform.position = new Vector3(lerpX, moovingTransform.position.y, moovingTransform.position.z);
             yield return null;
         }
@@ -202,12 +202,12 @@ public class CameraControl : MonoBehaviour
         // lower limit has effect.
         targetY = Mathf.Clamp(targetY, 0, targetY);
 
-        var lerpF = moovingTransform.position.y;
+        var startY = moovingTransform.position.y;
         var moveTime = Time.time;
         float lerpY;
         while (Time.time - moveTime <= curveLenght)
         {
-            lerpY = Mathf.Lerp(lerpF, targetY, curve.Evaluate(Time.time - moveTime));
+            lerpY = Mathf.Lerp(startY, targetY, curve.Evaluate(Time.time - moveTime));
             moovingTransform.position = new Vector3(moovingTransform.position.x, lerpY, moovingTransform.position.z);
             yield return null;
         }

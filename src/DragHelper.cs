@@ -126,8 +126,8 @@ public class DragHelper : MonoBehaviour
 			return;
 		}
 
-		bool areaMath = up.anchoredPosition.x > zoneUpX.x && up.anchoredPosition.x < zoneUpX.y && up.anchoredPosition.y > zoneUpY.x && up.anchoredPosition.y < zoneUpY.y && tutorDownPosInArea;
-		if (!areaMath) {
+		bool inZones = up.anchoredPosition.x > zoneUpX.x && up.anchoredPosition.x < zoneUpX.y && up.anchoredPosition.y > zoneUpY.x && up.anchoredPosition.y < zoneUpY.y && tutorDownPosInArea;
+		if (!inZones) {
 			tutorAnim.SetTrigger("dragRed");
 			dragColor = DragColor.Red;
 		}
@@ -142,11 +142,11 @@ public class DragHelper : MonoBehaviour
 			return;
 		}
 
-		bool areaMath = up.anchoredPosition.x > zoneUpX.x && up.anchoredPosition.x < zoneUpX.y && up.anchoredPosition.y > zoneUpY.x && up.anchoredPosition.y < zoneUpY.y && tutorDownPosInArea;
+		bool inZones = up.anchoredPosition.x > zoneUpX.x && up.anchoredPosition.x < zoneUpX.y && up.anchoredPosition.y > zoneUpY.x && up.anchoredPosition.y < zoneUpY.y && tutorDownPosInArea;
 
 		switch (dragColor) {
 			case DragColor.White:
-				if (areaMath) {
+				if (inZones) {
 					tutorAnim.SetTrigger("dragGreen");
 					dragColor = DragColor.Green;
 
@@ -154,7 +154,7 @@ public class DragHelper : MonoBehaviour
 				}
 				break;
 			case DragColor.Green:
-				if (!areaMath) {
+				if (!inZones) {
 					tutorAnim.SetTrigger("dragWhite");
 					dragColor = DragColor.White;
 

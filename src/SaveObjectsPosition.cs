@@ -29,9 +29,9 @@ public class SaveObjectsPosition: MonoBehaviour
 	{
 		for (int i = 0; i < pool.Length; i++)
 		{
-			Transform t = thisTransform.GetChild(i);
-			t.localPosition = pool[i];
-			t.gameObject.SetActive(true);
+			Transform child = thisTransform.GetChild(i);
+			child.localPosition = pool[i];
+			child.gameObject.SetActive(true);
 		}
 	}
 }
