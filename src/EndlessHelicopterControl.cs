@@ -68,8 +68,8 @@ public class EndlessHelicopterControl : BasePlatformAdd
 		var startTime = Time.time;
 		while (true)
 		{
-			var lerp = Mathf.LerpUnclamped(startY, endY, moveCurve.Evaluate(Time.time - startTime));
-			movedTransform.position = new Vector3(movedTransform.position.x, lerp, 0);
+			var posY = Mathf.LerpUnclamped(startY, endY, moveCurve.Evaluate(Time.time - startTime));
+			movedTransform.position = new Vector3(movedTransform.position.x, posY, 0);
 			yield return null;
 		}
 	}

@@ -1138,18 +1138,18 @@ public class Generator : MonoBehaviour
         {
             case "EndlessTop":
                 {
-                    float minY = 0.0f;
+                    float stuffY = 0.0f;
 
                     // Top stuff goes above the platform up to 60 when there is room. Otherwise it
                     // goes below the platform, down to a floor of 20. If neither fits, it is
                     // skipped and stays in the pool.
                     if (spawnYmax + stuff.heightDown < 60f)
                     {
-                        minY = UnityEngine.Random.Range(spawnYmax + stuff.heightDown, 60f);
+                        stuffY = UnityEngine.Random.Range(spawnYmax + stuff.heightDown, 60f);
                     }
                     else if (spawnYmin - stuff.heightUp > 20)
                     {
-                        minY = UnityEngine.Random.Range(spawnYmin - stuff.heightUp, 20);
+                        stuffY = UnityEngine.Random.Range(spawnYmin - stuff.heightUp, 20);
                     }
                     else
                     {
@@ -1157,7 +1157,7 @@ public class Generator : MonoBehaviour
                     }
 
                     tr.position = new Vector3(UnityEngine.Random.Range(minStuffX, maxStuffX),
-                        minY, tr.position.z);
+                        stuffY, tr.position.z);
                     break;
                 }
             case "EndlessMiddle":
@@ -1246,13 +1246,13 @@ public class Generator : MonoBehaviour
     {
         var knifePosX = gameManager.GetKnifePositionX();
 
-        foreach (Transform bk in bg)
+        foreach (Transform tile in bg)
         {
             // Background tiles more than 150 behind the knife jump ahead by 325, so the set must
             // span about 325 to tile without gaps.
-            if (bk.transform.position.x + 150 < knifePosX)
+            if (tile.transform.position.x + 150 < knifePosX)
             {
-                bk.position = new Vector3(bk.position.x + 325, bk.position.y, bk.position.z);
+                tile.position = new Vector3(tile.position.x + 325, tile.position.y, tile.position.z);
             }
         }
 
@@ -1340,10 +1340,10 @@ public class Generator : MonoBehaviour
 
     public void SaveFlagPos()
     {
-        var pos = gameManager.TreesFlagHeight;
+        var bestHeight = gameManager.TreesFlagHeight;
 
         // Only a new best height is kept.
-        if (treesFlagPos > pos )
+        if (treesFlagPos > bestHeight )
         {
             gameManager.TreesFlagHeight = treesFlagPos;
         }
@@ -1364,14 +1364,14 @@ public class Generator : MonoBehaviour
         // 1 to 4 trunks. The span is split into equal bands with one trunk placed randomly in
         // each, so they never overlap in height order.
         int trunkCount = UnityEngine.Random.Range(1, 5);
-        float spawnY = (maxPosY - minPosY) / trunkCount;
+        float bandHeight = (maxPosY - minPosY) / trunkCount;
 
         for (int i = 0; i < trunkCount; i++)
         {
             if(trunksPool.Count == 0)
                 return;
 
-            float spawnTrunkPosY = UnityEngine.Random.Range(minPosY, minPosY + spawnY);
+            float spawnTrunkPosY = UnityEngine.Random.Range(minPosY, minPosY + bandHeight);
             var tr = trunksPool[UnityEngine.Random.Range(0, trunksPool.Count)];
 
             trunksPool.Remove(tr);
@@ -1380,7 +1380,7 @@ public class Generator : MonoBehaviour
             tr.position = new Vector3(tr.position.x, spawnTrunkPosY, tr.position.z);
             tr.gameObject.SetActive(true);
 
-            minPosY += spawnY;
+            minPosY += bandHeight;
         }
     }
 
