@@ -284,8 +284,6 @@ public class PointsControl : MonoBehaviour
 
     private IEnumerator MooveTextToTarget()
     {
-        float startTime = Time.time;
-
         while(movingPoints.Count != 0)
         {
             for (int i = 0; i < movingPoints.Count; i++)
