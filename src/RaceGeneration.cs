@@ -51,7 +51,7 @@ public class RaceGeneration : MonoBehaviour
 	private int raceNextThrustRange;
 	private bool respawnRace;
 	private float? prevPosRace;
-	private float x;
+	private float startX;
 
 	public int RaceThrustRange => raceNextThrustRange;
 
@@ -66,32 +66,32 @@ public class RaceGeneration : MonoBehaviour
 	/// </summary>
 	public void PrepareGenerator()
 	{
-		foreach (Transform item in race)
+		foreach (Transform platform in race)
 		{
-			if (!item.gameObject.activeSelf)
+			if (!platform.gameObject.activeSelf)
 			{
-				racePool.Add(item);
+				racePool.Add(platform);
 			}
 		}
-		foreach (Transform item2 in raceStuff)
+		foreach (Transform stuff in raceStuff)
 		{
-			if (!item2.gameObject.activeSelf)
+			if (!stuff.gameObject.activeSelf)
 			{
-				raceStuffPool.Add(item2);
+				raceStuffPool.Add(stuff);
 			}
 		}
-		foreach (Transform item3 in raceObstacles)
+		foreach (Transform obstacle in raceObstacles)
 		{
-			if (!item3.gameObject.activeSelf)
+			if (!obstacle.gameObject.activeSelf)
 			{
-				raceObstaclesPool.Add(item3);
+				raceObstaclesPool.Add(obstacle);
 			}
 		}
-		foreach (Transform item4 in raceCoins)
+		foreach (Transform coin in raceCoins)
 		{
-			if (!item4.gameObject.activeSelf)
+			if (!coin.gameObject.activeSelf)
 			{
-				raceCoinsPool.Add(item4);
+				raceCoinsPool.Add(coin);
 			}
 		}
 	}
@@ -109,21 +109,21 @@ public class RaceGeneration : MonoBehaviour
 		}
 		prevPosRace = playerDataU2.prevPosRace;
 		string name = playerDataU2.lastRaceThrustedPlatformName;
-		foreach (Transform item in race)
+		foreach (Transform platform in race)
 		{
-			if (item.name == name)
+			if (platform.name == name)
 			{
-				lastRaceThrustedPlatform = item;
+				lastRaceThrustedPlatform = platform;
 				break;
 			}
 		}
 		// raceNotRandom is searched after race, so a name present under both resolves to the
 		// raceNotRandom child.
-		foreach (Transform item2 in raceNotRandom)
+		foreach (Transform platform in raceNotRandom)
 		{
-			if (item2.name == name)
+			if (platform.name == name)
 			{
-				lastRaceThrustedPlatform = item2;
+				lastRaceThrustedPlatform = platform;
 				break;
 			}
 		}
@@ -133,54 +133,54 @@ public class RaceGeneration : MonoBehaviour
 		List<SerializableVector3> activePoolRacePos = playerDataU2.activePoolRacePos;
 		for (int i = 0; i < activePoolRaceName.Count; i++)
 		{
-			foreach (Transform item3 in race)
+			foreach (Transform platform in race)
 			{
-				if (activePoolRaceName[i] == item3.name)
+				if (activePoolRaceName[i] == platform.name)
 				{
-					activePoolRace.Add(item3);
-					item3.position = activePoolRacePos[i];
-					item3.gameObject.SetActive(value: true);
+					activePoolRace.Add(platform);
+					platform.position = activePoolRacePos[i];
+					platform.gameObject.SetActive(value: true);
 					break;
 				}
 			}
-			foreach (Transform item4 in raceStuff)
+			foreach (Transform stuff in raceStuff)
 			{
-				if (activePoolRaceName[i] == item4.name)
+				if (activePoolRaceName[i] == stuff.name)
 				{
-					activePoolRace.Add(item4);
-					item4.position = activePoolRacePos[i];
-					item4.gameObject.SetActive(value: true);
+					activePoolRace.Add(stuff);
+					stuff.position = activePoolRacePos[i];
+					stuff.gameObject.SetActive(value: true);
 					break;
 				}
 			}
-			foreach (Transform item5 in raceObstacles)
+			foreach (Transform obstacle in raceObstacles)
 			{
-				if (activePoolRaceName[i] == item5.name)
+				if (activePoolRaceName[i] == obstacle.name)
 				{
-					activePoolRace.Add(item5);
-					item5.position = activePoolRacePos[i];
-					item5.gameObject.SetActive(value: true);
+					activePoolRace.Add(obstacle);
+					obstacle.position = activePoolRacePos[i];
+					obstacle.gameObject.SetActive(value: true);
 					break;
 				}
 			}
-			foreach (Transform item6 in raceCoins)
+			foreach (Transform coin in raceCoins)
 			{
-				if (activePoolRaceName[i] == item6.name)
+				if (activePoolRaceName[i] == coin.name)
 				{
-					activePoolRace.Add(item6);
-					item6.position = activePoolRacePos[i];
-					item6.gameObject.SetActive(value: true);
+					activePoolRace.Add(coin);
+					coin.position = activePoolRacePos[i];
+					coin.gameObject.SetActive(value: true);
 					break;
 				}
 			}
 			// Background pieces are repositioned on x only and are not added to activePoolRace;
 			// their own y and z are kept.
-			foreach (Transform item7 in raceBg)
+			foreach (Transform bgPiece in raceBg)
 			{
-				if (activePoolRaceName[i] == item7.name)
+				if (activePoolRaceName[i] == bgPiece.name)
 				{
-					item7.position = new Vector3(activePoolRacePos[i].x, item7.position.y, item7.position.z);
-					item7.gameObject.SetActive(value: true);
+					bgPiece.position = new Vector3(activePoolRacePos[i].x, bgPiece.position.y, bgPiece.position.z);
+					bgPiece.gameObject.SetActive(value: true);
 					break;
 				}
 			}
@@ -201,12 +201,12 @@ public class RaceGeneration : MonoBehaviour
 		// last thrusted platform. With reset 20, offset 50 and three children: x = p-20, p+30,
 		// p+80; each piece keeps its own y and z. This needs lastRaceThrustedPlatform to have been
 		// found by name above.
-		Vector3 vector = new Vector3(lastRaceThrustedPlatform.position.x - raceBgResetDistance, 0f, 0f);
+		Vector3 bgPosition = new Vector3(lastRaceThrustedPlatform.position.x - raceBgResetDistance, 0f, 0f);
 		for (int j = 0; j < raceBg.childCount; j++)
 		{
 			Transform bgPiece = raceBg.GetChild(j);
-			bgPiece.position = new Vector3(vector.x, bgPiece.position.y, bgPiece.position.z);
-			vector = new Vector3(vector.x + raceBgOffset, vector.y, vector.z);
+			bgPiece.position = new Vector3(bgPosition.x, bgPiece.position.y, bgPiece.position.z);
+			bgPosition = new Vector3(bgPosition.x + raceBgOffset, bgPosition.y, bgPosition.z);
 		}
 	}
 
@@ -225,17 +225,17 @@ public class RaceGeneration : MonoBehaviour
 		List<SerializableVector3> activePoolRacePos = playerDataU2.activePoolRacePos;
 		activePoolRaceName.Clear();
 		activePoolRacePos.Clear();
-		foreach (Transform item in activePoolRace)
+		foreach (Transform piece in activePoolRace)
 		{
-			activePoolRaceName.Add(item.name);
-			activePoolRacePos.Add(item.position);
+			activePoolRaceName.Add(piece.name);
+			activePoolRacePos.Add(piece.position);
 		}
 		// Background children are appended after the active pieces so LoadRaceParams can place
 		// them by name in the same pass.
-		foreach (Transform item2 in raceBg)
+		foreach (Transform bgPiece in raceBg)
 		{
-			activePoolRaceName.Add(item2.name);
-			activePoolRacePos.Add(item2.position);
+			activePoolRaceName.Add(bgPiece.name);
+			activePoolRacePos.Add(bgPiece.position);
 		}
 	}
 
@@ -260,7 +260,7 @@ public class RaceGeneration : MonoBehaviour
 	{
 		ChangeActivity(value: false);
 		ResetRaceBg();
-		x = 0f;
+		startX = 0f;
 		respawnRace = true;
 	}
 
@@ -278,18 +278,18 @@ public class RaceGeneration : MonoBehaviour
 	/// Returns at once outside race mode. The hit collider's parent is the platform, one level
 	/// higher when the parent is tagged RaceMovedPlatform.
 	/// </summary>
-	public void SetRaceThrustedPlatfom(ref Collider col, bool flag)
+	public void SetRaceThrustedPlatfom(ref Collider col, bool newThrust)
 	{
 		if (gameManager.GetGeneratorMode() != GameMode.Race)
 		{
 			return;
 		}
-		Transform transform = col.transform.parent;
-		if (transform.CompareTag("RaceMovedPlatform"))
+		Transform platform = col.transform.parent;
+		if (platform.CompareTag("RaceMovedPlatform"))
 		{
-			transform = transform.parent;
+			platform = platform.parent;
 		}
-		if (transform == raceTv)
+		if (platform == raceTv)
 		{
 			// Touching the TV stand grants lives. When a rewarded video plays, lives come from the
 			// video callback rather than directly.
@@ -310,12 +310,12 @@ public class RaceGeneration : MonoBehaviour
 		// Counts platforms (children of race, or the TV) between the previous thrusted platform
 		// and the hit one, including the hit one. If the previous one is not in the list, IndexOf
 		// gives -1 and the count starts at index 0.
-		if (flag)
+		if (newThrust)
 		{
 			raceNextThrustRange = 0;
 			for (int i = activePoolRace.IndexOf(lastRaceThrustedPlatform) + 1; i < activePoolRace.Count; i++)
 			{
-				if (activePoolRace[i] == transform)
+				if (activePoolRace[i] == platform)
 				{
 					raceNextThrustRange++;
 					break;
@@ -325,7 +325,7 @@ public class RaceGeneration : MonoBehaviour
 					raceNextThrustRange++;
 				}
 			}
-			lastRaceThrustedPlatform = transform;
+			lastRaceThrustedPlatform = platform;
 		}
 	}
 
@@ -403,13 +403,13 @@ public class RaceGeneration : MonoBehaviour
 	private void GenerateRaceChunk(ref Transform tr, ref Transform lastThrustedPlatform, ref int genCount, ref float? prevPos, ref bool respawn, ref List<Transform> stuffPool, ref List<Transform> obstaclesPool, ref List<Transform> activePool)
 	{
 		tr.gameObject.SetActive(value: true);
-		PlatformControl component = tr.GetComponent<PlatformControl>();
-		component.ResetAdd();
-		float width = component.width;
-		float selfUp = component.selfUp;
-		float selfDown = component.selfDown;
+		PlatformControl platformControl = tr.GetComponent<PlatformControl>();
+		platformControl.ResetAdd();
+		float width = platformControl.width;
+		float selfUp = platformControl.selfUp;
+		float selfDown = platformControl.selfDown;
 		// Without a previous end position (first chunk after reset), the chunk is placed at x.
-		float spawnX = (prevPos.HasValue ? GetSpawnRaceX(ref width, ref prevPos) : x);
+		float spawnX = (prevPos.HasValue ? GetSpawnRaceX(ref width, ref prevPos) : startX);
 		switch (tr.tag)
 		{
 			case "RaceTop":
@@ -420,8 +420,8 @@ public class RaceGeneration : MonoBehaviour
 				tr.position = new Vector3(spawnX, tr.position.y, 0f);
 				break;
 		}
-		float spawnYmax = tr.position.y + component.heightUp;
-		float spawnYmin = tr.position.y - component.heightDown;
+		float spawnYmax = tr.position.y + platformControl.heightUp;
+		float spawnYmin = tr.position.y - platformControl.heightDown;
 		GenerateCoin(prevPos, spawnX - width * 0.5f, tr.position.y);
 		// The next chunk starts 5 to 9 units after this chunk's right edge; the integer
 		// Random.Range excludes 10.
@@ -447,27 +447,27 @@ public class RaceGeneration : MonoBehaviour
 		{
 			return;
 		}
-		Transform obj = pool[UnityEngine.Random.Range(0, pool.Count)];
-		StuffControl component = obj.GetComponent<StuffControl>();
-		component.ResetAdd();
-		float num = spawnX - raceStuffOffset;
-		float num2 = spawnX + raceStuffOffset;
-		float num3 = UnityEngine.Random.Range(0f, raceStuffOffset);
-		switch (obj.tag)
+		Transform stuff = pool[UnityEngine.Random.Range(0, pool.Count)];
+		StuffControl stuffControl = stuff.GetComponent<StuffControl>();
+		stuffControl.ResetAdd();
+		float minX = spawnX - raceStuffOffset;
+		float maxX = spawnX + raceStuffOffset;
+		float gap = UnityEngine.Random.Range(0f, raceStuffOffset);
+		switch (stuff.tag)
 		{
 			case "RaceMiddle":
 				// Middle props shift prevPos forward by their width plus twice the random gap,
 				// pushing the next chunk further along.
-				obj.position = new Vector3(prevPos.Value + component.width * 0.5f + num3, component.heightDown, obj.position.z);
-				prevPos = prevPos + component.width + num3 * 2f;
+				stuff.position = new Vector3(prevPos.Value + stuffControl.width * 0.5f + gap, stuffControl.heightDown, stuff.position.z);
+				prevPos = prevPos + stuffControl.width + gap * 2f;
 				break;
 			case "RaceBottom":
-				obj.position = new Vector3(UnityEngine.Random.Range(num, num2), obj.position.y, obj.position.z);
+				stuff.position = new Vector3(UnityEngine.Random.Range(minX, maxX), stuff.position.y, stuff.position.z);
 				break;
 		}
-		pool.Remove(obj);
-		activePool.Add(obj);
-		obj.gameObject.SetActive(value: true);
+		pool.Remove(stuff);
+		activePool.Add(stuff);
+		stuff.gameObject.SetActive(value: true);
 	}
 
 	private void GenerateCoin(float? minX, float maxX, float minY)
@@ -478,12 +478,12 @@ public class RaceGeneration : MonoBehaviour
 		{
 			return;
 		}
-		Transform transform = raceCoinsPool[0];
-		raceCoinsPool.Remove(transform);
-		activePoolRace.Add(transform);
+		Transform coin = raceCoinsPool[0];
+		raceCoinsPool.Remove(coin);
+		activePoolRace.Add(coin);
 		// The x range runs from the previous end to this chunk's left edge, each narrowed by 3.5.
-		transform.position = new Vector3(UnityEngine.Random.Range(minX.Value + 3.5f, maxX - 3.5f), UnityEngine.Random.Range(minY + 15f, 60f), 0f);
-		transform.gameObject.SetActive(value: true);
+		coin.position = new Vector3(UnityEngine.Random.Range(minX.Value + 3.5f, maxX - 3.5f), UnityEngine.Random.Range(minY + 15f, 60f), 0f);
+		coin.gameObject.SetActive(value: true);
 	}
 
 	public void RemoveCoin(ref Transform tr)
@@ -493,9 +493,9 @@ public class RaceGeneration : MonoBehaviour
 		tr.gameObject.SetActive(value: false);
 	}
 
-	private float GetSpawnRaceX(ref float ratio, ref float? prevPos)
+	private float GetSpawnRaceX(ref float width, ref float? prevPos)
 	{
-		return prevPos.Value + ratio * 0.5f + (float)UnityEngine.Random.Range(5, 10);
+		return prevPos.Value + width * 0.5f + UnityEngine.Random.Range(5, 10);
 	}
 
 	private void CheckRacePool()
@@ -505,26 +505,26 @@ public class RaceGeneration : MonoBehaviour
 		// active list without being pooled.
 		for (int i = 0; i < activePoolRace.Count; i++)
 		{
-			Transform transform = activePoolRace[i];
-			if (transform.transform.position.x + raceModeResetDistance < gameManager.GetKnifePositionX())
+			Transform piece = activePoolRace[i];
+			if (piece.position.x + raceModeResetDistance < gameManager.GetKnifePositionX())
 			{
-				activePoolRace.Remove(transform);
+				activePoolRace.Remove(piece);
 				i--;
-				if (transform.parent == race)
+				if (piece.parent == race)
 				{
-					racePool.Add(transform);
+					racePool.Add(piece);
 				}
-				else if (transform.parent == raceStuff)
+				else if (piece.parent == raceStuff)
 				{
-					raceStuffPool.Add(transform);
+					raceStuffPool.Add(piece);
 				}
-				else if (transform.parent == raceObstacles)
+				else if (piece.parent == raceObstacles)
 				{
-					raceObstaclesPool.Add(transform);
+					raceObstaclesPool.Add(piece);
 				}
-				else if (transform.parent == raceCoins)
+				else if (piece.parent == raceCoins)
 				{
-					raceCoinsPool.Add(transform);
+					raceCoinsPool.Add(piece);
 				}
 			}
 		}
@@ -537,13 +537,13 @@ public class RaceGeneration : MonoBehaviour
 	private void GenerateRaceBg(ref Transform bg)
 	{
 		float knifePositionX = gameManager.GetKnifePositionX();
-		foreach (Transform item in bg)
+		foreach (Transform bgPiece in bg)
 		{
-			if (item.transform.position.x + raceBgResetDistance < knifePositionX)
+			if (bgPiece.position.x + raceBgResetDistance < knifePositionX)
 			{
 				// A background piece that falls behind wraps forward by a full row length. With 3
 				// pieces and offset 50, it jumps +150.
-				item.position = new Vector3(item.position.x + raceBgOffset * (float)bg.childCount, item.position.y, item.position.z);
+				bgPiece.position = new Vector3(bgPiece.position.x + raceBgOffset * bg.childCount, bgPiece.position.y, bgPiece.position.z);
 			}
 		}
 		raceLight.gameObject.SetActive(value: true);
