@@ -208,7 +208,7 @@ public class BoomGeneration : MonoBehaviour
 
     private void BlowUpNow()
     {
-        BoomObject[] boomObject = boomLevelsData[Curlevel].boomObjects;
+        BoomObject[] boomObjects = boomLevelsData[Curlevel].boomObjects;
         IBoomCrashedObjects[]  crashedObjects = boomLevelsData[Curlevel].crashedObjects;
         Transform explosionTarget = boomLevelsData[Curlevel].explosionTransform;
         // The explosion marker is hidden before forces are applied, and ResetObjects shows it
@@ -216,11 +216,11 @@ public class BoomGeneration : MonoBehaviour
         // placement.
         explosionTarget.gameObject.SetActive(false);
 
-        for (int i = 0; i < boomObject.Length; i++)
+        for (int i = 0; i < boomObjects.Length; i++)
         {
-            for (int j = 0; j < boomObject[i].rigidbodys.Length; j++)
+            for (int j = 0; j < boomObjects[i].rigidbodys.Length; j++)
             {
-                boomObject[i].rigidbodys[j].AddExplosionForce(explosionForce, explosionTarget.position, explosionRadius, explosionUpwardsModifier);
+                boomObjects[i].rigidbodys[j].AddExplosionForce(explosionForce, explosionTarget.position, explosionRadius, explosionUpwardsModifier);
             }
         }
 
@@ -257,7 +257,7 @@ public class BoomGeneration : MonoBehaviour
 
     private void ResetObjects()
     {
-        BoomObject[] boomObject = boomLevelsData[Curlevel].boomObjects;
+        BoomObject[] boomObjects = boomLevelsData[Curlevel].boomObjects;
         IBoomCrashedObjects[] crashedObjects = boomLevelsData[Curlevel].crashedObjects;
 
         // These objects were hidden by BlowUpNow, so they must be re-enabled here. Otherwise the
@@ -265,18 +265,18 @@ public class BoomGeneration : MonoBehaviour
         boomLevelsData[Curlevel].explosionTransform.gameObject.SetActive(true);
         boomLevelsData[Curlevel].shadowPlaneGo.gameObject.SetActive(true);
 
-        for (int i = 0; i < boomObject.Length; i++)
+        for (int i = 0; i < boomObjects.Length; i++)
         {
-            for (int j = 0; j < boomObject[i].rigidbodys.Length; j++)
+            for (int j = 0; j < boomObjects[i].rigidbodys.Length; j++)
             {
                 // Velocities are zeroed and the bodies put to sleep before the child transforms
                 // are moved back. This stops leftover motion from carrying into the reset pose.
-                boomObject[i].rigidbodys[j].velocity = Vector3.zero;
-                boomObject[i].rigidbodys[j].angularVelocity = Vector3.zero;
-                boomObject[i].rigidbodys[j].Sleep();
+                boomObjects[i].rigidbodys[j].velocity = Vector3.zero;
+                boomObjects[i].rigidbodys[j].angularVelocity = Vector3.zero;
+                boomObjects[i].rigidbodys[j].Sleep();
             }
 
-            foreach (Transform tr in boomObject[i].transform)
+            foreach (Transform tr in boomObjects[i].transform)
             {
                 // Every direct child is snapped to a local zero position and identity rotation.
                 // This assumes the level was authored with each piece at the origin of its
@@ -334,7 +334,7 @@ public class BoomGeneration : MonoBehaviour
 
     IEnumerator NeedWaitForResult()
     {
-        int result = 0;
+        int secondsWaited = 0;
         // The check runs once per second. After calculateResultTimer seconds the skip button
         // appears, and after maxCalculateResultTimer seconds the loop stops and the round is lost
         // even if the bodies are still moving. For example, with 5 and 15, the skip button shows
@@ -342,13 +342,13 @@ public class BoomGeneration : MonoBehaviour
         while (!AllRigsSlep())
         {
             yield return wait1s;
-            result += 1;
-            if (result > calculateResultTimer)
+            secondsWaited += 1;
+            if (secondsWaited > calculateResultTimer)
             {
                 skipButtonGo.SetActive(true);
             }
 
-            if (result > maxCalculateResultTimer)
+            if (secondsWaited > maxCalculateResultTimer)
             {
                 break;
             }
@@ -373,12 +373,12 @@ public class BoomGeneration : MonoBehaviour
 
         for (int i = 0; i < thisLevel.boomObjects.Length; i++)
         {
-            BoomObject bo = thisLevel.boomObjects[i];
-            for (int j = 0; j < bo.rigidbodys.Length; j++)
+            BoomObject boomObject = thisLevel.boomObjects[i];
+            for (int j = 0; j < boomObject.rigidbodys.Length; j++)
             {
                 // The level counts as settled only when every rigidbody in every piece reports
                 // sleeping. One moving piece keeps the wait going.
-                if (!bo.rigidbodys[j].IsSleeping())
+                if (!boomObject.rigidbodys[j].IsSleeping())
                 {
                     return false;
                 }
@@ -550,17 +550,17 @@ public class BoomGeneration : MonoBehaviour
     {
         bool isRewardsAvailable = shopManager.IsAvailableRewardWeapons();
 
-        PrizeParams pp = new PrizeParams();
+        PrizeParams prize = new PrizeParams();
 
         if (isRewardsAvailable)
         {
-            pp.knifeIndex = shopManager.TakeFightRewardIndex();
-            pp.prizeType = PrizeType.Knife;
+            prize.knifeIndex = shopManager.TakeFightRewardIndex();
+            prize.prizeType = PrizeType.Knife;
         }
         else
         {
-            pp.coinsAmount = coinsRewardAmount;
-            pp.prizeType = PrizeType.Money;
+            prize.coinsAmount = coinsRewardAmount;
+            prize.prizeType = PrizeType.Money;
         }
 
         CloseWindow(winBattleWindow);
@@ -571,7 +571,7 @@ public class BoomGeneration : MonoBehaviour
         DisableCurrentLevel();
         // After the final prize, progress starts again from the first level.
         Curlevel = 0;
-        rewardWindow.ButtonCollectGift(pp, null);
+        rewardWindow.ButtonCollectGift(prize, null);
         SoundManager.Play("guiTap");
     }
 
@@ -813,10 +813,10 @@ public class BoomGeneration : MonoBehaviour
                     boomLevelsData[i].shadowPlaneGo = boomLevelsData[i].boomObjects[j].transform.gameObject;
                 }
 
-                IBoomCrashedObjects cpp = boomLevelsData[i].boomObjects[j].transform.GetComponent<IBoomCrashedObjects>();
-                if (cpp != null)
+                IBoomCrashedObjects crashedObject = boomLevelsData[i].boomObjects[j].transform.GetComponent<IBoomCrashedObjects>();
+                if (crashedObject != null)
                 {
-                    tempCrashedObjectsList.Add(cpp);
+                    tempCrashedObjectsList.Add(crashedObject);
                 }
             }
             // The temporary list is reused for every level and cleared after it is copied. Because

@@ -50,7 +50,7 @@ public class BoomShelfControl : MonoBehaviour, IBoomCrashedObjects
 			// its own first child. The shelf needs at least five children.
 			particles = new ParticleSystem[childGameObjects[4].transform.childCount];
 			int j = 0;
-			for (int num = particles.Length; j < num; j++)
+			for (int particleCount = particles.Length; j < particleCount; j++)
 			{
 				particles[j] = childGameObjects[4].transform.GetChild(j).GetChild(0).GetComponent<ParticleSystem>();
 			}
@@ -93,10 +93,9 @@ public class BoomShelfControl : MonoBehaviour, IBoomCrashedObjects
 	/// Any one of the shelf's own colliders, including inactive ones, counts as a hit with the
 	/// knife's weight damage.
 	/// </summary>
-	private void OnNewThrust(ref Collider col, bool flag)
+	private void OnNewThrust(ref Collider col, bool newThrust)
 	{
-		Collider[] array = childColliders;
-		foreach (Collider collider in array)
+		foreach (Collider collider in childColliders)
 		{
 			if (collider == col)
 			{
@@ -231,8 +230,7 @@ public class BoomShelfControl : MonoBehaviour, IBoomCrashedObjects
 
 	private void StopParticles()
 	{
-		ParticleSystem[] array = particles;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in particles)
 		{
 			particleSystem.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
 		}

@@ -49,7 +49,7 @@ public class BoomTNTControl : MonoBehaviour
 	{
 		// Checked once a second: the TNT explodes when its z position leaves the open range from
 		// -1.5 to 1.5, even if it is never touched.
-		while (thisTransform.position.z < 1.5f && thisTransform.position.z > -1.5f)
+		while (thisTransform.position.z < explosionOffset && thisTransform.position.z > -explosionOffset)
 		{
 			yield return wait1s;
 		}
