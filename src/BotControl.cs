@@ -323,7 +323,7 @@ public class BotControl : MonoBehaviour {
 
             var curAngle = thisTransform.rotation.eulerAngles.z;
 
-            var col1 = new Collider();
+            var matchedCollider = new Collider();
 
             // Angle windows fall back to the first entry when the touching collider has no entry
             // of its own.
@@ -335,7 +335,7 @@ public class BotControl : MonoBehaviour {
 
             foreach (var item in thrustParametrs) {
                 if (item.contactCollider == thisCollider) {
-                    col1 = item.contactCollider;
+                    matchedCollider = item.contactCollider;
 
                     rightMaxAngle = item.maxRightThrustAngle;
                     rightMinAngle = item.minRightThrustAngle;
@@ -361,7 +361,7 @@ public class BotControl : MonoBehaviour {
 
             // The contact is on a part with no thrust entry: up to three well-angled touches are
             // allowed as glancing hits before they count as a miss.
-            if (col1 != thisCollider) {
+            if (matchedCollider != thisCollider) {
                 if (contactsCount <= 2) {
                     if (inRange) {
                         contactsCount++;
@@ -409,7 +409,7 @@ public class BotControl : MonoBehaviour {
 
         var mode = gameManager.GetGeneratorMode();
 
-        var fictiveX = true;
+        var wobbleAroundX = true;
 
         // Some modes wobble around x and others around y; modes not listed keep the x default.
         switch (mode) {
@@ -417,11 +417,11 @@ public class BotControl : MonoBehaviour {
             case GameMode.Meditation:
             case GameMode.Race:
             case GameMode.Fight:
-                fictiveX = true;
+                wobbleAroundX = true;
                 break;
             case GameMode.Trees:
             case GameMode.Target:
-                fictiveX = false;
+                wobbleAroundX = false;
                 break;
             default:
                 break;
@@ -432,7 +432,7 @@ public class BotControl : MonoBehaviour {
         while (Time.time - startTime <= curveLenght) {
             var angle = curve.Evaluate(Time.time - startTime);
 
-            if (fictiveX)
+            if (wobbleAroundX)
                 thisTransform.eulerAngles = new Vector3(angle, thisTransform.eulerAngles.y, thisTransform.eulerAngles.z);
             else
                 thisTransform.eulerAngles = new Vector3(thisTransform.eulerAngles.x, angle, thisTransform.eulerAngles.z);

@@ -151,13 +151,13 @@ public class BotsManager : MonoBehaviour {
         soundController.PlayKnifeThrustedSound(botsData[curLevel].sound);
 
         if (newThrust) {
-            var platformIndex = fightGeneration.GetBotThrustedPlatformRange(ref thrustCollider, curPlatform);
-            curPlatform += platformIndex;
+            var thrustRange = fightGeneration.GetBotThrustedPlatformRange(ref thrustCollider, curPlatform);
+            curPlatform += thrustRange;
 
             // Clamped so the index always stays inside this level's swipe table.
             curPlatform = Mathf.Clamp(curPlatform, 0, botsData[curLevel].swipeValues.Length - 1);
 
-            fightPositionCounter.SetEnemyCounter(platformIndex);
+            fightPositionCounter.SetEnemyCounter(thrustRange);
         }
 
         // Sticking the last object ends the round as a loss for the player, so no new swipe
@@ -226,10 +226,10 @@ public class BotsManager : MonoBehaviour {
             if (localPlatform - curPlatform > 0)
                 isReadyToThrust = true;
             else
-                isReadyToThrust = Random.Range(0, 100) < difficultyCurve.Evaluate(curLevel) ? true : false;
+                isReadyToThrust = Random.Range(0, 100) < difficultyCurve.Evaluate(curLevel);
         }
         else
-            isReadyToThrust = Random.Range(0, 100) > losingCurve.Evaluate(curLevel) ? true : false;
+            isReadyToThrust = Random.Range(0, 100) > losingCurve.Evaluate(curLevel);
     }
 
     private IEnumerator AntiBugRestart() {

@@ -84,8 +84,8 @@ public class FightCoinsControl : MonoBehaviour
             taken = true;
             particlesGameObject.SetActive(true);
             SoundManager.Play("coinUp");
-            var flag = other.gameObject.layer == 11;
-            if (flag)
+            var isOwnKnife = other.gameObject.layer == 11;
+            if (isOwnKnife)
             {
                 StartCoroutine(MoveToTarget());
                 StartCoroutine(FastScale());
@@ -105,12 +105,12 @@ public class FightCoinsControl : MonoBehaviour
     private IEnumerator MoveToTarget()
     {
         var timer = Time.time;
-        var lessonsPosition = thisTransform.position;
+        var startPosition = thisTransform.position;
         while (Time.time - timer <= moveCurveLenght)
         {
             yield return null;
             // The target is read every frame, so the coin follows a moving counter.
-            thisTransform.position = Vector3.Lerp(lessonsPosition, targetMoveTransform.position, moveCurve.Evaluate(Time.time - timer));
+            thisTransform.position = Vector3.Lerp(startPosition, targetMoveTransform.position, moveCurve.Evaluate(Time.time - timer));
         }
 
         // Payout is cost times both multipliers, e.g. 5 * 2 * 3 = 15 coins, paid only after the

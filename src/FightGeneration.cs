@@ -149,10 +149,10 @@ public class FightGeneration : MonoBehaviour
 
     #region Platforms Track
     /// <summary>
-    /// Only platform hits in Fight mode with the flag set advance the player; hitting the final
+    /// Only platform hits in Fight mode with newThrust set advance the player; hitting the final
     /// collider wins the round instead.
     /// </summary>
-    public void SetFightThrustedPlatfom(ref Collider col, bool flag)
+    public void SetFightThrustedPlatfom(ref Collider col, bool newThrust)
     {
         if (gameManager.GetGeneratorMode() != GameMode.Fight)
         {
@@ -161,7 +161,7 @@ public class FightGeneration : MonoBehaviour
 
         
 
-        if (!flag)
+        if (!newThrust)
         {
             return;
         }
@@ -272,7 +272,7 @@ public class FightGeneration : MonoBehaviour
             prize.prizeType = PrizeType.Money;
         }
 
-        // Disables the level before resetting the index to 0 for the same reason.
+        // Disables the level before resetting the index to 0, or the wrong level would stay active.
         CloseWindow(winBattleWindow);
         DisableCurrentLevel();
         Curlevel = 0;

@@ -79,10 +79,10 @@ public class InviteControl : MonoBehaviour
 
     private void OnFinishedSharing(eShareResult _result)
     {
-        var dif = (System.DateTime.Now - time).TotalSeconds;
+        var secondsOpen = (System.DateTime.Now - time).TotalSeconds;
         // The result is ignored; an invite counts only if the sheet stayed open longer than
         // inviteLag seconds.
-        if (dif > inviteLag)
+        if (secondsOpen > inviteLag)
         {
             IncreaseCount();
         }
