@@ -33,7 +33,7 @@ public class RaceCaskControl : BasePlatformAdd
         EventManager.onFirstGeneration -= FirstGeneration;
     }
 
-    private void OnNewThrust(ref Collider col, bool flag)
+    private void OnNewThrust(ref Collider col, bool newThrust)
     {
         // anim can be missing on some prefabs, so every trigger is guarded.
         if (col == thisCollider && anim != null)

@@ -86,8 +86,7 @@ public class RaceSaveKnifeControl : MonoBehaviour
     {
         SoundManager.Play("guiTap");
         guiManager.FadeScreen(false);
-        var anim = saveWindow.GetComponent<Animator>();
-        anim.SetTrigger("exit");
+        saveWindow.GetComponent<Animator>().SetTrigger("exit");
     }
 
     public void ButtonConfirmSave()
@@ -128,10 +127,10 @@ public class RaceSaveKnifeControl : MonoBehaviour
         while (Time.time - startTime <= curveLenght)
         {
             yield return null;
-            var time = Mathf.Lerp(0, 1, curve.Evaluate(Time.time - startTime));
-            buttonGroup.alpha = time;
+            var alpha = Mathf.Lerp(0, 1, curve.Evaluate(Time.time - startTime));
+            buttonGroup.alpha = alpha;
             if (withMessage)
-                messageGroup.alpha = time;
+                messageGroup.alpha = alpha;
         }
         buttonGroup.interactable = true;
         showtype = withMessage ? ShowType.AllShow : ShowType.OnlyButton;
@@ -143,17 +142,15 @@ public class RaceSaveKnifeControl : MonoBehaviour
         float startTime = Time.time;
         // The message fades from its current alpha, so a half-shown message does not jump to full
         // first.
-        var curMessageTime = messageGroup.alpha;
+        var startMessageAlpha = messageGroup.alpha;
         while (Time.time - startTime <= curveLenght)
         {
             yield return null;
-            var time = Mathf.Lerp(curMessageTime, 0, curve.Evaluate(Time.time - startTime));
-            messageGroup.alpha = time;
+            messageGroup.alpha = Mathf.Lerp(startMessageAlpha, 0, curve.Evaluate(Time.time - startTime));
             if (full)
             {
                 // The button always fades from 1, whatever its alpha before.
-                var buttonTime = Mathf.Lerp(1, 0, curve.Evaluate(Time.time - startTime));
-                buttonGroup.alpha = buttonTime;
+                buttonGroup.alpha = Mathf.Lerp(1, 0, curve.Evaluate(Time.time - startTime));
             }
         }
         if (full)
