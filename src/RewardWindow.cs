@@ -208,7 +208,7 @@ public class RewardWindow : MonoBehaviour
     {
         particlesGo.SetActive(false);
         alreadyGet = false;
-        foreach (Transform item in weaponGo.transform) item.gameObject.SetActive(false);
+        foreach (Transform weapon in weaponGo.transform) weapon.gameObject.SetActive(false);
         weaponGo.SetActive(false);
         rewardWindowGo.SetActive(false);
         guiManager.SetModalWindowOpened(false);
