@@ -577,7 +577,7 @@ public class BoomGeneration : MonoBehaviour
 
     public void LoseRound()
     {
-        selected = false;
+        continued = false;
         OpenWindow(gameManager.playerDataU7.attemptsPower ? gameOverWindow : gameOverWindowIAP);
     }
 
@@ -657,14 +657,14 @@ public class BoomGeneration : MonoBehaviour
         SoundManager.Play("guiTap");
     }
 
-    bool selected;
+    bool continued;
 
     private void Continue()
     {
         // This flag lets a continue through only once for each lost round; LoseRound sets it
         // back to false.
-        if (selected) { return; }
-        selected = true;
+        if (continued) { return; }
+        continued = true;
         StopGameOverTimerCoroutine();
         CloseWindow(loseRoundWindow);
         // A continue grants exactly one attempt, not the full default count.

@@ -44,7 +44,7 @@ public class FightGeneration : MonoBehaviour
     RewardWindow rewardWindow;
 
 
-    bool selected = false;
+    bool continued = false;
     bool havedResult = false;
 
     WaitForSeconds wait1s;
@@ -185,9 +185,7 @@ public class FightGeneration : MonoBehaviour
 
     public int GetBotThrustedPlatformRange(ref Collider col, int platform)
     {
-        Transform colTr = col.transform;
-
-        return GetThrustPlatformRange(colTr, platform);
+        return GetThrustPlatformRange(col.transform, platform);
     }
 
     public int GetLocalPlatformIndex()
@@ -318,7 +316,7 @@ public class FightGeneration : MonoBehaviour
         }
 
         havedResult = true;
-        selected = false;
+        continued = false;
         winParticlesGo.SetActive(true);
         soundController.PlayFightTheme(false, false);
         SoundManager.Play("winFight");
@@ -413,7 +411,7 @@ public class FightGeneration : MonoBehaviour
         }
 
         havedResult = true;
-        selected = false;
+        continued = false;
         gameManager.SetSmile(false, true);
         soundController.PlayFightTheme(false, false);
         SoundManager.Play("loseFight");
@@ -497,9 +495,9 @@ public class FightGeneration : MonoBehaviour
     {
         // Guards against starting the fight twice, e.g. a button press racing the ad callback; the
         // flag is cleared only by a new win or loss.
-        if (selected)
+        if (continued)
             return;
-        selected = true;
+        continued = true;
         StopGameOverTimer();
         CloseWindow(loseRoundWindow);
         GenerateFight();
