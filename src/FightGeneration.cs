@@ -44,7 +44,7 @@ public class FightGeneration : MonoBehaviour
     RewardWindow rewardWindow;
 
 
-    bool selected = false;
+    bool continued = false;
     bool havedResult = false;
 
     WaitForSeconds wait1s;
@@ -149,10 +149,10 @@ public class FightGeneration : MonoBehaviour
 
     #region Platforms Track
     /// <summary>
-    /// Only platform hits in Fight mode with the flag set advance the player; hitting the final
+    /// Only platform hits in Fight mode with newThrust set advance the player; hitting the final
     /// collider wins the round instead.
     /// </summary>
-    public void SetFightThrustedPlatfom(ref Collider col, bool flag)
+    public void SetFightThrustedPlatfom(ref Collider col, bool newThrust)
     {
         if (gameManager.GetGeneratorMode() != GameMode.Fight)
         {
@@ -161,7 +161,7 @@ public class FightGeneration : MonoBehaviour
 
         
 
-        if (!flag)
+        if (!newThrust)
         {
             return;
         }
@@ -185,9 +185,7 @@ public class FightGeneration : MonoBehaviour
 
     public int GetBotThrustedPlatformRange(ref Collider col, int platform)
     {
-        Transform colTr = col.transform;
-
-        return GetThrustPlatformRange(colTr, platform);
+        return GetThrustPlatformRange(col.transform, platform);
     }
 
     public int GetLocalPlatformIndex()
@@ -272,7 +270,7 @@ public class FightGeneration : MonoBehaviour
             prize.prizeType = PrizeType.Money;
         }
 
-        // Disables the level before resetting the index to 0 for the same reason.
+        // Disables the level before resetting the index to 0, or the wrong level would stay active.
         CloseWindow(winBattleWindow);
         DisableCurrentLevel();
         Curlevel = 0;
@@ -318,7 +316,7 @@ public class FightGeneration : MonoBehaviour
         }
 
         havedResult = true;
-        selected = false;
+        continued = false;
         winParticlesGo.SetActive(true);
         soundController.PlayFightTheme(false, false);
         SoundManager.Play("winFight");
@@ -413,7 +411,7 @@ public class FightGeneration : MonoBehaviour
         }
 
         havedResult = true;
-        selected = false;
+        continued = false;
         gameManager.SetSmile(false, true);
         soundController.PlayFightTheme(false, false);
         SoundManager.Play("loseFight");
@@ -497,9 +495,9 @@ public class FightGeneration : MonoBehaviour
     {
         // Guards against starting the fight twice, e.g. a button press racing the ad callback; the
         // flag is cleared only by a new win or loss.
-        if (selected)
+        if (continued)
             return;
-        selected = true;
+        continued = true;
         StopGameOverTimer();
         CloseWindow(loseRoundWindow);
         GenerateFight();
