@@ -121,9 +121,9 @@ public class AchivmentsManager : MonoBehaviour
 
     private List<Achivment> notRewarded = new List<Achivment>();
 
-    private AndroidJavaClass jc;
+    private AndroidJavaClass unityPlayerClass;
 
-    private AndroidJavaObject jo;
+    private AndroidJavaObject currentActivity;
 
     /// <summary>
     /// Reads the service managers once and subscribes to the toggle group, so a user tap on an
@@ -141,8 +141,8 @@ public class AchivmentsManager : MonoBehaviour
         };
         // Looks up the current Android activity through the Unity player class; this only resolves
         // on an Android player.
-        this.jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        this.jo = this.jc.GetStatic<AndroidJavaObject>("currentActivity");
+        this.unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        this.currentActivity = this.unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
     }
 
     /// <summary>
@@ -153,13 +153,13 @@ public class AchivmentsManager : MonoBehaviour
     {
         Debug.LogError("53");
         this.achivmentsData = (AchivmentsItems)Resources.Load("Achivments/AchivmentsItems");
-        List<AchivmentState> states1 = this.gameManager.playerData.achivmentStates;
+        List<AchivmentState> states = this.gameManager.playerData.achivmentStates;
         // The saved list is padded first so that every index below maps to a saved state, even
         // when the asset now has more entries than were saved.
-        this.AchievementVersionAdaptation(states1);
-        for (int i = 0; i < states1.Count; i++)
+        this.AchievementVersionAdaptation(states);
+        for (int i = 0; i < states.Count; i++)
         {
-            this.achivmentsData[i].state = states1[i];
+            this.achivmentsData[i].state = states[i];
         }
         this.initIndex = 0;
         this.InitGroup(this.group);
@@ -176,8 +176,8 @@ public class AchivmentsManager : MonoBehaviour
     {
         if (states.Count != this.achivmentsData.Length)
         {
-            int a = this.achivmentsData.Length - states.Count;
-            for (int i = 0; i < a; i++)
+            int missingCount = this.achivmentsData.Length - states.Count;
+            for (int i = 0; i < missingCount; i++)
             {
                 states.Add(AchivmentState.Closed);
             }
@@ -216,14 +216,14 @@ public class AchivmentsManager : MonoBehaviour
     /// </summary>
     private void InitGroup(Transform group)
     {
-        foreach (Transform group2 in group)
+        foreach (Transform child in group)
         {
             Achivment achivment = this.achivmentsData[this.initIndex];
-            achivment.toggle = group2.GetComponent<Toggle>();
-            achivment.isNewImage = group2.Find("New").GetComponent<Image>();
-            Transform transform = group2.Find("Background");
-            achivment.stateImage = transform.Find("Icon").GetComponent<Image>();
-            achivment.checkImage = transform.Find("Checkmark").GetComponent<Image>();
+            achivment.toggle = child.GetComponent<Toggle>();
+            achivment.isNewImage = child.Find("New").GetComponent<Image>();
+            Transform background = child.Find("Background");
+            achivment.stateImage = background.Find("Icon").GetComponent<Image>();
+            achivment.checkImage = background.Find("Checkmark").GetComponent<Image>();
             this.initIndex++;
         }
     }
@@ -301,9 +301,9 @@ public class AchivmentsManager : MonoBehaviour
         // clamped to 1.
         if (achievment.target != 0 && achievment.state == AchivmentState.Closed)
         {
-            float num = (float)achievment.curProgress / (float)achievment.target;
-            num = Mathf.Clamp01(num);
-            this.progressFillImage.rectTransform.localScale = new Vector3(num, 1f, 1f);
+            float progress = (float)achievment.curProgress / achievment.target;
+            progress = Mathf.Clamp01(progress);
+            this.progressFillImage.rectTransform.localScale = new Vector3(progress, 1f, 1f);
             this.progressGo.SetActive(true);
         }
         else
@@ -323,7 +323,7 @@ public class AchivmentsManager : MonoBehaviour
         this.curAchivment = achievment;
         if (sound)
         {
-            SoundManager.Play("guiTap", null);
+            SoundManager.Play("guiTap");
         }
     }
 
@@ -377,7 +377,7 @@ public class AchivmentsManager : MonoBehaviour
                 this.x2takeRewardButtonGo.SetActive(false);
             }
             this.popUpAnim.SetTrigger("open");
-            SoundManager.Play("guiAchOpen", null);
+            SoundManager.Play("guiAchOpen");
             return;
         }
         this.guiManager.FadeScreen(false);
@@ -441,7 +441,7 @@ public class AchivmentsManager : MonoBehaviour
     /// </summary>
     private void FinishReward()
     {
-        SoundManager.Play("guiAchGet", null);
+        SoundManager.Play("guiAchGet");
         Singleton<DailyQuestsControl>.Instance.AchievementGet();
         this.SaveAchivmentsData();
         this.popUpAnim.SetTrigger("close");
@@ -471,7 +471,7 @@ public class AchivmentsManager : MonoBehaviour
             {
                 TextNotificationManager.Instance.Add(LocalizationManager.Instance.GetTextByKey(achivment.name), true);
             }
-            SoundManager.Play("guiAchive", null);
+            SoundManager.Play("guiAchive");
             this.SaveAchivmentsData();
             this.guiManager.SignAchivments(true);
             this.guiManager.AchivmentsButtonAnim(true);
@@ -485,28 +485,28 @@ public class AchivmentsManager : MonoBehaviour
     /// </summary>
     public void DescriptionButton()
     {
-        bool flag = false;
+        bool isLinkToggle = false;
         if (this.curAchivment.toggle == this.rateToggle)
         {
             this.guiManager.ButtonRate();
-            flag = true;
+            isLinkToggle = true;
         }
         else if (this.curAchivment.toggle == this.fbToggle)
         {
             this.guiManager.ButtonFaceBook();
-            flag = true;
+            isLinkToggle = true;
         }
         else if (this.curAchivment.toggle == this.twToggle)
         {
             this.guiManager.ButtonTwitter();
-            flag = true;
+            isLinkToggle = true;
         }
         else if (this.curAchivment.toggle == this.instToggle)
         {
             this.guiManager.ButtonInstagram();
-            flag = true;
+            isLinkToggle = true;
         }
-        if (flag)
+        if (isLinkToggle)
         {
             this.InitAchivments(false);
         }
@@ -517,15 +517,15 @@ public class AchivmentsManager : MonoBehaviour
     /// </summary>
     public int GetAchievementOpenWeaponsCount()
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < this.achivmentsData.Length; i++)
         {
             if (this.achivmentsData[i].rewardType == RewardType.Knife && this.achivmentsData[i].state == AchivmentState.Rewarded)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     private void SetAmount()
