@@ -90,14 +90,14 @@ public class DailyQuestUIManager : MonoBehaviour
     {
         get
         {
-            bool flag = true;
+            bool allRewarded = true;
             foreach (DailyQuest item in CurrentDayQuests)
             {
                 if (!item.rewarded)
-                    flag = false;
+                    allRewarded = false;
             }
 
-            return flag;
+            return allRewarded;
         }
     }
 
@@ -146,15 +146,15 @@ public class DailyQuestUIManager : MonoBehaviour
         dailyQuestCards = new DailyQuestCard[cardsGroup.transform.childCount];
         for (int i = 0; i < dailyQuestCards.Length; i++)
         {
-            var fromCardGo = cardsGroup.transform.GetChild(i);
+            var cardTransform = cardsGroup.transform.GetChild(i);
 
             dailyQuestCards[i] = new DailyQuestCard();
 
-            var completeInfo = fromCardGo.Find("CompleteInfo");
+            var completeInfo = cardTransform.Find("CompleteInfo");
             dailyQuestCards[i].completeInfo = completeInfo.gameObject;
             dailyQuestCards[i].timerText = completeInfo.Find("TimerText").GetComponent<Text>();
 
-            var baseInfo = fromCardGo.Find("BaseInfo");
+            var baseInfo = cardTransform.Find("BaseInfo");
             dailyQuestCards[i].baseInfo = baseInfo.gameObject;
             var descriptionText = baseInfo.Find("DescriptionText");
 
@@ -171,7 +171,7 @@ public class DailyQuestUIManager : MonoBehaviour
             dailyQuestCards[i].adsButton = baseInfo.Find("AdsButton").gameObject;
 
             dailyQuestCards[i].rewardCountText = baseInfo.Find("RewardGroup").Find("CountText").GetComponent<Text>();
-            dailyQuestCards[i].image = fromCardGo.Find("QuestsImage").GetComponent<Image>();
+            dailyQuestCards[i].image = cardTransform.Find("QuestsImage").GetComponent<Image>();
         }
 
         totalRewardText.text = totalRewardCount.ToString();
@@ -186,8 +186,8 @@ public class DailyQuestUIManager : MonoBehaviour
 
         for (int i = 0; i < dailyQuestCards.Length; i++)
         {
-            var d = new DailyQuestCardSaveData(dailyQuestCards[i].skipped);
-            gameManager.dailyQuestsSaveData.currentDayCards.Add(d);
+            var cardSaveData = new DailyQuestCardSaveData(dailyQuestCards[i].skipped);
+            gameManager.dailyQuestsSaveData.currentDayCards.Add(cardSaveData);
         }
     }
 
@@ -243,43 +243,43 @@ public class DailyQuestUIManager : MonoBehaviour
 
         // Congrats replaces the cards only while every quest is rewarded and the total reward is
         // still unclaimed.
-        bool flag = IsAllQuestsRewarded && !gameManager.dailyQuestsSaveData.totalRewardReceived;
-        cardsGroup.SetActive(!flag);
-        congratsGroup.SetActive(flag);
+        bool showCongrats = IsAllQuestsRewarded && !gameManager.dailyQuestsSaveData.totalRewardReceived;
+        cardsGroup.SetActive(!showCongrats);
+        congratsGroup.SetActive(showCongrats);
 
         for (int i = 0; i < dailyQuestCards.Length; i++)
         {
-            DailyQuestCard cardGo = dailyQuestCards[i];
+            DailyQuestCard card = dailyQuestCards[i];
             DailyQuest quest = CurrentDayQuests[i];
 
-            cardGo.baseInfo.SetActive(!quest.rewarded);
-            cardGo.completeInfo.SetActive(quest.rewarded);
+            card.baseInfo.SetActive(!quest.rewarded);
+            card.completeInfo.SetActive(quest.rewarded);
 
             // Swapping is offered only for unfinished quests, with an ad ready, and once per card
             // per day.
-            cardGo.adsButton.SetActive(!quest.completed
-                                       && gameManager.IsRewardedVideoLoaded()
-                                       && !cardGo.skipped);
+            card.adsButton.SetActive(!quest.completed
+                                     && gameManager.IsRewardedVideoLoaded()
+                                     && !card.skipped);
 
-            cardGo.getButton.SetActive(quest.completed);
+            card.getButton.SetActive(quest.completed);
 
-            cardGo.descriptionText.text =
+            card.descriptionText.text =
                 string.Format(Singleton<LocalizationManager>.Instance.GetTextByKey(quest.description), quest.count);
             // Shown count is clamped so overshoot reads as 10/10, not 12/10; the fill below is
             // also clamped by InverseLerp to 0..1, e.g. progress 5 of count 20 gives a scale of
             // 0.25.
-            cardGo.progresCount.text = $"{Mathf.Clamp(quest.progress, 0, quest.count)}/{quest.count}";
+            card.progresCount.text = $"{Mathf.Clamp(quest.progress, 0, quest.count)}/{quest.count}";
 
-            cardGo.progressFill.localScale =
+            card.progressFill.localScale =
                 new Vector3(Mathf.InverseLerp(0, quest.count, quest.progress), 1f, 1f);
 
-            cardGo.rewardCountText.text = quest.reward.ToString();
+            card.rewardCountText.text = quest.reward.ToString();
 
-            cardGo.image.sprite = quest.image;
+            card.image.sprite = quest.image;
 
-            cardGo.striked.Enabled = quest.completed && !quest.rewarded;
+            card.striked.Enabled = quest.completed && !quest.rewarded;
 
-            cardGo.descriptionGo.SetActive(true);
+            card.descriptionGo.SetActive(true);
         }
 
         dailyQuestButtonNotifyControl.UpdateNotify();
@@ -439,13 +439,13 @@ public class DailyQuestUIManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         // Buffer sized to the system's max so GetParticles can return all live ones.
-        var positions = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
-        var particlesCount = coinsParticleSystem.GetParticles(positions);
-        var from = new Vector3[particlesCount];
+        var particles = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
+        var particlesCount = coinsParticleSystem.GetParticles(particles);
+        var startPositions = new Vector3[particlesCount];
 
         for (int i = 0; i < particlesCount; i++)
         {
-            from[i] = positions[i].position;
+            startPositions[i] = particles[i].position;
         }
 
         var startTime = Time.time;
@@ -456,21 +456,21 @@ public class DailyQuestUIManager : MonoBehaviour
             {
                 // coinsTarget.localPosition is used as the target, so it matches the particle
                 // space only if the particle system simulates in a space where that holds.
-                positions[i].position = Vector3.Lerp(from[i], coinsTarget.localPosition,
+                particles[i].position = Vector3.Lerp(startPositions[i], coinsTarget.localPosition,
                     coinsMovingCurve.Evaluate(Time.time - startTime));
             }
 
-            coinsParticleSystem.SetParticles(positions, particlesCount);
+            coinsParticleSystem.SetParticles(particles, particlesCount);
 
             yield return null;
         }
 
         for (int i = 0; i < particlesCount; i++)
         {
-            positions[i].startColor = new Color32(255, 255, 255, 0);
+            particles[i].startColor = new Color32(255, 255, 255, 0);
         }
 
-        coinsParticleSystem.SetParticles(positions, particlesCount);
+        coinsParticleSystem.SetParticles(particles, particlesCount);
 
         coinsParticlesGo.SetActive(false);
     }

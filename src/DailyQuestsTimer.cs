@@ -53,7 +53,7 @@ public class DailyQuestsTimer : MonoBehaviour
 				{
 					// Only hours, minutes and seconds are shown; any whole days in the span are
 					// dropped.
-					text.text = $"{CheckZero((int) timeSpan.Hours)}:{CheckZero((int) timeSpan.Minutes)}:{CheckZero((int) timeSpan.Seconds)}";
+					text.text = $"{CheckZero(timeSpan.Hours)}:{CheckZero(timeSpan.Minutes)}:{CheckZero(timeSpan.Seconds)}";
 				}
 			}
 
