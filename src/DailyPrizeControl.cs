@@ -104,7 +104,7 @@ public class DailyPrizeControl : MonoBehaviour
 	{
 		// Negative Days means the stored last day is in the future; two or more days ahead resets
 		// progress to day zero and locks the daily prize pack.
-		var timePassed = DateTime.UtcNow - (DateTime)this.gameManager.playerDataU4.dailyPrizeLastDay;
+		var timePassed = DateTime.UtcNow - this.gameManager.playerDataU4.dailyPrizeLastDay;
 		if( timePassed.Days <= -2 )
 		{
 			this.gameManager.playerDataU4.dailyPrizeLastDay = new DateTime( 2000, 1, 1 );
@@ -155,7 +155,7 @@ public class DailyPrizeControl : MonoBehaviour
 				reward.statusText.color = this.prizeData.whiteAlphaColor;
 				// Knife prizes are shown as knives only in the first cycle; from then on the same
 				// slot shows its coin amount.
-				if( (int)reward.type == 0 && curDay < allGiftCount )
+				if( reward.type == PrizeType.Knife && curDay < allGiftCount )
 				{
 					reward.giftImage.sprite = reward.knifeSprite;
 					reward.coinsCountText.enabled = false;
@@ -168,7 +168,7 @@ public class DailyPrizeControl : MonoBehaviour
 					reward.coinsCountText.text = $"{reward.moneyAmount}";
 					reward.coinsCountText.color = this.prizeData.greenFullColor;
 					// Only knife slots have a glow object to hide.
-					if( (int)reward.type == 0 )
+					if( reward.type == PrizeType.Knife )
 						reward.glowGo.SetActive( false );
 				}
 			}
@@ -183,7 +183,7 @@ public class DailyPrizeControl : MonoBehaviour
 				reward.statusText.enabled = true;
 				reward.statusText.text = LocalizationManager.Instance.GetTextByKey( "dp_td" );
 				reward.statusText.color = this.prizeData.whiteFullColor;
-				if( (int)reward.type == 0 && curDay < allGiftCount )
+				if( reward.type == PrizeType.Knife && curDay < allGiftCount )
 				{
 					// Stores today's prize so the collect and get buttons act on it.
 					this.curDayGiftParams.prizeType = PrizeType.Knife;
@@ -200,7 +200,7 @@ public class DailyPrizeControl : MonoBehaviour
 					reward.coinsCountText.enabled = true;
 					reward.coinsCountText.text = $"{reward.moneyAmount}";
 					reward.coinsCountText.color = this.prizeData.whiteFullColor;
-					if( (int)reward.type == 0 )
+					if( reward.type == PrizeType.Knife )
 						reward.glowGo.SetActive( false );
 				}
 			}
@@ -214,7 +214,7 @@ public class DailyPrizeControl : MonoBehaviour
 				reward.statusText.enabled = true;
 				reward.statusText.text = $"{LocalizationManager.Instance.GetTextByKey( "dp_day" )} {cycleNumber * allGiftCount + i + 1}";
 				reward.statusText.color = this.prizeData.whiteAlphaColor;
-				if( (int)reward.type == 0 && curDay < allGiftCount )
+				if( reward.type == PrizeType.Knife && curDay < allGiftCount )
 				{
 					reward.giftImage.sprite = reward.knifeSprite;
 					reward.borderImage.color = this.prizeData.goldColorFull;
@@ -228,7 +228,7 @@ public class DailyPrizeControl : MonoBehaviour
 					reward.coinsCountText.enabled = true;
 					reward.coinsCountText.text = $"{reward.moneyAmount}";
 					reward.coinsCountText.color = this.prizeData.whiteFullColor;
-					if( (int)reward.type == 0 )
+					if( reward.type == PrizeType.Knife )
 						reward.glowGo.SetActive( false );
 				}
 			}
@@ -347,16 +347,16 @@ public class DailyPrizeControl : MonoBehaviour
 		yield return new WaitForSeconds( 1 );
 		var particles = new ParticleSystem.Particle[this.coinsParticleSystem.main.maxParticles];
 		var count = this.coinsParticleSystem.GetParticles( particles );
-		var directions = new Vector3[count];
+		var startPositions = new Vector3[count];
 		for( var i = 0; i < count; i++ )
-			directions[i] = particles[i].position;
+			startPositions[i] = particles[i].position;
 		var startTime = Time.time;
 		// Moves each coin from its captured position toward coinsTarget along the curve, for the
 		// curve's duration.
 		while( ( Time.time - startTime ) <= this.curveLength )
 		{
 			for( var i = 0; i < count; i++ )
-				particles[i].position = Vector3.Lerp( directions[i], this.coinsTarget.localPosition, this.curve.Evaluate( Time.time - startTime ) );
+				particles[i].position = Vector3.Lerp( startPositions[i], this.coinsTarget.localPosition, this.curve.Evaluate( Time.time - startTime ) );
 			this.coinsParticleSystem.SetParticles( particles, count );
 			yield return null;
 		}

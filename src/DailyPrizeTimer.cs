@@ -39,7 +39,7 @@ public class DailyPrizeTimer : MonoBehaviour
         DateTime current = DateTime.UtcNow;
         // Elapsed days since the last claim; a full 24 hours or more means the prize is ready
         // instead of counting down.
-        var diff = (current - (DateTime)playerDataU4.dailyPrizeLastDay).TotalDays;
+        var diff = (current - playerDataU4.dailyPrizeLastDay).TotalDays;
         if (diff >= 1f)
         {
             dailyPrizeControl.ReadyToGift();
@@ -53,17 +53,17 @@ public class DailyPrizeTimer : MonoBehaviour
     private IEnumerator Timer()
     {
         // Starts at the maximum so the loop body runs at least once.
-        var expDate = TimeSpan.MaxValue;
-        while (expDate.TotalSeconds > 0)
+        var timeLeft = TimeSpan.MaxValue;
+        while (timeLeft.TotalSeconds > 0)
         {
-            var timeSpan2 = new TimeSpan(24, 0, 0);
+            var prizeInterval = new TimeSpan(24, 0, 0);
             // Remaining time is 24 hours minus elapsed, e.g. 5h 30m elapsed leaves 18:30:00; once
             // it reaches zero the loop ends and Init re-checks readiness.
-            expDate = timeSpan2 - (DateTime.UtcNow - (DateTime)playerDataU4.dailyPrizeLastDay);
+            timeLeft = prizeInterval - (DateTime.UtcNow - playerDataU4.dailyPrizeLastDay);
 
-            textH.text = CheckZero(expDate.Hours);
-            textM.text = CheckZero(expDate.Minutes);
-            textS.text = CheckZero(expDate.Seconds);
+            textH.text = CheckZero(timeLeft.Hours);
+            textM.text = CheckZero(timeLeft.Minutes);
+            textS.text = CheckZero(timeLeft.Seconds);
 
             yield return wait1s;
         }

@@ -1,6 +1,3 @@
-/// <summary>
-/// DailyPrizeControl compares the number to 0 for a knife.
-/// </summary>
 public enum PrizeType
 {
     Knife = 0,
