@@ -114,9 +114,9 @@ public class GachaControl : MonoBehaviour {
 
 	public void Init(){
 		if(gameplayGachaNotify != null){ StopCoroutine(gameplayGachaNotify); }
-		DateTime currentTimeSpan = DateTime.UtcNow;
-		TimeSpan getGachaSpan = currentTimeSpan - gameManager.playerData.lastGachaSpinDate;
-		if(getGachaSpan >= gachaSpan){
+		DateTime now = DateTime.UtcNow;
+		TimeSpan sinceLastSpin = now - gameManager.playerData.lastGachaSpinDate;
+		if(sinceLastSpin >= gachaSpan){
 			// The first ready check plays "alarm". Later calls while still ready play "ready", so
 			// the alarm plays only once per cooldown.
 			if(gachaButtonAnim.isInitialized && !isAlarmed){
@@ -141,25 +141,25 @@ public class GachaControl : MonoBehaviour {
 
 	private IEnumerator TimeGacha(){
 		canOpenGacha = false;
-		TimeSpan getGachaSpan = TimeSpan.MaxValue;
+		TimeSpan timeLeft = TimeSpan.MaxValue;
 		// Starts from MaxValue so the loop runs at least once. A remaining time at or below zero
 		// ends it, and Init then switches the button to the ready state.
-		while(getGachaSpan.TotalSeconds > 0){
-			getGachaSpan = gachaSpan - (DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate) ;
+		while(timeLeft.TotalSeconds > 0){
+			timeLeft = gachaSpan - (DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate) ;
 			// Only Hours, Minutes and Seconds are shown, so a remaining time of a day or more
 			// would lose its days. With a 30-minute span this shows at most 00:30:00.
-			gachaSpanTextH.text = GetVerifyValue(getGachaSpan.Hours);
-			gachaSpanTextM.text = GetVerifyValue(getGachaSpan.Minutes);
-			gachaSpanTextS.text = GetVerifyValue(getGachaSpan.Seconds);
+			gachaSpanTextH.text = GetVerifyValue(timeLeft.Hours);
+			gachaSpanTextM.text = GetVerifyValue(timeLeft.Minutes);
+			gachaSpanTextS.text = GetVerifyValue(timeLeft.Seconds);
 			yield return wait1s;
 		}
 		Init();
 	}
 
 	private IEnumerator GamePlayCheckTimeGacha(){
-		TimeSpan getGachaSpan = TimeSpan.MaxValue;
-		while(getGachaSpan.TotalSeconds > 0){
-			getGachaSpan = gachaSpan - (DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate) ;
+		TimeSpan timeLeft = TimeSpan.MaxValue;
+		while(timeLeft.TotalSeconds > 0){
+			timeLeft = gachaSpan - (DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate) ;
 			yield return wait5s;
 		}
 		if(guiManager.GetCurrentGuiState() == GuiState.GamePlay || guiManager.GetCurrentGuiState() == GuiState.GameOver){ gachaGameplayNotify.SetActive(true); }
@@ -171,10 +171,10 @@ public class GachaControl : MonoBehaviour {
 			if(gameManager.CheckVideoLimit()){ActivateSkip();}else{guiManager.SetWatchingVideoCD();}
 			return;
 		}
-		DateTime currentTimeSpan = DateTime.UtcNow;
+		DateTime now = DateTime.UtcNow;
 		// This is reached with canOpenGacha set while the cooldown has not yet run out. The timer
 		// is restarted from now and no chest opens.
-		if(currentTimeSpan - gameManager.playerData.lastGachaSpinDate < gachaSpan){
+		if(now - gameManager.playerData.lastGachaSpinDate < gachaSpan){
 			gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow;
 			canOpenGacha = false;
 			Init();
@@ -442,8 +442,8 @@ public class GachaControl : MonoBehaviour {
 
 	private void RewardGachaClose(){
 		int gachaCount = gameManager.playerData.gachaOpenCount;
-		TimeSpan getGachaSpan = DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate;
-		if(getGachaSpan >= gachaSpan || gachaCount <= 1){
+		TimeSpan sinceLastSpin = DateTime.UtcNow - gameManager.playerData.lastGachaSpinDate;
+		if(sinceLastSpin >= gachaSpan || gachaCount <= 1){
 			StartCoroutine(GachaFinishClose());
 		}else{
 			StartCoroutine(WaitToActiveRemind());
