@@ -95,10 +95,10 @@ public class AutoScroller : MonoBehaviour
         {
             return;
         }
-        PointerEventData _eventData = (PointerEventData)eventData;
+        PointerEventData pointerData = (PointerEventData)eventData;
         // A positive value means the finger moved left, which advances to the next page. The value
         // is in reference units, so the threshold is the same on every screen size.
-        float distance = (_eventData.pressPosition.x - _eventData.position.x) * ratioScreenX;
+        float distance = (pointerData.pressPosition.x - pointerData.position.x) * ratioScreenX;
         // A short swipe snaps back to the current page without changing state.
         if (Mathf.Abs(distance) < swipeSens)
         {
@@ -261,10 +261,10 @@ public class AutoScroller : MonoBehaviour
         // offsets each frame.
         while ((Time.time - startTime) <= curveLenght)
         {
-            float koeff = curve.Evaluate(Time.time - startTime);
+            float curveValue = curve.Evaluate(Time.time - startTime);
 
-            float newLeft = Mathf.Lerp(startLeft, left, koeff);
-            float newRight = Mathf.Lerp(startRight, right, koeff);
+            float newLeft = Mathf.Lerp(startLeft, left, curveValue);
+            float newRight = Mathf.Lerp(startRight, right, curveValue);
             rect.offsetMin = new Vector2(newLeft, rect.rect.yMin);
             rect.offsetMax = new Vector2(newRight, rect.rect.yMax);
 

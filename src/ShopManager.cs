@@ -296,15 +296,15 @@ public class ShopManager : MonoBehaviour
         if (closedInGame.Length == 0)
             return;
 
-        DateTime dt = DateTime.UtcNow;
+        DateTime now = DateTime.UtcNow;
         DateTime lastSaleDT = gameManager.playerData.lastNewSale;
-        bool condition = nowSale == null;
-        bool timePassed = dt - lastSaleDT > saleSpan;
+        bool noSaleNow = nowSale == null;
+        bool timePassed = now - lastSaleDT > saleSpan;
         if(timePassed)
             timePassed = DateTime.UtcNow - lastSaleDT > saleSpan;
 
         // Non-short-circuit OR; both operands are plain bools, so it acts like ||.
-        if (condition | timePassed)
+        if (noSaleNow | timePassed)
         {
             int r = UnityEngine.Random.Range(0, closedInGame.Length);
             if (nowSale != null)
@@ -315,7 +315,7 @@ public class ShopManager : MonoBehaviour
             closedInGame[r].isNowSale = true;
             // The pick time is stored in UTC, and the 24 h window is measured from it, not from
             // midnight.
-            gameManager.playerData.lastNewSale = dt;
+            gameManager.playerData.lastNewSale = now;
         }
     }
 

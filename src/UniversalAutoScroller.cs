@@ -101,15 +101,14 @@ public class UniversalAutoScroller : MonoBehaviour, IDragHandler, IEndDragHandle
 
     private IEnumerator Scroll(float pos) {
 
-        // Start position of the snap, despite the name.
-        float timeStart = contentRect.anchoredPosition.x;
+        float startPosX = contentRect.anchoredPosition.x;
 
-        float timer = Time.time;
-        while (Time.time - timer <= curveLenght) {
+        float startTime = Time.time;
+        while (Time.time - startTime <= curveLenght) {
 
             // The curve's last key time is the snap duration, and its value is the lerp fraction.
-            float curvePos = curve.Evaluate(Time.time - timer);
-            float posX = Mathf.Lerp(timeStart, pos, curvePos);
+            float curvePos = curve.Evaluate(Time.time - startTime);
+            float posX = Mathf.Lerp(startPosX, pos, curvePos);
 
             contentRect.anchoredPosition = new Vector2(posX, contentRect.anchoredPosition.y);
 

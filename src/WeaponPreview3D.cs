@@ -253,15 +253,15 @@ public class WeaponPreview3D : Singleton<WeaponPreview3D>
     	}
     }
 
-    private void SetUnlit(ref Transform transparent, ItemState state)
+    private void SetUnlit(ref Transform unlit, ItemState state)
     {
     	switch(state)
     	{
     		case ItemState.Open:
-    			transparent.GetComponent<Renderer>().material = unlitMaterial;
+    			unlit.GetComponent<Renderer>().material = unlitMaterial;
     			break;
     		case ItemState.Closed:
-    			transparent.GetComponent<Renderer>().material=closeMaterial;    			
+    			unlit.GetComponent<Renderer>().material=closeMaterial;    			
     			break;
     	}
     }
