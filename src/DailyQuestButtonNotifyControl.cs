@@ -63,24 +63,24 @@ public class DailyQuestButtonNotifyControl : MonoBehaviour
     public void UpdateNotify()
     {
         List<DailyQuest> currentQuests = Singleton<DailyQuestsControl>.Instance.CurrentDayQuests;
-        int notCompletedCount = 0;
+        int notRewardedCount = 0;
 
         foreach (var quest in currentQuests)
         {
             if (!quest.rewarded)
             {
-                notCompletedCount++;
+                notRewardedCount++;
             }
         }
 
-        if (notCompletedCount == 0)
+        if (notRewardedCount == 0)
         {
             notifyImage.enabled = false;
             return;
         }
 
         notifyImage.enabled = true;
-        notifyImage.sprite = notifyImages[notCompletedCount - 1];
+        notifyImage.sprite = notifyImages[notRewardedCount - 1];
     }
 
     private IEnumerator RepeatCoroutine()

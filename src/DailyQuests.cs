@@ -120,9 +120,9 @@ public class DailyQuestsControl : Singleton<DailyQuestsControl>
             }
             else
             {
-                var d = date.AddDays(1f);
+                var tomorrow = date.AddDays(1f);
 
-                gameManager.dailyQuestsSaveData.updateDate = new DateTime(d.Year, d.Month, d.Day, 6, 0, 0);
+                gameManager.dailyQuestsSaveData.updateDate = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 6, 0, 0);
             }
 
             SaveQuests();
@@ -166,9 +166,9 @@ public class DailyQuestsControl : Singleton<DailyQuestsControl>
         gameManager.dailyQuestsSaveData.currentDayQuests.Clear();
         foreach (var dailyQuest in currentDayQuests)
         {
-            var d = new CurrentDayQuestSavedData(dailyQuest.id, dailyQuest.progress, dailyQuest.completed,
+            var savedQuest = new CurrentDayQuestSavedData(dailyQuest.id, dailyQuest.progress, dailyQuest.completed,
                 dailyQuest.rewarded);
-            gameManager.dailyQuestsSaveData.currentDayQuests.Add(d);
+            gameManager.dailyQuestsSaveData.currentDayQuests.Add(savedQuest);
         }
 
         if (saveNow)
