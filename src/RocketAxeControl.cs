@@ -82,12 +82,12 @@ public class RocketAxeControl : MonoBehaviour {
     }
 
     IEnumerator TurboCoroutine () {
-        float startTurbeTime = thisRig.angularVelocity.z;
+        float startSpin = thisRig.angularVelocity.z;
         yield return wait;
-        float endTurbeTime = thisRig.angularVelocity.z;
+        float endSpin = thisRig.angularVelocity.z;
         // Boosts only when z spin fell over the wait, for example -12 to -8 rad/s counts, -8 to
         // -12 does not.
-        if (startTurbeTime > endTurbeTime) {
+        if (startSpin > endSpin) {
             if (gameManager.playerDataU1.sound && run == false) {
                 SoundManager.Play ("fireaxeStart");
                 soundLink = SoundManager.PlayLooped ("fireaxeIdle");

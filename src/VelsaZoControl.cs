@@ -97,14 +97,14 @@ public class VelsaZoControl : MonoBehaviour, IKnivesActions
 
         var end = rig.angularVelocity.z;
 
-        var force = start > end ? -1 : 1;
+        var direction = start > end ? -1 : 1;
         var t = Time.time;
 
         while (Time.time - t <= curvTurboLength)
         {
             var y = curveTurbo.Evaluate(Time.time - t);
 
-            rig.AddTorque(0f, 0f, force * y * this.force);
+            rig.AddTorque(0f, 0f, direction * y * force);
 
             yield return null;
         }
@@ -112,12 +112,12 @@ public class VelsaZoControl : MonoBehaviour, IKnivesActions
         t = Time.time;
         // The slow-down lerps from whatever speed the torque phase reached, with curveStop giving
         // 0 at the start and 1 at the end.
-        var _force = rig.angularVelocity.z;
+        var turboSpeed = rig.angularVelocity.z;
 
         while (Time.time - t <= curveStopLength)
         {
             var y = curveStop.Evaluate(Time.time - t);
-            var lerped = Mathf.Lerp(_force, 0, y);
+            var lerped = Mathf.Lerp(turboSpeed, 0, y);
 
             rig.angularVelocity = new Vector3(0f, 0f, lerped);
 
