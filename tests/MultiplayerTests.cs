@@ -10,7 +10,7 @@ using Xunit;
 using static GameScene;
 
 /// <summary>
-/// Multiplayer (#12): the game's LobbyController is one device and hosts the match; a plain
+/// Multiplayer: the game's LobbyController is one device and hosts the match; a plain
 /// NetworkClient in the same process plays the other device.
 /// </summary>
 public class MultiplayerTests : System.IDisposable
